@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing beyond MonoBehaviour itself.
+/// </summary>
+public class MonoObject : MonoBehaviour
+{
+}

@@ -1,0 +1,7 @@
+namespace SponsorPay
+{
+	/// <summary>
+	/// Receives a RequestError value.
+	/// </summary>
+	public delegate void ErrorHandler(RequestError error);
+}

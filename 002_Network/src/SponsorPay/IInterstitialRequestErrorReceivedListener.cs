@@ -1,0 +1,7 @@
+namespace SponsorPay
+{
+	/// <summary>
+	/// Receives the message text of a failed interstitial request.
+	/// </summary>
+	public delegate void InterstitialRequestErrorReceivedHandler(string message);
+}
