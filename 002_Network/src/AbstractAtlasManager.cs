@@ -199,7 +199,7 @@ public class AbstractAtlasManager : UIRuntimeAtlas, IUIRepackagingAtlas
             suffix |= UISuffix.Retina;
         // The IPad suffix is always set. Retina follows the HD setting and VIP follows the
         // account.
-        suffix |= UISuffix.IPad;
+        suffix |= UISuffix.HD;
         if (Account.instance != null && Account.instance.EnableVipSkin)
             suffix |= UISuffix.VIP;
 
@@ -208,7 +208,7 @@ public class AbstractAtlasManager : UIRuntimeAtlas, IUIRepackagingAtlas
 
     protected override sealed int AtlasSize { get { return 2048; } }
     protected override sealed bool GrowUpBehaviour { get { return true; } }
-    protected override sealed bool NewAtlasBehaviour { get { return true; } }
+    protected override bool NewAtlasBehaviour { get { return true; } }
 
     /// <summary>
     /// Each pass can refill an earlier queue: loads started here fill m_LoadImageQueue or
@@ -620,11 +620,11 @@ public class AbstractAtlasManager : UIRuntimeAtlas, IUIRepackagingAtlas
     protected override sealed IEnumerable<UIAtlasRect> FreeableSprites()
     {
         UIAtlasRect.Priority[] highPriorities = new UIAtlasRect.Priority[] { UIAtlasRect.Priority.OnScreen,
-                                                                                  UIAtlasRect.Priority.OffScreenTarget};
+                                                                                  UIAtlasRect.Priority.Enabled};
 
         // Off-screen sprites are offered for freeing first. On-screen and target sprites follow
         // only if none of their requests is still waiting for its first sprite.
-        foreach (var infoPair in m_Sprites.Where(s => s.Value.GetPriority() == UIAtlasRect.Priority.OffScreen))
+        foreach (var infoPair in m_Sprites.Where(s => s.Value.GetPriority() == UIAtlasRect.Priority.Disabled))
             yield return infoPair.Value;
 
         for (int priorityIndex = 0; priorityIndex < highPriorities.Length; ++priorityIndex)
@@ -962,7 +962,7 @@ public class AbstractAtlasManager : UIRuntimeAtlas, IUIRepackagingAtlas
         return Request2Style(new ImageRequest(_Url, _HasScale ? GetWebScaleByUrl(_Url, GetExtension(_Url)) : WebImageScale.NONE, null, _AsReadable, null, false, _MaxWidth, _ClearUrl, _IgnoreProxy));
     }
 
-    public UIStyle PrefetchGenericImage(string _Url, bool _HasScale, int _MaxWidth = int.MaxValue)
+    public UIStyle PrefetchGenericImage(string _Url, bool _HasScale = false, int _MaxWidth = int.MaxValue)
     {
         return PrefetchGenericImage(_Url, _HasScale, false, _MaxWidth, false);
     }
@@ -987,7 +987,7 @@ public class AbstractAtlasManager : UIRuntimeAtlas, IUIRepackagingAtlas
         return Request2Style(new ImageRequest(string.Format(QUESTS_SOURCE, AppConfig.AUTOMATION_DOMAIN_NAME, _TypeId.ToString()), GetTargetWebImageScale(), null));
     }
 
-    public UIStyle PrefetchNotificationIcon(string _Icon, bool _Small)
+    public UIStyle PrefetchNotificationIcon(string _Icon, bool _Small = false)
     {
         WebImageScale webImageScale = GetTargetWebImageScale();
 

@@ -11,7 +11,7 @@ public class BlackjackDealerWait : BlackjackAction
 	private Action m_OnStart;
 	private Action m_OnFinish;
 
-	public BlackjackDealerWait(Blackjack _BJ, Action _OnStart, Action _OnFinish, Boolean _Instant)
+	public BlackjackDealerWait(Blackjack _BJ, Action _OnStart = null, Action _OnFinish = null, Boolean _Instant = false)
 	{
 		m_Instant = _Instant;
 		m_BJ = _BJ;

@@ -19,7 +19,7 @@ public class BlackjackHumanDealerDealAction : BlackjackAction
 	private Action m_OnStart;
 	private Action m_OnFinish;
 
-	public BlackjackHumanDealerDealAction(Blackjack _BJ, CardInfo _CardInfo, Action _OnStart, Action _OnFinish, Boolean _Instant, BlackjackBaseDealerAnimator.Hand _Hand, bool _TakeAfterHit)
+	public BlackjackHumanDealerDealAction(Blackjack _BJ, CardInfo _CardInfo, Action _OnStart, Action _OnFinish, Boolean _Instant, BlackjackBaseDealerAnimator.Hand _Hand, bool _TakeAfterHit = false)
 	{
 		m_Instant = _Instant;
 		m_BJ = _BJ;

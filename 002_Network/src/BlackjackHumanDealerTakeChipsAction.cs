@@ -198,7 +198,7 @@ public class BlackjackHumanDealerTakeChipsAction : BlackjackAction
 		}
 		if (chip != null)
 		{
-			chip.EnableShadow(t: true);
+			chip.EnableShadow(_Enable: true);
 		}
 		Pop();
 	}

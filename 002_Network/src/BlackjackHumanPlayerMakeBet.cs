@@ -100,7 +100,7 @@ public class BlackjackHumanPlayerMakeBet : BlackjackAction
 		m_StageChipsTime = -1f;
 		m_Avatar.SetAlpha(0f);
 		// A given list of types is copied so that later changes cannot touch the caller's list.
-		List<ChipType> list = ((m_SpecificType == null) ? ChipMath.ChangeChips(m_ChipInfo, (long)m_Amount, onlyTwentyKind: true, m_Blackjack.DealerAnimator.MaxChipsNumForBet) : new List<ChipType>(m_SpecificType));
+		List<ChipType> list = ((m_SpecificType == null) ? ChipMath.ChangeChips(m_ChipInfo, (long)m_Amount, _MinimumStack: true, m_Blackjack.DealerAnimator.MaxChipsNumForBet) : new List<ChipType>(m_SpecificType));
 		m_Root = new GameObject().transform;
 		for (int i = 0; i < list.Count; i++)
 		{
@@ -260,12 +260,12 @@ public class BlackjackHumanPlayerMakeBet : BlackjackAction
 				{
 					chip = animationChip;
 				}
-				animationChip.EnableShadow(t: false);
+				animationChip.EnableShadow(_Enable: false);
 			}
 		}
 		if (chip != null)
 		{
-			chip.EnableShadow(t: true);
+			chip.EnableShadow(_Enable: true);
 		}
 	}
 

@@ -1,5 +1,4 @@
 using System;
-using Network.Security;
 
 /// <summary>
 /// Carries the identity and avatar of a buddy who started a game.

@@ -413,7 +413,7 @@ public class ChipCreatorManager : MonoBehaviour
 		public int ChipToColor( Chip _Chip )
 		{
 			if( _Chip == null ) return 0;
-			if( _Chip.Type == Chip.eType.EMPTY ) return 0;
+			if( _Chip.Type == ChipType.Unknown ) return 0;
 
 			if( _Chip.OpponentsColor == 5 )
 				return (int)_Chip.Type -1;

@@ -127,7 +127,7 @@ public static class DailyQuestManager
                     InvokeUpdateQuest(quest);
                 }
             }
-            , _Fail: errorStr => Print.LogError("DailyQuestManager. Failed GetQuestReward. " + errorStr)
+            , _Failed: errorStr => Print.LogError("DailyQuestManager. Failed GetQuestReward. " + errorStr)
         ));
     }
 
@@ -302,7 +302,7 @@ public static class DailyQuestManager
                 UIProcessing.DestroyInstance();
                 UIDialogLottery.Instantiate(_Lottery);
             },
-            _Fail: (string _Error) =>
+            _Failed: (string _Error) =>
             {
                 UIProcessing.DestroyInstance();
                 UIDialogLottery.Instantiate(null);

@@ -484,7 +484,7 @@ class EventManager : MonoBehaviour {
 		GetUserEvents(_Offline);
 	}
 	
-	public void GetUserEvents(bool _Offline) {
+	public void GetUserEvents(bool _Offline = true) {
 		GameClient.instance.Send(new Network.Packets.GetUserEvents(_Offline));
 	}
 

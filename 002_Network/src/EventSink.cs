@@ -75,7 +75,7 @@ public abstract class GameEventArgs : EventArgs, IComparable< GameEventArgs > {
 
 public class ConnectionStateEventArgs : EventArgs {
 	
-	public ConnectionStateEventArgs( bool _State, TableInfo[] _Tables ) {
+	public ConnectionStateEventArgs( bool _State, TableInfo[] _Tables = null ) {
 		State = _State;
 		Tables = _Tables;
 	}
@@ -184,7 +184,7 @@ public class FriendOnlineEventArgs : ServerEventArgs {
 	
 	void OpenGame() {
 		StatisticManager.LogUIButtonClick( "friends_online_open_game", Player.ID, GameID );
-		ExternalApp.Open( GameID, GameID == AppConfig.GAME_ID ? ExternalApp.Location.FRIENDS : ExternalApp.Location.FRIENDS_ONLINE, null, INVALID_ID );
+		ExternalApp.Open( GameID, GameID == AppConfig.GAME_ID ? ExternalApp.Location.FRIENDS : ExternalApp.Location.FRIEND_ONLINE, null, INVALID_ID );
 	}
 
 	Table GetInviteTable() {
@@ -232,7 +232,7 @@ public class FriendStartedPlayingEventArgs : ServerEventArgs {
 			return notification;
 		}
 		// The non-modal list view uses a fixed height of 135.
-		return UINotificationView.Create( _Group, "content", new Rect( _Rect.x, _Rect.y, _Rect.width, 135f ), _Style, null, GetTitle(), null, UIRender.GetStyle( "events_box_title" ), UIRender.GetStyle( "events_box_text" ), PlayerInfo, GetButtons( _Style ), timestamp: Date );
+		return UINotificationView.Create( _Group, "content", new Rect( _Rect.x, _Rect.y, _Rect.width, 135f ), _Style, null, GetTitle(), null, UIRender.GetStyle( "events_box_title" ), UIRender.GetStyle( "events_box_text" ), PlayerInfo, GetButtons( _Style ), _Time: Date );
 	}
 
 	string GetTitle() {
@@ -294,7 +294,7 @@ public class FriendsPlayingGameEventArgs : ServerEventArgs {
 			notification = UINotification.Show( ( _Frame, _FrameRect ) => UINotificationView.CreatePlayers( _Frame, "content", _FrameRect, _Style, null, GetTitle(), null, UIRender.GetStyle( "dialog_game_notification_center_title" ), UIRender.GetStyle( "dialog_game_notification_center_text" ), Friends, GetButtons( _Style ), false, close ) ) as UINotification;
 			return notification;
 		}
-		return UINotificationView.CreatePlayers( _Group, "content", new Rect( _Rect.x, _Rect.y, _Rect.width, 135f ), _Style, null, GetTitle(), null, UIRender.GetStyle( "events_box_title" ), UIRender.GetStyle( "events_box_text" ), Friends, GetButtons( _Style ), timestamp: Date );
+		return UINotificationView.CreatePlayers( _Group, "content", new Rect( _Rect.x, _Rect.y, _Rect.width, 135f ), _Style, null, GetTitle(), null, UIRender.GetStyle( "events_box_title" ), UIRender.GetStyle( "events_box_text" ), Friends, GetButtons( _Style ), _Time: Date );
 	}
 
 	string GetTitle() {

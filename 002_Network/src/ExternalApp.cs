@@ -18,7 +18,8 @@ public class ExternalApp
         MORE_GAMES,
         DAILY_QUESTS,
         FRIENDS_PLAYING,
-        TABLES
+        TABLES,
+        FRIENDS
     }
 
     public static bool Open(TableInfo _Info, Location? _Location = null)

@@ -232,7 +232,7 @@ public class FriendManager : MonoBehaviour
 						Type = UIContentButton.ButtonType.Positive,
 						Delegate = delegate()
 						{
-							MenuFriends.Instantiate((InviteManager.IsSupport) ? UIFriends.PageType.Invite : UIFriends.PageType.Add, null, false);
+							MenuFriends.Instantiate((InviteManager.IsSupport) ? UIFriends.PageType.Invite : UIFriends.PageType.Search, null, false);
 						}
 					}
 				},

@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 using UnityEngine;
 using Network;
 using Network.Packets;
-using P31RestKit;
 
 /// <summary>
 /// Incoming friend request. Result records the user's decision so the list entry can show a
@@ -76,7 +75,7 @@ public class FriendshipRequestEventArgs : ServerEventArgs
                                           UIRender.GetStyle( "dialog_game_notification_center_title" ),
                                           UIRender.GetStyle( "dialog_game_notification_center_text" ),
                                           Player,
-                                          GetButtons( _Style ), close: close );
+                                          GetButtons( _Style ), _Action: close );
             } ) as UINotification;
 
             return notification;
@@ -214,7 +213,7 @@ public class FriendshipRequestEventArgs : ServerEventArgs
 
             // Failure is handled the same as success, so the entry is refreshed and removed either
             // way.
-            GameClient.instance.Send( new AcceptBuddy( evt.ID, evt.OnAccept, onFailed: ( _Error ) => evt.OnAccept() ) );
+            GameClient.instance.Send( new AcceptBuddy( evt.ID, evt.OnAccept, _Failed: ( _Error ) => evt.OnAccept() ) );
             // The result is set right after sending, without waiting for the reply, so the list
             // shows Accepted at once.
             evt.SetResult( RequestResult.Added );

@@ -119,7 +119,7 @@ public class GUIPlayerChatView : GUIChatView
 		if(m_Table.IsNotNULL() && Active)
 		{
 			Rect rectForPlayer = new Rect();
-			if(m_Table.IsNotNULL() && m_Table.GetRectForPlayer(m_Player, out rectForPlayer))
+			if(m_Table.IsNotNULL() && m_Table.GetRectForPlayer(m_Player, ref rectForPlayer))
 			{
 				float localScale = transform.lossyScale.x;
 				Vector3 pos = transform.position;

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using OmniServer;
 
 /// <summary>
 /// Base seat panel: builds the player's view under this node, animates chip count and gift shift

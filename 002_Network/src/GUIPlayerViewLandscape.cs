@@ -1,5 +1,4 @@
 using UnityEngine;
-using PokerLib;
 
 /// <summary>
 /// Landscape seat: avatar on the left, name and money stacked in thirds on its right.

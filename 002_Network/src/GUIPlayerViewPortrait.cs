@@ -1,5 +1,4 @@
 using UnityEngine;
-using PokerLib;
 
 /// <summary>
 /// Portrait seat: name above a square avatar, money below it, with an optional "ready" badge.

@@ -58,7 +58,7 @@ public class GameInviteEventArgs : ServerEventArgs
                                           GetText(),
                                           UIRender.GetStyle( "dialog_game_notification_center_title" ),
                                           UIRender.GetStyle( "dialog_game_notification_center_text" ), 
-                                          PlayerInfo, GetButtons( TableInfo ) , close: temp_method );
+                                          PlayerInfo, GetButtons( TableInfo ) , _Action: temp_method );
             } ) as UINotification;
 
             return notification;

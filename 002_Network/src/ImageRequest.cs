@@ -3,7 +3,7 @@ public class ImageRequest
 	/// <summary>
 	/// _MaxWidth defaults to int.MaxValue so that no width limit applies.
 	/// </summary>
-	public ImageRequest(string _Url, WebImageScale _WebImageScale, UIStyle _Style, bool _AsReadable, string _DataHash = null, bool _RemoteHashRequered = false, int _MaxWidth = int.MaxValue, bool _ClearUrl = false, bool _IgnorePoroxy = false)
+	public ImageRequest(string _Url, WebImageScale _WebImageScale, UIStyle _Style, bool _AsReadable = false, string _DataHash = null, bool _RemoteHashRequered = false, int _MaxWidth = int.MaxValue, bool _ClearUrl = false, bool _IgnorePoroxy = false)
 	{
 		RemoteHashRequered = _RemoteHashRequered;
 		AsReadable = _AsReadable;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using Network;
 using Network.Packets;
-using P31RestKit.probuf;
 using Network.Events;
 using System;
 using Promises;

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using Promises;
-using Network.Packets.Login;
+using static Network.Packets.Login;
 
 [AddComponentMenu("Scripts/Menu/Login")]
 public class MenuLogin : MultiviewNode

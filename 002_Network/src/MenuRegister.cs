@@ -312,7 +312,7 @@ public class MenuRegister : MultiviewNode
 	{
 		// Wrong server: the client switches server and the processing overlay stays. The login
 		// then goes out again on reconnect through ResendRequests.
-		if( _Response.Value == (int)Network.Packets.Login.Response.WrongServerSelect )
+		if( _Response.Value == (int)Network.Events.LoginResult.CHANGE_SERVER )
 		{
 			GameClient.instance.ChangeServer( _Response.ServerID, false, true );
 			return;

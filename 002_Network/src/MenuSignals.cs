@@ -61,7 +61,7 @@ public class MenuSignals : MenuBase
 					m_DialogInstance.Remove( false );
 				}
 			};
-		UIDialogModal.CreateContentMethod create = ( Rect _DialogRect ) => { return UISignals.Create( null, "friends", _DialogRect, _Start, _Player, close, ViewMode ); };
+		UIDialogModal.CreateContentMethod create = ( Rect _DialogRect ) => { return UISignals.Create( null, "friends", _DialogRect, _Start, _Player, close, ViewMode, _Preload ); };
 		
 		try
 		{

@@ -1,6 +1,5 @@
 using Network;
 using Network.Packets;
-using P31RestKit.probuf;
 using Prime31;
 using System;
 using System.Collections.Generic;

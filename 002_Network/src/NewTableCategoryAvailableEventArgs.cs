@@ -89,7 +89,7 @@ public class NewTableCategoryAvailableEventArgs : ServerEventArgs
 			Account.instance.SetDeskCategoryID(AppConfig.GAME_ID, TableCategoryID);
 			if (otherTable.IsNotNULL())
 			{
-				otherTable.QuitToMenu(true);
+				otherTable.QuitToMenu(true, false);
 			}
 			else
 			{

@@ -67,7 +67,7 @@ public class PlayerHostBlackjack : PlayerBlackjack
 
                         UpdateStackValue();
                         m_Table.Miscellaneous.ShowStackValue(this);
-                    }, number: hand.Number );
+                    }, _Instant: false, _Hand: hand.Number );
                 SetConfirm(_Args.Confirmed);
 
                 if (_Args.Confirmed)

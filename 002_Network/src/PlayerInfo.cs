@@ -355,7 +355,8 @@ public class PlayerInfo
 	{
 		InGame,
 		Lobby,
-		Offline
+		Offline,
+		Support
 	}
 
 	public State GetState()

@@ -348,7 +348,7 @@ public class PlayerManualBlackjack : PlayerBlackjack
                     if (!changeStackValueOnStart)
                         m_Table.Miscellaneous.ShowStackValue(this);
 
-                }, instant: _Instant, number: m_HandID);
+                }, _Instant: _Instant, _Hand: m_HandID);
             // Local amounts change at once, before the server answers, so later checks see the new
             // total.
             GetCurrHand().Amount = NewBet;
@@ -419,7 +419,7 @@ public class PlayerManualBlackjack : PlayerBlackjack
 
             m_Table.DealerAnimator.Stack(this, _Bet, null, null, false, m_HandID);
             m_Table.Miscellaneous.ShowStackValue(this);
-        }, number: m_HandID);
+        }, _Instant: false, _Hand: m_HandID);
 
         m_LastTotalBet = _Bet;
 

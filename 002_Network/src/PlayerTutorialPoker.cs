@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using P31;
 
 /// <summary>
 /// Seat driven locally by the tutorial script; every value lives in auto-properties here rather

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Xml.Linq;
-using P31RestKit.Data;
 
 public class RegionSettings
 {

@@ -616,11 +616,11 @@ public class RemoteConfig
 		int resultCounter = m_Counter; // remember current value
 
 		HttpManager.Request www = null;
-		yield return HttpManager.GETCoroutine(_LogTag:     "remote config",
-												_Url:        _Request,
-												_Complete:   (HttpManager.Request result) => { www = result; },
-												_IsSilent:   false,
-												_IsNeedLoad: true);
+		yield return HttpManager.GETCoroutine(_LogName:    "remote config",
+												_URL:        _Request,
+												_OnFinish:   (HttpManager.Request result) => { www = result; },
+												_IgnoreProxy: false,
+												_IgnoreQueue: true);
 
 		// if our config is not valid, we must try to download it
 		bool configIsInvalid = (m_Dict == null || m_Dict.Count == 0);

@@ -41,7 +41,7 @@ public class ServerEventArgs : EventArgs
 	/// Sends one delete request per event: local-only events and pending deletes return at once.
 	/// Submit is set before sending so the unread count drops right away.
 	/// </summary>
-	public ServerEventArgs DeleteEvent(System.Action _Sended)
+	public ServerEventArgs DeleteEvent(System.Action _Sended = null)
 	{
 		if (ID == INVALID_ID)
 		{

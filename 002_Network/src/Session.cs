@@ -1,5 +1,4 @@
 using System;
-using P31RestKit.Data;
 using UnityEngine;
 
 public class Session

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 
-using Network.Packets.Login;
+using static Network.Packets.Login;
 
 using Promises;
 
@@ -162,5 +162,16 @@ public abstract class SocialManager : MonoBehaviour
     public virtual void OpenUrl(string _Url, bool _NewTab)
     {
         Application.OpenURL(_Url);
+    }
+
+    /// <summary>
+    /// Leaves the current (guest) session for this social network: the saved token is dropped, the
+    /// login type becomes this manager's, and a fresh login screen is opened, whose automatic
+    /// workflow then logs in through the social network.
+    /// </summary>
+    public void ReloginWithSocial()
+    {
+        Account.instance.SetAuthData(string.Empty, AccountType);
+        MenuLogin.Instantiate(true, false);
     }
 }

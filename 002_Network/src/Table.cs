@@ -495,7 +495,7 @@ public abstract class Table : MultiviewNode
 
 		if(null != UIRender.instance)
 		{
-			WinnerFrame = UIWinnerFrame.Create(this, "winner_effect", new Rect(0, 0, GUIPlayerViewPortrait.DEFAULT_WIDTH, GUIPlayerViewPortrait.DEFAULT_HEIGHT));
+			WinnerFrame = UIWinnerFrame.Create(this, "winner_effect", new Rect(0, 0, GUIPlayerViewPortrait.DEFAULT_WIDTH, GUIPlayerViewPortrait.DEFAULT_HEIGHT), false);
 		}
 	}
     protected override void DoDestroy()

@@ -9,7 +9,7 @@ using Promises;
 
 using Network;
 using Network.Packets;
-using Network.Packets.Login;
+using static Network.Packets.Login;
 
 public class TangoSocialManager : FriendListProviderSocialManager
 {

@@ -293,14 +293,14 @@ public class UIAndroidKeyboard : UIKeyboard
 		{
 			if (_Type == TouchEventType.TouchDown)
 			{
-				return UIEventType.Down;
+				return UIEventType.TouchDown;
 			}
 			if (_Type == TouchEventType.TouchUp)
 			{
-				return UIEventType.Up;
+				return UIEventType.TouchUp;
 			}
 			// Any code other than down or up is handled as a move.
-			return UIEventType.Move;
+			return UIEventType.TouchMove;
 		}
 	}
 

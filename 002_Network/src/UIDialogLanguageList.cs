@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Holoville.HOTween;
 using UnityEngine;
 
 public class UIDialogLanguageList

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using P31;
 
 /// <summary>
 /// Builds the tournament-choice modal; the buttons and the frame's close control share one close

@@ -137,7 +137,7 @@ public class UIHtmlPage : UINode
 
                 yield return StartCoroutine(dom.ParseCoroutine(this));
 
-                if (dom.Error != UIHtml.DOM.ErrorTypes.OK)
+                if (dom.Error != UIHtml.DOM.ERROR.NONE)
                 {
                     OnError(Language.Get("ERROR_CANT_LOAD_DATA"));
                 }

@@ -264,7 +264,7 @@ public class UIImage : UINode
 					if( Mtl.ShaderType == UIShaderType.Opaque && !ObjectColorOpaque )
 						UpdateMaterial();
 					else
-					if( Mtl.ShaderType == UIShaderType.Transparent && ObjectColorOpaque )
+					if( Mtl.ShaderType == UIShaderType.Blend && ObjectColorOpaque )
 						UpdateMaterial();
 				}
 			}
@@ -863,7 +863,7 @@ public class UIImage : UINode
 		// Opaque only when the texture has no alpha channel and the tint alpha is 1. Otherwise the
 		// transparent shader is used.
 		bool	_ObjectOpaque	= Sprite.Format == TextureFormat.RGB24 && Mathf.Approximately( _ObjectColor.a, 1 );
-		return new UISimpleMaterial( _ObjectOpaque ? UIShaderType.Opaque : UIShaderType.Transparent, Texture, GetAttributes() );
+		return new UISimpleMaterial( _ObjectOpaque ? UIShaderType.Opaque : UIShaderType.Blend, Texture, GetAttributes() );
 	}
 
 	private		bool				m_SpriteEnabled					= false;

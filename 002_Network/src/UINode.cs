@@ -756,6 +756,11 @@ public class UINode : UINodeObserver, INodeObservable
         }
     }
 
+    public void EnableAttribute(int _TypeID)
+    {
+        EnableAttribute(_TypeID, true);
+    }
+
     /// <summary>
     /// Only an attribute rooted at this node may be enabled. Its reference count goes up once for
     /// each enable.
@@ -941,6 +946,19 @@ public class UINode : UINodeObserver, INodeObservable
 	{
 		return m_SelfFocusID != 0 && m_ParentProvidedFocusID == 0;
 	}
+
+    /// <summary>
+    /// Static forms of the ExtensionUINode tests, for callers that write UINode.IsNULL(node).
+    /// </summary>
+    public static bool IsNULL(UINode _Node)
+    {
+        return ExtensionUINode.IsNULL(_Node);
+    }
+
+    public static bool IsNotNULL(UINode _Node)
+    {
+        return ExtensionUINode.IsNotNULL(_Node);
+    }
 
     /// <summary>
     /// These operators keep Unity's destroyed-object null semantics for UINode comparisons.

@@ -1,10 +1,8 @@
 using System;
 
-using HeavyDutyInspector;
 
 using UnityEngine;
 
-using P31RestKit;
 
 /// <summary>
 /// Label that follows the player's Gold, reformatted by the supplied converter only when the value

@@ -52,7 +52,7 @@ public class UIPlayerGift : UINode {
 			if( m_CurGift.IsNotNULL()) {
 				_Show	= _ShopItem != null;
 				// Mirroring needs both the item to allow it and m_Flip to be set.
-				if ( _ShopItem != null ) ChangeReflectType( ( _Flippable && m_Flip ) ? UIReflectType.Inverse : UIReflectType.Normal );
+				if ( _ShopItem != null ) ChangeReflectType( ( _Flippable && m_Flip ) ? UIReflectType.Horizontal : UIReflectType.None );
 			}
 			
 			if ( m_DefGift.IsNotNULL() ) {
@@ -131,7 +131,7 @@ public class UIPlayerGift : UINode {
 		// it and takes clicks whenever a gift is shown.
 		m_CurGift	= UINode.Create( this, "current_gift_container", RectInLCS, false );
 		
-		m_CurGiftImage	= UIWebImage.Create( m_CurGift, "curgift", RectInLCS, GetImageRequst(), false, true, UIScaleMode.ScaleToFit, ( m_Flip ) ? UIReflectType.Inverse : UIReflectType.Normal );
+		m_CurGiftImage	= UIWebImage.Create( m_CurGift, "curgift", RectInLCS, GetImageRequst(), false, true, UIScaleMode.ScaleToFit, ( m_Flip ) ? UIReflectType.Horizontal : UIReflectType.None );
 
 		Property property = m_GetPropertyDelegate();
 		if( property != null && property.IsDailyBonus ) {

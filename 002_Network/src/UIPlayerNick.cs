@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using P31RestKit;
 
 /// <summary>
 /// Pooled node; the Player setter lets a pooled instance be pointed at a different profile.

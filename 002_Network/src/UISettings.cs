@@ -17,7 +17,7 @@ public class UISettings : UINode
 		Push
 	}
 
-	public static UISettings Create(UINode _Parent, string _ID, Rect _Rect, Action _CloseAction, bool _Preload)
+	public static UISettings Create(UINode _Parent, string _ID, Rect _Rect, Action _CloseAction, bool _Preload = false)
 	{
 		UISettings slots = UITools.CreateObject<UISettings>(_Parent, _ID);
 		slots.Create(_Rect, _CloseAction, _Preload);

@@ -36,7 +36,7 @@ public class UISettingsCards : UINode
 		UIText.Create(this.m_Container, "enable_card_hints_label", new Rect(rectInLCS.xMin + (rectInLCS.width - 500f) / 2f, num - 19f, 254f, 68f), Language.Get("SETTINGS_CARDS_HINTS_ENABLE", false, null), UIRender.GetStyle("settings_param_label"), false, null);
 		// The toggle's right edge mirrors the label's left edge, placing both inside a centred
 		// 500-unit band.
-		UIToggle uIToggle = UIUtils.CreateToggle(this.m_Container, new Rect(rectInLCS.xMax - (rectInLCS.width - 500f) / 2f - 144f, num - 5f, 144f, 44f), _Enabled, delegate(bool _Value)
+		UINode uIToggle = UIUtils.CreateToggle(this.m_Container, new Rect(rectInLCS.xMax - (rectInLCS.width - 500f) / 2f - 144f, num - 5f, 144f, 44f), _Enabled, delegate(bool _Value)
 		{
 			// Rebuilding only when the stored value differs keeps a repeated callback with the
 			// same value from redrawing the page.

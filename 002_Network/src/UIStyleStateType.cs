@@ -6,5 +6,6 @@ public enum UIStyleStateType
 	Normal,
 	Hover,
 	Active,
-	Focused
+	Focused,
+	Select
 }

@@ -116,7 +116,7 @@ public class UIUtils
         UIImage.Create(_Parent, "button_separator_v", new Rect(_Rect.x, _Rect.y, style.SpriteSize.width, _Rect.height), style);
     }
 
-    public static void CreateInnerFrame(UINode _Parent, Rect _Rect, Action<Rect> _Inner, bool _ForMultiview = false)
+    public static void CreateInnerFrame(UINode _Parent, Rect _Rect, Action<Rect> _Inner = null, bool _ForMultiview = false)
     {
         UIStyle style = _ForMultiview ? UIRender.GetStyle("menu_inner_frame_multiview") : UIRender.GetStyle("menu_inner_frame");
 

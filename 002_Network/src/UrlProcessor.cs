@@ -3,8 +3,6 @@ using System;
 using UnityEngine;
 using Network;
 using Network.Packets;
-using Network.TableManagerPacket;
-using Network.TournamentPackets;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine.Experimental.Networking;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using PlayerIO;
 
 namespace Network.Packets {
     /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Linq;
-using PlayerIO;
 
 namespace Network.Packets {
     public class JoinBlackjackTable : Packet {

@@ -1,5 +1,4 @@
 using System;
-using PlayerIO;
 
 namespace Network.Packets {
     /// <summary>
@@ -7,7 +6,7 @@ namespace Network.Packets {
     /// </summary>
     public class LeaveBlackjackDesk : Packet {
         public LeaveBlackjackDesk(ulong _DeskId, Action _Success) :
-            base(string.Format("BLACKJACK_LEAVE -d{0}", _DeskId), _Success, null, null) {
+            base(string.Format("BLACKJACK_LEAVE -d{0}", _DeskId), _Success, (Action)null, null) {
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using PlayerIO;
 
 namespace Network.Packets {
     public class Login : LoginBase {

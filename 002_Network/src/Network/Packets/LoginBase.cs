@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Xml.Linq;
 using AltLinq;
-using Print = Print;
 
 
 namespace Network.Packets

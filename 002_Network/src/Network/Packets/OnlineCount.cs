@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Linq;
-using Print = Print;
 
 
 namespace Network.Packets
@@ -17,7 +16,7 @@ namespace Network.Packets
 		/// Retrieve current online count in current game.
 		/// </summary>
 		/// <param name="_Success">Success callback.</param>
-		public OnlineCount( Action<int> _Success ) : base( "GETONLINECOUNT", resend:true, ignorable:true )
+		public OnlineCount( Action<int> _Success ) : base( "GETONLINECOUNT", _Resend:true, _isRequest:true )
 		{
 			Success = () =>
 			{

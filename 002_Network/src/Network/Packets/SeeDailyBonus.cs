@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Linq;
-using Print = Print;
 
 
 namespace Network.Packets

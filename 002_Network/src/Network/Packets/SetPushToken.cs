@@ -13,6 +13,6 @@ namespace Network.Packets
 				string.Format( "SETPUSHTOKEN -t{0} -q{1}", _Token, _RemoteType ),
 				_Success,
 				_Failed,
-				resend:true ) { }
+				_Resend:true ) { }
 	}
 }

@@ -7,6 +7,15 @@ namespace Network.Packets
     {
         private PushSettings m_PushSettings;
 
+        /// <summary>
+        /// Sends every push flag as 0 or 1, in the order of the reply's PUSHES attributes.
+        /// </summary>
+        public UpdateSettings(PushSettings _Settings, Action _Success, Action<string> _Failed) : base(
+            string.Format("UPDATESETTINGS -d{0} -f{1} -m{2} -g{3} -i{4}", _Settings.ReceiveDailyBonus ? 1 : 0, _Settings.ReceiveFriendsActivity ? 1 : 0,
+                _Settings.ReceiveMessages ? 1 : 0, _Settings.ReceiveGifts ? 1 : 0, _Settings.ReceiveInvites ? 1 : 0), _Success, _Failed)
+        {
+        }
+
         public override void ResponseParser(XContainer _Packet)
         {
             try

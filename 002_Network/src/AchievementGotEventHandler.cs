@@ -1,0 +1,4 @@
+/// <summary>
+/// Handler of EventSink.AchievementGot.
+/// </summary>
+public delegate void AchievementGotEventHandler(AchievementGotEventArgs _Args);

@@ -1,0 +1,10 @@
+/// <summary>
+/// Colour of a roulette number (Cell.GetCellColor).
+/// </summary>
+public enum CellColor
+{
+	Unknown,
+	Red,
+	Black,
+	Green
+}

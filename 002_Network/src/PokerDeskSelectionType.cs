@@ -1,0 +1,8 @@
+/// <summary>
+/// How a poker desk was chosen, PLAYER@DESK_SELECTION_TYPE.
+/// </summary>
+public enum PokerDeskSelectionType
+{
+	Bet,
+	Difficulty
+}

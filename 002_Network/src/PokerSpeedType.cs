@@ -1,0 +1,8 @@
+/// <summary>
+/// Poker desk speed, DESK@SPEED.
+/// </summary>
+public enum PokerSpeedType
+{
+	NORMAL,
+	FAST
+}

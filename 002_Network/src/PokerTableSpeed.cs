@@ -1,0 +1,9 @@
+/// <summary>
+/// Lobby filter on poker desk speed.
+/// </summary>
+public enum PokerTableSpeed
+{
+	Any,
+	Normal,
+	Fast
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Lobby filter for VIP poker desks.
+/// </summary>
+public enum PokerTableVIP
+{
+	DoNotShowVIP,
+	ShowVIP
+}

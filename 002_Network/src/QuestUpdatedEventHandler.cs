@@ -1,0 +1,4 @@
+/// <summary>
+/// Handler of EventSink.QuestUpdated.
+/// </summary>
+public delegate void QuestUpdatedEventHandler(QuestUpdatedEventArgs _Args);

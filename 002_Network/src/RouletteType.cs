@@ -1,0 +1,9 @@
+/// <summary>
+/// Roulette wheel kind (NetUtils.ParseRouletteType).
+/// </summary>
+public enum RouletteType
+{
+	American,
+	European,
+	French
+}

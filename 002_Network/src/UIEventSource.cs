@@ -1,0 +1,9 @@
+/// <summary>
+/// What produced a UIEvent.
+/// </summary>
+public enum UIEventSource
+{
+	None,
+	Touch,
+	Keyboard
+}

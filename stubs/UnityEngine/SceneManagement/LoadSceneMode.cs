@@ -1,0 +1,1 @@
+namespace UnityEngine.SceneManagement { public enum LoadSceneMode { Single, Additive } }

@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine.ScriptableObject: a data object that lives outside the scene.
+namespace UnityEngine
+{
+    public class ScriptableObject : Object
+    {
+    }
+}

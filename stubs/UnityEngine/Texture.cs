@@ -1,0 +1,17 @@
+// Stand-in for UnityEngine.Texture: the base of textures (size and sampling settings).
+namespace UnityEngine
+{
+    /// <summary>A texture's size and sampling settings.</summary>
+    public class Texture : Object
+    {
+        protected int m_Width;
+        protected int m_Height;
+
+        public virtual int width { get { return m_Width; } set { m_Width = value; } }
+        public virtual int height { get { return m_Height; } set { m_Height = value; } }
+        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+        public TextureWrapMode wrapMode { get; set; }
+        public int anisoLevel { get; set; } = 1;
+        public float mipMapBias { get; set; }
+    }
+}

@@ -1,0 +1,192 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The core services as the game's own code uses them: the settings file through AppConfig, the
+    /// texts through Language, preference storage through MutualPlayerPrefs and the device's
+    /// SharedPreferences (J70, J79), and remote configuration through RemoteConfig.Load (J14).
+    /// </summary>
+    public class CoreTests
+    {
+        [Fact]
+        public void SettingsFileLoadsThroughAppConfig()
+        {
+            Assert.Equal(GameID.BLACKJACK, AppConfig.GAME_ID);
+            Assert.True(AppConfig.IS_BLACKJACK);
+            Assert.False(AppConfig.IS_HD);
+            Assert.False(AppConfig.SUPPORT_MULTIVIEW);
+            Assert.Equal(typeof(UISplashPoker), AppConfig.SPLASH_TYPE);
+            Assert.Equal("login", AppConfig.SHARED_PREFERENCE_NAMES.LOGIN);
+            Assert.Equal(Project.SendChipsMode.SendAndBuy, AppConfig.SEND_CHIPS_MODE);
+            Assert.Null(AppConfig.CONTENT_PROVIDER);
+            Assert.Equal(string.Empty, AppConfig.DEFAULT_URL_SCHEME);
+        }
+
+        [Fact]
+        public void EveryHostOfTheSettingsIsThisMachine()
+        {
+            // The code builds web hosts as base.{domain} and resource.{domain}.
+            foreach (string prefix in new[] { "base.", "resource." })
+            {
+                Uri uri = new Uri(AppConfig.DEFAULT_HTTP_SCHEME + prefix + AppConfig.AUTOMATION_DOMAIN_NAME + "/poker/");
+                Assert.Equal("127.0.0.1", uri.Host);
+            }
+            Assert.Equal("127.0.0.1", new Uri(AppConfig.DEFAULT_HTTP_SCHEME + AppConfig.SUPPORT_DOMAIN_NAME).Host);
+            Assert.Equal("127.0.0.1", new Uri(AppConfig.STATISTIC_HOST).Host);
+            Assert.Equal("127.0.0.1", new Uri(AppConfig.PUBLIC_DOMAIN_NAME).Host);
+            Assert.StartsWith("127.0.0.1:", AppConfig.CM4_SERVER_HOST);
+        }
+
+        [Fact]
+        public void LanguageGivesTextsDefaultsAndKeys()
+        {
+            Assert.Equal("OK", Language.Get("GENERAL_OK"));
+            Assert.Equal("en", Language.Current);
+            // A login error the strings do not know falls back to the server's message.
+            Assert.Equal("server text", Language.Get("LOGIN_ERROR_99999", true, "server text"));
+            Assert.Equal("NO_SUCH_KEY", Language.Get("NO_SUCH_KEY"));
+            Assert.Contains("3", Utility.StringFormat(Language.Get("NOTIFICATION_BOX_DAYS_AGO"), 3));
+
+            Language.ShowLanguageKeys = true;
+            try
+            {
+                Assert.Equal("GENERAL_OK", Language.Get("GENERAL_OK"));
+            }
+            finally
+            {
+                Language.ShowLanguageKeys = false;
+            }
+        }
+
+        [Fact]
+        public void EveryLanguageKeyOfTheCodeHasAText()
+        {
+            string root = FindRepositoryRoot();
+            HashSet<string> missing = new HashSet<string>();
+            foreach (string part in new[] { "001_part", "002_Network", "003_part" })
+            {
+                foreach (string file in Directory.GetFiles(Path.Combine(root, part), "*.cs", SearchOption.AllDirectories))
+                {
+                    foreach (Match match in Regex.Matches(File.ReadAllText(file), "Language\\.Get\\s*\\(\\s*\"([A-Z0-9_]+)\"\\s*[,)]"))
+                    {
+                        string key = match.Groups[1].Value;
+                        if (Language.Get(key, true, "\u0001") == "\u0001")
+                        {
+                            missing.Add(key);
+                        }
+                    }
+                }
+            }
+            Assert.Empty(missing);
+        }
+
+        [Fact]
+        public void PlatformPreferenceMovesIntoPlayerPrefs()
+        {
+            // The login type another app of the family stored in the shared "login" file.
+            PlayerPrefsController.DeleteKey("LoginType");
+            Commit(Edit(AppConfig.SHARED_PREFERENCE_NAMES.LOGIN).Call<AndroidJavaObject>("putString", "LoginMethod", "Facebook"));
+
+            Assert.Equal(AccountType.Facebook.ToString(), MutualPlayerPrefs.GetLoginType(AccountType.Guest.ToString()));
+
+            // It now lives in PlayerPrefs only.
+            Assert.Equal("Facebook", PlayerPrefsController.GetString("LoginType", null));
+            Assert.False(new AndroidSharedPreferences(AppConfig.SHARED_PREFERENCE_NAMES.LOGIN).ContainsKey("LoginMethod"));
+        }
+
+        [Fact]
+        public void PlayerPrefsValueWinsAndClearsThePlatformCopy()
+        {
+            MutualPlayerPrefs.SetLoginType("Guest");
+            Commit(Edit(AppConfig.SHARED_PREFERENCE_NAMES.LOGIN).Call<AndroidJavaObject>("putString", "LoginMethod", "Normal"));
+
+            Assert.Equal("Guest", MutualPlayerPrefs.GetLoginType("Facebook"));
+            Assert.False(new AndroidSharedPreferences(AppConfig.SHARED_PREFERENCE_NAMES.LOGIN).ContainsKey("LoginMethod"));
+        }
+
+        [Fact]
+        public void RemoteConfigLoadsFromTheAutomationHost()
+        {
+            string query = null;
+            using (HttpListener host = new HttpListener())
+            {
+                host.Prefixes.Add("http://127.0.0.1:8080/poker/automation/");
+                host.Start();
+                Task serve = Task.Run(() =>
+                {
+                    HttpListenerContext context = host.GetContext();
+                    query = context.Request.Url.PathAndQuery;
+                    byte[] body = Encoding.UTF8.GetBytes("{\"rc_site_url\":\"http://127.0.0.1:8080/site\",\"rc_cm_force_alt\":\"1\",\"rc_irate_maxdays\":\"x\",\"rc_send_chips_mode\":\"Unknown\",\"rc_avaible_login_types\":\"0,2\"}");
+                    // HttpManager takes a direct reply only with the game host's marker header.
+                    context.Response.AddHeader("P-Magic-Token", "i-am-here");
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                });
+
+                bool updated = false;
+                Action onUpdate = () => updated = true;
+                RemoteConfig.OnUpdateConfig += onUpdate;
+                GameObject boot = new GameObject("GameManager");
+                GameManager manager = boot.AddComponent<GameManager>();
+                // Only the coroutine host is wanted here, not the game's start.
+                manager.enabled = false;
+                try
+                {
+                    RemoteConfig.Load(false);
+                    for (int frame = 0; frame < 300 && !updated; frame++)
+                    {
+                        PlayerLoop.Frame(0.05f);
+                        System.Threading.Thread.Sleep(10);
+                    }
+                }
+                finally
+                {
+                    RemoteConfig.OnUpdateConfig -= onUpdate;
+                    UnityEngine.Object.DestroyImmediate(boot);
+                }
+                serve.Wait(1000);
+
+                Assert.True(updated);
+                Assert.StartsWith("/poker/automation/rc_settings.php?clientType=android&", query);
+                Assert.EndsWith("&isGuest=0", query);
+                Assert.True(RemoteConfig.Complete);
+                Assert.Equal("http://127.0.0.1:8080/site", RemoteConfig.DomainName);
+                Assert.True(RemoteConfig.ServerAltForce);
+                // Unreadable values fall back to the defaults.
+                Assert.Equal(5, RemoteConfig.RateMaxDays);
+                Assert.Equal(Project.SendChipsMode.SendAndBuy, RemoteConfig.SendChipsMode);
+                Assert.Equal(new List<AccountType> { AccountType.Guest, AccountType.Facebook }, RemoteConfig.AvaibleLoginTypes);
+                // The reply is kept for the next start.
+                Assert.Contains("rc_site_url", PlayerPrefsController.GetString("REMOTE_CONFIG_1", "{}"));
+            }
+        }
+
+        private static AndroidJavaObject Edit(string _File)
+        {
+            return HWUtils.GetSharedPreferences(_File).Call<AndroidJavaObject>("edit");
+        }
+
+        private static void Commit(AndroidJavaObject _Editor)
+        {
+            Assert.True(_Editor.Call<bool>("commit"));
+        }
+
+        /// <summary>
+        /// The repository: the folder above this source file's (builds may live outside the tree).
+        /// </summary>
+        private static string FindRepositoryRoot([CallerFilePath] string _SourceFile = null)
+        {
+            return Path.GetDirectoryName(Path.GetDirectoryName(_SourceFile));
+        }
+    }
+}

@@ -1,0 +1,494 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using System.Xml.Linq;
+using Network.Packets;
+using Prime31;
+using UnityEngine;
+using Xunit;
+using hater;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Store, payments, bonuses, quests, lottery, settings and ads (issue 7). Screens are built on a
+    /// 1280x720 UI mapped one to one onto world units; the test plays the game server on the
+    /// settings' port (answering with the stand-in server's replies) and the automation web host
+    /// on 127.0.0.1:8080. The billing stand-in answers unpaid unless a test sets Payment.TestPays.
+    /// </summary>
+    public class StoreTests : IDisposable
+    {
+        private const string TIERS = "[{\"id\":\"chips_1\",\"title\":\"Small\",\"amount\":1000000,\"cost\":1.99,\"price\":\"$1.99\"}," +
+            "{\"id\":\"chips_2\",\"title\":\"Big\",\"amount\":9000000,\"cost\":9.99,\"badge\":\"BestPrice\"}," +
+            "{\"id\":\"gold_chips\",\"title\":\"For coins\",\"amount\":6000000,\"cost\":50,\"coins\":true,\"price\":\"50 coins\"}]";
+
+        private readonly List<GameObject> m_Objects = new List<GameObject>();
+        private readonly UINode m_Root;
+        private readonly PlayerInfo m_Account;
+
+        public StoreTests()
+        {
+            Screen.width = 1280;
+            Screen.height = 720;
+            GameObject camera = Add("ui_camera");
+            Camera cam = camera.AddComponent<Camera>();
+            cam.orthographic = true;
+            cam.orthographicSize = 360f;
+            camera.transform.position = new Vector3(640f, 360f, -10f);
+            camera.AddComponent<UICamera>();
+            Add("ui_render").AddComponent<UIRender>().Init();
+            // The stand-in skin lacks two styles the first commit's helpers read (the settings
+            // switch and the inner frame); a plain one stands in for each.
+            Dictionary<string, UIStyle> styles = (Dictionary<string, UIStyle>)typeof(UIRender).GetField("m_Styles", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            foreach (string name in new[] { "settings_toggle", "menu_inner_frame" })
+                if (!styles.ContainsKey(name))
+                    styles[name] = new UIStyle(UIRender.GetStyle("dialog_button_neutral")) { Name = name };
+            Add("http").AddComponent<HttpManager>();
+            Add("metrics").AddComponent<MetricsManager>();
+            m_Root = UITools.CreateObject<UINode>(null, "root");
+            UIRender.RegisterGroup(m_Root, UICamera.viewPort, UIPriority.Normal);
+            m_Account = Account.instance.Info;
+            Account.instance.Info = new PlayerInfo { ID = 1001, Nick = "Guest1001", Amount = 5000, LotteryTicketsNum = 3 };
+            Payment.Products.Clear();
+            Payment.Products.Add(new Product { ID = "chips_1", LocalizedPrice = "1,99 €", Price = 1.99, Currency = "EUR" });
+            PlayerLoop.Frame(0.02f);
+        }
+
+        public void Dispose()
+        {
+            PaymentManager.instance.Uninitialize();
+            Payment.Products.Clear();
+            Account.instance.Info = m_Account;
+            UIRender.UnregisterGroup(m_Root);
+            m_Root.gameObject.SetActive(false);
+            foreach (GameObject go in m_Objects)
+                GameObject.DestroyImmediate(go);
+            PlayerLoop.Frame(0.02f);
+        }
+
+        private GameObject Add(string _Name)
+        {
+            m_Objects.Add(new GameObject(_Name));
+            return m_Objects.Last();
+        }
+
+        private static void Frames(Func<bool> _Done, int _Max = 300)
+        {
+            for (int i = 0; i < _Max && !_Done(); i++)
+            {
+                PlayerLoop.Frame(0.02f);
+                System.Threading.Thread.Sleep(5);
+            }
+        }
+
+        private T[] Find<T>() where T : Component => m_Root.GetComponentsInChildren<T>(true);
+
+        private UIButton Button(string _Name) => Find<UIButton>().First(b => b.name == _Name);
+
+        private sealed class WebHost : IDisposable
+        {
+            private readonly HttpListener m_Listener = new HttpListener();
+            public readonly List<string> Requests = new List<string>();
+            public readonly List<string> Bodies = new List<string>();
+
+            public WebHost(Func<string, string> _Answer)
+            {
+                m_Listener.Prefixes.Add("http://127.0.0.1:8080/poker/automation/");
+                m_Listener.Start();
+                Task.Run(() =>
+                {
+                    while (m_Listener.IsListening)
+                    {
+                        HttpListenerContext context;
+                        try { context = m_Listener.GetContext(); } catch (Exception) { return; }
+                        string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                        string path = context.Request.Url.PathAndQuery;
+                        lock (Requests) { Requests.Add(path); Bodies.Add(body); }
+                        byte[] reply = Encoding.UTF8.GetBytes(_Answer(path) ?? string.Empty);
+                        // HttpManager takes a direct reply only with the game host's marker header.
+                        context.Response.AddHeader("P-Magic-Token", "i-am-here");
+                        context.Response.OutputStream.Write(reply, 0, reply.Length);
+                        context.Response.Close();
+                    }
+                });
+            }
+
+            public int Count(string _Path)
+            {
+                lock (Requests) return Requests.Count(r => r.Contains(_Path));
+            }
+
+            public void Dispose() => m_Listener.Stop();
+        }
+
+        private sealed class Server : IDisposable
+        {
+            private readonly TcpListener m_Listener;
+            private readonly TcpClient m_Client;
+            private readonly StreamReader m_Reader;
+            private readonly StreamWriter m_Writer;
+
+            public Server()
+            {
+                string address = AppConfig.CM4_SERVER_HOST;
+                m_Listener = new TcpListener(IPAddress.Loopback, int.Parse(address.Substring(address.LastIndexOf(':') + 1)));
+                m_Listener.Start();
+                if (GameClient.instance == null)
+                    new GameObject("GameClient").AddComponent<GameClient>();
+                GameClient.instance.Connect(true);
+                m_Client = m_Listener.AcceptTcpClient();
+                m_Client.ReceiveTimeout = 5000;
+                m_Reader = new StreamReader(m_Client.GetStream(), new UTF8Encoding(false));
+                m_Writer = new StreamWriter(m_Client.GetStream(), new UTF8Encoding(false)) { AutoFlush = true };
+                Frames(() => GameClient.instance.IsConnected);
+            }
+
+            public string AnswerNext()
+            {
+                string line = m_Reader.ReadLine();
+                int x = line.LastIndexOf(" -x", StringComparison.Ordinal);
+                string command = line.Substring(0, x);
+                string file = Path.Combine(FindRoot(), "stubs", "GameServer", "replies", "default.xml");
+                XElement verb = XDocument.Load(file).Root.Elements("COMMAND").First(c => (string)c.Attribute("VERB") == command.Split(' ')[0]);
+                XElement reply = new XElement(verb.Element("REPLY").Element("R"));
+                reply.Element("R").SetAttributeValue("X", line.Substring(x + 3));
+                string text = reply.ToString(SaveOptions.DisableFormatting);
+                foreach (string arg in command.Split(' ').Skip(1))
+                    text = text.Replace("{" + arg[1] + "}", arg.Substring(2));
+                m_Writer.WriteLine(text);
+                System.Threading.Thread.Sleep(50);
+                Frames(() => false, 5);
+                return command;
+            }
+
+            private static string FindRoot()
+            {
+                DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
+                while (dir != null && !File.Exists(Path.Combine(dir.FullName, "Game.csproj")))
+                    dir = dir.Parent;
+                return dir?.FullName ?? "/work/main";
+            }
+
+            public void Dispose()
+            {
+                GameClient.instance.Disconnect(false);
+                m_Client.Close();
+                m_Listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void StoreListsOnlyTiersGooglePlayConfirmsAtItsLocalPricesAndFramesTheSelectedOne()
+        {
+            // J53, J58, J71: the chips page loads the tiers from the host and Google Play confirms
+            // the real-money ones with its localized price; a tier it does not sell is dropped,
+            // tiers for coins are kept. No video provider is set up, so no free-chips banner.
+            using (WebHost host = new WebHost(_Path => TIERS))
+            {
+                PaymentManager.instance.Initialize();
+                UIStore.Create(m_Root, "store", new Rect(0f, 0f, 1200f, 600f), UIStore.PageType.Chips, StoreItem.SelectItemByID("chips_1"), null, null, false);
+                Frames(() => Find<UIStoreTierView>().Length > 0);
+
+                Assert.StartsWith("/poker/automation/store_tiers.php?page=chips&platform=android&", host.Requests[0]);
+                string[] buttons = Find<UIButton>().Where(b => b.name == "buy").Select(b => b.Text).ToArray();
+                Assert.Equal(2, buttons.Length);
+                Assert.Contains(buttons, t => t.Contains("1,99 €"));
+                Assert.Contains(buttons, t => t.Contains("50 coins"));
+                Assert.Single(Find<UIImage>(), i => i.name == "selected");
+                Assert.Empty(Find<UIOfferBanner>());
+                Assert.False(OffersManager.HasOffers(StoreItem.ItemType.Chips));
+                Assert.Equal(0, UIStore.UnreadCount);
+            }
+        }
+
+        [Fact]
+        public void StoreItemPanelPicksTheFirstTierReachingTheAmountForItsBuyButton()
+        {
+            // Store tier selection through the first commit's UIStoreItem: 5,000,000 chips is
+            // reached first by the coins tier, as the confirmed list keeps the host's order.
+            using (WebHost host = new WebHost(_Path => TIERS))
+            {
+                PaymentManager.instance.Initialize();
+                UIContentButton[] buttons = { new UIContentButton { Text = "Buy", Type = UIContentButton.ButtonType.Positive } };
+                UIStoreItem.Create(m_Root, "item", new Rect(0f, 0f, 600f, 500f), buttons, "Title", null, StoreItem.SelectItemByAmount(5000000), PaymentManager.instance.ChipsItemsRequest);
+                Frames(() => Find<UIStoreTierView>().Length > 0);
+
+                Assert.EndsWith(": 50 coins", Button("button_0").Text);
+            }
+        }
+
+        [Fact]
+        public void RealMoneyPurchaseStopsUnpaidAndOnlyATestPaidOneIsValidatedThenConsumed()
+        {
+            // J54: Google Play's stand-in cancels; nothing goes to the payment host. A purchase
+            // the test pays is sent to pay_android.php and consumed once the host says OK.
+            using (WebHost host = new WebHost(_Path => "{\"status\":\"OK\"}"))
+            {
+                PaymentManager.instance.Initialize();
+                PaymentManager.StoreTier tier = new PaymentManager.StoreTier(string.Empty, "Small", "$1.99", "chips_1", 1000000, StoreItem.BadgeType.None, StoreItem.ItemType.Chips, 0, 1.99, false, null);
+
+                PaymentManager.instance.Purchase(tier);
+                Frames(() => UIProcessing.instance.IsNULL(), 50);
+                Assert.True(UIProcessing.instance.IsNULL());
+                Assert.Equal(0, host.Count("pay_android.php"));
+
+                Payment.TestPays = true;
+                PaymentManager.instance.Purchase(tier);
+                Frames(() => host.Count("pay_android.php") > 0);
+                Frames(() => UIProcessing.instance.IsNULL());
+                Assert.Equal(1, host.Count("pay_android.php"));
+                Assert.Contains("chips_1", WWW.UnEscapeURL(host.Bodies.Last()));
+                Assert.Empty(Owned());
+                Assert.True(UIProcessing.instance.IsNULL());
+
+                // J55: a paid purchase never validated is validated once billing comes up again.
+                PaymentManager.instance.Uninitialize();
+                Payment.TestPays = true;
+                Payment.makePayment("chips_1", "pid=1001");
+                Assert.Single(Owned());
+                PaymentManager.instance.Initialize();
+                Frames(() => host.Count("pay_android.php") > 1);
+                Frames(() => false, 20);
+                Assert.Equal(2, host.Count("pay_android.php"));
+                Assert.EndsWith("targetUid=", host.Bodies[1]);
+                Assert.Empty(Owned());
+            }
+        }
+
+        private static List<Purchase> Owned()
+        {
+            List<Purchase> owned = null;
+            Action<List<Purchase>> handler = _List => owned = _List;
+            Payment.RequestPurchasesSuccess += handler;
+            Payment.requestPurchases();
+            Payment.RequestPurchasesSuccess -= handler;
+            return owned;
+        }
+
+        [Fact]
+        public void EditorStorePricesTiersFromItsRubleTableAndSellsAtOnce()
+        {
+            // J56, J58: the editor store converts dollar costs with its own currency table; tiers
+            // for coins keep their text.
+            using (WebHost host = new WebHost(_Path => TIERS))
+            {
+                EditorPaymentManager editor = Add("editor_store").AddComponent<EditorPaymentManager>();
+                editor.Initialize();
+                List<PaymentManager.StoreTier> tiers = null;
+                editor.RequestStoreTiers(editor.ChipsItemsRequest, new Rect(), _Tiers => tiers = _Tiers, _Error => Assert.Fail(_Error));
+                Frames(() => tiers != null);
+
+                CurrencyInfo rub = new CurrencyInfo("{\"user_currency\":\"RUB\",\"currency_exchange\":0.3022965,\"currency_exchange_inverse\":3.3080105129,\"usd_exchange\":0.03022965,\"usd_exchange_inverse\":33.0801051286,\"currency_offset\":100}");
+                Assert.Equal(3, tiers.Count);
+                Assert.Equal(rub.UsdPriceToString(9.99), tiers[1].Price);
+                Assert.Equal("50 coins", tiers[2].Price);
+
+                editor.Purchase(tiers[0]);
+                Assert.True(UIProcessing.instance.IsNULL());
+            }
+        }
+
+        [Fact]
+        public void GiftShopShowsVisibleGiftsLatelyBoughtFirstAndPricesThemInTheirCurrency()
+        {
+            // J57 and currency formatting: chips gifts cost chips (nothing for a VIP account),
+            // VIP gifts cost coins; property is told apart through the shop.
+            ShopItem rose = new ShopItem { TypeID = "1", Name = "Rose", Cost = 1000 };
+            ShopItem car = new ShopItem { TypeID = "2", Name = "Car", Cost = 5, IsVIP = true };
+            ShopItem house = new ShopItem { TypeID = "3", Name = "House", Cost = 90000, IsProperty = true };
+            ShopManager.instance.Init(new[]
+            {
+                new ShopClass { ID = "g", Items = new[] { rose, car } },
+                new ShopClass { ID = "h", IsHidden = true, Items = new[] { new ShopItem { TypeID = "4" } } },
+                new ShopClass { ID = "p", IsProperty = true, Items = new[] { house } }
+            }, 0.5f);
+            ShopManager.instance.AddToPopular("2");
+
+            Assert.Equal(new[] { "2", "1" }, UIDialogShop.GetItems(ShopClassType.Gift).Select(i => i.TypeID).ToArray());
+            Assert.Equal(new[] { "3" }, UIDialogShop.GetItems(ShopClassType.Property).Select(i => i.TypeID).ToArray());
+            Assert.True(new Property { TypeID = "3" }.IsProperty);
+            Assert.False(new Property { TypeID = "9" }.IsProperty);
+
+            Assert.Equal(Utility.ToDisplayCurrencyString(3000), rose.GetCost(3));
+            Assert.Equal(Utility.StringFormat(Language.Get("STORE_COINS_PRICE"), 10L), car.GetCost(2));
+            Account.instance.Info.Vip = true;
+            Assert.Equal(Utility.ToDisplayCurrencyString(0), rose.GetCost(3));
+            Assert.Equal(Utility.ToDisplayCurrencyString(90000), house.GetCost(1));
+        }
+
+        private static DailyBonusInfo Bonus(double _MillisTillAvailable, int _CurrentLevel)
+        {
+            return new DailyBonusInfo(XElement.Parse(string.Format(
+                "<DAILY_BONUS MILLIS_TILL_AVAILABLE=\"{0}\" MILLIS_TILL_EXPIRED=\"86400000\" MAX_LEVEL=\"3\" CURRENT_LEVEL=\"{1}\">" +
+                "<PRIZES LEVEL=\"1\"><PRIZE HAPPENED=\"0\" BORDER=\"0\" QUANTITY=\"1\" TYPE=\"chips\" ICON_ID=\"c1\" CAPTION_BIG=\"1000\"/></PRIZES>" +
+                "<PRIZES LEVEL=\"2\"><PRIZE HAPPENED=\"0\" BORDER=\"0\" QUANTITY=\"1\" TYPE=\"chips\" ICON_ID=\"c2\" CAPTION_BIG=\"2000\"/></PRIZES>" +
+                "<PRIZES LEVEL=\"3\"><PRIZE HAPPENED=\"0\" BORDER=\"0\" QUANTITY=\"1\" TYPE=\"chips\" ICON_ID=\"c3\" CAPTION_BIG=\"3000\"/></PRIZES></DAILY_BONUS>", _MillisTillAvailable, _CurrentLevel)));
+        }
+
+        [Fact]
+        public void DailyBonusOpensByItselfOncePerOpenBonusAndNotAfterItsClaim()
+        {
+            // J59, daily-bonus timing.
+            MarathonDailyBonus bonus = Account.instance.MarathonDailyBonus;
+            Account.instance.DailyBonusInfo = Bonus(3600000, 2);
+            bonus.Init();
+            Assert.False(bonus.CanShow);
+            Assert.InRange(bonus.LeftTime, 3590, 3600);
+
+            Account.instance.DailyBonusInfo = Bonus(-1000, 2);
+            Assert.True(bonus.CanShow);
+            Assert.Equal("c2", bonus.CurrentDayPrize.Id);
+            bonus.ShownWhenAvailable = true;
+            Assert.False(bonus.CanShow);
+
+            bonus.Init();
+            Assert.True(bonus.CanShow);
+            bonus.SaveClaimTime();
+            Assert.False(bonus.CanShow);
+            // The claim is kept across a restart: the stale info still shows nothing.
+            bonus.Init();
+            Assert.False(bonus.CanShow);
+
+            // The day cards: collected days, today, and the wait for the next day once claimed.
+            DailyBonusInfo open = Bonus(-1000, 2);
+            MarathonBonusItem[] days = open.Prizes.Select(p => new MarathonBonusItem(open, p)).ToArray();
+            Assert.Equal(new[] { true, false, false }, days.Select(d => d.IsPrevious).ToArray());
+            Assert.Equal(new[] { false, true, false }, days.Select(d => d.IsCurrent).ToArray());
+            Assert.All(days, d => Assert.Equal(0d, d.LeftTime));
+
+            DailyBonusInfo claimed = Bonus(7200000, 3);
+            MarathonBonusItem next = new MarathonBonusItem(claimed, claimed.Prizes[2]);
+            Assert.False(next.IsCurrent);
+            Assert.InRange(next.LeftTime, 7190d, 7200d);
+            Assert.Equal(3, next.DayNumber);
+        }
+
+        [Fact]
+        public void SwitchAccountOfferSwitchesOnlyWhenAsked()
+        {
+            // J60.
+            int closed = 0, switched = 0;
+            UILoginRewardSwitchAccount.Create(m_Root, "switch", new Rect(0f, 0f, 700f, 400f), new PlayerInfo { ID = 7, Nick = "Old" }, () => closed++, () => switched++);
+            Assert.Contains(Find<UIText>(), t => t.Text.Contains("Old"));
+            Button("stay").Action();
+            Assert.Equal(new[] { 1, 0 }, new[] { closed, switched });
+            Button("switch").Action();
+            Assert.Equal(new[] { 2, 1 }, new[] { closed, switched });
+        }
+
+        [Fact]
+        public void QuestsPageClaimsAFinishedQuestAndOffersTheWayToAnUnfinishedOne()
+        {
+            // J61, quest claim.
+            DailyQuestManager.Init(new[]
+            {
+                new QuestInfo { ID = 11, Name = "Win", RequiredProgress = 3, CurrentProgress = 3, Done = true, RewardChips = 500 },
+                new QuestInfo { ID = 12, Name = "Play", RequiredProgress = 5, CurrentProgress = 1, JumpDestination = "PROFILE_WINDOW" }
+            });
+            using (Server server = new Server())
+            {
+                UIDailyQuests.Create(m_Root, "quests", new Rect(0f, 0f, 1000f, 600f), null);
+                Assert.NotNull(Button("go_12"));
+                Button("claim_11").Action();
+                Assert.Equal("CLAIMQUESTREWARD -q11", server.AnswerNext());
+                Frames(() => DailyQuestManager.GetFullQuestInfo(11).Claimed);
+
+                Assert.True(DailyQuestManager.GetFullQuestInfo(11).Claimed);
+                Assert.Equal(0, DailyQuestManager.UnclaimedQuests);
+                Assert.DoesNotContain(Find<UIButton>(), b => b.name == "claim_11");
+                Assert.Contains(Find<UIText>(), t => t.name == "claimed_11");
+            }
+        }
+
+        [Fact]
+        public void LotteryScratchSpendsATicketAndRevealsWhatCameUp()
+        {
+            // J62: the ticket from SEELOTTERYTICKET; scratching sends USELOTTERYTICKET.
+            using (Server server = new Server())
+            {
+                LotteryDesc lottery = null;
+                GameClient.instance.Send(new SeeLotteryTicket(_Lottery => lottery = _Lottery, _Error => Assert.Fail(_Error)));
+                Assert.Equal("SEELOTTERYTICKET", server.AnswerNext());
+                Frames(() => lottery != null);
+
+                UILottery.Instantiate(m_Root, "Lottery", new Rect(0f, 0f, 900f, 600f), lottery, new UILottery.UISettings(), () => { }, m_Root);
+                Assert.All(Find<UIText>().Where(t => t.name.StartsWith("coefficient_")), t => Assert.Equal("?", t.Text));
+                Button("scratch").Action();
+                Assert.Equal("USELOTTERYTICKET", server.AnswerNext());
+                Frames(() => Account.instance.Info.LotteryTicketsNum == 2);
+
+                Assert.Equal(2, Account.instance.Info.LotteryTicketsNum);
+                Assert.Equal(new[] { "0.1", "0.5", "1" }, Find<UIText>().Where(t => t.name.StartsWith("coefficient_")).Select(t => t.Text).ToArray());
+                Assert.Equal(new[] { "x1", "x2" }, Find<UIText>().Where(t => t.name.StartsWith("multiplier_")).Select(t => t.Text).ToArray());
+                Assert.NotNull(Button("more"));
+            }
+        }
+
+        [Fact]
+        public void GeneralSettingsSwitchStoresTheAccountOption()
+        {
+            // J67: the settings screen opens on General; a switch stores its option at once.
+            bool vibration = Account.instance.EnableVibration;
+            UISettings.Create(m_Root, "settings", new Rect(0f, 0f, 1000f, 600f), null);
+            UINode row = Find<UINode>().First(n => n.name == "vibration");
+            row.GetComponentsInChildren<UIButton>(false).First().Action();
+            Assert.Equal(!vibration, Account.instance.EnableVibration);
+            Account.instance.EnableVibration = vibration;
+        }
+
+        [Fact]
+        public void PushSettingsPageLoadsTheServersFlagsAndSendsEveryChange()
+        {
+            // J68: GETSETTINGS fills the page; a switch sends all flags with UPDATESETTINGS.
+            using (Server server = new Server())
+            {
+                UISettingsPush.Create(m_Root, "push", new Rect(0f, 0f, 1000f, 600f));
+                Assert.Equal("GETSETTINGS", server.AnswerNext());
+                Frames(() => Find<UINode>().Any(n => n.name == "messages"));
+
+                UINode row = Find<UINode>().First(n => n.name == "messages");
+                row.GetComponentsInChildren<UIButton>(false).First().Action();
+                Assert.Equal("UPDATESETTINGS -d1 -f0 -m1 -g1 -i0", server.AnswerNext());
+            }
+        }
+
+        [Fact]
+        public void ForCoinsTierIsBoughtFromTheGameServer()
+        {
+            // J57: BUYITEM has no other sender; a tier for coins is not sent to Google Play.
+            using (Server server = new Server())
+            {
+                PaymentManager.instance.Initialize();
+                PaymentManager.StoreTier tier = new PaymentManager.StoreTier(string.Empty, "Gold", "50 coins", "gold_chips", 6000000, StoreItem.BadgeType.None, StoreItem.ItemType.Chips, 0, 50, true, null);
+                PaymentManager.instance.Purchase(tier);
+                Assert.Equal("BUYITEM -tVR -igold_chips", server.AnswerNext());
+                Frames(() => UIProcessing.instance.IsNULL());
+                Assert.True(UIProcessing.instance.IsNULL());
+            }
+        }
+
+        [Fact]
+        public void LobbyBannersShowNothingWhenTheAdHostHasNone()
+        {
+            // J73: ads have nothing to show; the lobby keeps its own view.
+            using (WebHost host = new WebHost(_Path => "[]"))
+            {
+                bool loaded = false;
+                List<AdvertisingManager.BannerMetrics> places = new List<AdvertisingManager.BannerMetrics> { new AdvertisingManager.BannerMetrics(new Rect(0f, 0f, 300f, 100f), "lobby_center_rect") };
+                AdvertisingManager.instance.RequestNewAd(AdvertisingManager.AdLocation.LOBBY, places, () => loaded = true);
+                Frames(() => host.Count("banners.php") > 0);
+                Frames(() => false, 20);
+
+                Assert.StartsWith("/poker/automation/banners.php?location=LOBBY&places=lobby_center_rect", host.Requests[0]);
+                Assert.False(loaded);
+                Assert.False(AdvertisingManager.instance.AdIsValid(AdvertisingManager.AdLocation.LOBBY, "lobby_center_rect"));
+                Assert.Empty(AdvertisingManager.instance.CreateAdView((_Rect, _Place) => m_Root, UICamera.viewPort, AdvertisingManager.AdLocation.LOBBY, null, null));
+            }
+        }
+    }
+}

@@ -1,0 +1,334 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Xml.Linq;
+using Network;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Blackjack tables: the desk events as NetUtils.ProcessDesk hands them to BlackjackNetUtils
+    /// and EventBuffer to the table (J24-J27), the rules they rest on (hand states, scores, bet
+    /// limits, chip splitting, J92), and the join / observe / play-now / leave commands that
+    /// TableManager sends (J16, J24, J29).
+    /// </summary>
+    public class TablesTests
+    {
+        private const ulong DESK = 55;
+
+        private static string Desk(string _Event, int _Gid = 2)
+        {
+            return string.Format("<R><R DESKID=\"{0}\" GID=\"{1}\"/><P>{2}</P></R>", DESK, _Gid, _Event);
+        }
+
+        /// <summary>
+        /// Runs desk notifications the way GameClient does (ProcessDesk, then the returned work)
+        /// and plays the table's queue as the table does, one event per Update.
+        /// </summary>
+        private static List<GameEventArgs> Play(params string[] _Events)
+        {
+            List<GameEventArgs> played = new List<GameEventArgs>();
+            Action<BlackjackEventArgs> onTable = e => played.Add(e);
+            Action<BlackjackPlayerBetEventArgs> onBet = e => played.Add(e);
+            EventBuffer.BeginListenTable(DESK);
+            BlackjackEventArgs.Received += onTable;
+            EventSink.BlackjackPlayerBet += onBet;
+            try
+            {
+                foreach (string ev in _Events)
+                    NetUtils.ProcessDesk(0, XDocument.Parse(Desk(ev)))();
+                while (EventBuffer.Update(DESK))
+                {
+                }
+            }
+            finally
+            {
+                BlackjackEventArgs.Received -= onTable;
+                EventSink.BlackjackPlayerBet -= onBet;
+                EventBuffer.FinishListenTable(DESK);
+            }
+            return played;
+        }
+
+        [Fact]
+        public void DeskEventsReachTheTableInOrder()
+        {
+            List<GameEventArgs> played = Play(
+                "<EVENT TYPE=\"round\" ROUND=\"BETS\" DEAL=\"7\" COUNTDOWN=\"15\" TIMEOUT=\"20\"/>",
+                "<EVENT TYPE=\"ACTIONS\" PLACE=\"0\" HAND=\"1\" DEAL=\"7\" ACTIONS=\"Hit, Stand,Double\" COUNTDOWN=\"9\" TIMEOUT=\"20\"/>",
+                "<EVENT TYPE=\"BET\" PLACE=\"2\" HAND=\"1\" DEAL=\"7\" AMOUNT=\"50\" D_AMOUNT=\"450\" CONFIRMED=\"1\"/>",
+                "<EVENT TYPE=\"CARD\" PLACE=\"3\" HAND=\"1\" DEAL=\"7\"/>",
+                "<EVENT TYPE=\"CARD\" PLACE=\"0\" HAND=\"1\" DEAL=\"7\" STATE=\"BUSTED\"><CARD SUITE=\"2\" VALUE=\"10\"/></EVENT>",
+                "<EVENT TYPE=\"SPLIT\" PLACE=\"1\" HAND=\"1\" HAND1=\"1\" HAND2=\"2\" AMOUNT=\"25\"><CARD SUITE=\"0\" VALUE=\"5\"/><CARD SUITE=\"1\" VALUE=\"14\"/></EVENT>",
+                "<EVENT TYPE=\"INSURANCE\" PLACE=\"1\" HAND=\"2\" AMOUNT=\"13\"/>",
+                "<EVENT TYPE=\"OPEN\" STATE=\"BLACKJACK\"><CARD SUITE=\"3\" VALUE=\"13\"/></EVENT>",
+                "<EVENT TYPE=\"RESULT\" DEAL=\"7\"><HAND PLACE=\"0\" NUMBER=\"1\" RESULT=\"LOSE\" D_AMOUNT=\"950\"/><HAND PLACE=\"1\" NUMBER=\"2\" RESULT=\"WIN\" WIN=\"50\" D_AMOUNT=\"1025\"/></EVENT>",
+                "<EVENT TYPE=\"JOIN\"><PLAYER ID=\"2002\" NICK=\"Bob\" D_PLACE=\"2\" D_AMOUNT=\"500\"><HANDS><HAND NUMBER=\"2\" AMOUNT=\"5\"/><HAND NUMBER=\"1\" AMOUNT=\"10\"/></HANDS></PLAYER></EVENT>",
+                "<EVENT TYPE=\"LEAVE\" PID=\"2002\" PLACE=\"2\"/>",
+                "<EVENT TYPE=\"STATE\"><DESK ID=\"55\" PLACES=\"3\" ROUND=\"INSURANCE\" DEAL=\"8\"><CATEGORY ID=\"1\"><CHIPS><CHIP AMOUNT=\"10\"/></CHIPS><BUYIN MIN=\"100\" MAX=\"1000\"/><BETS MIN=\"10\" TOTAL=\"500\"/></CATEGORY><DEALER><CARD SUITE=\"1\" VALUE=\"14\"/></DEALER></DESK></EVENT>");
+
+            Assert.Equal(12, played.Count);
+            Assert.All(played, e => Assert.Equal(DESK, e.TableID));
+            BlackjackEventArgs[] e2 = played.OfType<BlackjackEventArgs>().ToArray();
+
+            Assert.Equal(BlackjackEventArgs.Kind.Round, e2[0].Type);
+            Assert.Equal(BlackjackTableInfo.RoundType.Bets, e2[0].Round);
+            Assert.Equal(7, e2[0].DealID);
+            Assert.Equal(15f, e2[0].Countdown);
+
+            Assert.Equal(BlackjackPlayerAction.Hit | BlackjackPlayerAction.Stand | BlackjackPlayerAction.Double, e2[1].Actions);
+            Assert.Equal(9f, e2[1].Countdown);
+
+            BlackjackPlayerBetEventArgs bet = (BlackjackPlayerBetEventArgs)played[2];
+            Assert.Equal(2, bet.PlaceID);
+            Assert.Equal(50, bet.Amount);
+            Assert.Equal(450, bet.DAmount);
+            Assert.True(bet.Confirmed);
+
+            // The dealer's closed card has no CARD node.
+            Assert.Equal(BlackjackBaseDealerAnimator.DEALER_CARD_INDEX, e2[2].Place);
+            Assert.Null(e2[2].Card);
+            Assert.Equal(new CardInfo(CardSuite.Hearts, CardValue.Ten), e2[3].Card);
+            Assert.Equal(BlackjackHandState.BUST, e2[3].State);
+
+            Assert.Equal(new[] { 1, 2 }, new[] { e2[4].Hand1, e2[4].Hand2 });
+            Assert.Equal(CardValue.Ace, e2[4].Cards[1].Value);
+            Assert.Equal(13, e2[5].Amount);
+            Assert.Equal(BlackjackHandState.BJ, e2[6].State);
+
+            Assert.Equal(new[] { BlackjackHandState.LOSE, BlackjackHandState.WIN }, e2[7].Results.Select(r => r.State));
+            Assert.Equal(50, e2[7].Results[1].Win);
+            Assert.Equal(1025, e2[7].Results[1].DAmount);
+
+            // The joining player's hands come sorted by number.
+            Assert.Equal(2, e2[8].Place);
+            Assert.Equal(new[] { 1, 2 }, BlackjackHandInfo.GetIds(e2[8].Player.Hands));
+            Assert.Equal(2002ul, e2[9].PlayerID);
+            Assert.Equal(BlackjackTableInfo.RoundType.Insurance, e2[10].Table.Round);
+            Assert.Equal(8, e2[10].Table.DealID);
+            Assert.Equal(CardValue.Ace, e2[10].Table.DealerCards[0].Value);
+        }
+
+        [Fact]
+        public void BalanceEventUpdatesTheAccountBalance()
+        {
+            BalanceUpdateEventsArgs balance = null;
+            BalanceUpdateEventHandler onBalance = e => balance = e;
+            EventSink.BalanceUpdate += onBalance;
+            try
+            {
+                Play("<EVENT TYPE=\"BALANCE\" AMOUNT=\"5050\" FREEAMOUNT=\"4000\"/>");
+            }
+            finally
+            {
+                EventSink.BalanceUpdate -= onBalance;
+            }
+            Assert.Equal(5050, balance.Amount);
+            Assert.Equal(4000, balance.FreeAmount);
+        }
+
+        [Fact]
+        public void BadOrForeignDeskEventsAreRejected()
+        {
+            // Only blackjack desks have events; an unknown kind queues nothing.
+            Assert.Null(NetUtils.ProcessDesk(0, XDocument.Parse(Desk("<EVENT TYPE=\"ROUND\" ROUND=\"BETS\"/>", 3))));
+            Assert.Null(NetUtils.ProcessDesk(0, XDocument.Parse(Desk("<EVENT TYPE=\"SURPRISE\"/>"))));
+            // Malformed events throw before anything is queued.
+            Assert.ThrowsAny<Exception>(() => NetUtils.ProcessDesk(0, XDocument.Parse(Desk("<EVENT TYPE=\"SPLIT\" PLACE=\"0\" HAND1=\"1\" HAND2=\"2\"><CARD SUITE=\"0\" VALUE=\"5\"/></EVENT>"))));
+            Assert.ThrowsAny<Exception>(() => NetUtils.ProcessDesk(0, XDocument.Parse(Desk("<EVENT TYPE=\"ACTIONS\" PLACE=\"0\" ACTIONS=\"Fold\"/>"))));
+            Assert.ThrowsAny<Exception>(() => NetUtils.ProcessDesk(0, XDocument.Parse(Desk("<EVENT TYPE=\"OPEN\"/>"))));
+            Assert.Equal(BlackjackTableInfo.RoundType.None, BlackjackNetUtils.ParseRound("LATER"));
+        }
+
+        [Theory]
+        [InlineData("DEAL", BlackjackHandState.DEAL)]
+        [InlineData("BLACKJACK", BlackjackHandState.BJ)]
+        [InlineData("BUSTED", BlackjackHandState.BUST)]
+        [InlineData("777", BlackjackHandState.SEVENS)]
+        [InlineData("ROYAL_BLACKJACK", BlackjackHandState.BJ_ROYAL)]
+        [InlineData("busted", BlackjackHandState.PLAYING)]
+        public void HandStateComesFromTheWireName(string _State, BlackjackHandState _Expected)
+        {
+            BlackjackHandInfo hand = new BlackjackHandInfo(XElement.Parse(
+                "<HAND NUMBER=\"2\" AMOUNT=\"40\" STATE=\"" + _State + "\"><CARD SUITE=\"0\" VALUE=\"7\"/></HAND>"));
+            Assert.Equal(_Expected, hand.State);
+            Assert.Equal(2, hand.Number);
+            Assert.Equal(40, hand.Amount);
+            // A hand without cards has no state yet.
+            Assert.Equal(BlackjackHandState.NONE, new BlackjackHandInfo(XElement.Parse("<HAND STATE=\"" + _State + "\"/>")).State);
+        }
+
+        [Theory]
+        [InlineData("", 0)]
+        [InlineData("9", 0, 9)]
+        [InlineData("7/17", 14, 6)]
+        [InlineData("21", 14, 13)]
+        [InlineData("13", 14, 6, 6)]
+        [InlineData("2/12", 14, 14)]
+        [InlineData("22", 13, 12, 2)]
+        public void HandScoreCountsAcesAndPictures(string _Expected, params int[] _Values)
+        {
+            // 0 stands for the dealer's closed card, which does not count.
+            List<CardInfo> cards = _Values.Select(v => v == 0 ? null : new CardInfo(CardSuite.Clubs, (CardValue)v)).ToList();
+            Assert.Equal(_Expected, GUIHandStatus.ScoreText(cards, false));
+        }
+
+        [Fact]
+        public void SoftHandShowsOneTotalOnceHard()
+        {
+            CardInfo[] cards = { new CardInfo(CardSuite.Clubs, CardValue.Ace), new CardInfo(CardSuite.Spades, CardValue.Six), null };
+            Assert.Equal("17", GUIHandStatus.ScoreText(cards, true));
+        }
+
+        /// <summary>
+        /// A table for the chip rules: its session's desk has the category the login offers.
+        /// </summary>
+        private static Blackjack TableWithCategory(string _Chips)
+        {
+            Blackjack table = new GameObject("table").AddComponent<Blackjack>();
+            BlackjackTableInfo desk = new BlackjackTableInfo(XElement.Parse(
+                "<DESK ID=\"55\"><CATEGORY><CHIPS>" + _Chips + "</CHIPS><BUYIN MIN=\"100\" MAX=\"1000\"/><BETS MIN=\"10\" TOTAL=\"500\"/></CATEGORY></DESK>"));
+            // The first step of Init takes the session; the scene's objects come after it.
+            table.Init(new Session(desk, true, null), _ => { }).MoveNext();
+            return table;
+        }
+
+        [Fact]
+        public void CategoryGivesBetLimitsAndChipNominals()
+        {
+            Blackjack table = TableWithCategory("<CHIP AMOUNT=\"100\"/><CHIP AMOUNT=\"0\"/><CHIP AMOUNT=\"10\"/><CHIP AMOUNT=\"25\"/>");
+            BlackjackCategory category = ((BlackjackTableInfo)table.Session.Table).Category;
+            Assert.Equal(10, category.MinBet);
+            Assert.Equal(500, category.Total);
+            Assert.Equal(100, table.Session.Table.Buyin.MinBuyin);
+
+            // Nominals ascend from Red; a zero chip is dropped.
+            Assert.Equal(new long[] { 10, 25, 100 }, table.ChipCategories());
+            Assert.Equal(10, table.GetChipCostByType(ChipType.Red));
+            Assert.Equal(100, table.GetChipCostByType(ChipType.Blue));
+            Assert.Equal(0, table.GetChipCostByType(ChipType.Purple));
+            Assert.Equal(ChipType.Green, table.GetChipTypeByCost(25));
+            Assert.Equal(ChipType.none, table.GetChipTypeByCost(30));
+        }
+
+        [Fact]
+        public void ChipMathSplitsAnAmountIntoTheTableChips()
+        {
+            Blackjack table = TableWithCategory("<CHIP AMOUNT=\"10\"/><CHIP AMOUNT=\"25\"/><CHIP AMOUNT=\"50\"/><CHIP AMOUNT=\"100\"/><CHIP AMOUNT=\"500\"/>");
+            List<ChipType> chips = ChipMath.ChangeChips(table, 685, true);
+            Assert.Equal(685, ChipMath.GetChipsAmount(table, chips));
+            Assert.DoesNotContain(ChipType.none, chips);
+            // Largest chips first: 500 + 100 + 50 + 25 + 10.
+            Assert.Equal(new[] { ChipType.Purple, ChipType.Yellow, ChipType.Blue, ChipType.Green, ChipType.Red }, chips);
+            // Below the smallest chip one chip is still shown; the chip limit cuts the stack short.
+            Assert.Equal(new[] { ChipType.Red }, ChipMath.ChangeChips(table, 3, true));
+            Assert.Equal(new[] { ChipType.Green, ChipType.Red }, ChipMath.ChangeChips(table, 40, true, 2));
+        }
+
+        /// <summary>
+        /// A stand-in game server on the settings' port that records the client's command lines.
+        /// </summary>
+        private sealed class Server : IDisposable
+        {
+            private readonly TcpListener m_Listener;
+            private TcpClient m_Client;
+            private StreamReader m_Reader;
+            private StreamWriter m_Writer;
+
+            public Server()
+            {
+                string address = AppConfig.CM4_SERVER_HOST;
+                m_Listener = new TcpListener(IPAddress.Loopback, int.Parse(address.Substring(address.LastIndexOf(':') + 1)));
+                m_Listener.Start();
+                if (GameClient.instance == null)
+                    new GameObject("GameClient").AddComponent<GameClient>();
+                GameClient.instance.Connect(true);
+                m_Client = m_Listener.AcceptTcpClient();
+                m_Reader = new StreamReader(m_Client.GetStream(), new UTF8Encoding(false));
+                m_Writer = new StreamWriter(m_Client.GetStream(), new UTF8Encoding(false)) { AutoFlush = true };
+                Frames(() => GameClient.instance.IsConnected);
+            }
+
+            /// <summary>The next command, without its -x; the request number goes to _X.</summary>
+            public string Next(out string _X)
+            {
+                string line = m_Reader.ReadLine();
+                int x = line.LastIndexOf(" -x", StringComparison.Ordinal);
+                _X = x < 0 ? null : line.Substring(x + 3);
+                return x < 0 ? line : line.Substring(0, x);
+            }
+
+            public void Reply(string _X, string _Code, string _Payload = "")
+            {
+                m_Writer.WriteLine(string.Format("<R><R X=\"{0}\" CODE=\"{1}\"/><P>{2}</P></R>", _X, _Code, _Payload));
+                System.Threading.Thread.Sleep(50);
+                Frames(() => false, 5);
+            }
+
+            public void Dispose()
+            {
+                GameClient.instance.Disconnect(false);
+                m_Client.Close();
+                m_Listener.Stop();
+            }
+        }
+
+        private static void Frames(Func<bool> _Done, int _Max = 200)
+        {
+            for (int i = 0; i < _Max && !_Done(); i++)
+            {
+                PlayerLoop.Frame(0.02f);
+                System.Threading.Thread.Sleep(5);
+            }
+        }
+
+        [Fact]
+        public void TableManagerSendsJoinObserveAndLeave()
+        {
+            PlayerInfo account = Account.instance.Info;
+            Account.instance.Info = new PlayerInfo { ID = 1001, RealAmount = 5000 };
+            TableManager manager = new GameObject("TableManager").AddComponent<TableManager>();
+            BlackjackTableInfo desk = new BlackjackTableInfo(XElement.Parse(
+                "<DESK ID=\"55\" PLACES=\"3\" MINAMOUNT=\"100\" MAXAMOUNT=\"1000\"><PLAYERS><PLAYER ID=\"2002\" D_PLACE=\"0\"/></PLAYERS></DESK>"));
+            using (Server server = new Server())
+            {
+                string x;
+                // Play Now: the server picks the desk, the player joins its first free seat
+                // (1-based on the wire) with the balance capped by the maximum buy-in.
+                manager.PlayNow(null);
+                Assert.Equal("BLACKJACK_PLAYNOW", server.Next(out x));
+                server.Reply(x, "OK", "<DESK ID=\"55\" PLACES=\"3\" MINAMOUNT=\"100\" MAXAMOUNT=\"1000\"><PLAYERS><PLAYER ID=\"2002\" D_PLACE=\"0\"/></PLAYERS></DESK>");
+                Assert.Equal("BLACKJACK_JOIN -d55 -p2 -m1000", server.Next(out x));
+                server.Reply(x, "ERROR");
+
+                manager.Observe(desk);
+                Assert.Equal("BLACKJACK_OBSERVE -d55", server.Next(out x));
+                server.Reply(x, "ERROR");
+
+                // An observer only leaves; a seated player stands up first.
+                manager.Leave(desk, null);
+                Assert.Equal("BLACKJACK_LEAVE -d55", server.Next(out x));
+                if (x != null)
+                    server.Reply(x, "OK");
+                bool left = false;
+                desk.Players = new PlayerInfo[] { new BlackjackPlayerInfo { ID = 1001, Place = 1 } };
+                Assert.Equal(1, TableManager.FindPlace(desk));
+                manager.Leave(desk, () => left = true);
+                Assert.Equal("BLACKJACK_STANDUP -d55", server.Next(out x));
+                server.Reply(x, "OK");
+                Assert.StartsWith("BLACKJACK_LEAVE -d55", server.Next(out x));
+                if (x != null)
+                    server.Reply(x, "OK");
+                Assert.True(left || x == null);
+            }
+            UnityEngine.Object.Destroy(manager.gameObject);
+            Account.instance.Info = account;
+        }
+    }
+}

@@ -1,0 +1,316 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The UI framework's building blocks as the screens use them: remote images through the atlas
+    /// manager, the disk cache and the runtime atlas (J85, J87), the rectangle packer the atlas
+    /// rests on, the HTML DOM (J88), the top banner (J52), the battery warning (J86), the text
+    /// page of dialogs, and Unity's null for destroyed nodes. A 1280x720 screen is mapped one to
+    /// one onto world units; images are served by a local HTTP server on 127.0.0.1.
+    /// </summary>
+    public class UiFrameworkTests : IDisposable
+    {
+        private readonly GameObject m_Camera;
+        private readonly GameObject m_Render;
+        private readonly UINode m_Root;
+
+        public UiFrameworkTests()
+        {
+            Screen.width = 1280;
+            Screen.height = 720;
+            m_Camera = new GameObject("ui_camera");
+            Camera camera = m_Camera.AddComponent<Camera>();
+            camera.orthographic = true;
+            camera.orthographicSize = 360f;
+            m_Camera.transform.position = new Vector3(640f, 360f, -10f);
+            m_Camera.AddComponent<UICamera>();
+            m_Render = new GameObject("ui_render");
+            m_Render.AddComponent<UIRender>();
+            m_Root = UITools.CreateObject<UINode>(null, "root");
+            UIRender.RegisterGroup(m_Root, UICamera.viewPort, UIPriority.Normal);
+            PlayerLoop.Frame(0.02f);
+        }
+
+        public void Dispose()
+        {
+            UIRender.UnregisterGroup(m_Root);
+            m_Root.Remove();
+            GameObject.DestroyImmediate(m_Render);
+            GameObject.DestroyImmediate(m_Camera);
+            PlayerLoop.Frame(0.02f);
+        }
+
+        /// <summary>
+        /// Serves PNG headers of the given sizes (all the engine decodes) under /name.png.
+        /// </summary>
+        private sealed class ImageServer : IDisposable
+        {
+            private readonly HttpListener m_Listener = new HttpListener();
+            private readonly Dictionary<string, byte[]> m_Files = new Dictionary<string, byte[]>();
+
+            public ImageServer()
+            {
+                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+                m_Listener.Prefixes.Add("http://127.0.0.1:" + Port + "/");
+                m_Listener.Start();
+                new Thread(Serve) { IsBackground = true }.Start();
+            }
+
+            public int Port { get; private set; }
+            public int Requests;
+
+            public string Add(string _Name, int _Width, int _Height)
+            {
+                byte[] png = new byte[45];
+                byte[] header = { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R' };
+                Array.Copy(header, png, header.Length);
+                WriteInt(png, 16, _Width);
+                WriteInt(png, 20, _Height);
+                png[24] = 8;
+                png[25] = 6;
+                byte[] end = { 0, 0, 0, 0, (byte)'I', (byte)'E', (byte)'N', (byte)'D' };
+                Array.Copy(end, 0, png, 33, end.Length);
+                lock (m_Files)
+                    m_Files["/" + _Name + ".png"] = png;
+                return "http://127.0.0.1:" + Port + "/" + _Name + ".png";
+            }
+
+            private static void WriteInt(byte[] _Data, int _Offset, int _Value)
+            {
+                _Data[_Offset] = (byte)(_Value >> 24);
+                _Data[_Offset + 1] = (byte)(_Value >> 16);
+                _Data[_Offset + 2] = (byte)(_Value >> 8);
+                _Data[_Offset + 3] = (byte)_Value;
+            }
+
+            private void Serve()
+            {
+                try
+                {
+                    while (m_Listener.IsListening)
+                    {
+                        HttpListenerContext context = m_Listener.GetContext();
+                        Interlocked.Increment(ref Requests);
+                        byte[] data;
+                        lock (m_Files)
+                            m_Files.TryGetValue(context.Request.Url.AbsolutePath, out data);
+                        context.Response.StatusCode = data != null ? 200 : 404;
+                        if (data != null)
+                            context.Response.OutputStream.Write(data, 0, data.Length);
+                        context.Response.Close();
+                    }
+                }
+                catch (Exception)
+                {
+                    // The listener was stopped.
+                }
+            }
+
+            public void Dispose()
+            {
+                m_Listener.Stop();
+            }
+        }
+
+        private static bool RunUntil(Func<bool> _Done, int _Frames = 300, float _DeltaTime = 0.02f)
+        {
+            for (int frame = 0; frame < _Frames && !_Done(); ++frame)
+            {
+                PlayerLoop.Frame(_DeltaTime);
+                Thread.Sleep(5);
+            }
+            return _Done();
+        }
+
+        private UIImage WebImage(string _Url, out UIAtlasRect _Sprite)
+        {
+            UIStyle style = AtlasManager.instance.PrefetchGenericImage(_Url, false, false, int.MaxValue, true, true);
+            UIImage image = UIImage.Create(m_Root, "web", new Rect(0f, 0f, 100f, 100f), style);
+            _Sprite = AtlasManager.instance.GetLoadedSprite(null, style.StateNormal.SpriteRequest);
+            return image;
+        }
+
+        [Fact]
+        public void RemoteImageIsCachedOnDiskAndComesBackFromTheCacheWithoutTheServer()
+        {
+            string url;
+            UIAtlasRect sprite;
+            using (ImageServer server = new ImageServer())
+            {
+                url = server.Add("cached_" + Guid.NewGuid().ToString("N"), 64, 32);
+                UIImage image = WebImage(url, out sprite);
+                Assert.True(RunUntil(() => image.ImageIsValid));
+                Assert.Equal(1, server.Requests);
+                Assert.Equal(64f, sprite.PixelSize.width);
+            }
+            // The cache writer runs in the background; the key is the URL's hash (no data hash).
+            Assert.True(RunUntil(() => CacheManager.GetCachedFileUrl(url.GetHashCode().ToString()) != null));
+            Assert.True(System.IO.File.Exists(CacheManager.GetCachedFileUrl(url.GetHashCode().ToString())));
+
+            // Dropping the atlases makes the manager load the image again: the server is gone, so
+            // only the disk cache can bring it back.
+            UIRuntimeAtlas.DefragmentateAtlases(true);
+            Assert.False(sprite.Valid);
+            Assert.True(RunUntil(() => sprite.Valid));
+        }
+
+        [Fact]
+        public void AtlasPacksImagesApartGrowsAndDefragmentsToTheImagesStillShown()
+        {
+            UIRuntimeAtlas.DefragmentateAtlases(true);
+            using (ImageServer server = new ImageServer())
+            {
+                UIAtlasRect first, second;
+                UIImage a = WebImage(server.Add("a_" + Guid.NewGuid().ToString("N"), 300, 300), out first);
+                UIImage b = WebImage(server.Add("b_" + Guid.NewGuid().ToString("N"), 300, 300), out second);
+                Assert.True(RunUntil(() => a.ImageIsValid && b.ImageIsValid));
+
+                // One atlas page that grew from 512 to 1024 to hold both, without overlap.
+                Assert.Same(first.Atlas, second.Atlas);
+                Assert.Equal(1024 * 1024 * 4, AtlasManager.instance.TotalAtlasSize);
+                Rect pa = first.GetPixelRect(), pb = second.GetPixelRect();
+                Assert.False(pa.Overlaps(pb));
+                Assert.Equal(300f, pa.width, 3);
+                Assert.Equal(300f, pb.height, 3);
+                Assert.True(pb.xMax <= 1024f && pb.yMax <= 1024f && pa.xMax <= 1024f && pa.yMax <= 1024f);
+
+                // Once the first image is gone, defragmentation packs only the second, anew.
+                a.Remove();
+                UIRuntimeAtlas.DefragmentateAtlases(true);
+                Assert.True(RunUntil(() => b.ImageIsValid));
+                Assert.False(first.Valid);
+                Assert.Equal(512 * 512 * 4, AtlasManager.instance.TotalAtlasSize);
+                b.Remove();
+            }
+        }
+
+        [Fact]
+        public void PackerNeverOverlapsReusesFreedRoomAndKeepsPlacesWhenGrown()
+        {
+            RectanglePacker packer = AtlasManager.instance.CrtRectanglePacker(100, 100, new ArevaloRectanglePacker(100, 100));
+            List<Rect> placed = new List<Rect>();
+            Point place;
+            int firstId = 0;
+            for (int i = 0; i < 4; ++i)
+            {
+                Assert.True(packer.TryPack(50, 50, out place));
+                if (i == 0)
+                    firstId = place.RectId;
+                Rect rect = new Rect(place.X, place.Y, 50, 50);
+                placed.ForEach(_Other => Assert.False(_Other.Overlaps(rect)));
+                placed.Add(rect);
+            }
+            // Full: nothing more fits until a rectangle is freed, and then exactly into its place.
+            Assert.False(packer.TryPack(10, 10, out place));
+            packer.RemoveRect(firstId);
+            Assert.True(packer.TryPack(50, 50, out place));
+            Assert.Equal(placed[0], new Rect(place.X, place.Y, 50, 50));
+
+            // A grown packer keeps every rectangle and fills the new area.
+            RectanglePacker grown = AtlasManager.instance.CrtRectanglePacker(200, 200, packer);
+            for (int i = 0; i < 3; ++i)
+            {
+                Assert.True(grown.TryPack(100, 100, out place));
+                Assert.True(place.X >= 100 || place.Y >= 100);
+            }
+            Assert.False(grown.TryPack(1, 1, out place));
+        }
+
+        [Fact]
+        public void HtmlPageParsesIntoNodesAndABodylessPageIsAnError()
+        {
+            UINode page = UINode.Create(m_Root, "page", new Rect(0f, 0f, 600f, 400f));
+            UIHtml.DOM dom = UIHtml.DOM.Create(page, "<html><body><hr/><div><hr/><hr/></div></body></html>");
+            bool resized = false;
+            dom.OnSizeChanged += () => resized = true;
+            dom.StartCoroutine(dom.ParseCoroutine(page));
+            Assert.True(RunUntil(() => resized));
+            Assert.Equal(UIHtml.DOM.ERROR.NONE, dom.Error);
+            Assert.NotEmpty(dom.GetChilds());
+            Assert.True(dom.RectInLCS.height > 0f);
+
+            UIHtml.DOM broken = UIHtml.DOM.Create(page, "<html><div><hr/></div></html>");
+            broken.StartCoroutine(broken.ParseCoroutine(page));
+            Assert.True(RunUntil(() => broken.Error == UIHtml.DOM.ERROR.PARSE_ERROR, 20));
+        }
+
+        [Fact]
+        public void TopBannersShowOneAtATimeAndLeaveAfterTheirLifetime()
+        {
+            UINotification.Reset();
+            UINode first = UINotification.Show("first");
+            UINode second = UINotification.Show("second");
+            RunUntil(() => false, 15, 0.1f);
+            // The first slides into view; the second waits above the screen.
+            Assert.True(first.Offset.y > -1f);
+            Assert.True(second.Offset.y < -100f);
+
+            // Its lifetime (5 s) and the slide out (2 s) later it is gone and the second comes.
+            Assert.True(RunUntil(() => first.IsNULL(), 100, 0.1f));
+            Assert.True(second.IsNotNULL());
+            Assert.True(RunUntil(() => second.Offset.y > -1f, 30, 0.1f));
+            UINotification.Reset();
+        }
+
+        [Fact]
+        public void BatteryWarningBlinksAndIgnoresTouches()
+        {
+            UIBatteryWarning warning = UIBatteryWarning.Instantiate(true);
+            Assert.True(warning.IgnoreEvents);
+            List<float> alphas = new List<float>();
+            for (int frame = 0; frame < 50; ++frame)
+            {
+                PlayerLoop.Frame(0.05f);
+                alphas.Add(warning.Alpha);
+            }
+            Assert.Contains(1f, alphas);
+            Assert.Contains(0f, alphas);
+            warning.Remove();
+        }
+
+        [Fact]
+        public void TextPageStacksTitleTextAndCentredButtonsAndFitsItsHeight()
+        {
+            int pressed = 0, closed = 0;
+            UIContentButton[] buttons =
+            {
+                new UIContentButton { Text = "Yes", Delegate = () => pressed++ },
+                new UIContentButton { Text = "No" }
+            };
+            UITextPage page = UITextPage.Create(m_Root, "page", new Rect(0f, 0f, 740f, 100f), UIContentStyle.Modal, "Title", "Text", buttons, () => closed++);
+
+            List<UIButton> row = page.GetChilds().FindAll(_Node => _Node is UIButton).ConvertAll(_Node => (UIButton)_Node);
+            Assert.Equal(2, row.Count);
+            // The row is centred: equal margins left of the first and right of the last button.
+            Assert.Equal(row[0].Rect.xMin, 740f - row[1].Rect.xMax, 3);
+            Assert.Equal(row[0].Rect.y, row[1].Rect.y, 3);
+            Assert.True(row[0].Rect.xMax <= row[1].Rect.xMin);
+            // The page ends below the buttons.
+            Assert.True(page.RectInLCS.height >= row[0].Rect.yMax);
+            Assert.True(page.RectInLCS.height > 100f);
+        }
+
+        [Fact]
+        public void DestroyedNodeIsNullWhileItsReferenceLives()
+        {
+            UINode node = UINode.Create(m_Root, "node", new Rect(0f, 0f, 10f, 10f));
+            UINode same = node;
+            Assert.True(node.IsNotNULL());
+            Assert.True(node.IsEqual(same));
+            node.Remove();
+            Assert.True(same.IsNULL());
+            Assert.True(same.IsEqual(null));
+            Assert.DoesNotContain(same, m_Root.GetChilds());
+        }
+    }
+}
