@@ -121,7 +121,7 @@ namespace Game.Tests
             using (HttpListener host = new HttpListener())
             {
                 host.Prefixes.Add("http://127.0.0.1:8080/poker/automation/");
-                host.Start();
+                StartWhenFree(host);
                 Task serve = Task.Run(() =>
                 {
                     HttpListenerContext context = host.GetContext();
@@ -168,6 +168,26 @@ namespace Game.Tests
                 Assert.Equal(new List<AccountType> { AccountType.Guest, AccountType.Facebook }, RemoteConfig.AvaibleLoginTypes);
                 // The reply is kept for the next start.
                 Assert.Contains("rc_site_url", PlayerPrefsController.GetString("REMOTE_CONFIG_1", "{}"));
+            }
+        }
+
+        /// <summary>
+        /// Other test classes, which may run at the same time, serve the same host for a moment: wait
+        /// until it is free.
+        /// </summary>
+        private static void StartWhenFree(HttpListener _Host)
+        {
+            for (int attempt = 0; ; attempt++)
+            {
+                try
+                {
+                    _Host.Start();
+                    return;
+                }
+                catch (HttpListenerException) when (attempt < 200)
+                {
+                    System.Threading.Thread.Sleep(50);
+                }
             }
         }
 

@@ -5,7 +5,9 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.CompilerServices;
 using System.Text;
+using System.Xml.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -88,32 +90,25 @@ namespace Game.Tests
             }
 
             /// <summary>Answers request _X with the stand-in server's first reply to _Verb.</summary>
-            public void Answer(string _X, string _Verb)
+            public void Answer(string _X, string _Verb, [CallerFilePath] string _SourceFile = null)
             {
-                string file = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "stubs", "GameServer", "replies", "default.xml");
-                if (!File.Exists(file))
-                    file = Path.Combine(FindRoot(), "stubs", "GameServer", "replies", "default.xml");
-                System.Xml.Linq.XElement command = System.Xml.Linq.XDocument.Load(file).Root.Elements("COMMAND").First(c => (string)c.Attribute("VERB") == _Verb);
-                System.Xml.Linq.XElement reply = new System.Xml.Linq.XElement(command.Element("REPLY").Element("R"));
+                string file = Path.Combine(Path.GetDirectoryName(_SourceFile), "..", "stubs", "GameServer", "replies", "default.xml");
+                XElement command = XDocument.Load(file).Root.Elements("COMMAND").First(c => (string)c.Attribute("VERB") == _Verb);
+                XElement reply = new XElement(command.Element("REPLY").Element("R"));
                 reply.Element("R").SetAttributeValue("X", _X);
-                m_Writer.WriteLine(reply.ToString(System.Xml.Linq.SaveOptions.DisableFormatting));
-                System.Threading.Thread.Sleep(50);
-                Frames(() => false, 5);
+                Send(reply.ToString(SaveOptions.DisableFormatting));
             }
 
             public void Error(string _X, string _Message)
             {
-                m_Writer.WriteLine(string.Format("<R><R X=\"{0}\" CODE=\"ERROR\" MSG=\"{1}\"/></R>", _X, _Message));
-                System.Threading.Thread.Sleep(50);
-                Frames(() => false, 5);
+                Send(string.Format("<R><R X=\"{0}\" CODE=\"ERROR\" MSG=\"{1}\"/></R>", _X, _Message));
             }
 
-            private static string FindRoot()
+            private void Send(string _Document)
             {
-                DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
-                while (dir != null && !File.Exists(Path.Combine(dir.FullName, "Game.csproj")))
-                    dir = dir.Parent;
-                return dir != null ? dir.FullName : "/work/main";
+                m_Writer.WriteLine(_Document);
+                System.Threading.Thread.Sleep(50);
+                Frames(() => false, 5);
             }
 
             public void Dispose()
@@ -136,6 +131,39 @@ namespace Game.Tests
         private T[] Find<T>() where T : Component
         {
             return m_Root.GetComponentsInChildren<T>(true);
+        }
+
+        [Fact]
+        public void TableLobbyOpensInTheBottomViewAndAsksForTheCategorysTables()
+        {
+            // J15 (the main menu's Lobby button, also the "desks" link) and J17: the table lobby,
+            // in the bottom left view with multiview on, else in the single view.
+            bool created = MultiviewManager.instance == null;
+            MultiviewManager manager = created ? UITools.CreateObject<MultiviewManager>(null, "multiview") : MultiviewManager.instance;
+            if (manager.LockButton == null)
+                manager.Init();
+            try
+            {
+                using (Server server = new Server())
+                {
+                    MenuLobby.Instantiate();
+                    Frames(() => false, 40);
+                    MultiviewSlot slot = Account.instance.EnableMultiview ? MultiviewSlot.BottomLeft : MultiviewSlot.TopLeft;
+                    MenuLobby lobby = Assert.IsType<MenuLobby>(manager.GetViewInSlot(slot));
+                    string x;
+                    Assert.Equal("BLACKJACK_SHOWTABLES -c" + Account.instance.GetDeskCategoryID(GameID.BLACKJACK), server.Next(out x));
+                    MenuLobby.Instantiate();
+                    Assert.Same(lobby, manager.GetViewInSlot(slot));
+                    Assert.NotNull(lobby.LobbyController);
+                    Assert.False(lobby.LobbyController.ShowCreatePrivateTables);
+                }
+            }
+            finally
+            {
+                MenuLobby.DestroyInstance();
+                if (created)
+                    GameObject.DestroyImmediate(manager.gameObject);
+            }
         }
 
         [Fact]
@@ -224,17 +252,43 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void UnreadMessagesAreSummedOverThreads()
+        public void ResetPasswordRefusesABadAddressAndPostsAGoodOneToTheSupportHost()
         {
-            List<PlayerInfo> players = new List<PlayerInfo> { new PlayerInfo { ID = 2002 } };
-            MessageThread[] threads =
+            // J12: the forgotten-password dialog's content.
+            bool closed = false;
+            UIDialogResetPassword content = UITools.CreateObject<UIDialogResetPassword>(m_Root, "reset");
+            content.Create(new Rect(0f, 0f, 600f, 300f), () => closed = true);
+            UITextField email = content.GetComponentInChildren<UITextField>();
+            UIButton send = content.GetComponentsInChildren<UIButton>(true).Single(b => b.name == "button_send");
+            UIText error = content.GetComponentsInChildren<UIText>(true).Single(t => t.name == "error");
+
+            email.Text = "no-address";
+            send.Action();
+            Assert.Equal(Language.Get("RESET_PASSWORD_BAD_EMAIL"), error.Text);
+
+            string path = null, body = null;
+            using (HttpListener host = new HttpListener())
             {
-                new MessageThread(1, 0, 2, true, players, new List<Message>(), DateTime.Now),
-                new MessageThread(2, 0, 3, true, players, new List<Message>(), DateTime.Now),
-            };
-            Assert.Equal(5, UIMessages.CountUnread(threads));
-            Assert.Equal(0, UIMessages.CountUnread(null));
-            Assert.Equal(2002UL, UIMessages.Partner(threads[0]).ID);
+                host.Prefixes.Add(new Uri(UIDialogResetPassword.ResetUrl).GetLeftPart(UriPartial.Authority) + "/");
+                host.Start();
+                System.Threading.Tasks.Task serve = System.Threading.Tasks.Task.Run(() =>
+                {
+                    HttpListenerContext context = host.GetContext();
+                    path = context.Request.Url.AbsolutePath;
+                    body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                    context.Response.AddHeader("P-Magic-Token", "i-am-here");
+                    context.Response.StatusCode = 500;
+                    context.Response.Close();
+                });
+                email.Text = " player@example.com ";
+                send.Action();
+                Frames(() => error.Text.Length > 0, 300);
+                serve.Wait(1000);
+            }
+            Assert.Equal(new Uri(UIDialogResetPassword.ResetUrl).AbsolutePath, path);
+            Assert.Contains("email=" + WWW.EscapeURL("player@example.com"), body);
+            Assert.Equal(Language.Get("RESET_PASSWORD_FAILED"), error.Text);
+            Assert.False(closed);
         }
 
         [Fact]

@@ -50,6 +50,7 @@ namespace Game.Tests
                     styles[name] = new UIStyle(UIRender.GetStyle("dialog_button_neutral")) { Name = name };
             Add("http").AddComponent<HttpManager>();
             Add("metrics").AddComponent<MetricsManager>();
+            Add("multiview").AddComponent<MultiviewManager>().Init();
             m_Root = UITools.CreateObject<UINode>(null, "root");
             UIRender.RegisterGroup(m_Root, UICamera.viewPort, UIPriority.Normal);
             m_Account = Account.instance.Info;
@@ -62,6 +63,9 @@ namespace Game.Tests
         public void Dispose()
         {
             PaymentManager.instance.Uninitialize();
+            MenuStore.DestroyInstance();
+            MenuQuests.DestroyInstance();
+            MenuSettings.DestroyInstance();
             Payment.Products.Clear();
             Account.instance.Info = m_Account;
             UIRender.UnregisterGroup(m_Root);
@@ -152,6 +156,8 @@ namespace Game.Tests
             {
                 string line = m_Reader.ReadLine();
                 int x = line.LastIndexOf(" -x", StringComparison.Ordinal);
+                if (x < 0)
+                    return line;
                 string command = line.Substring(0, x);
                 string file = Path.Combine(FindRoot(), "stubs", "GameServer", "replies", "default.xml");
                 XElement verb = XDocument.Load(file).Root.Elements("COMMAND").First(c => (string)c.Attribute("VERB") == command.Split(' ')[0]);
@@ -185,13 +191,15 @@ namespace Game.Tests
         [Fact]
         public void StoreListsOnlyTiersGooglePlayConfirmsAtItsLocalPricesAndFramesTheSelectedOne()
         {
-            // J53, J58, J71: the chips page loads the tiers from the host and Google Play confirms
+            // J53, J58, J71: the store opens on the chips page, which loads the tiers from the host and Google Play confirms
             // the real-money ones with its localized price; a tier it does not sell is dropped,
             // tiers for coins are kept. No video provider is set up, so no free-chips banner.
             using (WebHost host = new WebHost(_Path => TIERS))
             {
                 PaymentManager.instance.Initialize();
-                UIStore.Create(m_Root, "store", new Rect(0f, 0f, 1200f, 600f), UIStore.PageType.Chips, StoreItem.SelectItemByID("chips_1"), null, null, false);
+                MenuStore.Instantiate(UIStore.PageType.Chips, StoreItem.SelectItemByID("chips_1"));
+                UIStore store = UnityEngine.Object.FindObjectsOfType<UIStore>().Single();
+                store.transform.SetParent(m_Root.transform, false);
                 Frames(() => Find<UIStoreTierView>().Length > 0);
 
                 Assert.StartsWith("/poker/automation/store_tiers.php?page=chips&platform=android&", host.Requests[0]);
@@ -392,11 +400,13 @@ namespace Game.Tests
             });
             using (Server server = new Server())
             {
-                UIDailyQuests.Create(m_Root, "quests", new Rect(0f, 0f, 1000f, 600f), null);
+                MenuQuests.Instantiate();
+                UnityEngine.Object.FindObjectsOfType<UIDailyQuests>().Single().transform.SetParent(m_Root.transform, false);
                 Assert.NotNull(Button("go_12"));
                 Button("claim_11").Action();
                 Assert.Equal("CLAIMQUESTREWARD -q11", server.AnswerNext());
                 Frames(() => DailyQuestManager.GetFullQuestInfo(11).Claimed);
+                Frames(() => false, 3);
 
                 Assert.True(DailyQuestManager.GetFullQuestInfo(11).Claimed);
                 Assert.Equal(0, DailyQuestManager.UnclaimedQuests);
@@ -434,7 +444,8 @@ namespace Game.Tests
         {
             // J67: the settings screen opens on General; a switch stores its option at once.
             bool vibration = Account.instance.EnableVibration;
-            UISettings.Create(m_Root, "settings", new Rect(0f, 0f, 1000f, 600f), null);
+            MenuSettings.Instantiate();
+            UnityEngine.Object.FindObjectsOfType<UISettings>().Single().transform.SetParent(m_Root.transform, false);
             UINode row = Find<UINode>().First(n => n.name == "vibration");
             row.GetComponentsInChildren<UIButton>(false).First().Action();
             Assert.Equal(!vibration, Account.instance.EnableVibration);
@@ -458,17 +469,23 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ForCoinsTierIsBoughtFromTheGameServer()
+        public void DeepLinksBuyTheTierTheyNameAndRedeemACode()
         {
-            // J57: BUYITEM has no other sender; a tier for coins is not sent to Google Play.
+            // J57, J66 through UrlProcessor: a "buy" link picks its tier by id from the loaded list;
+            // a tier for coins is bought from the game server (BUYITEM), not from Google Play.
+            using (WebHost host = new WebHost(_Path => TIERS))
             using (Server server = new Server())
             {
                 PaymentManager.instance.Initialize();
-                PaymentManager.StoreTier tier = new PaymentManager.StoreTier(string.Empty, "Gold", "50 coins", "gold_chips", 6000000, StoreItem.BadgeType.None, StoreItem.ItemType.Chips, 0, 50, true, null);
-                PaymentManager.instance.Purchase(tier);
+                UrlProcessor.Open("pil://cmd/chips?tier_id=gold_chips&type=buy");
+                Frames(() => host.Count("store_tiers.php") > 0);
+                Frames(() => false, 20);
                 Assert.Equal("BUYITEM -tVR -igold_chips", server.AnswerNext());
                 Frames(() => UIProcessing.instance.IsNULL());
                 Assert.True(UIProcessing.instance.IsNULL());
+
+                UrlProcessor.Open("pil://cmd/redeem?code=AB%20C");
+                Assert.Equal("REDEEM -cAB+C", server.AnswerNext());
             }
         }
 

@@ -249,16 +249,27 @@ namespace Game.Tests
                 if (GameClient.instance == null)
                     new GameObject("GameClient").AddComponent<GameClient>();
                 GameClient.instance.Connect(true);
-                m_Client = m_Listener.AcceptTcpClient();
+                var accept = m_Listener.AcceptTcpClientAsync();
+                Assert.True(accept.Wait(5000), "GameClient did not connect");
+                m_Client = accept.Result;
+                m_Client.ReceiveTimeout = 5000;
                 m_Reader = new StreamReader(m_Client.GetStream(), new UTF8Encoding(false));
                 m_Writer = new StreamWriter(m_Client.GetStream(), new UTF8Encoding(false)) { AutoFlush = true };
                 Frames(() => GameClient.instance.IsConnected);
             }
 
-            /// <summary>The next command, without its -x; the request number goes to _X.</summary>
-            public string Next(out string _X)
+            /// <summary>
+            /// The next command of verb _Verb (others, e.g. from tables left by other tests, are
+            /// skipped), without its -x; the request number goes to _X.
+            /// </summary>
+            public string Next(string _Verb, out string _X)
             {
-                string line = m_Reader.ReadLine();
+                string line;
+                do
+                {
+                    line = m_Reader.ReadLine();
+                }
+                while (!line.StartsWith(_Verb + " ", StringComparison.Ordinal) && line != _Verb);
                 int x = line.LastIndexOf(" -x", StringComparison.Ordinal);
                 _X = x < 0 ? null : line.Substring(x + 3);
                 return x < 0 ? line : line.Substring(0, x);
@@ -302,27 +313,27 @@ namespace Game.Tests
                 // Play Now: the server picks the desk, the player joins its first free seat
                 // (1-based on the wire) with the balance capped by the maximum buy-in.
                 manager.PlayNow(null);
-                Assert.Equal("BLACKJACK_PLAYNOW", server.Next(out x));
+                Assert.Equal("BLACKJACK_PLAYNOW", server.Next("BLACKJACK_PLAYNOW", out x));
                 server.Reply(x, "OK", "<DESK ID=\"55\" PLACES=\"3\" MINAMOUNT=\"100\" MAXAMOUNT=\"1000\"><PLAYERS><PLAYER ID=\"2002\" D_PLACE=\"0\"/></PLAYERS></DESK>");
-                Assert.Equal("BLACKJACK_JOIN -d55 -p2 -m1000", server.Next(out x));
+                Assert.Equal("BLACKJACK_JOIN -d55 -p2 -m1000", server.Next("BLACKJACK_JOIN", out x));
                 server.Reply(x, "ERROR");
 
                 manager.Observe(desk);
-                Assert.Equal("BLACKJACK_OBSERVE -d55", server.Next(out x));
+                Assert.Equal("BLACKJACK_OBSERVE -d55", server.Next("BLACKJACK_OBSERVE", out x));
                 server.Reply(x, "ERROR");
 
                 // An observer only leaves; a seated player stands up first.
                 manager.Leave(desk, null);
-                Assert.Equal("BLACKJACK_LEAVE -d55", server.Next(out x));
+                Assert.Equal("BLACKJACK_LEAVE -d55", server.Next("BLACKJACK_LEAVE", out x));
                 if (x != null)
                     server.Reply(x, "OK");
                 bool left = false;
                 desk.Players = new PlayerInfo[] { new BlackjackPlayerInfo { ID = 1001, Place = 1 } };
                 Assert.Equal(1, TableManager.FindPlace(desk));
                 manager.Leave(desk, () => left = true);
-                Assert.Equal("BLACKJACK_STANDUP -d55", server.Next(out x));
+                Assert.Equal("BLACKJACK_STANDUP -d55", server.Next("BLACKJACK_STANDUP", out x));
                 server.Reply(x, "OK");
-                Assert.StartsWith("BLACKJACK_LEAVE -d55", server.Next(out x));
+                Assert.Equal("BLACKJACK_LEAVE -d55", server.Next("BLACKJACK_LEAVE", out x));
                 if (x != null)
                     server.Reply(x, "OK");
                 Assert.True(left || x == null);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using hater;
 using UnityEngine;
 using Xunit;
 
@@ -33,6 +34,11 @@ namespace Game.Tests
             m_Camera.AddComponent<UICamera>();
             m_Render = new GameObject("ui_render");
             m_Render.AddComponent<UIRender>();
+            // Other test classes may have destroyed the request and atlas singletons.
+            if (HttpManager.instance == null)
+                new GameObject("http").AddComponent<HttpManager>();
+            if (AtlasManager.instance == null)
+                PluginUtility.CreateSinglton<AtlasManager>();
             m_Root = UITools.CreateObject<UINode>(null, "root");
             UIRender.RegisterGroup(m_Root, UICamera.viewPort, UIPriority.Normal);
             PlayerLoop.Frame(0.02f);
@@ -298,6 +304,62 @@ namespace Game.Tests
             // The page ends below the buttons.
             Assert.True(page.RectInLCS.height >= row[0].Rect.yMax);
             Assert.True(page.RectInLCS.height > 100f);
+        }
+
+        private sealed class CountingView : MultiviewNode
+        {
+            public int Enabled, Disabled;
+
+            protected override void OnEnableView() { Enabled++; }
+
+            protected override void OnDisableView() { Disabled++; }
+        }
+
+        [Fact]
+        public void MultiviewSlotsHoldOneViewAndShowOnlyTheCurrentOne()
+        {
+            // J20: views live in slot cells; switching hides the old view and shows the new one.
+            bool created = MultiviewManager.instance == null;
+            MultiviewManager manager = created ? UITools.CreateObject<MultiviewManager>(null, "multiview") : MultiviewManager.instance;
+            if (manager.LockButton == null)
+                manager.Init();
+            List<MultiviewSlot> changes = new List<MultiviewSlot>();
+            Action<MultiviewSlot> handler = changes.Add;
+            manager.OnMultiviewChanged += handler;
+            try
+            {
+                manager.DetachAllViews();
+                CountingView left = UITools.CreateObject<CountingView>(null, "left");
+                CountingView right = UITools.CreateObject<CountingView>(null, "right");
+                manager.AttachViewToSlot(MultiviewSlot.TopLeft, left);
+                manager.AttachViewToSlot(MultiviewSlot.TopRight, right);
+                manager.SwitchToView(MultiviewSlot.TopLeft);
+                Assert.Equal(MultiviewSlot.TopLeft, left.Slot);
+                Assert.Same(left, manager.CurrentView);
+                Assert.Equal(MultiviewSlot.TopRight, manager.GetSlotByView(right));
+                Assert.True(left.Shown);
+                Assert.False(right.Shown);
+
+                manager.SwitchToView(MultiviewSlot.TopRight);
+                Assert.Equal(new[] { MultiviewSlot.TopLeft, MultiviewSlot.TopRight }, changes.ToArray());
+                Assert.Equal(1, left.Disabled);
+                Assert.Equal(1, right.Enabled);
+
+                // A new view in a taken slot pushes the old one out of the tree.
+                CountingView other = UITools.CreateObject<CountingView>(null, "other");
+                manager.AttachViewToSlot(MultiviewSlot.TopRight, other);
+                Assert.Equal(MultiviewSlot.None, right.Slot);
+                Assert.True(right.Parent.IsNULL());
+                Assert.Equal(2, right.Enabled + right.Disabled);
+                Assert.True(other.Shown);
+            }
+            finally
+            {
+                manager.OnMultiviewChanged -= handler;
+                manager.DetachAllViews();
+                if (created)
+                    GameObject.DestroyImmediate(manager.gameObject);
+            }
         }
 
         [Fact]

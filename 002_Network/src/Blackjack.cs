@@ -45,6 +45,7 @@ public class Blackjack : SceneTable, IChipInfoProvider, IBjDj
 		_LoadProgressUpdate(0.2f);
 		yield return null;
 
+		CardAtlasManager.Instantiate();
 		Screen = GUIScreenBlackjack.Instantiate(this);
 		Miscellaneous = GUIBlackjackMiscellaneous.Instantiate(this);
 		ControlBar = GUIBlackjackControlBar.Instantiate(this);
@@ -111,6 +112,8 @@ public class Blackjack : SceneTable, IChipInfoProvider, IBjDj
 	protected override void DoDestroy()
 	{
 		BlackjackEventArgs.Received -= OnBlackjackEvent;
+		if (Screen != null)
+			CardAtlasManager.DestroyInstance();
 		base.DoDestroy();
 	}
 

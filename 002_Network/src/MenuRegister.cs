@@ -196,7 +196,7 @@ public class MenuRegister : MultiviewNode
 			true, false, false,
 			Language.Get( "GENERAL_BACK" ),
 			UIRender.GetStyle( "dialog_button_neutral" ),
-			() => { MenuLogin.Instantiate(); } );
+			() => { MenuLogin.Instantiate(false, false); } );
 		m_RegisterButton = UIButton.Create( m_MoveGroup,
 			"button_register",
 			new Rect( RectInLCS.width * 0.5f - 5f + 15f, 176.0f, 228.0f, 51.0f ),

@@ -129,7 +129,7 @@ public class TableManager : SceneTableLoader
 		}
 
 		GameClient.instance.Send(new JoinBlackjackTable(_Join.ID, _Place + 1, (long)amount,
-			(_Table) => LoadTable(new Session(_Table, false, _Return, _IsPlayNow)),
+			(_Table) => Open(new Session(_Table, false, _Return, _IsPlayNow)),
 			ShowError, null));
 	}
 
@@ -155,7 +155,7 @@ public class TableManager : SceneTableLoader
 			return;
 
 		GameClient.instance.Send(new ObserveBlackjackTable(_Join.ID,
-			(_Table) => LoadTable(new Session(_Table, true, _Return)),
+			(_Table) => Open(new Session(_Table, true, _Return)),
 			ShowError, null));
 	}
 
@@ -228,6 +228,16 @@ public class TableManager : SceneTableLoader
 				return place;
 		}
 		return 0;
+	}
+
+	/// <summary>
+	/// The desk's events are kept from the server's OK on, so none is lost while the Table scene
+	/// loads; then the scene is loaded for the session.
+	/// </summary>
+	private void Open(Session _Session)
+	{
+		EventBuffer.BeginListenTable(_Session.Table.ID);
+		LoadTable(_Session);
 	}
 
 	private void ShowError(string _Error)

@@ -55,7 +55,7 @@ public abstract class UIAttribute
 			Print.LogError("Cant find attribute type: " + _TypeID);
 			return null;
 		}
-		return Activator.CreateInstance(value, _Root) as UIAttribute;
+		return Activator.CreateInstance(value, new object[] { _Root }) as UIAttribute;
 	}
 
 	/// <summary>

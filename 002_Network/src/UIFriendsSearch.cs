@@ -77,8 +77,12 @@ public class UIFriendsSearch : UINode, UIObjectsList.ISelector
         ShowProfile(_Item as PlayerInfo);
     }
 
+    /// <summary>
+    /// Every other row is drawn enabled, so the rows alternate as in the thread picker.
+    /// </summary>
     public void DisplayView(UIObjectsListItem _View, object _Item)
     {
+        _View.Enabled = _View.Index % 2 != 0;
     }
 
     /// <summary>

@@ -338,7 +338,7 @@ public class UIMessage : UINode
 		UIPlayerAvatar.Create(this, "avatar", AvatarRect, m_Player);
 
 		// Create nick
-		UIPlayerNick.Create(this, "nick", NickRect, m_Player, NickStyle);
+		UIPlayerNick.Create(this, "nick", NickRect, m_Player, NickStyle, false);
 
 		// Create time
 		UIText.Create(this, "time", TimeRect, m_Message.Date.ToString("H:mm"), TimeStyle);

@@ -263,6 +263,8 @@ public abstract class UIRuntimeAtlas : MonoBehaviour
             int width, height;
             GetPackedSize(_Order, out width, out height);
             packed = TryPlace(_Order, width, height);
+            if (!packed)
+                sprite.Valid = false;
         }
 
         if (_Order.Clean != null && _Order.Texture != null)

@@ -65,7 +65,7 @@ public class UISocialFriendProfile : UILinkedList {
 	void CreateDescrNode() {
 		CreateEmptyNode(AppConfig.IS_HD ? 55 : 15);
 
-		var descrGroup = Create("info", new Rect(0, 0, RectInLCS.width, 400f));
+		var descrGroup = UINode.Create(this, "info", new Rect(0, 0, RectInLCS.width, 400f));
 		{
 			float shift = 40f;
 			float size  = 118f;

@@ -178,7 +178,7 @@ public static class Program
         ChipStoreBlackjack store = chips.AddComponent<ChipStoreBlackjack>();
         GameObject label = new GameObject("ChipLabel");
         label.AddComponent<TextMesh>();
-        label.AddComponent<MeshRenderer>();
+        label.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
         SetField(store, "m_ChipLabel", label);
         SetField(store, "m_ChipShadow", new GameObject("ChipShadow"));
         foreach (string mesh in new[] { "m_ChipMesh", "m_ChipSmallMesh", "m_StackPrefab", "m_TrayStackPrefab" })
@@ -226,6 +226,7 @@ public static class Program
         GameObject model = Child(go, "Model").gameObject;
         model.AddComponent<Animator>();
         model.AddComponent<RootMotion.FinalIK.InteractionSystem>();
+        model.AddComponent<RootMotion.FinalIK.FullBodyBipedIK>();
         model.AddComponent<IKAnimatorSetup>();
         model.AddComponent<DealerAnimationEvents>();
 

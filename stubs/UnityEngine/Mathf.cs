@@ -25,6 +25,8 @@ namespace UnityEngine
         public static int Min(int _A, int _B) { return _A < _B ? _A : _B; }
         public static float Max(float _A, float _B) { return _A > _B ? _A : _B; }
         public static int Max(int _A, int _B) { return _A > _B ? _A : _B; }
+        public static int Max(params int[] _Values) { int result = _Values.Length > 0 ? _Values[0] : 0; foreach (int value in _Values) { result = Max(result, value); } return result; }
+        public static float Min(params float[] _Values) { float result = _Values.Length > 0 ? _Values[0] : 0f; foreach (float value in _Values) { result = Min(result, value); } return result; }
 
         /// <summary>1 for zero and positive values, -1 for negative ones.</summary>
         public static float Sign(float _F) { return _F >= 0f ? 1f : -1f; }

@@ -58,6 +58,7 @@ namespace UnityEngine
                 }
             }
             RunInvokes();
+            Animation.SampleAll();
             CallOnStarted("LateUpdate");
             RunRenderMessages();
 
