@@ -136,6 +136,11 @@ namespace Game.Tests
                 bool updated = false;
                 Action onUpdate = () => updated = true;
                 RemoteConfig.OnUpdateConfig += onUpdate;
+                // A test before this one may have destroyed the web client it made for itself.
+                if (HttpManager.instance == null)
+                {
+                    new GameObject("HttpManager").AddComponent<HttpManager>();
+                }
                 GameObject boot = new GameObject("GameManager");
                 GameManager manager = boot.AddComponent<GameManager>();
                 // Only the coroutine host is wanted here, not the game's start.

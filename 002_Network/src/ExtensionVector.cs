@@ -9,4 +9,9 @@ public static class ExtensionVector
     {
         return new Vector3(_XY.x, _XY.y, _Vector.z);
     }
+
+    public static Vector3 ToVector3(this Vector2 _Vector)
+    {
+        return new Vector3(_Vector.x, _Vector.y, 0f);
+    }
 }

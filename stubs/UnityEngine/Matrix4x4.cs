@@ -179,26 +179,6 @@ namespace UnityEngine
             }
         }
 
-        // Helpers the tree calls on Matrix4x4 (not in Unity's API): the parts of a TRS matrix.
-
-        /// <summary>The translation (fourth column).</summary>
-        public Vector3 GetPosition()
-        {
-            return new Vector3(m03, m13, m23);
-        }
-
-        /// <summary>The rotation, as <see cref="rotation"/>.</summary>
-        public Quaternion GetRotation()
-        {
-            return rotation;
-        }
-
-        /// <summary>The scale, as <see cref="lossyScale"/>.</summary>
-        public Vector3 GetScale()
-        {
-            return lossyScale;
-        }
-
         /// <summary>The length of each basis column.</summary>
         public Vector3 lossyScale
         {

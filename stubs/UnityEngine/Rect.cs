@@ -127,26 +127,6 @@ namespace UnityEngine
             return _Other.xMax > xMin && _Other.xMin < xMax && _Other.yMax > yMin && _Other.yMin < yMax;
         }
 
-        // Helpers the tree calls on Rect (not in Unity's API).
-
-        /// <summary>(x, y, width, height) as a shader vector.</summary>
-        public Vector4 ToVector4()
-        {
-            return new Vector4(m_XMin, m_YMin, m_Width, m_Height);
-        }
-
-        /// <summary>The size as (width, height).</summary>
-        public Vector2 GetSize()
-        {
-            return new Vector2(m_Width, m_Height);
-        }
-
-        /// <summary>The same rect moved by _Dy along y.</summary>
-        public Rect AddY(float _Dy)
-        {
-            return new Rect(m_XMin, m_YMin + _Dy, m_Width, m_Height);
-        }
-
         public static bool operator ==(Rect _A, Rect _B)
         {
             return _A.m_XMin == _B.m_XMin && _A.m_YMin == _B.m_YMin && _A.m_Width == _B.m_Width && _A.m_Height == _B.m_Height;

@@ -17,7 +17,6 @@ namespace UnityEngine
         private TextureFormat m_Format;
         private Color[] m_Pixels;
         private byte[] m_ImageBytes;
-        private bool m_IsDefaultImage;
 
         public Texture2D(int _Width, int _Height) : this(_Width, _Height, TextureFormat.RGBA32, true)
         {
@@ -74,7 +73,6 @@ namespace UnityEngine
         /// <summary>Uploads the pixels to the GPU; nothing is drawn here, so the buffer is all there is.</summary>
         public void Apply()
         {
-            m_IsDefaultImage = false;
         }
 
         public bool Resize(int _Width, int _Height)
@@ -120,7 +118,6 @@ namespace UnityEngine
                 m_Format = TextureFormat.RGB24;
                 m_Pixels = Fill(64, new Color(1f, 0f, 1f, 1f));
                 m_ImageBytes = null;
-                m_IsDefaultImage = true;
                 return false;
             }
             m_Width = w;
@@ -128,7 +125,6 @@ namespace UnityEngine
             m_Format = alpha ? TextureFormat.RGBA32 : TextureFormat.RGB24;
             m_Pixels = new Color[w * h];
             m_ImageBytes = (byte[])_Data.Clone();
-            m_IsDefaultImage = false;
             return true;
         }
 
@@ -202,18 +198,6 @@ namespace UnityEngine
             _Stream.Write(typeAndData, 0, typeAndData.Length);
             WriteInt32BE(number, 0, (int)crc);
             _Stream.Write(number, 0, 4);
-        }
-
-        /// <summary>True when the texture is Unity's placeholder for bytes that were no image.</summary>
-        public bool IsDefaultUnityImage()
-        {
-            return m_IsDefaultImage;
-        }
-
-        /// <summary>True when the pixel format has an alpha channel.</summary>
-        public bool HasAlpha()
-        {
-            return m_Format == TextureFormat.RGBA32 || m_Format == TextureFormat.ARGB32;
         }
 
         private static Color[] Fill(int _Count, Color _Color)

@@ -69,12 +69,6 @@ namespace UnityEngine
             return new Vector2(Math.Max(_A.x, _B.x), Math.Max(_A.y, _B.y));
         }
 
-        /// <summary>(x, y, 0); a helper the tree calls (not in Unity's API).</summary>
-        public Vector3 ToVector3()
-        {
-            return new Vector3(x, y, 0f);
-        }
-
         public static Vector2 operator +(Vector2 _A, Vector2 _B) { return new Vector2(_A.x + _B.x, _A.y + _B.y); }
         public static Vector2 operator -(Vector2 _A, Vector2 _B) { return new Vector2(_A.x - _B.x, _A.y - _B.y); }
         public static Vector2 operator -(Vector2 _A) { return new Vector2(-_A.x, -_A.y); }
