@@ -30,12 +30,9 @@ namespace Game.Tests
             Assert.Equal(Project.SendChipsMode.SendAndBuy, AppConfig.SEND_CHIPS_MODE);
             Assert.Null(AppConfig.CONTENT_PROVIDER);
             Assert.Equal(string.Empty, AppConfig.DEFAULT_URL_SCHEME);
-        }
 
-        [Fact]
-        public void EveryHostOfTheSettingsIsThisMachine()
-        {
-            // The code builds web hosts as base.{domain} and resource.{domain}.
+            // Every host is this machine. The code builds web hosts as base.{domain} and
+            // resource.{domain}.
             foreach (string prefix in new[] { "base.", "resource." })
             {
                 Uri uri = new Uri(AppConfig.DEFAULT_HTTP_SCHEME + prefix + AppConfig.AUTOMATION_DOMAIN_NAME + "/poker/");
@@ -136,11 +133,6 @@ namespace Game.Tests
                 bool updated = false;
                 Action onUpdate = () => updated = true;
                 RemoteConfig.OnUpdateConfig += onUpdate;
-                // A test before this one may have destroyed the web client it made for itself.
-                if (HttpManager.instance == null)
-                {
-                    new GameObject("HttpManager").AddComponent<HttpManager>();
-                }
                 GameObject boot = new GameObject("GameManager");
                 GameManager manager = boot.AddComponent<GameManager>();
                 // Only the coroutine host is wanted here, not the game's start.

@@ -199,14 +199,15 @@ namespace Game.Tests
             using (Server server = new Server())
             {
                 // The refresh also drops messages of removed friends from the event manager.
-                Type manager = typeof(FriendManager).Assembly.GetType("EventManager");
-                if (manager.GetField("instance").GetValue(null) == null)
-                    new GameObject("EventManager").AddComponent(manager);
+                // It is destroyed after, else it takes the server events of later tests.
+                GameObject events = new GameObject("EventManager");
+                events.AddComponent(typeof(FriendManager).Assembly.GetType("EventManager"));
                 UIFriends.Create(m_Root, "friends", new Rect(0f, 0f, 1200f, 600f), UIFriends.PageType.Friends, null, null, false);
                 FriendManager.instance.RefreshFriends(false);
                 string x;
                 Assert.Equal("GETBUDDYLIST", server.Next(out x));
                 server.Answer(x, "GETBUDDYLIST");
+                GameObject.DestroyImmediate(events);
                 Assert.Equal(new[] { "Bob" }, Find<UIPlayersListItem>().Select(i => i.Player.Nick).ToArray());
                 Assert.Equal("Bob", Find<UIPlayerProfileCompact>().Single().Player.Nick);
             }

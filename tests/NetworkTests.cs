@@ -92,6 +92,8 @@ namespace Game.Tests
 
             // An event type the client does not know is deleted on the server.
             Write("<R><R/><P><EVENT ID=\"10\" TYPE=\"nosuchtype\"/></P></R>");
+            // The push is handled in a frame, which sends the delete.
+            Pump(() => m_Peer.Available > 0);
             Assert.StartsWith("DELETEUSEREVENT -n10 -x", ReadCommand());
         }
 

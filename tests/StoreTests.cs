@@ -48,8 +48,6 @@ namespace Game.Tests
             foreach (string name in new[] { "settings_toggle", "menu_inner_frame" })
                 if (!styles.ContainsKey(name))
                     styles[name] = new UIStyle(UIRender.GetStyle("dialog_button_neutral")) { Name = name };
-            Add("http").AddComponent<HttpManager>();
-            Add("metrics").AddComponent<MetricsManager>();
             Add("multiview").AddComponent<MultiviewManager>().Init();
             m_Root = UITools.CreateObject<UINode>(null, "root");
             UIRender.RegisterGroup(m_Root, UICamera.viewPort, UIPriority.Normal);

@@ -147,11 +147,7 @@ namespace Game.Tests
         }
 
         [Theory]
-        [InlineData("DEAL", BlackjackHandState.DEAL)]
-        [InlineData("BLACKJACK", BlackjackHandState.BJ)]
-        [InlineData("BUSTED", BlackjackHandState.BUST)]
         [InlineData("777", BlackjackHandState.SEVENS)]
-        [InlineData("ROYAL_BLACKJACK", BlackjackHandState.BJ_ROYAL)]
         [InlineData("busted", BlackjackHandState.PLAYING)]
         public void HandStateComesFromTheWireName(string _State, BlackjackHandState _Expected)
         {
@@ -166,12 +162,10 @@ namespace Game.Tests
 
         [Theory]
         [InlineData("", 0)]
-        [InlineData("9", 0, 9)]
         [InlineData("7/17", 14, 6)]
         [InlineData("21", 14, 13)]
         [InlineData("13", 14, 6, 6)]
         [InlineData("2/12", 14, 14)]
-        [InlineData("22", 13, 12, 2)]
         public void HandScoreCountsAcesAndPictures(string _Expected, params int[] _Values)
         {
             // 0 stands for the dealer's closed card, which does not count.

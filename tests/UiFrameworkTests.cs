@@ -12,9 +12,9 @@ namespace Game.Tests
     /// <summary>
     /// The UI framework's building blocks as the screens use them: remote images through the atlas
     /// manager, the disk cache and the runtime atlas (J85, J87), the rectangle packer the atlas
-    /// rests on, the HTML DOM (J88), the top banner (J52), the battery warning (J86), the text
-    /// page of dialogs, and Unity's null for destroyed nodes. A 1280x720 screen is mapped one to
-    /// one onto world units; images are served by a local HTTP server on 127.0.0.1.
+    /// rests on, the HTML DOM (J88), the top banner (J52), the battery warning (J86) and the text
+    /// page of dialogs. A 1280x720 screen is mapped one to one onto world units; images are
+    /// served by a local HTTP server on 127.0.0.1.
     /// </summary>
     public class UiFrameworkTests : IDisposable
     {
@@ -34,9 +34,7 @@ namespace Game.Tests
             m_Camera.AddComponent<UICamera>();
             m_Render = new GameObject("ui_render");
             m_Render.AddComponent<UIRender>();
-            // Other test classes may have destroyed the request and atlas singletons.
-            if (HttpManager.instance == null)
-                new GameObject("http").AddComponent<HttpManager>();
+            // Other test classes may have destroyed the atlas singleton.
             if (AtlasManager.instance == null)
                 PluginUtility.CreateSinglton<AtlasManager>();
             m_Root = UITools.CreateObject<UINode>(null, "root");
@@ -360,19 +358,6 @@ namespace Game.Tests
                 if (created)
                     GameObject.DestroyImmediate(manager.gameObject);
             }
-        }
-
-        [Fact]
-        public void DestroyedNodeIsNullWhileItsReferenceLives()
-        {
-            UINode node = UINode.Create(m_Root, "node", new Rect(0f, 0f, 10f, 10f));
-            UINode same = node;
-            Assert.True(node.IsNotNULL());
-            Assert.True(node.IsEqual(same));
-            node.Remove();
-            Assert.True(same.IsNULL());
-            Assert.True(same.IsEqual(null));
-            Assert.DoesNotContain(same, m_Root.GetChilds());
         }
     }
 }

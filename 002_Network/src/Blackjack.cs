@@ -37,6 +37,8 @@ public class Blackjack : SceneTable, IChipInfoProvider, IBjDj
 	public override IEnumerator Init(Session _Info, Action<float> _LoadProgressUpdate)
 	{
 		Session = _Info;
+		// The table fills the screen, as the menus do.
+		Create(UICamera.viewPort);
 		TableSetup = (BlackjackTableSetup)FindObjectOfType(typeof(BlackjackTableSetup));
 		Dealer = (Dealer)FindObjectOfType(typeof(Dealer));
 		DealerAnimator = (BlackjackBaseDealerAnimator)FindObjectOfType(typeof(BlackjackBaseDealerAnimator));

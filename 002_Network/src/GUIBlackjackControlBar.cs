@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// The local player's blackjack buttons, one row per round: deal, repeat, double bet and clear in
-/// the betting round, insurance yes/no, and hit, stand, double and split in the decisions round;
+/// the betting round (with a row of the table's chips above them), insurance yes/no, and hit, stand, double and split in the decisions round;
 /// buttons show only for the actions the server allows (UpdateActions).
 /// </summary>
 public class GUIBlackjackControlBar : UINode
@@ -46,6 +46,15 @@ public class GUIBlackjackControlBar : UINode
 			AddButton("BLACKJACK_REPEAT", _Player.RepeatBetAvaible(), _Player.RepeatBet);
 			AddButton("BLACKJACK_DOUBLE_BET", _Player.DoubleBetAvaible(), _Player.DoubleBet);
 			AddButton("BLACKJACK_CLEAR", _Player.RemoveAllAvaible(), _Player.RemoveAll);
+			// A row of the table's chips above: a tap puts one more such chip on the hand.
+			long[] chips = GetComponentInParent<Blackjack>().ChipCategories();
+			for (int i = 0; i < chips.Length; i++)
+			{
+				double chip = chips[i];
+				Rect rect = new Rect(RectInLCS.center.x - (BUTTON_WIDTH + BUTTON_GAP) * (chips.Length * 0.5f - i), RectInLCS.yMax - (BUTTON_HEIGHT + BUTTON_GAP) * 2f, BUTTON_WIDTH, BUTTON_HEIGHT);
+				if (_Player.BetAvaible(chip))
+					m_Buttons.Add(UIButton.Create(this, "chip_" + chip, rect, chip.ToDisplayCurrencyString(), UIRender.GetStyle("game_control_button"), () => _Player.CreateBet(chip)));
+			}
 			break;
 		case BlackjackTableInfo.RoundType.Insurance:
 			AddButton("BLACKJACK_INSURANCE_YES", _Player.InsuranceAvailable(), () => _Player.Insure(true));

@@ -1,16 +1,17 @@
 // Stand-in for the game's server and its web hosts, which can't be had: a plain loopback program with
 // no game logic. It takes GameClient's TCP connection on 127.0.0.1 and answers each command line from
-// a reply file (replies/default.xml unless another is named; the format is described at the top of
-// that file), and serves the web requests the client makes (remote config, images, HTML pages, form
+// reply files (replies/default.xml unless others are named; a later file adds to the verbs of the
+// earlier ones and replaces those it names too; the format is described at the top of default.xml), and serves the web requests the client makes (remote config, images, HTML pages, form
 // posts) from the files under www/.
 //
-//   dotnet run --project stubs/GameServer -- [--port 7777] [--http-port 8080] [--replies FILE] [--www DIR]
+//   dotnet run --project stubs/GameServer -- [--port 7777] [--http-port 8080] [--replies FILE]... [--www DIR]
 //
 // The ports default to the ones the project settings (Resources/Project.xml) point at. A reply file or
 // www directory is looked up as given and then beside the program.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -38,7 +39,7 @@ namespace GameServer
         {
             int port = 7777;
             int httpPort = 8080;
-            string replies = "replies/default.xml";
+            List<string> replies = new List<string>();
             string www = "www";
             for (int i = 0; i + 1 < _Args.Length; i += 2)
             {
@@ -46,7 +47,7 @@ namespace GameServer
                 {
                     case "--port": port = int.Parse(_Args[i + 1]); break;
                     case "--http-port": httpPort = int.Parse(_Args[i + 1]); break;
-                    case "--replies": replies = _Args[i + 1]; break;
+                    case "--replies": replies.Add(_Args[i + 1]); break;
                     case "--www": www = _Args[i + 1]; break;
                     default:
                         Console.Error.WriteLine("unknown option " + _Args[i]);
@@ -54,7 +55,14 @@ namespace GameServer
                 }
             }
 
-            LoadReplies(Locate(replies));
+            if (replies.Count == 0)
+            {
+                replies.Add("replies/default.xml");
+            }
+            foreach (string file in replies)
+            {
+                LoadReplies(Locate(file));
+            }
             m_Www = Locate(www);
 
             HttpListener http = new HttpListener();
@@ -91,7 +99,7 @@ namespace GameServer
                 string verb = (string)command.Attribute("VERB");
                 m_Replies[verb] = new List<XElement>(command.Elements("REPLY"));
             }
-            Console.WriteLine("replies from {0}: {1} commands", _File, m_Replies.Count);
+            Console.WriteLine("replies from {0}: {1} commands", _File, doc.Root.Elements("COMMAND").Count());
         }
 
         /// <summary>

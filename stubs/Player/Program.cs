@@ -1,6 +1,7 @@
 // Stand-in for Unity's player and the game's first scene: it creates the objects the first scene
 // holds, in the order they need one another, and runs the stand-in engine's frame loop until the
-// game quits. GameManager's Start then sets the game going (SDKs, UI, multiview, login screen).
+// game quits (Player [--tap ID]...: see Finger). GameManager's Start then sets the game going
+// (SDKs, UI, multiview, login screen).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -10,8 +11,16 @@ using UnityEngine.SceneManagement;
 
 public static class Program
 {
-    public static void Main()
+    public static void Main(string[] _Args)
     {
+        for (int i = 0; i + 1 < _Args.Length; i += 2)
+        {
+            if (_Args[i] == "--tap")
+            {
+                Finger.Taps.Enqueue(_Args[i + 1]);
+            }
+        }
+
         // The log first, so that everything after it (also from the network thread) is recorded.
         GameObject log = CreateObject("LogManager", typeof(LogManager));
         if (SettingsAskForLogging())
@@ -21,7 +30,13 @@ public static class Program
         }
 
         // The UI: the camera first, since UIRender reads the screen size from it when it wakes.
-        CreateObject("UICamera", typeof(Camera), typeof(UICamera));
+        // It is orthographic, one unit a pixel, the screen's lower left corner at the origin.
+        GameObject uiCamera = CreateObject("UICamera", typeof(Camera));
+        Camera camera = uiCamera.GetComponent<Camera>();
+        camera.orthographic = true;
+        camera.orthographicSize = Screen.height * 0.5f;
+        uiCamera.transform.position = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, -10f);
+        uiCamera.AddComponent<UICamera>();
         CreateObject("UIRender", typeof(UIRender), typeof(UIPool));
         CreateObject("DialogManager", typeof(DialogManager));
         CreateObject("Keyboard", typeof(UIAndroidKeyboard));
@@ -36,6 +51,7 @@ public static class Program
         CreateObject("GameClient", typeof(GameClient));
         CreateObject("GameManager", typeof(GameManager));
 
+        CreateObject("Finger", typeof(Finger));
         SceneManager.sceneLoaded += OnSceneLoaded;
 
         PlayerLoop.Run();

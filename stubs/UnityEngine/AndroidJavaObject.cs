@@ -2,6 +2,8 @@
 // the game relies on. com.unity3d.player.UnityPlayer.currentActivity gives an activity whose
 // getSharedPreferences(name, mode) gives android.content.SharedPreferences, kept for real in
 // persistentDataPath/shared_prefs/<name>.xml (getX/contains/edit, editor putX/remove/clear/commit/apply).
+// The game's Tango plugin (com.casino.tango.Tango) is there but the Tango app is not: start answers
+// through UnitySendMessage to TangoController.InvokeInitSuccess, and getInstalled is false.
 // Any other Java class or method answers as a device without that service would (null/false/0), and
 // each such call is logged with Debug.Log.
 using System;
@@ -16,6 +18,7 @@ namespace UnityEngine
         private const string ACTIVITY = "com.unity3d.player.UnityPlayerActivity";
         private const string PREFERENCES = "android.app.SharedPreferencesImpl";
         private const string EDITOR = "android.app.SharedPreferencesImpl$EditorImpl";
+        private const string TANGO = "com.casino.tango.Tango";
 
         /// <summary>
         /// Loaded preference files by name: like Android, every getSharedPreferences of a name shares one.
@@ -59,6 +62,11 @@ namespace UnityEngine
 
         public void CallStatic(string methodName, params object[] args)
         {
+            if (m_ClassName == TANGO && methodName == "start")
+            {
+                GameObject.Find("TangoController").SendMessage("InvokeInitSuccess", string.Empty);
+                return;
+            }
             Unavailable("static method " + methodName);
         }
 
