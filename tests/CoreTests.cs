@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.CompilerServices;
-using System.Net;
-using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -68,7 +64,7 @@ namespace Game.Tests
         [Fact]
         public void EveryLanguageKeyOfTheCodeHasAText()
         {
-            string root = FindRepositoryRoot();
+            string root = TestHost.RepositoryRoot();
             HashSet<string> missing = new HashSet<string>();
             foreach (string part in new[] { "001_part", "002_Network", "003_part" })
             {
@@ -114,22 +110,8 @@ namespace Game.Tests
         [Fact]
         public void RemoteConfigLoadsFromTheAutomationHost()
         {
-            string query = null;
-            using (HttpListener host = new HttpListener())
+            using (WebHost host = WebHost.Automation("{\"rc_site_url\":\"http://127.0.0.1:8080/site\",\"rc_cm_force_alt\":\"1\",\"rc_irate_maxdays\":\"x\",\"rc_send_chips_mode\":\"Unknown\",\"rc_avaible_login_types\":\"0,2\"}"))
             {
-                host.Prefixes.Add("http://127.0.0.1:8080/poker/automation/");
-                StartWhenFree(host);
-                Task serve = Task.Run(() =>
-                {
-                    HttpListenerContext context = host.GetContext();
-                    query = context.Request.Url.PathAndQuery;
-                    byte[] body = Encoding.UTF8.GetBytes("{\"rc_site_url\":\"http://127.0.0.1:8080/site\",\"rc_cm_force_alt\":\"1\",\"rc_irate_maxdays\":\"x\",\"rc_send_chips_mode\":\"Unknown\",\"rc_avaible_login_types\":\"0,2\"}");
-                    // HttpManager takes a direct reply only with the game host's marker header.
-                    context.Response.AddHeader("P-Magic-Token", "i-am-here");
-                    context.Response.OutputStream.Write(body, 0, body.Length);
-                    context.Response.Close();
-                });
-
                 bool updated = false;
                 Action onUpdate = () => updated = true;
                 RemoteConfig.OnUpdateConfig += onUpdate;
@@ -140,22 +122,17 @@ namespace Game.Tests
                 try
                 {
                     RemoteConfig.Load(false);
-                    for (int frame = 0; frame < 300 && !updated; frame++)
-                    {
-                        PlayerLoop.Frame(0.05f);
-                        System.Threading.Thread.Sleep(10);
-                    }
+                    TestHost.RunUntil(() => updated, 300, 0.05f);
                 }
                 finally
                 {
                     RemoteConfig.OnUpdateConfig -= onUpdate;
                     UnityEngine.Object.DestroyImmediate(boot);
                 }
-                serve.Wait(1000);
 
                 Assert.True(updated);
-                Assert.StartsWith("/poker/automation/rc_settings.php?clientType=android&", query);
-                Assert.EndsWith("&isGuest=0", query);
+                Assert.StartsWith("/poker/automation/rc_settings.php?clientType=android&", host.Requests[0]);
+                Assert.EndsWith("&isGuest=0", host.Requests[0]);
                 Assert.True(RemoteConfig.Complete);
                 Assert.Equal("http://127.0.0.1:8080/site", RemoteConfig.DomainName);
                 Assert.True(RemoteConfig.ServerAltForce);
@@ -168,26 +145,6 @@ namespace Game.Tests
             }
         }
 
-        /// <summary>
-        /// Other test classes, which may run at the same time, serve the same host for a moment: wait
-        /// until it is free.
-        /// </summary>
-        private static void StartWhenFree(HttpListener _Host)
-        {
-            for (int attempt = 0; ; attempt++)
-            {
-                try
-                {
-                    _Host.Start();
-                    return;
-                }
-                catch (HttpListenerException) when (attempt < 200)
-                {
-                    System.Threading.Thread.Sleep(50);
-                }
-            }
-        }
-
         private static AndroidJavaObject Edit(string _File)
         {
             return HWUtils.GetSharedPreferences(_File).Call<AndroidJavaObject>("edit");
@@ -196,14 +153,6 @@ namespace Game.Tests
         private static void Commit(AndroidJavaObject _Editor)
         {
             Assert.True(_Editor.Call<bool>("commit"));
-        }
-
-        /// <summary>
-        /// The repository: the folder above this source file's (builds may live outside the tree).
-        /// </summary>
-        private static string FindRepositoryRoot([CallerFilePath] string _SourceFile = null)
-        {
-            return Path.GetDirectoryName(Path.GetDirectoryName(_SourceFile));
         }
     }
 }

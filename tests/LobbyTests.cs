@@ -1,13 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Runtime.CompilerServices;
-using System.Text;
-using System.Xml.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -20,25 +14,11 @@ namespace Game.Tests
     /// </summary>
     public class LobbyTests : IDisposable
     {
-        private readonly GameObject m_Camera;
-        private readonly GameObject m_Render;
-        private readonly UINode m_Root;
+        private readonly UiScene m_Ui = new UiScene();
         private readonly PlayerInfo m_Account;
 
         public LobbyTests()
         {
-            Screen.width = 1280;
-            Screen.height = 720;
-            m_Camera = new GameObject("ui_camera");
-            Camera camera = m_Camera.AddComponent<Camera>();
-            camera.orthographic = true;
-            camera.orthographicSize = 360f;
-            m_Camera.transform.position = new Vector3(640f, 360f, -10f);
-            m_Camera.AddComponent<UICamera>();
-            m_Render = new GameObject("ui_render");
-            m_Render.AddComponent<UIRender>();
-            m_Root = UITools.CreateObject<UINode>(null, "root");
-            UIRender.RegisterGroup(m_Root, UICamera.viewPort, UIPriority.Normal);
             m_Account = Account.instance.Info;
             Account.instance.Info = new PlayerInfo { ID = 1001, Nick = "Guest1001", Amount = 5000 };
             PlayerLoop.Frame(0.02f);
@@ -47,90 +27,7 @@ namespace Game.Tests
         public void Dispose()
         {
             Account.instance.Info = m_Account;
-            UIRender.UnregisterGroup(m_Root);
-            m_Root.gameObject.SetActive(false);
-            GameObject.DestroyImmediate(m_Render);
-            GameObject.DestroyImmediate(m_Camera);
-            PlayerLoop.Frame(0.02f);
-        }
-
-        /// <summary>
-        /// The game server on the settings' port: reads the client's command lines and answers a
-        /// request with the stand-in server's reply for its verb.
-        /// </summary>
-        private sealed class Server : IDisposable
-        {
-            private readonly TcpListener m_Listener;
-            private readonly TcpClient m_Client;
-            private readonly StreamReader m_Reader;
-            private readonly StreamWriter m_Writer;
-
-            public Server()
-            {
-                string address = AppConfig.CM4_SERVER_HOST;
-                m_Listener = new TcpListener(IPAddress.Loopback, int.Parse(address.Substring(address.LastIndexOf(':') + 1)));
-                m_Listener.Start();
-                if (GameClient.instance == null)
-                    new GameObject("GameClient").AddComponent<GameClient>();
-                GameClient.instance.Connect(true);
-                m_Client = m_Listener.AcceptTcpClient();
-                m_Client.ReceiveTimeout = 5000;
-                m_Reader = new StreamReader(m_Client.GetStream(), new UTF8Encoding(false));
-                m_Writer = new StreamWriter(m_Client.GetStream(), new UTF8Encoding(false)) { AutoFlush = true };
-                Frames(() => GameClient.instance.IsConnected);
-            }
-
-            /// <summary>The next command without its -x; the request number goes to _X.</summary>
-            public string Next(out string _X)
-            {
-                string line = m_Reader.ReadLine();
-                int x = line.LastIndexOf(" -x", StringComparison.Ordinal);
-                _X = x < 0 ? null : line.Substring(x + 3);
-                return x < 0 ? line : line.Substring(0, x);
-            }
-
-            /// <summary>Answers request _X with the stand-in server's first reply to _Verb.</summary>
-            public void Answer(string _X, string _Verb, [CallerFilePath] string _SourceFile = null)
-            {
-                string file = Path.Combine(Path.GetDirectoryName(_SourceFile), "..", "stubs", "GameServer", "replies", "default.xml");
-                XElement command = XDocument.Load(file).Root.Elements("COMMAND").First(c => (string)c.Attribute("VERB") == _Verb);
-                XElement reply = new XElement(command.Element("REPLY").Element("R"));
-                reply.Element("R").SetAttributeValue("X", _X);
-                Send(reply.ToString(SaveOptions.DisableFormatting));
-            }
-
-            public void Error(string _X, string _Message)
-            {
-                Send(string.Format("<R><R X=\"{0}\" CODE=\"ERROR\" MSG=\"{1}\"/></R>", _X, _Message));
-            }
-
-            private void Send(string _Document)
-            {
-                m_Writer.WriteLine(_Document);
-                System.Threading.Thread.Sleep(50);
-                Frames(() => false, 5);
-            }
-
-            public void Dispose()
-            {
-                GameClient.instance.Disconnect(false);
-                m_Client.Close();
-                m_Listener.Stop();
-            }
-        }
-
-        private static void Frames(Func<bool> _Done, int _Max = 200)
-        {
-            for (int i = 0; i < _Max && !_Done(); i++)
-            {
-                PlayerLoop.Frame(0.02f);
-                System.Threading.Thread.Sleep(5);
-            }
-        }
-
-        private T[] Find<T>() where T : Component
-        {
-            return m_Root.GetComponentsInChildren<T>(true);
+            m_Ui.Dispose();
         }
 
         [Fact]
@@ -138,16 +35,14 @@ namespace Game.Tests
         {
             // J15 (the main menu's Lobby button, also the "desks" link) and J17: the table lobby,
             // in the bottom left view with multiview on, else in the single view.
-            bool created = MultiviewManager.instance == null;
-            MultiviewManager manager = created ? UITools.CreateObject<MultiviewManager>(null, "multiview") : MultiviewManager.instance;
-            if (manager.LockButton == null)
-                manager.Init();
+            bool created;
+            MultiviewManager manager = TestHost.OpenMultiviewManager(out created);
             try
             {
-                using (Server server = new Server())
+                using (FakeGameServer server = new FakeGameServer())
                 {
                     MenuLobby.Instantiate();
-                    Frames(() => false, 40);
+                    TestHost.RunUntil(() => false, 40);
                     MultiviewSlot slot = Account.instance.EnableMultiview ? MultiviewSlot.BottomLeft : MultiviewSlot.TopLeft;
                     MenuLobby lobby = Assert.IsType<MenuLobby>(manager.GetViewInSlot(slot));
                     string x;
@@ -170,13 +65,13 @@ namespace Game.Tests
         public void FriendsScreenSearchPageListsStrangersAndFindsPeopleByNickOrId()
         {
             // J45, J44: the friends screen opened on Search asks for strangers and lists them.
-            using (Server server = new Server())
+            using (FakeGameServer server = new FakeGameServer())
             {
-                UIFriends.Create(m_Root, "friends", new Rect(0f, 0f, 1200f, 600f), UIFriends.PageType.Search, null, null, false);
+                UIFriends.Create(m_Ui.Root, "friends", new Rect(0f, 0f, 1200f, 600f), UIFriends.PageType.Search, null, null, false);
                 string x;
                 Assert.Equal("GETSTRANGERS", server.Next(out x));
                 server.Answer(x, "GETSTRANGERS");
-                Assert.Equal(new[] { "Carol", "Dave" }, Find<UIPlayersListItem>().Select(i => i.Player.Nick).ToArray());
+                Assert.Equal(new[] { "Carol", "Dave" }, m_Ui.Find<UIPlayersListItem>().Select(i => i.Player.Nick).ToArray());
 
                 // A number looks a player up by ID, anything else by nick (escaped).
                 ArrayList found = null;
@@ -196,20 +91,20 @@ namespace Game.Tests
         public void FriendsPageFollowsTheRefreshedBuddyListAndShowsTheFirstFriend()
         {
             // J38, J45: the Friends page shows FriendManager's list, refreshed from GETBUDDYLIST.
-            using (Server server = new Server())
+            using (FakeGameServer server = new FakeGameServer())
             {
                 // The refresh also drops messages of removed friends from the event manager.
                 // It is destroyed after, else it takes the server events of later tests.
                 GameObject events = new GameObject("EventManager");
                 events.AddComponent(typeof(FriendManager).Assembly.GetType("EventManager"));
-                UIFriends.Create(m_Root, "friends", new Rect(0f, 0f, 1200f, 600f), UIFriends.PageType.Friends, null, null, false);
+                UIFriends.Create(m_Ui.Root, "friends", new Rect(0f, 0f, 1200f, 600f), UIFriends.PageType.Friends, null, null, false);
                 FriendManager.instance.RefreshFriends(false);
                 string x;
                 Assert.Equal("GETBUDDYLIST", server.Next(out x));
                 server.Answer(x, "GETBUDDYLIST");
                 GameObject.DestroyImmediate(events);
-                Assert.Equal(new[] { "Bob" }, Find<UIPlayersListItem>().Select(i => i.Player.Nick).ToArray());
-                Assert.Equal("Bob", Find<UIPlayerProfileCompact>().Single().Player.Nick);
+                Assert.Equal(new[] { "Bob" }, m_Ui.Find<UIPlayersListItem>().Select(i => i.Player.Nick).ToArray());
+                Assert.Equal("Bob", m_Ui.Find<UIPlayerProfileCompact>().Single().Player.Nick);
             }
         }
 
@@ -218,7 +113,7 @@ namespace Game.Tests
         {
             List<UIObjectsList.ResponseDelegate> pending = new List<UIObjectsList.ResponseDelegate>();
             List<int> ids = new List<int>();
-            UIPlayersList list = UIPlayersList.Create(m_Root, "list", new Rect(0f, 0f, 400f, 600f),
+            UIPlayersList list = UIPlayersList.Create(m_Ui.Root, "list", new Rect(0f, 0f, 400f, 600f),
                 (_Query, _QueryID, _Reset, _Response) => { ids.Add(_QueryID); pending.Add(_Response); },
                 (_Group, _Style, _Item, _Index) => UIPlayersListItem.Create(_Group, "player", new Rect(0f, 0f, 400f, 75f), (PlayerInfo)_Item, _Style, PlayerInfo.PropertyFlag.Nick),
                 null, "table_cell_dark_lite", "empty");
@@ -226,7 +121,7 @@ namespace Game.Tests
             list.Search("b", true);
             pending[1](new ArrayList { new PlayerInfo { ID = 2, Nick = "B" } }, ids[1], true);
             pending[0](new ArrayList { new PlayerInfo { ID = 1, Nick = "A" } }, ids[0], true);
-            Assert.Equal(new[] { "B" }, Find<UIPlayersListItem>().Select(i => i.Player.Nick).ToArray());
+            Assert.Equal(new[] { "B" }, m_Ui.Find<UIPlayersListItem>().Select(i => i.Player.Nick).ToArray());
             Assert.Equal("b", list.LastQuery);
         }
 
@@ -235,17 +130,17 @@ namespace Game.Tests
         {
             // J50: the Messages page of the signals screen asks for the threads; the newest one is
             // shown, so its messages are read.
-            using (Server server = new Server())
+            using (FakeGameServer server = new FakeGameServer())
             {
-                UISignals.Create(m_Root, "signals", new Rect(0f, 0f, 1200f, 600f), UISignals.PageType.Messages, null, null, UITabbedWindow.ViewMode.Window, false);
+                UISignals.Create(m_Ui.Root, "signals", new Rect(0f, 0f, 1200f, 600f), UISignals.PageType.Messages, null, null, UITabbedWindow.ViewMode.Window, false);
                 string x;
                 Assert.Equal("GETMESSAGETHREADS", server.Next(out x));
                 server.Answer(x, "GETMESSAGETHREADS");
-                Assert.Equal(new[] { "Bob" }, Find<UIPlayersListItem>().Select(i => i.Player.Nick).ToArray());
+                Assert.Equal(new[] { "Bob" }, m_Ui.Find<UIPlayersListItem>().Select(i => i.Player.Nick).ToArray());
                 Assert.Equal(0, UIMessages.UnreadCount);
-                Assert.Contains(Find<UIText>(), t => t.Text == "Hi there");
+                Assert.Contains(m_Ui.Find<UIText>(), t => t.Text == "Hi there");
 
-                UIButton remove = Find<UIButton>().First(b => b.name == "button_remove");
+                UIButton remove = m_Ui.Find<UIButton>().First(b => b.name == "button_remove");
                 remove.Action();
                 Assert.Equal("REMOVEMESSAGETHREAD -t700", server.Next(out x));
                 Assert.Equal("GETMESSAGETHREADS", server.Next(out x));
@@ -257,7 +152,7 @@ namespace Game.Tests
         {
             // J12: the forgotten-password dialog's content.
             bool closed = false;
-            UIDialogResetPassword content = UITools.CreateObject<UIDialogResetPassword>(m_Root, "reset");
+            UIDialogResetPassword content = UITools.CreateObject<UIDialogResetPassword>(m_Ui.Root, "reset");
             content.Create(new Rect(0f, 0f, 600f, 300f), () => closed = true);
             UITextField email = content.GetComponentInChildren<UITextField>();
             UIButton send = content.GetComponentsInChildren<UIButton>(true).Single(b => b.name == "button_send");
@@ -267,27 +162,14 @@ namespace Game.Tests
             send.Action();
             Assert.Equal(Language.Get("RESET_PASSWORD_BAD_EMAIL"), error.Text);
 
-            string path = null, body = null;
-            using (HttpListener host = new HttpListener())
+            using (WebHost host = new WebHost(new Uri(UIDialogResetPassword.ResetUrl).GetLeftPart(UriPartial.Authority) + "/", _Path => string.Empty, 500))
             {
-                host.Prefixes.Add(new Uri(UIDialogResetPassword.ResetUrl).GetLeftPart(UriPartial.Authority) + "/");
-                host.Start();
-                System.Threading.Tasks.Task serve = System.Threading.Tasks.Task.Run(() =>
-                {
-                    HttpListenerContext context = host.GetContext();
-                    path = context.Request.Url.AbsolutePath;
-                    body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                    context.Response.AddHeader("P-Magic-Token", "i-am-here");
-                    context.Response.StatusCode = 500;
-                    context.Response.Close();
-                });
                 email.Text = " player@example.com ";
                 send.Action();
-                Frames(() => error.Text.Length > 0, 300);
-                serve.Wait(1000);
+                TestHost.RunUntil(() => error.Text.Length > 0, 300);
+                Assert.Equal(new Uri(UIDialogResetPassword.ResetUrl).AbsolutePath, host.Requests[0]);
+                Assert.Contains("email=" + WWW.EscapeURL("player@example.com"), host.Bodies[0]);
             }
-            Assert.Equal(new Uri(UIDialogResetPassword.ResetUrl).AbsolutePath, path);
-            Assert.Contains("email=" + WWW.EscapeURL("player@example.com"), body);
             Assert.Equal(Language.Get("RESET_PASSWORD_FAILED"), error.Text);
             Assert.False(closed);
         }
@@ -311,10 +193,10 @@ namespace Game.Tests
         [Fact]
         public void OnlineCounterAsksOncePerPeriodAndShowsTheCount()
         {
-            using (Server server = new Server())
+            using (FakeGameServer server = new FakeGameServer())
             {
-                UIOnlineCounter counter = UIOnlineCounter.Create(m_Root, "online", new Rect(0f, 0f, 200f, 40f));
-                Frames(() => false, 2);
+                UIOnlineCounter counter = UIOnlineCounter.Create(m_Ui.Root, "online", new Rect(0f, 0f, 200f, 40f));
+                TestHost.RunUntil(() => false, 2);
                 string x;
                 Assert.Equal("GETONLINECOUNT", server.Next(out x));
                 server.Answer(x, "GETONLINECOUNT");
@@ -332,16 +214,16 @@ namespace Game.Tests
         public void ProfileSectionsFetchAchievementsAndGiftsOfThePlayer()
         {
             // J41: a profile card's sections ask for what the player info lacks.
-            using (Server server = new Server())
+            using (FakeGameServer server = new FakeGameServer())
             {
                 PlayerInfo bob = new PlayerInfo { ID = 2002, Nick = "Bob" };
-                UIPlayerAchievement.Create(m_Root, "achievements", new Rect(0f, 0f, 400f, 0f), bob, 62f);
+                UIPlayerAchievement.Create(m_Ui.Root, "achievements", new Rect(0f, 0f, 400f, 0f), bob, 62f);
                 string x;
                 Assert.Equal("GETACHIEVEMENTS -p2002", server.Next(out x));
                 server.Answer(x, "GETACHIEVEMENTS");
                 Assert.Equal("First win", bob.Achievements.Single().Name);
 
-                UIPlayerProperty.Create(m_Root, "property", new Rect(0f, 0f, 400f, 0f), bob, null, UIPlayerProperty.Flag.Online, 62f, null);
+                UIPlayerProperty.Create(m_Ui.Root, "property", new Rect(0f, 0f, 400f, 0f), bob, null, UIPlayerProperty.Flag.Online, 62f, null);
                 Assert.Equal("GETGIFTS -u2002 -n0 -c" + UIPlayerProperty.PAGE_SIZE, server.Next(out x));
                 server.Answer(x, "GETGIFTS");
                 Assert.Equal(1, bob.PropertiesQty);
@@ -354,9 +236,9 @@ namespace Game.Tests
         {
             // J69: the player's own status line is editable and saved with SETSTATUS.
             Account.instance.Info.Status = "old";
-            using (Server server = new Server())
+            using (FakeGameServer server = new FakeGameServer())
             {
-                UIPlayerStatus status = UIPlayerStatus.Create(m_Root, "status", new Rect(0f, 0f, 600f, 44f), Account.instance.Info, 100f, true);
+                UIPlayerStatus status = UIPlayerStatus.Create(m_Ui.Root, "status", new Rect(0f, 0f, 600f, 44f), Account.instance.Info, 100f, true);
                 UITextField field = status.GetComponentInChildren<UITextField>();
                 Assert.Equal("old", field.Text);
                 field.Text = "at the table";
@@ -375,7 +257,7 @@ namespace Game.Tests
             }
 
             // Another player's status is only shown.
-            UIPlayerStatus other = UIPlayerStatus.Create(m_Root, "other", new Rect(0f, 0f, 600f, 44f), new PlayerInfo { ID = 7, Status = "hi" }, 100f, true);
+            UIPlayerStatus other = UIPlayerStatus.Create(m_Ui.Root, "other", new Rect(0f, 0f, 600f, 44f), new PlayerInfo { ID = 7, Status = "hi" }, 100f, true);
             Assert.Null(other.GetComponentInChildren<UITextField>());
             Assert.Equal("hi", other.Text);
         }
@@ -385,10 +267,8 @@ namespace Game.Tests
         {
             // J20: the multiview manager builds its cells and the lock; the lock tells only real
             // changes.
-            bool created = MultiviewManager.instance == null;
-            MultiviewManager manager = created ? UITools.CreateObject<MultiviewManager>(null, "multiview") : MultiviewManager.instance;
-            if (manager.LockButton == null)
-                manager.Init();
+            bool created;
+            MultiviewManager manager = TestHost.OpenMultiviewManager(out created);
             List<bool> changes = new List<bool>();
             Action<bool> handler = changes.Add;
             manager.OnMultiviewLockedChanged += handler;
@@ -425,7 +305,7 @@ namespace Game.Tests
             // J43: picking social friends to invite.
             List<SocialFriend> friends = new List<SocialFriend> { new SocialFriend("A", "a"), new SocialFriend("B", "b", true), new SocialFriend("C", "c"), new SocialFriend("D", "d") };
             List<SocialFriend> invited = null;
-            UIFriendListInvite picker = UIFriendListInvite.Create(m_Root, "invite", new Rect(0f, 0f, 600f, 500f), friends, _Picked => invited = _Picked, 2);
+            UIFriendListInvite picker = UIFriendListInvite.Create(m_Ui.Root, "invite", new Rect(0f, 0f, 600f, 500f), friends, _Picked => invited = _Picked, 2);
             Assert.Equal(3, picker.GetComponentsInChildren<UIToggle>(true).Length);
             picker.PickAll();
             Assert.Equal(new[] { "A", "C" }, picker.Picked.Select(f => f.Name).ToArray());

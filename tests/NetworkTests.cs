@@ -4,10 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Runtime.CompilerServices;
 using System.Text;
-using System.Threading;
-using System.Xml.Linq;
 using Network;
 using Network.Packets;
 using Promises;
@@ -32,8 +29,7 @@ namespace Game.Tests
 
         public NetworkTests()
         {
-            string address = AppConfig.CM4_SERVER_HOST;
-            m_Listener = new TcpListener(IPAddress.Loopback, int.Parse(address.Substring(address.LastIndexOf(':') + 1)));
+            m_Listener = new TcpListener(IPAddress.Loopback, TestHost.GameServerPort);
             m_Listener.Start();
             m_Client = new GameObject("GameClient").AddComponent<GameClient>();
         }
@@ -58,9 +54,7 @@ namespace Game.Tests
             string command = ReadCommand();
             Assert.StartsWith("LOGINGUEST -nGuest ", command);
             Assert.EndsWith(" -x" + packet.ID, command);
-            XElement reply = StandInReply("LOGINGUEST");
-            reply.Element("R").SetAttributeValue("X", packet.ID);
-            Write(reply.ToString(SaveOptions.DisableFormatting));
+            Write(TestHost.StandInReply("LOGINGUEST", packet.ID));
 
             Pump(() => response != null || error != null);
             Assert.Null(error);
@@ -115,7 +109,7 @@ namespace Game.Tests
             Write(string.Format("<R><R X=\"{0}\" CODE=\"OK\"/></R>", a.ID));
             Write(string.Format("<R><R X=\"{0}\" CODE=\"OK\"/></R>", a.ID));
             Pump(() => okA > 0 && failedB != null);
-            Frames(10);
+            TestHost.RunUntil(() => false, 10, 0.01f);
 
             Assert.Equal(1, okA);
             Assert.Equal(0, okB);
@@ -175,7 +169,7 @@ namespace Game.Tests
             Assert.Equal(1, cancelled);
 
             Write(string.Format("<R><R X=\"{0}\" CODE=\"OK\"/></R>", packet.ID));
-            Frames(20);
+            TestHost.RunUntil(() => false, 20, 0.01f);
             Assert.Equal(0, succeeded);
         }
 
@@ -191,7 +185,7 @@ namespace Game.Tests
             {
                 Connect();
                 m_Client.Disconnect(false, false);
-                Frames(20);
+                TestHost.RunUntil(() => false, 20, 0.01f);
                 Assert.Equal(0, disconnected);
 
                 Connect();
@@ -282,36 +276,11 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Runs short frames until _Done holds, for at most five seconds.
+        /// Runs short frames until _Done holds, at most a thousand.
         /// </summary>
         private static void Pump(Func<bool> _Done)
         {
-            DateTime deadline = DateTime.UtcNow.AddSeconds(5);
-            while (!_Done())
-            {
-                Assert.True(DateTime.UtcNow < deadline, "timed out waiting for the client");
-                PlayerLoop.Frame(0.01f);
-                Thread.Sleep(2);
-            }
-        }
-
-        private static void Frames(int _Count)
-        {
-            for (int i = 0; i < _Count; i++)
-            {
-                PlayerLoop.Frame(0.01f);
-                Thread.Sleep(2);
-            }
-        }
-
-        /// <summary>
-        /// The first reply document the stand-in server's default reply file gives for _Verb.
-        /// </summary>
-        private static XElement StandInReply(string _Verb, [CallerFilePath] string _SourceFile = null)
-        {
-            string file = Path.Combine(Path.GetDirectoryName(_SourceFile), "..", "stubs", "GameServer", "replies", "default.xml");
-            XElement command = XDocument.Load(file).Root.Elements("COMMAND").First(c => (string)c.Attribute("VERB") == _Verb);
-            return new XElement(command.Element("REPLY").Element("R"));
+            Assert.True(TestHost.RunUntil(_Done, 1000, 0.01f), "timed out waiting for the client");
         }
     }
 }

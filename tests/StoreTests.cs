@@ -1,11 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading.Tasks;
 using System.Xml.Linq;
 using Network.Packets;
 using Prime31;
@@ -28,20 +23,12 @@ namespace Game.Tests
             "{\"id\":\"gold_chips\",\"title\":\"For coins\",\"amount\":6000000,\"cost\":50,\"coins\":true,\"price\":\"50 coins\"}]";
 
         private readonly List<GameObject> m_Objects = new List<GameObject>();
-        private readonly UINode m_Root;
+        private readonly UiScene m_Ui = new UiScene();
         private readonly PlayerInfo m_Account;
 
         public StoreTests()
         {
-            Screen.width = 1280;
-            Screen.height = 720;
-            GameObject camera = Add("ui_camera");
-            Camera cam = camera.AddComponent<Camera>();
-            cam.orthographic = true;
-            cam.orthographicSize = 360f;
-            camera.transform.position = new Vector3(640f, 360f, -10f);
-            camera.AddComponent<UICamera>();
-            Add("ui_render").AddComponent<UIRender>().Init();
+            m_Ui.RenderObject.GetComponent<UIRender>().Init();
             // The stand-in skin lacks two styles the first commit's helpers read (the settings
             // switch and the inner frame); a plain one stands in for each.
             Dictionary<string, UIStyle> styles = (Dictionary<string, UIStyle>)typeof(UIRender).GetField("m_Styles", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
@@ -49,8 +36,6 @@ namespace Game.Tests
                 if (!styles.ContainsKey(name))
                     styles[name] = new UIStyle(UIRender.GetStyle("dialog_button_neutral")) { Name = name };
             Add("multiview").AddComponent<MultiviewManager>().Init();
-            m_Root = UITools.CreateObject<UINode>(null, "root");
-            UIRender.RegisterGroup(m_Root, UICamera.viewPort, UIPriority.Normal);
             m_Account = Account.instance.Info;
             Account.instance.Info = new PlayerInfo { ID = 1001, Nick = "Guest1001", Amount = 5000, LotteryTicketsNum = 3 };
             Payment.Products.Clear();
@@ -66,11 +51,9 @@ namespace Game.Tests
             MenuSettings.DestroyInstance();
             Payment.Products.Clear();
             Account.instance.Info = m_Account;
-            UIRender.UnregisterGroup(m_Root);
-            m_Root.gameObject.SetActive(false);
             foreach (GameObject go in m_Objects)
                 GameObject.DestroyImmediate(go);
-            PlayerLoop.Frame(0.02f);
+            m_Ui.Dispose();
         }
 
         private GameObject Add(string _Name)
@@ -79,112 +62,7 @@ namespace Game.Tests
             return m_Objects.Last();
         }
 
-        private static void Frames(Func<bool> _Done, int _Max = 300)
-        {
-            for (int i = 0; i < _Max && !_Done(); i++)
-            {
-                PlayerLoop.Frame(0.02f);
-                System.Threading.Thread.Sleep(5);
-            }
-        }
-
-        private T[] Find<T>() where T : Component => m_Root.GetComponentsInChildren<T>(true);
-
-        private UIButton Button(string _Name) => Find<UIButton>().First(b => b.name == _Name);
-
-        private sealed class WebHost : IDisposable
-        {
-            private readonly HttpListener m_Listener = new HttpListener();
-            public readonly List<string> Requests = new List<string>();
-            public readonly List<string> Bodies = new List<string>();
-
-            public WebHost(Func<string, string> _Answer)
-            {
-                m_Listener.Prefixes.Add("http://127.0.0.1:8080/poker/automation/");
-                m_Listener.Start();
-                Task.Run(() =>
-                {
-                    while (m_Listener.IsListening)
-                    {
-                        HttpListenerContext context;
-                        try { context = m_Listener.GetContext(); } catch (Exception) { return; }
-                        string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                        string path = context.Request.Url.PathAndQuery;
-                        lock (Requests) { Requests.Add(path); Bodies.Add(body); }
-                        byte[] reply = Encoding.UTF8.GetBytes(_Answer(path) ?? string.Empty);
-                        // HttpManager takes a direct reply only with the game host's marker header.
-                        context.Response.AddHeader("P-Magic-Token", "i-am-here");
-                        context.Response.OutputStream.Write(reply, 0, reply.Length);
-                        context.Response.Close();
-                    }
-                });
-            }
-
-            public int Count(string _Path)
-            {
-                lock (Requests) return Requests.Count(r => r.Contains(_Path));
-            }
-
-            public void Dispose() => m_Listener.Stop();
-        }
-
-        private sealed class Server : IDisposable
-        {
-            private readonly TcpListener m_Listener;
-            private readonly TcpClient m_Client;
-            private readonly StreamReader m_Reader;
-            private readonly StreamWriter m_Writer;
-
-            public Server()
-            {
-                string address = AppConfig.CM4_SERVER_HOST;
-                m_Listener = new TcpListener(IPAddress.Loopback, int.Parse(address.Substring(address.LastIndexOf(':') + 1)));
-                m_Listener.Start();
-                if (GameClient.instance == null)
-                    new GameObject("GameClient").AddComponent<GameClient>();
-                GameClient.instance.Connect(true);
-                m_Client = m_Listener.AcceptTcpClient();
-                m_Client.ReceiveTimeout = 5000;
-                m_Reader = new StreamReader(m_Client.GetStream(), new UTF8Encoding(false));
-                m_Writer = new StreamWriter(m_Client.GetStream(), new UTF8Encoding(false)) { AutoFlush = true };
-                Frames(() => GameClient.instance.IsConnected);
-            }
-
-            public string AnswerNext()
-            {
-                string line = m_Reader.ReadLine();
-                int x = line.LastIndexOf(" -x", StringComparison.Ordinal);
-                if (x < 0)
-                    return line;
-                string command = line.Substring(0, x);
-                string file = Path.Combine(FindRoot(), "stubs", "GameServer", "replies", "default.xml");
-                XElement verb = XDocument.Load(file).Root.Elements("COMMAND").First(c => (string)c.Attribute("VERB") == command.Split(' ')[0]);
-                XElement reply = new XElement(verb.Element("REPLY").Element("R"));
-                reply.Element("R").SetAttributeValue("X", line.Substring(x + 3));
-                string text = reply.ToString(SaveOptions.DisableFormatting);
-                foreach (string arg in command.Split(' ').Skip(1))
-                    text = text.Replace("{" + arg[1] + "}", arg.Substring(2));
-                m_Writer.WriteLine(text);
-                System.Threading.Thread.Sleep(50);
-                Frames(() => false, 5);
-                return command;
-            }
-
-            private static string FindRoot()
-            {
-                DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
-                while (dir != null && !File.Exists(Path.Combine(dir.FullName, "Game.csproj")))
-                    dir = dir.Parent;
-                return dir?.FullName ?? "/work/main";
-            }
-
-            public void Dispose()
-            {
-                GameClient.instance.Disconnect(false);
-                m_Client.Close();
-                m_Listener.Stop();
-            }
-        }
+        private UIButton Button(string _Name) => m_Ui.Find<UIButton>().First(b => b.name == _Name);
 
         [Fact]
         public void StoreListsOnlyTiersGooglePlayConfirmsAtItsLocalPricesAndFramesTheSelectedOne()
@@ -192,21 +70,21 @@ namespace Game.Tests
             // J53, J58, J71: the store opens on the chips page, which loads the tiers from the host and Google Play confirms
             // the real-money ones with its localized price; a tier it does not sell is dropped,
             // tiers for coins are kept. No video provider is set up, so no free-chips banner.
-            using (WebHost host = new WebHost(_Path => TIERS))
+            using (WebHost host = WebHost.Automation(TIERS))
             {
                 PaymentManager.instance.Initialize();
                 MenuStore.Instantiate(UIStore.PageType.Chips, StoreItem.SelectItemByID("chips_1"));
                 UIStore store = UnityEngine.Object.FindObjectsOfType<UIStore>().Single();
-                store.transform.SetParent(m_Root.transform, false);
-                Frames(() => Find<UIStoreTierView>().Length > 0);
+                store.transform.SetParent(m_Ui.Root.transform, false);
+                TestHost.RunUntil(() => m_Ui.Find<UIStoreTierView>().Length > 0);
 
                 Assert.StartsWith("/poker/automation/store_tiers.php?page=chips&platform=android&", host.Requests[0]);
-                string[] buttons = Find<UIButton>().Where(b => b.name == "buy").Select(b => b.Text).ToArray();
+                string[] buttons = m_Ui.Find<UIButton>().Where(b => b.name == "buy").Select(b => b.Text).ToArray();
                 Assert.Equal(2, buttons.Length);
                 Assert.Contains(buttons, t => t.Contains("1,99 €"));
                 Assert.Contains(buttons, t => t.Contains("50 coins"));
-                Assert.Single(Find<UIImage>(), i => i.name == "selected");
-                Assert.Empty(Find<UIOfferBanner>());
+                Assert.Single(m_Ui.Find<UIImage>(), i => i.name == "selected");
+                Assert.Empty(m_Ui.Find<UIOfferBanner>());
                 Assert.False(OffersManager.HasOffers(StoreItem.ItemType.Chips));
                 Assert.Equal(0, UIStore.UnreadCount);
             }
@@ -217,12 +95,12 @@ namespace Game.Tests
         {
             // Store tier selection through the first commit's UIStoreItem: 5,000,000 chips is
             // reached first by the coins tier, as the confirmed list keeps the host's order.
-            using (WebHost host = new WebHost(_Path => TIERS))
+            using (WebHost host = WebHost.Automation(TIERS))
             {
                 PaymentManager.instance.Initialize();
                 UIContentButton[] buttons = { new UIContentButton { Text = "Buy", Type = UIContentButton.ButtonType.Positive } };
-                UIStoreItem.Create(m_Root, "item", new Rect(0f, 0f, 600f, 500f), buttons, "Title", null, StoreItem.SelectItemByAmount(5000000), PaymentManager.instance.ChipsItemsRequest);
-                Frames(() => Find<UIStoreTierView>().Length > 0);
+                UIStoreItem.Create(m_Ui.Root, "item", new Rect(0f, 0f, 600f, 500f), buttons, "Title", null, StoreItem.SelectItemByAmount(5000000), PaymentManager.instance.ChipsItemsRequest);
+                TestHost.RunUntil(() => m_Ui.Find<UIStoreTierView>().Length > 0);
 
                 Assert.EndsWith(": 50 coins", Button("button_0").Text);
             }
@@ -233,20 +111,20 @@ namespace Game.Tests
         {
             // J54: Google Play's stand-in cancels; nothing goes to the payment host. A purchase
             // the test pays is sent to pay_android.php and consumed once the host says OK.
-            using (WebHost host = new WebHost(_Path => "{\"status\":\"OK\"}"))
+            using (WebHost host = WebHost.Automation("{\"status\":\"OK\"}"))
             {
                 PaymentManager.instance.Initialize();
                 PaymentManager.StoreTier tier = new PaymentManager.StoreTier(string.Empty, "Small", "$1.99", "chips_1", 1000000, StoreItem.BadgeType.None, StoreItem.ItemType.Chips, 0, 1.99, false, null);
 
                 PaymentManager.instance.Purchase(tier);
-                Frames(() => UIProcessing.instance.IsNULL(), 50);
+                TestHost.RunUntil(() => UIProcessing.instance.IsNULL(), 50);
                 Assert.True(UIProcessing.instance.IsNULL());
                 Assert.Equal(0, host.Count("pay_android.php"));
 
                 Payment.TestPays = true;
                 PaymentManager.instance.Purchase(tier);
-                Frames(() => host.Count("pay_android.php") > 0);
-                Frames(() => UIProcessing.instance.IsNULL());
+                TestHost.RunUntil(() => host.Count("pay_android.php") > 0);
+                TestHost.RunUntil(() => UIProcessing.instance.IsNULL());
                 Assert.Equal(1, host.Count("pay_android.php"));
                 Assert.Contains("chips_1", WWW.UnEscapeURL(host.Bodies.Last()));
                 Assert.Empty(Owned());
@@ -258,8 +136,8 @@ namespace Game.Tests
                 Payment.makePayment("chips_1", "pid=1001");
                 Assert.Single(Owned());
                 PaymentManager.instance.Initialize();
-                Frames(() => host.Count("pay_android.php") > 1);
-                Frames(() => false, 20);
+                TestHost.RunUntil(() => host.Count("pay_android.php") > 1);
+                TestHost.RunUntil(() => false, 20);
                 Assert.Equal(2, host.Count("pay_android.php"));
                 Assert.EndsWith("targetUid=", host.Bodies[1]);
                 Assert.Empty(Owned());
@@ -281,13 +159,13 @@ namespace Game.Tests
         {
             // J56, J58: the editor store converts dollar costs with its own currency table; tiers
             // for coins keep their text.
-            using (WebHost host = new WebHost(_Path => TIERS))
+            using (WebHost host = WebHost.Automation(TIERS))
             {
                 EditorPaymentManager editor = Add("editor_store").AddComponent<EditorPaymentManager>();
                 editor.Initialize();
                 List<PaymentManager.StoreTier> tiers = null;
                 editor.RequestStoreTiers(editor.ChipsItemsRequest, new Rect(), _Tiers => tiers = _Tiers, _Error => Assert.Fail(_Error));
-                Frames(() => tiers != null);
+                TestHost.RunUntil(() => tiers != null);
 
                 CurrencyInfo rub = new CurrencyInfo("{\"user_currency\":\"RUB\",\"currency_exchange\":0.3022965,\"currency_exchange_inverse\":3.3080105129,\"usd_exchange\":0.03022965,\"usd_exchange_inverse\":33.0801051286,\"currency_offset\":100}");
                 Assert.Equal(3, tiers.Count);
@@ -379,8 +257,8 @@ namespace Game.Tests
         {
             // J60.
             int closed = 0, switched = 0;
-            UILoginRewardSwitchAccount.Create(m_Root, "switch", new Rect(0f, 0f, 700f, 400f), new PlayerInfo { ID = 7, Nick = "Old" }, () => closed++, () => switched++);
-            Assert.Contains(Find<UIText>(), t => t.Text.Contains("Old"));
+            UILoginRewardSwitchAccount.Create(m_Ui.Root, "switch", new Rect(0f, 0f, 700f, 400f), new PlayerInfo { ID = 7, Nick = "Old" }, () => closed++, () => switched++);
+            Assert.Contains(m_Ui.Find<UIText>(), t => t.Text.Contains("Old"));
             Button("stay").Action();
             Assert.Equal(new[] { 1, 0 }, new[] { closed, switched });
             Button("switch").Action();
@@ -396,20 +274,20 @@ namespace Game.Tests
                 new QuestInfo { ID = 11, Name = "Win", RequiredProgress = 3, CurrentProgress = 3, Done = true, RewardChips = 500 },
                 new QuestInfo { ID = 12, Name = "Play", RequiredProgress = 5, CurrentProgress = 1, JumpDestination = "PROFILE_WINDOW" }
             });
-            using (Server server = new Server())
+            using (FakeGameServer server = new FakeGameServer())
             {
                 MenuQuests.Instantiate();
-                UnityEngine.Object.FindObjectsOfType<UIDailyQuests>().Single().transform.SetParent(m_Root.transform, false);
+                UnityEngine.Object.FindObjectsOfType<UIDailyQuests>().Single().transform.SetParent(m_Ui.Root.transform, false);
                 Assert.NotNull(Button("go_12"));
                 Button("claim_11").Action();
                 Assert.Equal("CLAIMQUESTREWARD -q11", server.AnswerNext());
-                Frames(() => DailyQuestManager.GetFullQuestInfo(11).Claimed);
-                Frames(() => false, 3);
+                TestHost.RunUntil(() => DailyQuestManager.GetFullQuestInfo(11).Claimed);
+                TestHost.RunUntil(() => false, 3);
 
                 Assert.True(DailyQuestManager.GetFullQuestInfo(11).Claimed);
                 Assert.Equal(0, DailyQuestManager.UnclaimedQuests);
-                Assert.DoesNotContain(Find<UIButton>(), b => b.name == "claim_11");
-                Assert.Contains(Find<UIText>(), t => t.name == "claimed_11");
+                Assert.DoesNotContain(m_Ui.Find<UIButton>(), b => b.name == "claim_11");
+                Assert.Contains(m_Ui.Find<UIText>(), t => t.name == "claimed_11");
             }
         }
 
@@ -417,22 +295,22 @@ namespace Game.Tests
         public void LotteryScratchSpendsATicketAndRevealsWhatCameUp()
         {
             // J62: the ticket from SEELOTTERYTICKET; scratching sends USELOTTERYTICKET.
-            using (Server server = new Server())
+            using (FakeGameServer server = new FakeGameServer())
             {
                 LotteryDesc lottery = null;
                 GameClient.instance.Send(new SeeLotteryTicket(_Lottery => lottery = _Lottery, _Error => Assert.Fail(_Error)));
                 Assert.Equal("SEELOTTERYTICKET", server.AnswerNext());
-                Frames(() => lottery != null);
+                TestHost.RunUntil(() => lottery != null);
 
-                UILottery.Instantiate(m_Root, "Lottery", new Rect(0f, 0f, 900f, 600f), lottery, new UILottery.UISettings(), () => { }, m_Root);
-                Assert.All(Find<UIText>().Where(t => t.name.StartsWith("coefficient_")), t => Assert.Equal("?", t.Text));
+                UILottery.Instantiate(m_Ui.Root, "Lottery", new Rect(0f, 0f, 900f, 600f), lottery, new UILottery.UISettings(), () => { }, m_Ui.Root);
+                Assert.All(m_Ui.Find<UIText>().Where(t => t.name.StartsWith("coefficient_")), t => Assert.Equal("?", t.Text));
                 Button("scratch").Action();
                 Assert.Equal("USELOTTERYTICKET", server.AnswerNext());
-                Frames(() => Account.instance.Info.LotteryTicketsNum == 2);
+                TestHost.RunUntil(() => Account.instance.Info.LotteryTicketsNum == 2);
 
                 Assert.Equal(2, Account.instance.Info.LotteryTicketsNum);
-                Assert.Equal(new[] { "0.1", "0.5", "1" }, Find<UIText>().Where(t => t.name.StartsWith("coefficient_")).Select(t => t.Text).ToArray());
-                Assert.Equal(new[] { "x1", "x2" }, Find<UIText>().Where(t => t.name.StartsWith("multiplier_")).Select(t => t.Text).ToArray());
+                Assert.Equal(new[] { "0.1", "0.5", "1" }, m_Ui.Find<UIText>().Where(t => t.name.StartsWith("coefficient_")).Select(t => t.Text).ToArray());
+                Assert.Equal(new[] { "x1", "x2" }, m_Ui.Find<UIText>().Where(t => t.name.StartsWith("multiplier_")).Select(t => t.Text).ToArray());
                 Assert.NotNull(Button("more"));
             }
         }
@@ -443,8 +321,8 @@ namespace Game.Tests
             // J67: the settings screen opens on General; a switch stores its option at once.
             bool vibration = Account.instance.EnableVibration;
             MenuSettings.Instantiate();
-            UnityEngine.Object.FindObjectsOfType<UISettings>().Single().transform.SetParent(m_Root.transform, false);
-            UINode row = Find<UINode>().First(n => n.name == "vibration");
+            UnityEngine.Object.FindObjectsOfType<UISettings>().Single().transform.SetParent(m_Ui.Root.transform, false);
+            UINode row = m_Ui.Find<UINode>().First(n => n.name == "vibration");
             row.GetComponentsInChildren<UIButton>(false).First().Action();
             Assert.Equal(!vibration, Account.instance.EnableVibration);
             Account.instance.EnableVibration = vibration;
@@ -454,13 +332,13 @@ namespace Game.Tests
         public void PushSettingsPageLoadsTheServersFlagsAndSendsEveryChange()
         {
             // J68: GETSETTINGS fills the page; a switch sends all flags with UPDATESETTINGS.
-            using (Server server = new Server())
+            using (FakeGameServer server = new FakeGameServer())
             {
-                UISettingsPush.Create(m_Root, "push", new Rect(0f, 0f, 1000f, 600f));
+                UISettingsPush.Create(m_Ui.Root, "push", new Rect(0f, 0f, 1000f, 600f));
                 Assert.Equal("GETSETTINGS", server.AnswerNext());
-                Frames(() => Find<UINode>().Any(n => n.name == "messages"));
+                TestHost.RunUntil(() => m_Ui.Find<UINode>().Any(n => n.name == "messages"));
 
-                UINode row = Find<UINode>().First(n => n.name == "messages");
+                UINode row = m_Ui.Find<UINode>().First(n => n.name == "messages");
                 row.GetComponentsInChildren<UIButton>(false).First().Action();
                 Assert.Equal("UPDATESETTINGS -d1 -f0 -m1 -g1 -i0", server.AnswerNext());
             }
@@ -471,15 +349,15 @@ namespace Game.Tests
         {
             // J57, J66 through UrlProcessor: a "buy" link picks its tier by id from the loaded list;
             // a tier for coins is bought from the game server (BUYITEM), not from Google Play.
-            using (WebHost host = new WebHost(_Path => TIERS))
-            using (Server server = new Server())
+            using (WebHost host = WebHost.Automation(TIERS))
+            using (FakeGameServer server = new FakeGameServer())
             {
                 PaymentManager.instance.Initialize();
                 UrlProcessor.Open("pil://cmd/chips?tier_id=gold_chips&type=buy");
-                Frames(() => host.Count("store_tiers.php") > 0);
-                Frames(() => false, 20);
+                TestHost.RunUntil(() => host.Count("store_tiers.php") > 0);
+                TestHost.RunUntil(() => false, 20);
                 Assert.Equal("BUYITEM -tVR -igold_chips", server.AnswerNext());
-                Frames(() => UIProcessing.instance.IsNULL());
+                TestHost.RunUntil(() => UIProcessing.instance.IsNULL());
                 Assert.True(UIProcessing.instance.IsNULL());
 
                 UrlProcessor.Open("pil://cmd/redeem?code=AB%20C");
@@ -491,18 +369,18 @@ namespace Game.Tests
         public void LobbyBannersShowNothingWhenTheAdHostHasNone()
         {
             // J73: ads have nothing to show; the lobby keeps its own view.
-            using (WebHost host = new WebHost(_Path => "[]"))
+            using (WebHost host = WebHost.Automation("[]"))
             {
                 bool loaded = false;
                 List<AdvertisingManager.BannerMetrics> places = new List<AdvertisingManager.BannerMetrics> { new AdvertisingManager.BannerMetrics(new Rect(0f, 0f, 300f, 100f), "lobby_center_rect") };
                 AdvertisingManager.instance.RequestNewAd(AdvertisingManager.AdLocation.LOBBY, places, () => loaded = true);
-                Frames(() => host.Count("banners.php") > 0);
-                Frames(() => false, 20);
+                TestHost.RunUntil(() => host.Count("banners.php") > 0);
+                TestHost.RunUntil(() => false, 20);
 
                 Assert.StartsWith("/poker/automation/banners.php?location=LOBBY&places=lobby_center_rect", host.Requests[0]);
                 Assert.False(loaded);
                 Assert.False(AdvertisingManager.instance.AdIsValid(AdvertisingManager.AdLocation.LOBBY, "lobby_center_rect"));
-                Assert.Empty(AdvertisingManager.instance.CreateAdView((_Rect, _Place) => m_Root, UICamera.viewPort, AdvertisingManager.AdLocation.LOBBY, null, null));
+                Assert.Empty(AdvertisingManager.instance.CreateAdView((_Rect, _Place) => m_Ui.Root, UICamera.viewPort, AdvertisingManager.AdLocation.LOBBY, null, null));
             }
         }
     }

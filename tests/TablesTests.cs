@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Xml.Linq;
 using Network;
 using UnityEngine;
@@ -225,74 +221,6 @@ namespace Game.Tests
             Assert.Equal(new[] { ChipType.Green, ChipType.Red }, ChipMath.ChangeChips(table, 40, true, 2));
         }
 
-        /// <summary>
-        /// A stand-in game server on the settings' port that records the client's command lines.
-        /// </summary>
-        private sealed class Server : IDisposable
-        {
-            private readonly TcpListener m_Listener;
-            private TcpClient m_Client;
-            private StreamReader m_Reader;
-            private StreamWriter m_Writer;
-
-            public Server()
-            {
-                string address = AppConfig.CM4_SERVER_HOST;
-                m_Listener = new TcpListener(IPAddress.Loopback, int.Parse(address.Substring(address.LastIndexOf(':') + 1)));
-                m_Listener.Start();
-                if (GameClient.instance == null)
-                    new GameObject("GameClient").AddComponent<GameClient>();
-                GameClient.instance.Connect(true);
-                var accept = m_Listener.AcceptTcpClientAsync();
-                Assert.True(accept.Wait(5000), "GameClient did not connect");
-                m_Client = accept.Result;
-                m_Client.ReceiveTimeout = 5000;
-                m_Reader = new StreamReader(m_Client.GetStream(), new UTF8Encoding(false));
-                m_Writer = new StreamWriter(m_Client.GetStream(), new UTF8Encoding(false)) { AutoFlush = true };
-                Frames(() => GameClient.instance.IsConnected);
-            }
-
-            /// <summary>
-            /// The next command of verb _Verb (others, e.g. from tables left by other tests, are
-            /// skipped), without its -x; the request number goes to _X.
-            /// </summary>
-            public string Next(string _Verb, out string _X)
-            {
-                string line;
-                do
-                {
-                    line = m_Reader.ReadLine();
-                }
-                while (!line.StartsWith(_Verb + " ", StringComparison.Ordinal) && line != _Verb);
-                int x = line.LastIndexOf(" -x", StringComparison.Ordinal);
-                _X = x < 0 ? null : line.Substring(x + 3);
-                return x < 0 ? line : line.Substring(0, x);
-            }
-
-            public void Reply(string _X, string _Code, string _Payload = "")
-            {
-                m_Writer.WriteLine(string.Format("<R><R X=\"{0}\" CODE=\"{1}\"/><P>{2}</P></R>", _X, _Code, _Payload));
-                System.Threading.Thread.Sleep(50);
-                Frames(() => false, 5);
-            }
-
-            public void Dispose()
-            {
-                GameClient.instance.Disconnect(false);
-                m_Client.Close();
-                m_Listener.Stop();
-            }
-        }
-
-        private static void Frames(Func<bool> _Done, int _Max = 200)
-        {
-            for (int i = 0; i < _Max && !_Done(); i++)
-            {
-                PlayerLoop.Frame(0.02f);
-                System.Threading.Thread.Sleep(5);
-            }
-        }
-
         [Fact]
         public void TableManagerSendsJoinObserveAndLeave()
         {
@@ -301,7 +229,7 @@ namespace Game.Tests
             TableManager manager = new GameObject("TableManager").AddComponent<TableManager>();
             BlackjackTableInfo desk = new BlackjackTableInfo(XElement.Parse(
                 "<DESK ID=\"55\" PLACES=\"3\" MINAMOUNT=\"100\" MAXAMOUNT=\"1000\"><PLAYERS><PLAYER ID=\"2002\" D_PLACE=\"0\"/></PLAYERS></DESK>"));
-            using (Server server = new Server())
+            using (FakeGameServer server = new FakeGameServer())
             {
                 string x;
                 // Play Now: the server picks the desk, the player joins its first free seat

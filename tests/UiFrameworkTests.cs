@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading;
 using hater;
 using UnityEngine;
 using Xunit;
@@ -18,37 +17,20 @@ namespace Game.Tests
     /// </summary>
     public class UiFrameworkTests : IDisposable
     {
-        private readonly GameObject m_Camera;
-        private readonly GameObject m_Render;
-        private readonly UINode m_Root;
+        private readonly UiScene m_Ui;
 
         public UiFrameworkTests()
         {
-            Screen.width = 1280;
-            Screen.height = 720;
-            m_Camera = new GameObject("ui_camera");
-            Camera camera = m_Camera.AddComponent<Camera>();
-            camera.orthographic = true;
-            camera.orthographicSize = 360f;
-            m_Camera.transform.position = new Vector3(640f, 360f, -10f);
-            m_Camera.AddComponent<UICamera>();
-            m_Render = new GameObject("ui_render");
-            m_Render.AddComponent<UIRender>();
             // Other test classes may have destroyed the atlas singleton.
             if (AtlasManager.instance == null)
                 PluginUtility.CreateSinglton<AtlasManager>();
-            m_Root = UITools.CreateObject<UINode>(null, "root");
-            UIRender.RegisterGroup(m_Root, UICamera.viewPort, UIPriority.Normal);
+            m_Ui = new UiScene(_RemoveRoot: true);
             PlayerLoop.Frame(0.02f);
         }
 
         public void Dispose()
         {
-            UIRender.UnregisterGroup(m_Root);
-            m_Root.Remove();
-            GameObject.DestroyImmediate(m_Render);
-            GameObject.DestroyImmediate(m_Camera);
-            PlayerLoop.Frame(0.02f);
+            m_Ui.Dispose();
         }
 
         /// <summary>
@@ -56,8 +38,8 @@ namespace Game.Tests
         /// </summary>
         private sealed class ImageServer : IDisposable
         {
-            private readonly HttpListener m_Listener = new HttpListener();
             private readonly Dictionary<string, byte[]> m_Files = new Dictionary<string, byte[]>();
+            private readonly WebHost m_Host;
 
             public ImageServer()
             {
@@ -65,13 +47,18 @@ namespace Game.Tests
                 probe.Start();
                 Port = ((IPEndPoint)probe.LocalEndpoint).Port;
                 probe.Stop();
-                m_Listener.Prefixes.Add("http://127.0.0.1:" + Port + "/");
-                m_Listener.Start();
-                new Thread(Serve) { IsBackground = true }.Start();
+                m_Host = new WebHost("http://127.0.0.1:" + Port + "/", _Path =>
+                {
+                    byte[] data;
+                    lock (m_Files)
+                        m_Files.TryGetValue(_Path, out data);
+                    return data;
+                });
             }
 
             public int Port { get; private set; }
-            public int Requests;
+
+            public int Requests => m_Host.Count("/");
 
             public string Add(string _Name, int _Width, int _Height)
             {
@@ -97,49 +84,16 @@ namespace Game.Tests
                 _Data[_Offset + 3] = (byte)_Value;
             }
 
-            private void Serve()
-            {
-                try
-                {
-                    while (m_Listener.IsListening)
-                    {
-                        HttpListenerContext context = m_Listener.GetContext();
-                        Interlocked.Increment(ref Requests);
-                        byte[] data;
-                        lock (m_Files)
-                            m_Files.TryGetValue(context.Request.Url.AbsolutePath, out data);
-                        context.Response.StatusCode = data != null ? 200 : 404;
-                        if (data != null)
-                            context.Response.OutputStream.Write(data, 0, data.Length);
-                        context.Response.Close();
-                    }
-                }
-                catch (Exception)
-                {
-                    // The listener was stopped.
-                }
-            }
-
             public void Dispose()
             {
-                m_Listener.Stop();
+                m_Host.Dispose();
             }
-        }
-
-        private static bool RunUntil(Func<bool> _Done, int _Frames = 300, float _DeltaTime = 0.02f)
-        {
-            for (int frame = 0; frame < _Frames && !_Done(); ++frame)
-            {
-                PlayerLoop.Frame(_DeltaTime);
-                Thread.Sleep(5);
-            }
-            return _Done();
         }
 
         private UIImage WebImage(string _Url, out UIAtlasRect _Sprite)
         {
             UIStyle style = AtlasManager.instance.PrefetchGenericImage(_Url, false, false, int.MaxValue, true, true);
-            UIImage image = UIImage.Create(m_Root, "web", new Rect(0f, 0f, 100f, 100f), style);
+            UIImage image = UIImage.Create(m_Ui.Root, "web", new Rect(0f, 0f, 100f, 100f), style);
             _Sprite = AtlasManager.instance.GetLoadedSprite(null, style.StateNormal.SpriteRequest);
             return image;
         }
@@ -153,19 +107,19 @@ namespace Game.Tests
             {
                 url = server.Add("cached_" + Guid.NewGuid().ToString("N"), 64, 32);
                 UIImage image = WebImage(url, out sprite);
-                Assert.True(RunUntil(() => image.ImageIsValid));
+                Assert.True(TestHost.RunUntil(() => image.ImageIsValid));
                 Assert.Equal(1, server.Requests);
                 Assert.Equal(64f, sprite.PixelSize.width);
             }
             // The cache writer runs in the background; the key is the URL's hash (no data hash).
-            Assert.True(RunUntil(() => CacheManager.GetCachedFileUrl(url.GetHashCode().ToString()) != null));
+            Assert.True(TestHost.RunUntil(() => CacheManager.GetCachedFileUrl(url.GetHashCode().ToString()) != null));
             Assert.True(System.IO.File.Exists(CacheManager.GetCachedFileUrl(url.GetHashCode().ToString())));
 
             // Dropping the atlases makes the manager load the image again: the server is gone, so
             // only the disk cache can bring it back.
             UIRuntimeAtlas.DefragmentateAtlases(true);
             Assert.False(sprite.Valid);
-            Assert.True(RunUntil(() => sprite.Valid));
+            Assert.True(TestHost.RunUntil(() => sprite.Valid));
         }
 
         [Fact]
@@ -177,7 +131,7 @@ namespace Game.Tests
                 UIAtlasRect first, second;
                 UIImage a = WebImage(server.Add("a_" + Guid.NewGuid().ToString("N"), 300, 300), out first);
                 UIImage b = WebImage(server.Add("b_" + Guid.NewGuid().ToString("N"), 300, 300), out second);
-                Assert.True(RunUntil(() => a.ImageIsValid && b.ImageIsValid));
+                Assert.True(TestHost.RunUntil(() => a.ImageIsValid && b.ImageIsValid));
 
                 // One atlas page that grew from 512 to 1024 to hold both, without overlap.
                 Assert.Same(first.Atlas, second.Atlas);
@@ -191,7 +145,7 @@ namespace Game.Tests
                 // Once the first image is gone, defragmentation packs only the second, anew.
                 a.Remove();
                 UIRuntimeAtlas.DefragmentateAtlases(true);
-                Assert.True(RunUntil(() => b.ImageIsValid));
+                Assert.True(TestHost.RunUntil(() => b.ImageIsValid));
                 Assert.False(first.Valid);
                 Assert.Equal(512 * 512 * 4, AtlasManager.instance.TotalAtlasSize);
                 b.Remove();
@@ -233,19 +187,19 @@ namespace Game.Tests
         [Fact]
         public void HtmlPageParsesIntoNodesAndABodylessPageIsAnError()
         {
-            UINode page = UINode.Create(m_Root, "page", new Rect(0f, 0f, 600f, 400f));
+            UINode page = UINode.Create(m_Ui.Root, "page", new Rect(0f, 0f, 600f, 400f));
             UIHtml.DOM dom = UIHtml.DOM.Create(page, "<html><body><hr/><div><hr/><hr/></div></body></html>");
             bool resized = false;
             dom.OnSizeChanged += () => resized = true;
             dom.StartCoroutine(dom.ParseCoroutine(page));
-            Assert.True(RunUntil(() => resized));
+            Assert.True(TestHost.RunUntil(() => resized));
             Assert.Equal(UIHtml.DOM.ERROR.NONE, dom.Error);
             Assert.NotEmpty(dom.GetChilds());
             Assert.True(dom.RectInLCS.height > 0f);
 
             UIHtml.DOM broken = UIHtml.DOM.Create(page, "<html><div><hr/></div></html>");
             broken.StartCoroutine(broken.ParseCoroutine(page));
-            Assert.True(RunUntil(() => broken.Error == UIHtml.DOM.ERROR.PARSE_ERROR, 20));
+            Assert.True(TestHost.RunUntil(() => broken.Error == UIHtml.DOM.ERROR.PARSE_ERROR, 20));
         }
 
         [Fact]
@@ -254,15 +208,15 @@ namespace Game.Tests
             UINotification.Reset();
             UINode first = UINotification.Show("first");
             UINode second = UINotification.Show("second");
-            RunUntil(() => false, 15, 0.1f);
+            TestHost.RunUntil(() => false, 15, 0.1f);
             // The first slides into view; the second waits above the screen.
             Assert.True(first.Offset.y > -1f);
             Assert.True(second.Offset.y < -100f);
 
             // Its lifetime (5 s) and the slide out (2 s) later it is gone and the second comes.
-            Assert.True(RunUntil(() => first.IsNULL(), 100, 0.1f));
+            Assert.True(TestHost.RunUntil(() => first.IsNULL(), 100, 0.1f));
             Assert.True(second.IsNotNULL());
-            Assert.True(RunUntil(() => second.Offset.y > -1f, 30, 0.1f));
+            Assert.True(TestHost.RunUntil(() => second.Offset.y > -1f, 30, 0.1f));
             UINotification.Reset();
         }
 
@@ -291,7 +245,7 @@ namespace Game.Tests
                 new UIContentButton { Text = "Yes", Delegate = () => pressed++ },
                 new UIContentButton { Text = "No" }
             };
-            UITextPage page = UITextPage.Create(m_Root, "page", new Rect(0f, 0f, 740f, 100f), UIContentStyle.Modal, "Title", "Text", buttons, () => closed++);
+            UITextPage page = UITextPage.Create(m_Ui.Root, "page", new Rect(0f, 0f, 740f, 100f), UIContentStyle.Modal, "Title", "Text", buttons, () => closed++);
 
             List<UIButton> row = page.GetChilds().FindAll(_Node => _Node is UIButton).ConvertAll(_Node => (UIButton)_Node);
             Assert.Equal(2, row.Count);
@@ -317,10 +271,8 @@ namespace Game.Tests
         public void MultiviewSlotsHoldOneViewAndShowOnlyTheCurrentOne()
         {
             // J20: views live in slot cells; switching hides the old view and shows the new one.
-            bool created = MultiviewManager.instance == null;
-            MultiviewManager manager = created ? UITools.CreateObject<MultiviewManager>(null, "multiview") : MultiviewManager.instance;
-            if (manager.LockButton == null)
-                manager.Init();
+            bool created;
+            MultiviewManager manager = TestHost.OpenMultiviewManager(out created);
             List<MultiviewSlot> changes = new List<MultiviewSlot>();
             Action<MultiviewSlot> handler = changes.Add;
             manager.OnMultiviewChanged += handler;

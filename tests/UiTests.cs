@@ -13,37 +13,18 @@ namespace Game.Tests
     /// </summary>
     public class UiTests : IDisposable
     {
-        private readonly GameObject m_Camera;
-        private readonly GameObject m_Render;
-        private readonly UINode m_Root;
+        private readonly UiScene m_Ui;
 
         public UiTests()
         {
-            Screen.width = 1280;
-            Screen.height = 720;
             Input.SetMouse(Vector3.zero, false);
-            m_Camera = new GameObject("ui_camera");
-            Camera camera = m_Camera.AddComponent<Camera>();
-            camera.orthographic = true;
-            camera.orthographicSize = 360f;
-            m_Camera.transform.position = new Vector3(640f, 360f, -10f);
-            m_Camera.AddComponent<UICamera>();
-            m_Render = new GameObject("ui_render");
-            m_Render.AddComponent<UIRender>();
-            m_Root = UITools.CreateObject<UINode>(null, "root");
-            UIRender.RegisterGroup(m_Root, UICamera.viewPort, UIPriority.Normal);
+            m_Ui = new UiScene();
             PlayerLoop.Frame(0.02f);
         }
 
         public void Dispose()
         {
-            // The tree is switched off rather than destroyed, so no node's OnDestroy reaches the
-            // game's managers (GameManager, AtlasManager) from a test.
-            UIRender.UnregisterGroup(m_Root);
-            m_Root.gameObject.SetActive(false);
-            GameObject.DestroyImmediate(m_Render);
-            GameObject.DestroyImmediate(m_Camera);
-            PlayerLoop.Frame(0.02f);
+            m_Ui.Dispose();
         }
 
         /// <summary>
@@ -66,18 +47,18 @@ namespace Game.Tests
             Assert.Equal(UIScaleFactor.is1X, UICamera.scaleFactor);
 
             // Zoomed in twice: half the world on the same screen, two pixels per unit.
-            m_Camera.GetComponent<Camera>().orthographicSize = 180f;
+            m_Ui.CameraObject.GetComponent<Camera>().orthographicSize = 180f;
             Assert.Equal(640f, UICamera.width, 3);
             Assert.Equal(2f, UICamera.pixelSize, 3);
             Assert.Equal(UIScaleFactor.is2X, UICamera.scaleFactor);
-            m_Camera.GetComponent<Camera>().orthographicSize = 360f;
+            m_Ui.CameraObject.GetComponent<Camera>().orthographicSize = 360f;
         }
 
         [Fact]
         public void TapThroughInputRunsTheButtonUnderIt()
         {
             int clicks = 0;
-            UIButton.Create(m_Root, "ok", new Rect(100f, 100f, 200f, 80f), "OK", UIStyle.none, () => clicks++);
+            UIButton.Create(m_Ui.Root, "ok", new Rect(100f, 100f, 200f, 80f), "OK", UIStyle.none, () => clicks++);
 
             Tap(200f, 140f);
 
@@ -88,7 +69,7 @@ namespace Game.Tests
         public void TapMissesButtonsNotUnderItAndReleaseOutsideCancels()
         {
             int clicks = 0;
-            UIButton.Create(m_Root, "ok", new Rect(100f, 100f, 200f, 80f), "OK", UIStyle.none, () => clicks++);
+            UIButton.Create(m_Ui.Root, "ok", new Rect(100f, 100f, 200f, 80f), "OK", UIStyle.none, () => clicks++);
 
             Tap(500f, 140f);
             Tap(200f, 140f, 600f, 400f);
@@ -100,8 +81,8 @@ namespace Game.Tests
         public void OnlyTheTopmostOfOverlappingButtonsGetsTheTouch()
         {
             List<string> clicked = new List<string>();
-            UIButton.Create(m_Root, "below", new Rect(100f, 100f, 200f, 80f), string.Empty, UIStyle.none, () => clicked.Add("below"));
-            UIButton.Create(m_Root, "above", new Rect(150f, 100f, 200f, 80f), string.Empty, UIStyle.none, () => clicked.Add("above"));
+            UIButton.Create(m_Ui.Root, "below", new Rect(100f, 100f, 200f, 80f), string.Empty, UIStyle.none, () => clicked.Add("below"));
+            UIButton.Create(m_Ui.Root, "above", new Rect(150f, 100f, 200f, 80f), string.Empty, UIStyle.none, () => clicked.Add("above"));
 
             Tap(200f, 140f);
             Tap(120f, 140f);
@@ -113,7 +94,7 @@ namespace Game.Tests
         public void DisabledButtonDoesNotRunAndKeyCodePressesIt()
         {
             int clicks = 0;
-            UIButton button = UIButton.Create(m_Root, "ok", new Rect(100f, 100f, 200f, 80f), true, false, false, "OK", UIStyle.none, () => clicks++,
+            UIButton button = UIButton.Create(m_Ui.Root, "ok", new Rect(100f, 100f, 200f, 80f), true, false, false, "OK", UIStyle.none, () => clicks++,
                 KeyCode.Escape, null, null);
             button.SetState(false);
             Tap(200f, 140f);
@@ -130,7 +111,7 @@ namespace Game.Tests
         {
             int closed = 0;
             UIStyle frame = new UIStyle { Padding = new RectOffset(10, 10, 10, 10) };
-            UIButton close = UIUtils.CreateDialogFrameButtonClose(m_Root, new Rect(100f, 100f, 400f, 300f), frame, () => closed++);
+            UIButton close = UIUtils.CreateDialogFrameButtonClose(m_Ui.Root, new Rect(100f, 100f, 400f, 300f), frame, () => closed++);
 
             // The frame's inner corner is (490, 390); the button reaches 20 past it.
             float size = AppConfig.IS_HD ? 20f : 42f;
@@ -143,7 +124,7 @@ namespace Game.Tests
         public void HeldTouchRunsDeferredInsteadOfAction()
         {
             int clicks = 0, deferred = 0;
-            UIButton button = UIButton.Create(m_Root, "ok", new Rect(100f, 100f, 200f, 80f), "OK", UIStyle.none, () => clicks++);
+            UIButton button = UIButton.Create(m_Ui.Root, "ok", new Rect(100f, 100f, 200f, 80f), "OK", UIStyle.none, () => clicks++);
             button.Deferred = () => deferred++;
 
             Input.SetMouse(new Vector3(200f, 140f, 0f), true);
@@ -160,7 +141,7 @@ namespace Game.Tests
         public void DragInsideDraggableScrollsInsteadOfClickingAndStaysInside()
         {
             int clicks = 0;
-            UIDraggable list = UIDraggable.Create(m_Root, "list", new Rect(0f, 0f, 400f, 300f), new Vector2(0f, 1f), false);
+            UIDraggable list = UIDraggable.Create(m_Ui.Root, "list", new Rect(0f, 0f, 400f, 300f), new Vector2(0f, 1f), false);
             list.Movable.RectInLCS = new Rect(0f, 0f, 400f, 900f);
             UIButton.Create(list.Movable, "row", new Rect(0f, 100f, 400f, 80f), true, true, false, "row", UIStyle.none, () => clicks++);
 
@@ -181,7 +162,7 @@ namespace Game.Tests
         public void SliderTakesItsValueFromTheTouchAlongTheTrack()
         {
             double reported = -1;
-            UISlider slider = UISlider.Create(m_Root, "slider", new Rect(100f, 100f, 440f, 40f), 0, 0, 100, UIStyle.none, UIStyle.none,
+            UISlider slider = UISlider.Create(m_Ui.Root, "slider", new Rect(100f, 100f, 440f, 40f), 0, 0, 100, UIStyle.none, UIStyle.none,
                 _Value => reported = _Value, SliderLayout.Horizontal);
 
             // The thumb is as wide as the track is thick (40), so its centre runs from 120 to 520.
@@ -208,7 +189,7 @@ namespace Game.Tests
                 new UITabbedWindow.DialogPage { Type = Page.First, Title = "first" },
                 new UITabbedWindow.DialogPage { Type = Page.Second, Title = "second", Count = 2 }
             };
-            UITabbedWindow window = UITabbedWindow.Create(m_Root, "window", new Rect(0f, 0f, 600f, 400f), Page.First, pages,
+            UITabbedWindow window = UITabbedWindow.Create(m_Ui.Root, "window", new Rect(0f, 0f, 600f, 400f), Page.First, pages,
                 (_Node, _Rect, _Type) => UINode.Create(_Node, _Type.ToString(), _Rect, false), UITabbedWindow.ViewMode.FullScreen, false, null);
             window.PageChanged += (_Old, _New) => changes.Add(_Old.Type + ">" + _New.Type);
             Assert.Null(pages[1].Root);
@@ -247,7 +228,7 @@ namespace Game.Tests
             List<string> committed = new List<string>();
             List<string> reverted = new List<string>();
             int next = 0;
-            UITextField field = UITextField.Create(m_Root, "login", new Rect(100f, 100f, 300f, 50f), "abcdefgh", "login", UIStyle.none, 5, true,
+            UITextField field = UITextField.Create(m_Ui.Root, "login", new Rect(100f, 100f, 300f, 50f), "abcdefgh", "login", UIStyle.none, 5, true,
                 UIKeyboardType.Email, true);
             field.OnCommitChanges += committed.Add;
             field.OnRevertChanges += reverted.Add;
@@ -282,7 +263,7 @@ namespace Game.Tests
         [Fact]
         public void LinkedListStacksChildrenAndFollowsTheirSizes()
         {
-            UILinkedList list = UILinkedList.Create(m_Root, "list", new Rect(0f, 0f, 300f, 0f), UILinkedList.Direction.Vertical);
+            UILinkedList list = UILinkedList.Create(m_Ui.Root, "list", new Rect(0f, 0f, 300f, 0f), UILinkedList.Direction.Vertical);
             UINode first = UINode.Create(list, "first", new Rect(0f, 0f, 300f, 40f), false);
             UINode second = UINode.Create(list, "second", new Rect(0f, 0f, 300f, 60f), false);
 

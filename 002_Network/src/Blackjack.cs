@@ -37,8 +37,6 @@ public class Blackjack : SceneTable, IChipInfoProvider, IBjDj
 	public override IEnumerator Init(Session _Info, Action<float> _LoadProgressUpdate)
 	{
 		Session = _Info;
-		// The table fills the screen, as the menus do.
-		Create(UICamera.viewPort);
 		TableSetup = (BlackjackTableSetup)FindObjectOfType(typeof(BlackjackTableSetup));
 		Dealer = (Dealer)FindObjectOfType(typeof(Dealer));
 		DealerAnimator = (BlackjackBaseDealerAnimator)FindObjectOfType(typeof(BlackjackBaseDealerAnimator));
@@ -47,6 +45,9 @@ public class Blackjack : SceneTable, IChipInfoProvider, IBjDj
 		_LoadProgressUpdate(0.2f);
 		yield return null;
 
+		// The table fills the screen, as the menus do.
+		Create(UICamera.viewPort);
+		SoundStore.Initialize();
 		CardAtlasManager.Instantiate();
 		Screen = GUIScreenBlackjack.Instantiate(this);
 		Miscellaneous = GUIBlackjackMiscellaneous.Instantiate(this);

@@ -50,7 +50,6 @@ public class Finger : MonoBehaviour
         Vector3 point = UICamera.instance.GetComponent<Camera>().WorldToScreenPoint(new Vector3(rect.center.x, rect.center.y, 0f));
         Debug.Log(string.Format("Finger: tap {0} at {1}", Taps.Dequeue(), point));
         Input.SetMouse(point, true);
-        UIEvent.IsDebug = Taps.Count < 4; // DEBUG-E2E
         m_DownFrames = 1;
     }
 

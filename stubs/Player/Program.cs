@@ -39,7 +39,6 @@ public static class Program
         uiCamera.AddComponent<UICamera>();
         CreateObject("UIRender", typeof(UIRender), typeof(UIPool));
         CreateObject("DialogManager", typeof(DialogManager));
-        CreateObject("Keyboard", typeof(UIAndroidKeyboard));
         CreateObject("MultiviewManager", typeof(MultiviewManager));
 
         // EventManager is internal to the game's code, so it is added by its type's name.

@@ -3,7 +3,9 @@
 // getSharedPreferences(name, mode) gives android.content.SharedPreferences, kept for real in
 // persistentDataPath/shared_prefs/<name>.xml (getX/contains/edit, editor putX/remove/clear/commit/apply).
 // The game's Tango plugin (com.casino.tango.Tango) is there but the Tango app is not: start answers
-// through UnitySendMessage to TangoController.InvokeInitSuccess, and getInstalled is false.
+// through UnitySendMessage to TangoController.InvokeInitSuccess, and getInstalled is false. The game's
+// keyboard plugin (com.casino.utils.UIKeyboard) gives its instance: a soft keyboard, hidden, so the
+// visible screen rect (getStaticScreenRect, an android.graphics.Rect) is the whole screen.
 // Any other Java class or method answers as a device without that service would (null/false/0), and
 // each such call is logged with Debug.Log.
 using System;
@@ -19,6 +21,8 @@ namespace UnityEngine
         private const string PREFERENCES = "android.app.SharedPreferencesImpl";
         private const string EDITOR = "android.app.SharedPreferencesImpl$EditorImpl";
         private const string TANGO = "com.casino.tango.Tango";
+        private const string KEYBOARD = "com.casino.utils.UIKeyboard";
+        private const string RECT = "android.graphics.Rect";
 
         /// <summary>
         /// Loaded preference files by name: like Android, every getSharedPreferences of a name shares one.
@@ -72,12 +76,20 @@ namespace UnityEngine
 
         public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
         {
+            if (m_ClassName == KEYBOARD && (methodName == "getInstance" || methodName == "getStaticScreenRect"))
+            {
+                return Cast<ReturnType>(new AndroidJavaObject(methodName == "getInstance" ? KEYBOARD : RECT, (string)null));
+            }
             Unavailable("static method " + methodName);
             return default(ReturnType);
         }
 
         public FieldType Get<FieldType>(string fieldName)
         {
+            if (m_ClassName == RECT)
+            {
+                return Cast<FieldType>(fieldName == "right" ? Screen.width : fieldName == "bottom" ? Screen.height : 0);
+            }
             Unavailable("field " + fieldName);
             return default(FieldType);
         }
@@ -119,6 +131,18 @@ namespace UnityEngine
                 return CallPreferences(_Method, _Args, _ReturnType);
             case EDITOR:
                 return CallEditor(_Method, _Args);
+            case KEYBOARD:
+                if (_Method == "isSoftwareKeyboard" || _Method == "getVisibility")
+                {
+                    return _Method == "isSoftwareKeyboard";
+                }
+                if (_Method == "hide" || (_Method.StartsWith("set") && _Method.EndsWith("Listener")))
+                {
+                    // Already hidden; the listeners are kept by Java, and a keyboard that never
+                    // shows never calls them.
+                    return null;
+                }
+                break;
             }
             Unavailable("method " + _Method);
             return null;
