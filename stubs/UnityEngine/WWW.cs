@@ -1,10 +1,13 @@
 // Stand-in for UnityEngine.WWW: a real HTTP request run by HttpClient in the background (GET, or POST
 // when there is post data); a coroutine yielding it resumes once isDone. Also the URL escaping helpers
-// (EscapeURL/UnEscapeURL) with Unity's rules.
+// (EscapeURL/UnEscapeURL) with Unity's rules. The stand-in device's network reaches only this machine,
+// where the stand-in servers run: a request to any other address fails as on a device with no route.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -18,7 +21,20 @@ namespace UnityEngine
         /// </summary>
         private const string URL_FORBIDDEN = "@&;:<>=?\"'/\\!#%+$,{}|^[]`";
 
-        internal static readonly HttpClient s_Client = new HttpClient();
+        internal static readonly HttpClient s_Client = new HttpClient(new SocketsHttpHandler { ConnectCallback = ConnectToThisMachine });
+
+        private static async ValueTask<Stream> ConnectToThisMachine(SocketsHttpConnectionContext _Context, CancellationToken _Cancel)
+        {
+            IPAddress[] addresses = await Dns.GetHostAddressesAsync(_Context.DnsEndPoint.Host, _Cancel).ConfigureAwait(false);
+            IPAddress address = Array.Find(addresses, IPAddress.IsLoopback);
+            if (address == null)
+            {
+                throw new HttpRequestException("Cannot connect to destination host");
+            }
+            Socket socket = new Socket(address.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+            await socket.ConnectAsync(address, _Context.DnsEndPoint.Port, _Cancel).ConfigureAwait(false);
+            return new NetworkStream(socket, true);
+        }
 
         private readonly string m_Url;
         private readonly CancellationTokenSource m_Cancel = new CancellationTokenSource();
