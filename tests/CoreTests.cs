@@ -10,7 +10,8 @@ namespace Game.Tests
     /// <summary>
     /// The core services as the game's own code uses them: the settings file through AppConfig, the
     /// texts through Language, preference storage through MutualPlayerPrefs and the device's
-    /// SharedPreferences (J70, J79), and remote configuration through RemoteConfig.Load (J14).
+    /// SharedPreferences (J70, J79), remote configuration through RemoteConfig.Load (J14) and
+    /// HttpManager's proxy fallback (J84).
     /// </summary>
     public class CoreTests
     {
@@ -142,6 +143,53 @@ namespace Game.Tests
                 Assert.Equal(new List<AccountType> { AccountType.Guest, AccountType.Facebook }, RemoteConfig.AvaibleLoginTypes);
                 // The reply is kept for the next start.
                 Assert.Contains("rc_site_url", PlayerPrefsController.GetString("REMOTE_CONFIG_1", "{}"));
+            }
+        }
+
+        [Fact]
+        public void RequestWithoutTheHostsMarkerIsRetriedThroughTheRemoteConfigsProxy()
+        {
+            // J84: a direct reply lacking P-Magic-Token goes again through rc_proxy_url as a form.
+            using (WebHost host = new WebHost("http://127.0.0.1:8080/poker/", _Path =>
+                _Path.StartsWith("/poker/automation/rc_settings.php") ? "{\"rc_proxy_url\":\"http://127.0.0.1:8080/poker/proxy/\"}" : "relayed"))
+            using (System.Net.Http.HttpClient probe = new System.Net.Http.HttpClient())
+            {
+                GameObject boot = new GameObject("GameManager");
+                boot.AddComponent<GameManager>().enabled = false;
+                HttpManager.Request result = null;
+                bool updated = false;
+                Action onUpdate = () => updated = true;
+                RemoteConfig.OnUpdateConfig += onUpdate;
+                try
+                {
+                    RemoteConfig.Load(false);
+                    Assert.True(TestHost.RunUntil(() => updated, 300, 0.05f));
+                    // The direct host: a plain listener without the marker header.
+                    System.Net.HttpListener direct = new System.Net.HttpListener();
+                    direct.Prefixes.Add("http://127.0.0.1:8081/");
+                    direct.Start();
+                    System.Threading.Tasks.Task.Run(() => { System.Net.HttpListenerContext c = direct.GetContext(); c.Response.Close(); });
+                    try
+                    {
+                        HttpManager.GETCoroutine("test", "http://127.0.0.1:8081/page", _Request => result = _Request);
+                        TestHost.RunUntil(() => result != null, 300, 0.05f);
+                    }
+                    finally
+                    {
+                        direct.Close();
+                    }
+                }
+                finally
+                {
+                    RemoteConfig.OnUpdateConfig -= onUpdate;
+                    UnityEngine.Object.DestroyImmediate(boot);
+                }
+                Assert.True(result.isSuccess);
+                Assert.Equal("relayed", result.text);
+                Assert.Equal(1, host.Count("/poker/proxy/?rand="));
+                string form = host.Bodies[host.Requests.FindIndex(_Path => _Path.StartsWith("/poker/proxy/"))];
+                Assert.Contains("httpUrl=" + WWW.EscapeURL("http://127.0.0.1:8081/page"), form);
+                Assert.Contains("httpMethod=GET", form);
             }
         }
 

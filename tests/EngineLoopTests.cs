@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -7,8 +8,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// What the game relies on from the stand-in engine's frame loop: Print's main-thread queue
-    /// (J94).
+    /// What the game relies on from the stand-in engine's frame loop and log: Print's main-thread
+    /// queue (J94), LogManager's HTML log (J95) and ExceptionManager's error file (J96).
     /// </summary>
     public class EngineLoopTests
     {
@@ -69,6 +70,48 @@ namespace Game.Tests
             {
                 Print.Enabled = wasEnabled;
             }
+        }
+
+        [Fact]
+        public void EnabledLoggingWritesEveryLineToAnHtmlFileInTheCache()
+        {
+            // J95: the first scene's LogManager, switched on as the start does with ENABLE_LOGGING.
+            string marker = "html-" + Guid.NewGuid();
+            bool wasEnabled = Print.Enabled;
+            GameObject log = new GameObject("LogManager");
+            log.AddComponent<LogManager>();
+            try
+            {
+                log.SendMessage("EnableLogging");
+                Print.Log(marker);
+            }
+            finally
+            {
+                UnityEngine.Object.DestroyImmediate(log);
+                Print.Enabled = wasEnabled;
+            }
+            string file = new System.IO.DirectoryInfo(Application.temporaryCachePath).GetFiles("Log-*.html")
+                .OrderBy(_File => _File.LastWriteTimeUtc).Last().FullName;
+            string text = System.IO.File.ReadAllText(file);
+            Assert.Contains(marker, text);
+            Assert.EndsWith("</body></html>", text.TrimEnd());
+            System.IO.File.Delete(file);
+        }
+
+        [Fact]
+        public void TheLastErrorIsKeptInTheExceptionFile()
+        {
+            // J96: what the next start uploads.
+            ExceptionManager.Init();
+            string file = System.IO.Path.Combine(Application.temporaryCachePath, "Exception.log");
+            string marker = "error-" + Guid.NewGuid();
+            Debug.LogError(marker);
+            Debug.Log("plain line " + marker);
+            Assert.Contains(marker, System.IO.File.ReadAllText(file));
+            Assert.DoesNotContain("plain line", System.IO.File.ReadAllText(file));
+            Debug.LogException(new InvalidOperationException("second " + marker));
+            Assert.Contains("second " + marker, System.IO.File.ReadAllText(file));
+            System.IO.File.Delete(file);
         }
     }
 }

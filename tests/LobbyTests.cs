@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using hater;
 
 namespace Game.Tests
 {
@@ -313,6 +314,348 @@ namespace Game.Tests
             picker.Pick(friends[3], true);
             picker.GetComponentsInChildren<UIButton>(true).First(b => b.name == "button_invite").Action();
             Assert.Equal(new[] { "C", "D" }, invited.Select(f => f.Name).ToArray());
+        }
+
+        /// <summary>Styles the dialogs read under names built at run time.</summary>
+        private const string SKIN_GAPS = "dialog_window dialog_window_hd lite_profile_level lite_profile_status lite_profile_location lite_profile_id";
+
+        private static bool Shows(string _Text) => UnityEngine.Object.FindObjectsOfType<UIText>().Any(t => t.Text == _Text);
+
+        private static UIButton InDialog(UIDialogModal _Dialog, string _Name) => _Dialog.GetComponentsInChildren<UIButton>(true).First(b => b.name == _Name);
+
+        /// <summary>
+        /// The dialog manager the program makes at start (null if one is there already), with the
+        /// skin loaded; the stand-in skin lacks many styles the dialogs read (those of SKIN_GAPS and
+        /// those the frame's files and the _Sources files of 002_Network/src name): a plain one
+        /// stands in for each.
+        /// </summary>
+        private GameObject OpenDialogManager(params string[] _Sources)
+        {
+            m_Ui.RenderObject.GetComponent<UIRender>().Init();
+            Dictionary<string, UIStyle> styles = (Dictionary<string, UIStyle>)typeof(UIRender).GetField("m_Styles", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            IEnumerable<string> read = _Sources.Concat(new[] { "UIWindowFrame", "UIUtils", "UIPlayerProfileLiteBase" }).SelectMany(_File => System.Text.RegularExpressions.Regex.Matches(
+                System.IO.File.ReadAllText(System.IO.Path.Combine(TestHost.RepositoryRoot(), "002_Network", "src", _File + ".cs")), "GetStyle\\(\"([a-z_0-9]+)\"\\)").Select(_Match => _Match.Groups[1].Value));
+            foreach (string name in SKIN_GAPS.Split(' ').Concat(read))
+                if (!styles.ContainsKey(name))
+                    styles[name] = new UIStyle(UIRender.GetStyle("dialog_button_neutral")) { Name = name };
+            if (DialogManager.instance != null)
+                return null;
+            GameObject manager = new GameObject("DialogManager");
+            manager.AddComponent<DialogManager>();
+            return manager;
+        }
+
+        /// <summary>Removes the dialogs a test left open and the dialog manager it made.</summary>
+        private static void CloseDialogs(GameObject _Manager)
+        {
+            foreach (UIDialogModal dialog in UnityEngine.Object.FindObjectsOfType<UIDialogModal>())
+                dialog.Remove(true);
+            UIProcessing.DestroyInstance();
+            PlayerLoop.Frame(0.02f);
+            if (_Manager != null)
+                GameObject.DestroyImmediate(_Manager);
+        }
+
+        [Fact]
+        public void BuddyDialogsAddAFriendWithConfirmationAndRemoveOneThenRefreshTheList()
+        {
+            // J39: the profile's add and remove friend dialogs.
+            PlayerInfo bob = new PlayerInfo { ID = 2002, Nick = "Bob" };
+            GameObject dialogs = OpenDialogManager("UIBuddy");
+            try
+            {
+                using (FakeGameServer server = new FakeGameServer())
+                {
+                    UIDialogModal add = UIDialogBuddyAdd.Instantiate(bob);
+                    Assert.True(Shows(Utility.StringFormat(Language.Get("FRIENDS_DIALOG_ADD_TEXT"), "Bob")));
+                    InDialog(add, "button").Action();
+                    string x;
+                    Assert.Equal("ADDBUDDY -u2002", server.Next(out x));
+                    server.Reply(x, "OK", "<CODE VALUE=\"1\"/>");
+                    Assert.True(Shows(Language.Get("PACKET_CODE_ADD_BUDDY_1")));
+
+                    // The refresh after a removal drops the removed friends' messages from the
+                    // event manager.
+                    GameObject events = new GameObject("EventManager");
+                    events.AddComponent(typeof(FriendManager).Assembly.GetType("EventManager"));
+                    InDialog(UIDialogBuddyRemove.Instantiate(bob), "button").Action();
+                    Assert.Equal("REMOVEBUDDY -p2002", server.Next(out x));
+                    server.Reply(x, "OK");
+                    Assert.Equal("GETBUDDYLIST", server.Next(out x));
+                    server.Reply(x, "OK", "<BLST/>");
+                    GameObject.DestroyImmediate(events);
+                }
+            }
+            finally
+            {
+                CloseDialogs(dialogs);
+            }
+        }
+
+        [Fact]
+        public void SendChipsTransfersWithinTheDailyLimitAndRefusesWhenItIsSpent()
+        {
+            // J40: the send-chips dialog asks for the limit, then transfers the slider's amount.
+            Account.instance.Info.RealAmount = Account.instance.Info.Amount = 50000;
+            PlayerInfo bob = new PlayerInfo { ID = 2002, Nick = "Bob" };
+            GameObject dialogs = OpenDialogManager("UIChips");
+            try
+            {
+                using (FakeGameServer server = new FakeGameServer())
+                {
+                    UIDialogChipsSend.Instantiate(bob);
+                    string x;
+                    Assert.Equal("GETTRANSFERLIMIT", server.Next(out x));
+                    server.Reply(x, "OK", "<LIMIT VALUE=\"20000\"/>");
+                    UIChips chips = UnityEngine.Object.FindObjectsOfType<UIChips>().Single();
+                    chips.GetComponentsInChildren<UIButton>(true).First(b => b.name == "button_confirm").Action();
+                    string transfer = server.Next(out x);
+                    Assert.StartsWith("TRANSFER -u2002 -m", transfer);
+                    long amount = long.Parse(transfer.Substring("TRANSFER -u2002 -m".Length));
+                    Assert.InRange(amount, 1000L, 20000L);
+                    server.Reply(x, "OK");
+                    Assert.Equal(amount, bob.RealAmount);
+
+                    UIDialogChipsSend.Instantiate(bob);
+                    server.Next(out x);
+                    server.Reply(x, "OK", "<LIMIT VALUE=\"0\"/>");
+                    Assert.True(Shows(Language.Get("ERROR_EXCEEDED_DAILY_SENDING_LIMIT")));
+                }
+            }
+            finally
+            {
+                CloseDialogs(dialogs);
+            }
+        }
+
+        [Fact]
+        public void ComplaintPostsTheReportToTheSupportHostAndClosesTheDialog()
+        {
+            // J42: reporting a player's status.
+            PlayerInfo bob = new PlayerInfo { ID = 2002, Nick = "Bob", Status = "rude" };
+            GameObject dialogs = OpenDialogManager("UIDialogComplain");
+            try
+            {
+                using (WebHost host = new WebHost("http://127.0.0.1:8080/support/", _Path => "ok"))
+                using (FakeGameServer server = new FakeGameServer())
+                {
+                    UIDialogComplain.Instantiate(bob);
+                    UIDialogModal dialog = UnityEngine.Object.FindObjectsOfType<UIDialogModal>().Single(d => d.name == "DialogComplain");
+                    dialog.GetComponentsInChildren<UIButton>(true).Where(b => b.name == "complain_button").ElementAt(1).Action();
+                    Assert.False(UIProcessing.instance.IsNULL());
+                    TestHost.RunUntil(() => UIProcessing.instance.IsNULL());
+                    Assert.Equal("/support/client/report/status", host.Requests.Single());
+                    Assert.Contains("disturber_id=2002", host.Bodies[0]);
+                    Assert.Contains("disturber_status=rude", host.Bodies[0]);
+                    TestHost.RunUntil(() => !dialog.IsNotNULL(), 50);
+                    Assert.False(dialog.IsNotNULL() && dialog.gameObject.activeInHierarchy);
+                    Assert.True(ComplaintManager.instance.HasComplaint(2002, ComplaintManager.ComplaintType.Status));
+                }
+            }
+            finally
+            {
+                ComplaintManager.instance.Uninitialize();
+                CloseDialogs(dialogs);
+            }
+        }
+
+        [Fact]
+        public void EventInboxFetchesTheUsersEventsFilesThemByKindAndShowsOne()
+        {
+            // J48: the event manager asks for the user's events; a chips transaction goes to the
+            // chips history and is shown as a modal notification.
+            Type type = typeof(FriendManager).Assembly.GetType("EventManager");
+            GameObject events = new GameObject("EventManager");
+            Component manager = events.AddComponent(type);
+            GameObject dialogs = OpenDialogManager();
+            try
+            {
+                using (FakeGameServer server = new FakeGameServer())
+                {
+                    PlayerLoop.Frame(0.02f);
+                    type.GetMethod("Initialize").Invoke(manager, new object[] { false });
+                    Assert.Equal("GETUSEREVENTS", server.AnswerNext());
+                    object chips = ((IDictionary)type.GetProperty("History").GetValue(manager))[ServerEventType.Chips];
+                    IList list = (IList)chips.GetType().GetProperty("List").GetValue(chips);
+                    Assert.Equal(501UL, ((ServerEventArgs)list[0]).ID);
+                    Assert.True(TestHost.RunUntil(() => Shows(Language.Get("NOTIFICATION_EARNED_CHIPS").ToUpperInvariant()), 100));
+                }
+            }
+            finally
+            {
+                GameObject.DestroyImmediate(events);
+                CloseDialogs(dialogs);
+            }
+        }
+            [Fact]
+        public void SocialLoginRewardDialogShowsTheServersBonus()
+        {
+            // J60: the dialog asks for the social-login bonus and shows its amount.
+            GameObject dialogs = OpenDialogManager("UIDialogSocialLoginReward", "UISocialLoginRewardContent");
+            try
+            {
+                using (FakeGameServer server = new FakeGameServer())
+                {
+                    UIDialogSocialLoginReward.Instantiate();
+                    string x;
+                    Assert.Equal("SEEFACEBOOKREGBONUS", server.Next(out x));
+                    server.Reply(x, "OK", "<FB_REG_BONUS VALUE=\"25000\"/>");
+                    UIText flag = UnityEngine.Object.FindObjectsOfType<UIText>().Single(t => t.name == "flag_text");
+                    Assert.Contains(Utility.ToDisplayCurrencyString(25000), flag.Text);
+                }
+            }
+            finally
+            {
+                CloseDialogs(dialogs);
+            }
+        }
+            [Fact]
+        public void MainMenuOpensInTheTopLeftViewWithTheProfileAndTheFriendStrip()
+        {
+            // J15: the main menu (SD layout) in the top left view; a second call reuses it.
+            bool created;
+            MultiviewManager manager = TestHost.OpenMultiviewManager(out created);
+            GameObject dialogs = OpenDialogManager("MenuMain", "MenuMainSD", "UIPlayerProfileCompact", "UIMenuFriendList", "UIMiniButtonsSD", "MenuBase");
+            try
+            {
+                using (FakeGameServer server = new FakeGameServer())
+                {
+                    MenuMain.Instantiate();
+                    // The friend strip fills its free cells with strangers.
+                    Assert.Equal("GETSTRANGERS", server.Next("GETSTRANGERS", out string x));
+                    server.Answer(x, "GETSTRANGERS");
+                    MenuMainSD menu = Assert.IsType<MenuMainSD>(manager.GetViewInSlot(MultiviewSlot.TopLeft));
+                    Assert.Equal(Account.instance.Info, menu.GetComponentsInChildren<UIPlayerProfileCompact>(true).Single().Player);
+                    UIMenuFriendList strip = menu.GetComponentsInChildren<UIMenuFriendList>(true).Single();
+                    ulong[] shown = strip.GetComponentsInChildren<UIPlayerAvatar>(true).Select(a => a.Player.ID).ToArray();
+                    Assert.Contains(3003UL, shown);
+                    Assert.Contains(3004UL, shown);
+                    MenuMain.Instantiate();
+                    Assert.Same(menu, manager.GetViewInSlot(MultiviewSlot.TopLeft));
+                }
+            }
+            finally
+            {
+                MenuMain.DestroyInstance();
+                CloseDialogs(dialogs);
+                if (created)
+                    GameObject.DestroyImmediate(manager.gameObject);
+            }
+        }
+            [Fact]
+        public void FriendsTabAsksWhereTheFriendsSitAndShowsThoseTables()
+        {
+            // J18: the table lobby's Friends tab looks up the friends' tables (SEARCHUSER -f1).
+            bool created;
+            MultiviewManager manager = TestHost.OpenMultiviewManager(out created);
+            GameObject events = new GameObject("EventManager");
+            events.AddComponent(typeof(FriendManager).Assembly.GetType("EventManager"));
+            try
+            {
+                using (FakeGameServer server = new FakeGameServer())
+                {
+                    FriendManager.instance.RefreshFriends(false);
+                    server.Next("GETBUDDYLIST", out string x);
+                    server.Answer(x, "GETBUDDYLIST");
+                    MenuLobby.Instantiate();
+                    TestHost.RunUntil(() => false, 40);
+                    MultiviewSlot slot = Account.instance.EnableMultiview ? MultiviewSlot.BottomLeft : MultiviewSlot.TopLeft;
+                    MenuLobby lobby = Assert.IsType<MenuLobby>(manager.GetViewInSlot(slot));
+                    server.Next("BLACKJACK_SHOWTABLES", out x);
+                    server.Reply(x, "OK", "<DESKS/>");
+
+                    lobby.GetComponentsInChildren<UIButton>(true).First(b => b.name == "tab_friends").Action();
+                    TestHost.RunUntil(() => false, 40);
+                    Assert.Equal("SEARCHUSER -f1", server.Next("SEARCHUSER", out x));
+                    server.Answer(x, "SEARCHUSER");
+                    Assert.True(lobby.LobbyController.ShowFriends);
+                    Assert.Single(lobby.GetComponentsInChildren<UICommonTableGridRow>(true));
+
+                    FriendManager.instance.RefreshFriends(false);
+                    server.Next("GETBUDDYLIST", out x);
+                    server.Reply(x, "OK", "<BLST/>");
+                }
+            }
+            finally
+            {
+                GameObject.DestroyImmediate(events);
+                MenuLobby.DestroyInstance();
+                if (created)
+                    GameObject.DestroyImmediate(manager.gameObject);
+            }
+        }
+            [Fact]
+        public void IncomingMessagePopsUpOneBubbleWithTheSendersText()
+        {
+            // J49: an unread message from another player pops up a bubble; a newer one replaces it,
+            // the player's own message shows none.
+            GameObject dialogs = OpenDialogManager("UIMessage");
+            try
+            {
+                Message hello = new Message { ID = 1, PlayerID = 2002, Text = "Hello", Date = DateTime.Now };
+                UIMessage.ReceiveMessage(Account.instance.DialogHolder, "message", new Vector2(600f, 80f), UIMessage.Side.Top, new MessageReceiveEventArgs(false, 41, hello));
+                UIMessage first = UIMessage.instance;
+                Assert.Contains(first.GetComponentsInChildren<UIText>(true), t => t.name == "text" && t.Text.Contains("Hello"));
+
+                Message again = new Message { ID = 2, PlayerID = 2002, Text = "Still there?", Date = DateTime.Now };
+                UIMessage.ReceiveMessage(Account.instance.DialogHolder, "message", new Vector2(600f, 80f), UIMessage.Side.Top, new MessageReceiveEventArgs(false, 42, again));
+                PlayerLoop.Frame(0.02f);
+                Assert.False(first.IsNotNULL());
+                Assert.Contains(UIMessage.instance.GetComponentsInChildren<UIText>(true), t => t.name == "text" && t.Text.Contains("Still there?"));
+
+                UIMessage shown = UIMessage.instance;
+                Message own = new Message { ID = 3, PlayerID = Account.instance.ID, Text = "Mine", Date = DateTime.Now };
+                UIMessage.ReceiveMessage(Account.instance.DialogHolder, "message", new Vector2(600f, 80f), UIMessage.Side.Top, new MessageReceiveEventArgs(false, 43, own));
+                Assert.Same(shown, UIMessage.instance);
+            }
+            finally
+            {
+                if (UIMessage.instance.IsNotNULL())
+                    UIMessage.instance.Remove();
+                CloseDialogs(dialogs);
+            }
+        }
+            [Fact]
+        public void BalanceReachingAHigherTableCategoryAnnouncesItOnce()
+        {
+            // J23: a balance update that opens a category above the highest played one raises a
+            // notification and records the category, so the same unlock is not told twice.
+            Func<int, int, BlackjackCategory> category = (_ID, _MaxBuyin) => new BlackjackCategory(System.Xml.Linq.XElement.Parse(string.Format(
+                "<CATEGORY ID=\"{0}\"><CHIPS><CHIP AMOUNT=\"10\"/></CHIPS><BUYIN MIN=\"10\" MAX=\"{1}\"/><BETS MIN=\"10\" TOTAL=\"500\"/></CATEGORY>", _ID, _MaxBuyin)));
+            Hashtable categories = Account.instance.BlackjackCategories;
+            int played = Account.instance.GetMaxPlayedDeskCategoryID(GameID.BLACKJACK);
+            Account.instance.BlackjackCategories = new Hashtable { { 1, category(1, 100) }, { 2, category(2, 1000) } };
+            Account.instance.SetMaxPlayedDeskCategoryID(GameID.BLACKJACK, 1);
+            bool created;
+            MultiviewManager manager = TestHost.OpenMultiviewManager(out created);
+            GameObject events = new GameObject("EventManager");
+            events.AddComponent(typeof(FriendManager).Assembly.GetType("EventManager"));
+            GameObject dialogs = OpenDialogManager("NewTableCategoryAvailableEventArgs", "UINotification", "UINotificationView");
+            List<int> unlocked = new List<int>();
+            Action<NewTableCategoryAvailableEventArgs> count = _Args => unlocked.Add(_Args.TableCategoryID);
+            EventSink.NewTableCategoryAvaialbe += count;
+            try
+            {
+                PlayerLoop.Frame(0.02f);
+                EventSink.InvokeBalanceUpdate(new BalanceUpdateEventsArgs(1e9, 0));
+                Assert.Equal(2, Account.instance.GetMaxPlayedDeskCategoryID(GameID.BLACKJACK));
+                Assert.True(TestHost.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UINotificationView>().Any(), 100));
+
+                EventSink.InvokeBalanceUpdate(new BalanceUpdateEventsArgs(2e9, 0));
+                Assert.Equal(new[] { 2 }, unlocked);
+            }
+            finally
+            {
+                EventSink.NewTableCategoryAvaialbe -= count;
+                GameObject.DestroyImmediate(events);
+                foreach (UINotification banner in UnityEngine.Object.FindObjectsOfType<UINotification>())
+                    banner.Remove();
+                CloseDialogs(dialogs);
+                Account.instance.BlackjackCategories = categories;
+                Account.instance.SetMaxPlayedDeskCategoryID(GameID.BLACKJACK, played);
+                if (created)
+                    GameObject.DestroyImmediate(manager.gameObject);
+            }
         }
     }
 }

@@ -239,6 +239,259 @@ namespace Game.Tests
             Assert.Equal("refused", reason);
         }
 
+        [Fact]
+        public void GameStartLogsInAsGuestWithoutTangoAndOpensTheMainMenu()
+        {
+            // J1, J2, J8, J83: the first scene starts the game; with no Tango app it logs in as guest.
+            using (BootedGame game = new BootedGame(this))
+            {
+                Assert.True(game.WaitForMainMenu(), "the main menu did not open");
+                Assert.Contains(game.Commands(), _Command => _Command.StartsWith("LOGINGUEST -n"));
+                Assert.Equal(AccountStatus.Logged, Account.instance.Status);
+                Assert.Equal(1001UL, Account.instance.ID);
+                Assert.Equal(AccountType.Guest, Account.instance.LoginType);
+                Assert.Equal("guest1001", Account.instance.Login);
+                Assert.Equal("tok-1001", Account.instance.AuthToken);
+                Assert.NotNull(Connector.instance);
+            }
+        }
+
+        [Fact]
+        public void LostLinkShowsTheOverlayThenReconnectsWithTheAuthToken()
+        {
+            // J7: the connector reconnects by itself and logs in again with the token of the reply.
+            using (BootedGame game = new BootedGame(this))
+            {
+                Assert.True(game.WaitForMainMenu(), "the main menu did not open");
+                game.Peer.Close();
+                Assert.True(TestHost.RunUntil(() => Connector.instance.Blocked, 100, 0.05f));
+                Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<UIProcessing>());
+                Assert.True(TestHost.RunUntil(() => !Connector.instance.Blocked, 200, 0.05f), "no reconnect");
+                Assert.Contains(game.Commands(), _Command => _Command.StartsWith("LOGINTOKEN -ttok-1001 "));
+                Assert.True(m_Client.IsConnected);
+                Assert.Empty(UnityEngine.Object.FindObjectsOfType<UIProcessing>());
+            }
+        }
+
+        [Fact]
+        public void NewerClientOnTheServerBringsTheUpdateDialogWhichOpensItsAddress()
+        {
+            // J9: a login reply naming an update path.
+            string url = "http://127.0.0.1:8080/update";
+            Func<string, string, string> answer = (_Command, _X) =>
+                _Command.StartsWith("LOGINGUEST") ? TestHost.StandInReply("LOGINGUEST", _X).Replace("UPDATE_URL=\"\"", "UPDATE_URL=\"" + url + "\"") : null;
+            List<string> log = new List<string>();
+            Application.LogCallback onLog = (_Text, _Stack, _Type) => log.Add(_Text);
+            Application.logMessageReceived += onLog;
+            using (BootedGame game = new BootedGame(this, answer))
+            {
+                try
+                {
+                    Assert.True(game.WaitForMainMenu(), "the main menu did not open");
+                    Assert.True(Shows(Utility.StringFormat(Language.Get("LOGIN_NEW_VERSION_TEXT"), AppConfig.LOCALIZED_TITLE_NAME)));
+                    Button(Language.Get("UPDATE")).Action();
+                    Assert.Contains("Application.OpenURL: " + url, log);
+                    Assert.True(TestHost.RunUntil(() => !Shows(Language.Get("LOGIN_NEW_VERSION_TITLE")), 50));
+                }
+                finally
+                {
+                    Application.logMessageReceived -= onLog;
+                }
+            }
+        }
+
+        [Fact]
+        public void CrossLoginShowsTheLoginScreenWithADialogWhoseButtonLogsInAgain()
+        {
+            // J10: the server's CROSSLOGIN push.
+            using (BootedGame game = new BootedGame(this))
+            {
+                Assert.True(game.WaitForMainMenu(), "the main menu did not open");
+                game.Push("<R><R/><P><CROSSLOGIN/></P></R>");
+                Assert.True(TestHost.RunUntil(() => Shows(Language.Get("MESSAGES_EVENT_CROSSLOGIN_TITLE")), 100));
+                Assert.Equal(ulong.MaxValue, Account.instance.ID);
+                Assert.IsType<MenuLogin>(MultiviewManager.instance.GetViewInSlot(MultiviewSlot.TopLeft));
+                Assert.False(m_Client.IsConnected);
+
+                Button(Language.Get("MESSAGES_EVENT_CROSSLOGIN_BUTTON")).Action();
+                Assert.True(game.WaitForMainMenu(), "no second login");
+                Assert.Equal(2, game.Commands().Count(_Command => _Command.StartsWith("LOGINGUEST")));
+            }
+        }
+
+        [Fact]
+        public void ExitFromGameAsksThenLogsOutToTheLoginScreen()
+        {
+            // J11: the menu bar's sign button.
+            using (BootedGame game = new BootedGame(this))
+            {
+                Assert.True(game.WaitForMainMenu(), "the main menu did not open");
+                MenuUtils.TryExitFromGame();
+                PlayerLoop.Frame(0.02f);
+                Assert.True(Shows(Language.Get("DIALOG_EXIT_TITLE_FROM_GUEST")));
+                Button(Language.Get("DIALOG_EXIT_BUTTON_FROM_GUEST")).Action();
+                Assert.Equal(ulong.MaxValue, Account.instance.ID);
+                Assert.IsType<MenuLogin>(MultiviewManager.instance.GetViewInSlot(MultiviewSlot.TopLeft));
+                // The login screen logs in by itself (the workflow is OnlyAuto).
+                Assert.True(game.WaitForMainMenu(), "no login after the exit");
+            }
+        }
+
+        [Fact]
+        public void RefusedLoginOffersTheGuestButtonWhichLogsInAsGuest()
+        {
+            // J3 through its button: in the OnlyAuto workflow a failed login brings the CROSSLOGIN
+            // dialog with the server's message and a guest login.
+            int logins = 0;
+            Func<string, string, string> answer = (_Command, _X) =>
+                _Command.StartsWith("LOGINGUEST") && ++logins == 1 ? string.Format("<R><R X=\"{0}\" CODE=\"ERROR\" MSG=\"Server is full\"/></R>", _X) : null;
+            using (BootedGame game = new BootedGame(this, answer))
+            {
+                Assert.True(TestHost.RunUntil(() => Shows("Server is full"), 200, 0.05f), "no error dialog");
+                Assert.True(Shows(Language.Get("MESSAGES_EVENT_CROSSLOGIN_TITLE")));
+                Button(Language.Get("LOGIN_GUEST")).Action();
+                Assert.True(game.WaitForMainMenu(), "the guest login did not open the main menu");
+                Assert.Equal(2, logins);
+                Assert.False(Shows("Server is full"));
+                Assert.Equal(AccountType.Guest, Account.instance.LoginType);
+            }
+        }
+
+        private static bool Shows(string _Text) => UnityEngine.Object.FindObjectsOfType<UIText>().Any(_Node => _Node.Text == _Text);
+
+        private static UIButton Button(string _Text) => UnityEngine.Object.FindObjectsOfType<UIButton>().Last(_Button => _Button.Text == _Text);
+
+        /// <summary>
+        /// The first scene's objects as the stand-in player builds them, with this class's listener
+        /// playing the game server in the background (every request answered with the stand-in
+        /// server's reply; _Answer may give another reply document for a command and its -x).
+        /// </summary>
+        private sealed class BootedGame : IDisposable
+        {
+            private readonly NetworkTests m_Test;
+            private readonly List<GameObject> m_Objects = new List<GameObject>();
+            private readonly List<string> m_Commands = new List<string>();
+            private readonly Func<string, string, string> m_Answer;
+            private readonly Dictionary<string, byte[]> m_History;
+            private volatile bool m_Serving = true;
+            private readonly System.Threading.Tasks.Task m_Server;
+            public volatile TcpClient Peer;
+            private volatile StreamWriter m_Writer;
+
+            public BootedGame(NetworkTests _Test, Func<string, string, string> _Answer = null)
+            {
+                m_Test = _Test;
+                m_Answer = _Answer ?? ((_Command, _X) => null);
+                m_Server = System.Threading.Tasks.Task.Run(Serve);
+                m_History = EventHistoryFiles().ToDictionary(_File => _File, File.ReadAllBytes);
+                Screen.width = 1280;
+                Screen.height = 720;
+                Add("LogManager", typeof(LogManager));
+                GameObject uiCamera = Add("UICamera", typeof(Camera));
+                Camera camera = uiCamera.GetComponent<Camera>();
+                camera.orthographic = true;
+                camera.orthographicSize = 360f;
+                uiCamera.transform.position = new Vector3(640f, 360f, -10f);
+                uiCamera.AddComponent<UICamera>();
+                Add("UIRender", typeof(UIRender), typeof(UIPool));
+                Add("DialogManager", typeof(DialogManager));
+                Add("MultiviewManager", typeof(MultiviewManager));
+                Add("EventManager", typeof(GameManager).Assembly.GetType("EventManager", true));
+                SocialManager.Instance = Add("SocialManager", typeof(TangoSocialManager)).GetComponent<TangoSocialManager>();
+                GameClient.instance = _Test.m_Client;
+                Add("GameManager", typeof(GameManager));
+            }
+
+            private GameObject Add(string _Name, params Type[] _Components)
+            {
+                GameObject go = new GameObject(_Name);
+                foreach (Type component in _Components)
+                    go.AddComponent(component);
+                m_Objects.Add(go);
+                return go;
+            }
+
+            /// <summary>Writes a push document to the client and lets a few frames handle it.</summary>
+            public void Push(string _Document)
+            {
+                lock (m_Writer) m_Writer.WriteLine(_Document);
+                TestHost.RunUntil(() => false, 10);
+            }
+
+            public string[] Commands()
+            {
+                lock (m_Commands) return m_Commands.ToArray();
+            }
+
+            public bool WaitForMainMenu()
+            {
+                return TestHost.RunUntil(() => Account.instance.Status == AccountStatus.Logged && MultiviewManager.instance.GetViewInSlot(MultiviewSlot.TopLeft) is MenuMain, 600, 0.05f);
+            }
+
+            private void Serve()
+            {
+                while (m_Serving)
+                {
+                    if (!m_Test.m_Listener.Pending())
+                    {
+                        System.Threading.Thread.Sleep(5);
+                        continue;
+                    }
+                    Peer = m_Test.m_Listener.AcceptTcpClient();
+                    try
+                    {
+                        StreamReader reader = new StreamReader(Peer.GetStream(), new UTF8Encoding(false));
+                        StreamWriter writer = new StreamWriter(Peer.GetStream(), new UTF8Encoding(false)) { AutoFlush = true };
+                        m_Writer = writer;
+                        string line;
+                        while (m_Serving && (line = reader.ReadLine()) != null)
+                        {
+                            lock (m_Commands) m_Commands.Add(line);
+                            int at = line.LastIndexOf(" -x", StringComparison.Ordinal);
+                            if (at < 0)
+                                continue;
+                            string x = line.Substring(at + 3), command = line.Substring(0, at);
+                            string reply = m_Answer(command, x);
+                            try { reply = reply ?? TestHost.StandInReply(command.Split(' ')[0], x); }
+                            catch (InvalidOperationException) { reply = string.Format("<R><R X=\"{0}\" CODE=\"OK\"/></R>", x); }
+                            lock (writer) writer.WriteLine(reply);
+                        }
+                    }
+                    catch (IOException)
+                    {
+                    }
+                }
+            }
+
+            public void Dispose()
+            {
+                MenuMain.DestroyInstance();
+                Account.instance.DoLogout();
+                Account.instance.Status = AccountStatus.Disconnect;
+                m_Serving = false;
+                Peer?.Close();
+                m_Server.Wait(5000);
+                foreach (MonoBehaviour manager in new MonoBehaviour[] { Connector.instance, MultiviewManager.instance.GetViewInSlot(MultiviewSlot.TopLeft) as MonoBehaviour })
+                    if (manager != null)
+                        UnityEngine.Object.DestroyImmediate(manager.gameObject);
+                foreach (GameObject go in m_Objects)
+                    UnityEngine.Object.DestroyImmediate(go);
+                SocialManager.Instance = null;
+                PlayerLoop.Frame(0.02f);
+                // The event history the session saved on the device goes back to what it was.
+                foreach (string file in EventHistoryFiles())
+                    if (!m_History.ContainsKey(file))
+                        File.Delete(file);
+                foreach (KeyValuePair<string, byte[]> file in m_History)
+                    File.WriteAllBytes(file.Key, file.Value);
+            }
+
+            private static string[] EventHistoryFiles()
+            {
+                return Directory.Exists(Application.persistentDataPath) ? Directory.GetFiles(Application.persistentDataPath, "event_*.xml", SearchOption.AllDirectories) : new string[0];
+            }
+        }
+
         /// <summary>
         /// Connects the client and takes its connection as the server.
         /// </summary>

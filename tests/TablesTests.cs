@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Network;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -262,6 +264,298 @@ namespace Game.Tests
             }
             UnityEngine.Object.Destroy(manager.gameObject);
             Account.instance.Info = account;
+        }
+
+        /// <summary>
+        /// J25 as `Player --tap button_playnow --tap chip_50 --tap blackjack_deal --tap blackjack_hit
+        /// --tap blackjack_stand` plays it against replies/blackjack.xml: the Table scene is built by
+        /// the stand-in player's handler, the desk events come through GameClient, the finger taps.
+        /// </summary>
+        [Fact]
+        public void PlayNowJoinsTheTableAndPlaysARound()
+        {
+            XElement replies = XDocument.Load(Path.Combine(TestHost.RepositoryRoot(), "stubs", "GameServer", "replies", "blackjack.xml")).Root;
+            PlayerInfo account = Account.instance.Info;
+            Account.instance.Info = new PlayerInfo { ID = 1001, Nick = "Guest1001", RealAmount = 5000 };
+            UiScene ui = new UiScene();
+            bool created;
+            MultiviewManager views = TestHost.OpenMultiviewManager(out created);
+            // The first scene's objects the table uses: the event manager (internal) and the finger.
+            Type eventManager = typeof(GameManager).Assembly.GetType("EventManager", true);
+            GameObject events = UnityEngine.Object.FindObjectOfType(eventManager) == null ? new GameObject("EventManager") : null;
+            events?.AddComponent(eventManager);
+            GameObject finger = new GameObject("Finger");
+            finger.AddComponent<Finger>();
+            SceneManager.sceneLoaded += Program.OnSceneLoaded;
+            try
+            {
+                using (FakeGameServer server = new FakeGameServer())
+                {
+                    // The next command of _Verb, answered with its stand-in reply and pushes ({d}: the desk).
+                    Func<string, string> answer = _Verb =>
+                    {
+                        string x;
+                        string command = server.Next(_Verb, out x);
+                        XElement reply = replies.Elements("COMMAND").First(c => (string)c.Attribute("VERB") == _Verb).Element("REPLY");
+                        foreach (XElement doc in reply.Elements("R").Select(r => new XElement(r)).Concat(reply.Elements("PUSH").Select(p => p.Element("R"))))
+                        {
+                            if (doc.Element("R").Attribute("CODE") != null)
+                                doc.Element("R").SetAttributeValue("X", x);
+                            server.Send(doc.ToString(SaveOptions.DisableFormatting).Replace("{d}", DESK.ToString()));
+                        }
+                        return command;
+                    };
+                    Func<string, string, string> tap = (_Button, _Verb) =>
+                    {
+                        Finger.Taps.Enqueue(_Button);
+                        Assert.True(TestHost.RunUntil(() => Finger.Taps.Count == 0, 500), _Button + " was not shown");
+                        TestHost.RunUntil(() => false, 4);
+                        return answer(_Verb);
+                    };
+
+                    // The guest login names the server the session is on (the desks' SERVERID).
+                    string login;
+                    GameClient.instance.Send(new Network.Packets.LoginGuest("Guest1001", null, null, null));
+                    server.Next("LOGINGUEST", out login);
+                    server.Answer(login, "LOGINGUEST");
+                    TableManager.instance.PlayNow(null);
+                    answer("BLACKJACK_PLAYNOW");
+                    // The first free seat, 1-based, with the balance capped by the maximum buy-in.
+                    Assert.Equal("BLACKJACK_JOIN -d55 -p1 -m1000", answer("BLACKJACK_JOIN"));
+                    Blackjack table = null;
+                    Assert.True(TestHost.RunUntil(() => (table = views.GetViewInSlot(MultiviewSlot.TopLeft) as Blackjack) != null && table.ManualPlayer != null));
+                    PlayerManualBlackjack player = table.ManualPlayer;
+                    Assert.Equal("BLACKJACK_CREATEBET -d55 -p1 -m50 -D1", tap("chip_50", "BLACKJACK_CREATEBET"));
+                    Assert.Equal(950, player.BjInfo.DAmount);
+                    Assert.Equal("BLACKJACK_CONFIRMBET -d55 -p1 -m50 -D1", tap("blackjack_deal", "BLACKJACK_CONFIRMBET"));
+                    Assert.Equal("BLACKJACK_HIT -d55 -p1 -h1 -D1", tap("blackjack_hit", "BLACKJACK_HIT"));
+                    Assert.True(TestHost.RunUntil(() => player.BjInfo.Hands[0].Cards.Count == 3));
+                    Assert.Equal(new[] { CardValue.Ten, CardValue.Six, CardValue.Four }, player.BjInfo.Hands[0].Cards.Select(c => c.Value));
+                    Assert.Equal("BLACKJACK_STAND -d55 -p1 -h1 -D1", tap("blackjack_stand", "BLACKJACK_STAND"));
+                    // 20 against the dealer's bust: the seat won 100 on its 50 and the account was paid.
+                    Assert.True(TestHost.RunUntil(() => Account.instance.Info.Amount == 5050));
+                    Assert.Equal(100, player.LastWin);
+                    Assert.Equal(1050, player.BjInfo.DAmount);
+                }
+            }
+            finally
+            {
+                SceneManager.sceneLoaded -= Program.OnSceneLoaded;
+                Finger.Taps.Clear();
+                views.DetachViewFromSlot(MultiviewSlot.TopLeft);
+                SceneManager.UnloadScene(SceneTableLoader.SCENE_NAME);
+                EventBuffer.FinishListenTable(DESK);
+                UnityEngine.Object.Destroy(finger);
+                if (events != null)
+                    UnityEngine.Object.Destroy(events);
+                if (created)
+                    GameObject.DestroyImmediate(views.gameObject);
+                ui.Dispose();
+                Account.instance.Info = account;
+            }
+        }
+
+        /// <summary>
+        /// Opens desk 55, where Bob sits at place 2, as the lobby does: Play seats the account
+        /// (1001) at place 0 with nothing on the table, Observe watches. TableManager's request,
+        /// the server's OK, then the player's Table scene; returns the table in the top left view.
+        /// </summary>
+        private static Blackjack OpenTable(MultiviewManager _Views, FakeGameServer _Server, bool _Play, Action _Return = null)
+        {
+            BlackjackTableInfo desk = new BlackjackTableInfo(XElement.Parse("<DESK ID=\"55\" PLACES=\"3\"/>"));
+            if (_Play)
+                TableManager.instance.Play(desk, 0, _Return);
+            else
+                TableManager.instance.Observe(desk, _Return);
+            string x;
+            _Server.Next(_Play ? "BLACKJACK_JOIN" : "BLACKJACK_OBSERVE", out x);
+            _Server.Reply(x, "OK", "<DESK ID=\"55\" PLACES=\"3\"><CATEGORY><CHIPS><CHIP AMOUNT=\"10\"/><CHIP AMOUNT=\"25\"/><CHIP AMOUNT=\"50\"/>" +
+                "<CHIP AMOUNT=\"100\"/><CHIP AMOUNT=\"500\"/></CHIPS><BUYIN MIN=\"100\" MAX=\"1000\"/><BETS MIN=\"10\" TOTAL=\"500\"/></CATEGORY><PLAYERS>" +
+                (_Play ? "<PLAYER ID=\"1001\" NICK=\"Me\" D_PLACE=\"0\" D_AMOUNT=\"0\"/>" : string.Empty) +
+                "<PLAYER ID=\"2002\" NICK=\"Bob\" D_PLACE=\"2\" D_AMOUNT=\"500\"/></PLAYERS></DESK>");
+            Blackjack table = null;
+            Assert.True(TestHost.RunUntil(() => (table = _Views.GetViewInSlot(MultiviewSlot.TopLeft) as Blackjack) != null && table.Players.Length == (_Play ? 2 : 1)));
+            return table;
+        }
+
+        private static bool Shows(string _Text) => UnityEngine.Object.FindObjectsOfType<UIText>().Any(t => t.Text == _Text);
+
+        /// <summary>
+        /// Runs _Test with the account 1001 (balance _Balance), a UI with the program's skin,
+        /// multiview and dialog managers, the Table scene as the player builds it and the game
+        /// server; closes the table and dialogs afterwards.
+        /// </summary>
+        private static void AtTable(double _Balance, Action<MultiviewManager, FakeGameServer> _Test)
+        {
+            PlayerInfo account = Account.instance.Info;
+            Account.instance.Info = new PlayerInfo { ID = 1001, Nick = "Me", RealAmount = _Balance, Amount = _Balance };
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += Program.OnSceneLoaded;
+            using (UiScene ui = new UiScene())
+            {
+                ui.RenderObject.GetComponent<UIRender>().Init();
+                bool created;
+                MultiviewManager views = TestHost.OpenMultiviewManager(out created);
+                GameObject dialogs = DialogManager.instance == null ? new GameObject("DialogManager") : null;
+                if (dialogs != null)
+                    dialogs.AddComponent<DialogManager>();
+                try
+                {
+                    using (FakeGameServer server = new FakeGameServer())
+                        _Test(views, server);
+                }
+                finally
+                {
+                    UnityEngine.SceneManagement.SceneManager.sceneLoaded -= Program.OnSceneLoaded;
+                    views.DetachAllViews();
+                    foreach (UIDialogModal dialog in UnityEngine.Object.FindObjectsOfType<UIDialogModal>())
+                        dialog.Remove(true);
+                    PlayerLoop.Frame(0.02f);
+                    if (dialogs != null)
+                        GameObject.DestroyImmediate(dialogs);
+                    if (created)
+                        GameObject.DestroyImmediate(views.gameObject);
+                    Account.instance.Info = account;
+                }
+            }
+        }
+
+        [Fact]
+        public void BuyInAtTheTablePaysInAndShowsTheInfo()
+        {
+            // J28: a seated player whose balance is just the minimum buy-in pays it in at once.
+            AtTable(100, (views, server) =>
+            {
+                Blackjack table = OpenTable(views, server, true);
+                string x;
+                table.ShowDialogChipsBuyInGame();
+                Assert.Equal("BLACKJACK_PAYINTABLE -d55 -m100", server.Next("BLACKJACK_PAYINTABLE", out x));
+                Assert.True(Shows(Language.Get("DIALOG_CHIPS_ADDINGAME_INFO")));
+                Assert.False(table.DidBuyInThisRound);
+                server.Reply(x, "OK");
+                Assert.True(table.DidBuyInThisRound);
+            });
+        }
+
+        [Fact]
+        public void QuitToMenuTakesTheTableOutOfItsViewAndReturns()
+        {
+            // J29: leaving without confirmation detaches the view, unloads the Table scene and
+            // runs the session's return, once.
+            AtTable(0, (views, server) =>
+            {
+                int returned = 0;
+                Blackjack table = OpenTable(views, server, false, () => returned++);
+                table.QuitToMenu(false, false);
+                PlayerLoop.Frame(0.02f);
+                Assert.Null(views.GetViewInSlot(MultiviewSlot.TopLeft));
+                Assert.Equal(1, returned);
+                Assert.False(UnityEngine.SceneManagement.SceneManager.GetSceneByName(SceneTableLoader.SCENE_NAME).isLoaded);
+                table.QuitToMenu(false, false);
+                Assert.Equal(1, returned);
+            });
+        }
+
+        [Fact]
+        public void DeskChatReachesTheTableUnlessObserversAreMuted()
+        {
+            // J30: desk chat -> EventBuffer -> the table's queue -> the messages its balloon view takes.
+            AtTable(0, (views, server) =>
+            {
+                Blackjack table = OpenTable(views, server, false);
+                string chat = "<CHAT><MESSAGE TEXT=\"hi%20all\" NICK=\"Ann\" PID=\"3003\"/></CHAT>";
+                NetUtils.ProcessDesk(0, XDocument.Parse(Desk(chat)))();
+                TestHost.RunUntil(() => false, 3);
+                ChatText text = table.DequeueChatMessage(_Text => _Text.PlayerID == 3003);
+                Assert.Equal("hi all", text.Text);
+                Assert.Equal("Ann", text.Nick);
+
+                table.ObserversMuted = true;
+                NetUtils.ProcessDesk(0, XDocument.Parse(Desk(chat)))();
+                TestHost.RunUntil(() => false, 3);
+                Assert.Null(table.DequeueChatMessage(_Text => _Text.PlayerID == 3003));
+            });
+        }
+
+        [Fact]
+        public void TableInviteNotificationObservesTheTable()
+        {
+            // J32: an invite to a friend's table shows a notification whose Play button observes it.
+            AtTable(0, (views, server) =>
+            {
+                UINotification.Reset();
+                BlackjackTableInfo desk = new BlackjackTableInfo(XElement.Parse(
+                    "<DESK ID=\"55\" PLACES=\"3\"><PLAYERS><PLAYER ID=\"2002\" NICK=\"Bob\" D_PLACE=\"0\"/></PLAYERS></DESK>"));
+                UINode view = new GameInviteEventArgs(false, desk, new PlayerInfo { ID = 2002, Nick = "Bob" })
+                    .CreateView(null, new Rect(0f, 0f, 600f, 200f), UIContentStyle.Dialog);
+                view.GetComponentsInChildren<UIButton>(true).First(b => b.Text == Language.Get("NOTIFICATION_MESSAGE_PLAY").ToUpperInvariant()).Action();
+                string x;
+                Assert.Equal("BLACKJACK_OBSERVE -d55", server.Next("BLACKJACK_OBSERVE", out x));
+                server.Reply(x, "ERROR");
+                UINotification.Reset();
+            });
+        }
+
+        [Fact]
+        public void SeatedPlayersBetIsMirroredOnTheirSeat()
+        {
+            // J26: on an observed table another player's BET event sets that seat's balance and
+            // hand and starts moving its chips to the betting spot.
+            AtTable(0, (views, server) =>
+            {
+                Blackjack table = OpenTable(views, server, false);
+                PlayerHostBlackjack bob = Assert.IsType<PlayerHostBlackjack>(table.Players[0]);
+                foreach (string ev in new[] {
+                    "<EVENT TYPE=\"ROUND\" ROUND=\"BETS\" DEAL=\"1\" COUNTDOWN=\"15\" TIMEOUT=\"15\"/>",
+                    "<EVENT TYPE=\"ACTIONS\" PLACE=\"2\" HAND=\"1\" DEAL=\"1\" ACTIONS=\"Bet\" COUNTDOWN=\"15\" TIMEOUT=\"15\"/>",
+                    "<EVENT TYPE=\"BET\" PLACE=\"2\" HAND=\"1\" DEAL=\"1\" AMOUNT=\"50\" D_AMOUNT=\"450\" CONFIRMED=\"1\"/>" })
+                    NetUtils.ProcessDesk(0, XDocument.Parse(Desk(ev)))();
+                Assert.True(TestHost.RunUntil(() => bob.Money == 450, 50));
+                Assert.Equal(50, bob.BjInfo.Hands.Single().Amount);
+                // The seat's hands carry the chips over (the stand-in engine plays no clip
+                // events, so the flight itself does not end here).
+                Assert.False(table.DealerAnimator.ChipAnimationsAreDone());
+            });
+        }
+
+        [Fact]
+        public void PokerVipFilterNeedsVipAndIsKeptInThePrefs()
+        {
+            // J36: the lobby's VIP filter; only a VIP account (where the build supports VIP) may
+            // show VIP desks, and the choice is stored for the next start.
+            PlayerInfo account = Account.instance.Info;
+            try
+            {
+                Account.instance.Info = new PlayerInfo { ID = 1001, Vip = false };
+                Assert.False(Account.instance.TrySetPokerTableVIP(PokerTableVIP.ShowVIP));
+                Assert.True(Account.instance.TrySetPokerTableVIP(PokerTableVIP.DoNotShowVIP));
+                Assert.Equal((int)PokerTableVIP.DoNotShowVIP, MutualPlayerPrefs.GetPokerTableVIP(-1));
+
+                Account.instance.Info.Vip = true;
+                Assert.Equal(AppConfig.SUPPORT_VIP, Account.instance.TrySetPokerTableVIP(PokerTableVIP.ShowVIP));
+                PokerTableVIP stored = AppConfig.SUPPORT_VIP ? PokerTableVIP.ShowVIP : PokerTableVIP.DoNotShowVIP;
+                Assert.Equal(stored, Account.instance.PokerTableVIP);
+                Assert.Equal((int)stored, MutualPlayerPrefs.GetPokerTableVIP(-1));
+            }
+            finally
+            {
+                Account.instance.TrySetPokerTableVIP(PokerTableVIP.DoNotShowVIP);
+                Account.instance.Info = account;
+            }
+        }
+
+        [Theory]
+        [InlineData(new[] { 5 }, 5, 350)]
+        [InlineData(new[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12 }, 12, 20)]
+        [InlineData(new[] { 5, 8 }, 0, 0)]
+        public void RouletteCellPaysByHowManyNumbersItCovers(int[] _Numbers, int _Won, double _Expected)
+        {
+            // J37: a betting cell's types hash when it starts; a won number pays the stake times
+            // (36 - n) / n, any other pays nothing.
+            Cell cell = new GameObject("cell").AddComponent<Cell>();
+            cell.m_Types = _Numbers.Select(Cell.IntToType).ToArray();
+            PlayerLoop.Frame(0.02f);
+            Assert.Equal(_Expected, cell.CountWin(10, Cell.StringToType(_Won.ToString())));
+            GameObject.DestroyImmediate(cell.gameObject);
         }
     }
 }

@@ -21,6 +21,15 @@ namespace Game.Tests
     internal static class TestHost
     {
         /// <summary>
+        /// Each run of the suite starts on a new device: its own empty folder for prefs, caches and files.
+        /// </summary>
+        [ModuleInitializer]
+        internal static void StartOnANewDevice()
+        {
+            Environment.SetEnvironmentVariable("UNITY_DEVICE_ROOT", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+        }
+
+        /// <summary>
         /// Runs frames of _DeltaTime until _Done holds, at most _Frames of them; tells whether it holds.
         /// </summary>
         public static bool RunUntil(Func<bool> _Done, int _Frames = 300, float _DeltaTime = 0.02f)
@@ -209,7 +218,8 @@ namespace Game.Tests
             Send(string.Format("<R><R X=\"{0}\" CODE=\"{1}\"/><P>{2}</P></R>", _X, _Code, _Payload));
         }
 
-        private void Send(string _Document)
+        /// <summary>Writes a document (a reply or a push such as a desk event) to the client and runs a few frames.</summary>
+        public void Send(string _Document)
         {
             m_Writer.WriteLine(_Document);
             Thread.Sleep(50);

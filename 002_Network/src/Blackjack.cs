@@ -21,6 +21,9 @@ public class Blackjack : SceneTable, IChipInfoProvider, IBjDj
 
 	private readonly Dictionary<ulong, UINode> m_GiftViews = new Dictionary<ulong, UINode>();
 
+	/// <summary>Init has seated the desk's players and listens to its events.</summary>
+	private bool m_Listening;
+
 	private BlackjackTableInfo Info
 	{
 		get { return Session.Table as BlackjackTableInfo; }
@@ -60,6 +63,7 @@ public class Blackjack : SceneTable, IChipInfoProvider, IBjDj
 		EventBuffer.BeginListenTable(Session.Table.ID);
 		BlackjackEventArgs.Received += OnBlackjackEvent;
 		ApplyState(Info, false);
+		m_Listening = true;
 		_LoadProgressUpdate(1f);
 	}
 
@@ -105,10 +109,13 @@ public class Blackjack : SceneTable, IChipInfoProvider, IBjDj
 		return view;
 	}
 
-	/// <summary>Plays the next queued desk event of this table.</summary>
+	/// <summary>
+	/// Plays the next queued desk event of this table; those queued while the table loads wait
+	/// for the end of Init.
+	/// </summary>
 	protected override void LoadMessage()
 	{
-		if (Session != null && Session.Table != null)
+		if (m_Listening)
 			EventBuffer.Update(Session.Table.ID);
 	}
 

@@ -80,7 +80,7 @@ public static class Program
         return settings != null && XDocument.Parse(settings.text).Root.GetBoolValue("ENABLE_LOGGING", false);
     }
 
-    private static void OnSceneLoaded(Scene _Scene, LoadSceneMode _Mode)
+    public static void OnSceneLoaded(Scene _Scene, LoadSceneMode _Mode)
     {
         if (_Scene.name == SceneTableLoader.SCENE_NAME)
         {

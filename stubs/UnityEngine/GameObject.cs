@@ -16,6 +16,7 @@ namespace UnityEngine
         internal bool m_ActiveSelf = true;
         internal SceneManagement.Scene m_Scene;
         private Transform m_Transform;
+        private bool m_Destroying;
 
         public GameObject() : this("New Game Object")
         {
@@ -408,10 +409,12 @@ namespace UnityEngine
         /// </summary>
         internal override void DestroyNow()
         {
-            if (m_Destroyed)
+            // A destroy reached again from an OnDestroy of this object (e.g. unloading its scene) does nothing.
+            if (m_Destroyed || m_Destroying)
             {
                 return;
             }
+            m_Destroying = true;
             bool wasActive = activeInHierarchy;
             foreach (Transform child in m_Transform.m_Children.ToArray())
             {
