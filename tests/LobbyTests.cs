@@ -317,27 +317,17 @@ namespace Game.Tests
         }
 
         /// <summary>Styles the dialogs read under names built at run time.</summary>
-        private const string SKIN_GAPS = "dialog_window dialog_window_hd lite_profile_level lite_profile_status lite_profile_location lite_profile_id";
-
         private static bool Shows(string _Text) => UnityEngine.Object.FindObjectsOfType<UIText>().Any(t => t.Text == _Text);
 
         private static UIButton InDialog(UIDialogModal _Dialog, string _Name) => _Dialog.GetComponentsInChildren<UIButton>(true).First(b => b.name == _Name);
 
         /// <summary>
         /// The dialog manager the program makes at start (null if one is there already), with the
-        /// skin loaded; the stand-in skin lacks many styles the dialogs read (those of SKIN_GAPS and
-        /// those the frame's files and the _Sources files of 002_Network/src name): a plain one
-        /// stands in for each.
+        /// skin loaded.
         /// </summary>
-        private GameObject OpenDialogManager(params string[] _Sources)
+        private GameObject OpenDialogManager()
         {
             m_Ui.RenderObject.GetComponent<UIRender>().Init();
-            Dictionary<string, UIStyle> styles = (Dictionary<string, UIStyle>)typeof(UIRender).GetField("m_Styles", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-            IEnumerable<string> read = _Sources.Concat(new[] { "UIWindowFrame", "UIUtils", "UIPlayerProfileLiteBase" }).SelectMany(_File => System.Text.RegularExpressions.Regex.Matches(
-                System.IO.File.ReadAllText(System.IO.Path.Combine(TestHost.RepositoryRoot(), "002_Network", "src", _File + ".cs")), "GetStyle\\(\"([a-z_0-9]+)\"\\)").Select(_Match => _Match.Groups[1].Value));
-            foreach (string name in SKIN_GAPS.Split(' ').Concat(read))
-                if (!styles.ContainsKey(name))
-                    styles[name] = new UIStyle(UIRender.GetStyle("dialog_button_neutral")) { Name = name };
             if (DialogManager.instance != null)
                 return null;
             GameObject manager = new GameObject("DialogManager");
@@ -361,7 +351,7 @@ namespace Game.Tests
         {
             // J39: the profile's add and remove friend dialogs.
             PlayerInfo bob = new PlayerInfo { ID = 2002, Nick = "Bob" };
-            GameObject dialogs = OpenDialogManager("UIBuddy");
+            GameObject dialogs = OpenDialogManager();
             try
             {
                 using (FakeGameServer server = new FakeGameServer())
@@ -398,7 +388,7 @@ namespace Game.Tests
             // J40: the send-chips dialog asks for the limit, then transfers the slider's amount.
             Account.instance.Info.RealAmount = Account.instance.Info.Amount = 50000;
             PlayerInfo bob = new PlayerInfo { ID = 2002, Nick = "Bob" };
-            GameObject dialogs = OpenDialogManager("UIChips");
+            GameObject dialogs = OpenDialogManager();
             try
             {
                 using (FakeGameServer server = new FakeGameServer())
@@ -433,7 +423,7 @@ namespace Game.Tests
         {
             // J42: reporting a player's status.
             PlayerInfo bob = new PlayerInfo { ID = 2002, Nick = "Bob", Status = "rude" };
-            GameObject dialogs = OpenDialogManager("UIDialogComplain");
+            GameObject dialogs = OpenDialogManager();
             try
             {
                 using (WebHost host = new WebHost("http://127.0.0.1:8080/support/", _Path => "ok"))
@@ -491,7 +481,7 @@ namespace Game.Tests
         public void SocialLoginRewardDialogShowsTheServersBonus()
         {
             // J60: the dialog asks for the social-login bonus and shows its amount.
-            GameObject dialogs = OpenDialogManager("UIDialogSocialLoginReward", "UISocialLoginRewardContent");
+            GameObject dialogs = OpenDialogManager();
             try
             {
                 using (FakeGameServer server = new FakeGameServer())
@@ -515,7 +505,7 @@ namespace Game.Tests
             // J15: the main menu (SD layout) in the top left view; a second call reuses it.
             bool created;
             MultiviewManager manager = TestHost.OpenMultiviewManager(out created);
-            GameObject dialogs = OpenDialogManager("MenuMain", "MenuMainSD", "UIPlayerProfileCompact", "UIMenuFriendList", "UIMiniButtonsSD", "MenuBase");
+            GameObject dialogs = OpenDialogManager();
             try
             {
                 using (FakeGameServer server = new FakeGameServer())
@@ -589,7 +579,7 @@ namespace Game.Tests
         {
             // J49: an unread message from another player pops up a bubble; a newer one replaces it,
             // the player's own message shows none.
-            GameObject dialogs = OpenDialogManager("UIMessage");
+            GameObject dialogs = OpenDialogManager();
             try
             {
                 Message hello = new Message { ID = 1, PlayerID = 2002, Text = "Hello", Date = DateTime.Now };
@@ -630,7 +620,7 @@ namespace Game.Tests
             MultiviewManager manager = TestHost.OpenMultiviewManager(out created);
             GameObject events = new GameObject("EventManager");
             events.AddComponent(typeof(FriendManager).Assembly.GetType("EventManager"));
-            GameObject dialogs = OpenDialogManager("NewTableCategoryAvailableEventArgs", "UINotification", "UINotificationView");
+            GameObject dialogs = OpenDialogManager();
             List<int> unlocked = new List<int>();
             Action<NewTableCategoryAvailableEventArgs> count = _Args => unlocked.Add(_Args.TableCategoryID);
             EventSink.NewTableCategoryAvaialbe += count;

@@ -29,12 +29,6 @@ namespace Game.Tests
         public StoreTests()
         {
             m_Ui.RenderObject.GetComponent<UIRender>().Init();
-            // The stand-in skin lacks two styles the first commit's helpers read (the settings
-            // switch and the inner frame); a plain one stands in for each.
-            Dictionary<string, UIStyle> styles = (Dictionary<string, UIStyle>)typeof(UIRender).GetField("m_Styles", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-            foreach (string name in new[] { "settings_toggle", "menu_inner_frame" })
-                if (!styles.ContainsKey(name))
-                    styles[name] = new UIStyle(UIRender.GetStyle("dialog_button_neutral")) { Name = name };
             Add("multiview").AddComponent<MultiviewManager>().Init();
             m_Account = Account.instance.Info;
             Account.instance.Info = new PlayerInfo { ID = 1001, Nick = "Guest1001", Amount = 5000, LotteryTicketsNum = 3 };
