@@ -96,8 +96,7 @@ namespace Game.Tests
             {
                 // The refresh also drops messages of removed friends from the event manager.
                 // It is destroyed after, else it takes the server events of later tests.
-                GameObject events = new GameObject("EventManager");
-                events.AddComponent(typeof(FriendManager).Assembly.GetType("EventManager"));
+                GameObject events = TestHost.NewEventManager();
                 UIFriends.Create(m_Ui.Root, "friends", new Rect(0f, 0f, 1200f, 600f), UIFriends.PageType.Friends, null, null, false);
                 FriendManager.instance.RefreshFriends(false);
                 string x;
@@ -316,9 +315,6 @@ namespace Game.Tests
             Assert.Equal(new[] { "C", "D" }, invited.Select(f => f.Name).ToArray());
         }
 
-        /// <summary>Styles the dialogs read under names built at run time.</summary>
-        private static bool Shows(string _Text) => UnityEngine.Object.FindObjectsOfType<UIText>().Any(t => t.Text == _Text);
-
         private static UIButton InDialog(UIDialogModal _Dialog, string _Name) => _Dialog.GetComponentsInChildren<UIButton>(true).First(b => b.name == _Name);
 
         /// <summary>
@@ -357,17 +353,16 @@ namespace Game.Tests
                 using (FakeGameServer server = new FakeGameServer())
                 {
                     UIDialogModal add = UIDialogBuddyAdd.Instantiate(bob);
-                    Assert.True(Shows(Utility.StringFormat(Language.Get("FRIENDS_DIALOG_ADD_TEXT"), "Bob")));
+                    Assert.True(TestHost.Shows(Utility.StringFormat(Language.Get("FRIENDS_DIALOG_ADD_TEXT"), "Bob")));
                     InDialog(add, "button").Action();
                     string x;
                     Assert.Equal("ADDBUDDY -u2002", server.Next(out x));
                     server.Reply(x, "OK", "<CODE VALUE=\"1\"/>");
-                    Assert.True(Shows(Language.Get("PACKET_CODE_ADD_BUDDY_1")));
+                    Assert.True(TestHost.Shows(Language.Get("PACKET_CODE_ADD_BUDDY_1")));
 
                     // The refresh after a removal drops the removed friends' messages from the
                     // event manager.
-                    GameObject events = new GameObject("EventManager");
-                    events.AddComponent(typeof(FriendManager).Assembly.GetType("EventManager"));
+                    GameObject events = TestHost.NewEventManager();
                     InDialog(UIDialogBuddyRemove.Instantiate(bob), "button").Action();
                     Assert.Equal("REMOVEBUDDY -p2002", server.Next(out x));
                     server.Reply(x, "OK");
@@ -409,7 +404,7 @@ namespace Game.Tests
                     UIDialogChipsSend.Instantiate(bob);
                     server.Next(out x);
                     server.Reply(x, "OK", "<LIMIT VALUE=\"0\"/>");
-                    Assert.True(Shows(Language.Get("ERROR_EXCEEDED_DAILY_SENDING_LIMIT")));
+                    Assert.True(TestHost.Shows(Language.Get("ERROR_EXCEEDED_DAILY_SENDING_LIMIT")));
                 }
             }
             finally
@@ -454,7 +449,7 @@ namespace Game.Tests
         {
             // J48: the event manager asks for the user's events; a chips transaction goes to the
             // chips history and is shown as a modal notification.
-            Type type = typeof(FriendManager).Assembly.GetType("EventManager");
+            Type type = TestHost.EventManagerType;
             GameObject events = new GameObject("EventManager");
             Component manager = events.AddComponent(type);
             GameObject dialogs = OpenDialogManager();
@@ -468,7 +463,7 @@ namespace Game.Tests
                     object chips = ((IDictionary)type.GetProperty("History").GetValue(manager))[ServerEventType.Chips];
                     IList list = (IList)chips.GetType().GetProperty("List").GetValue(chips);
                     Assert.Equal(501UL, ((ServerEventArgs)list[0]).ID);
-                    Assert.True(TestHost.RunUntil(() => Shows(Language.Get("NOTIFICATION_EARNED_CHIPS").ToUpperInvariant()), 100));
+                    Assert.True(TestHost.RunUntil(() => TestHost.Shows(Language.Get("NOTIFICATION_EARNED_CHIPS").ToUpperInvariant()), 100));
                 }
             }
             finally
@@ -477,7 +472,8 @@ namespace Game.Tests
                 CloseDialogs(dialogs);
             }
         }
-            [Fact]
+
+        [Fact]
         public void SocialLoginRewardDialogShowsTheServersBonus()
         {
             // J60: the dialog asks for the social-login bonus and shows its amount.
@@ -499,7 +495,8 @@ namespace Game.Tests
                 CloseDialogs(dialogs);
             }
         }
-            [Fact]
+
+        [Fact]
         public void MainMenuOpensInTheTopLeftViewWithTheProfileAndTheFriendStrip()
         {
             // J15: the main menu (SD layout) in the top left view; a second call reuses it.
@@ -532,14 +529,14 @@ namespace Game.Tests
                     GameObject.DestroyImmediate(manager.gameObject);
             }
         }
-            [Fact]
+
+        [Fact]
         public void FriendsTabAsksWhereTheFriendsSitAndShowsThoseTables()
         {
             // J18: the table lobby's Friends tab looks up the friends' tables (SEARCHUSER -f1).
             bool created;
             MultiviewManager manager = TestHost.OpenMultiviewManager(out created);
-            GameObject events = new GameObject("EventManager");
-            events.AddComponent(typeof(FriendManager).Assembly.GetType("EventManager"));
+            GameObject events = TestHost.NewEventManager();
             try
             {
                 using (FakeGameServer server = new FakeGameServer())
@@ -574,7 +571,8 @@ namespace Game.Tests
                     GameObject.DestroyImmediate(manager.gameObject);
             }
         }
-            [Fact]
+
+        [Fact]
         public void IncomingMessagePopsUpOneBubbleWithTheSendersText()
         {
             // J49: an unread message from another player pops up a bubble; a newer one replaces it,
@@ -605,7 +603,8 @@ namespace Game.Tests
                 CloseDialogs(dialogs);
             }
         }
-            [Fact]
+
+        [Fact]
         public void BalanceReachingAHigherTableCategoryAnnouncesItOnce()
         {
             // J23: a balance update that opens a category above the highest played one raises a
@@ -618,8 +617,7 @@ namespace Game.Tests
             Account.instance.SetMaxPlayedDeskCategoryID(GameID.BLACKJACK, 1);
             bool created;
             MultiviewManager manager = TestHost.OpenMultiviewManager(out created);
-            GameObject events = new GameObject("EventManager");
-            events.AddComponent(typeof(FriendManager).Assembly.GetType("EventManager"));
+            GameObject events = TestHost.NewEventManager();
             GameObject dialogs = OpenDialogManager();
             List<int> unlocked = new List<int>();
             Action<NewTableCategoryAvailableEventArgs> count = _Args => unlocked.Add(_Args.TableCategoryID);

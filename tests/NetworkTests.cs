@@ -288,10 +288,10 @@ namespace Game.Tests
                 try
                 {
                     Assert.True(game.WaitForMainMenu(), "the main menu did not open");
-                    Assert.True(Shows(Utility.StringFormat(Language.Get("LOGIN_NEW_VERSION_TEXT"), AppConfig.LOCALIZED_TITLE_NAME)));
+                    Assert.True(TestHost.Shows(Utility.StringFormat(Language.Get("LOGIN_NEW_VERSION_TEXT"), AppConfig.LOCALIZED_TITLE_NAME)));
                     Button(Language.Get("UPDATE")).Action();
                     Assert.Contains("Application.OpenURL: " + url, log);
-                    Assert.True(TestHost.RunUntil(() => !Shows(Language.Get("LOGIN_NEW_VERSION_TITLE")), 50));
+                    Assert.True(TestHost.RunUntil(() => !TestHost.Shows(Language.Get("LOGIN_NEW_VERSION_TITLE")), 50));
                 }
                 finally
                 {
@@ -308,7 +308,7 @@ namespace Game.Tests
             {
                 Assert.True(game.WaitForMainMenu(), "the main menu did not open");
                 game.Push("<R><R/><P><CROSSLOGIN/></P></R>");
-                Assert.True(TestHost.RunUntil(() => Shows(Language.Get("MESSAGES_EVENT_CROSSLOGIN_TITLE")), 100));
+                Assert.True(TestHost.RunUntil(() => TestHost.Shows(Language.Get("MESSAGES_EVENT_CROSSLOGIN_TITLE")), 100));
                 Assert.Equal(ulong.MaxValue, Account.instance.ID);
                 Assert.IsType<MenuLogin>(MultiviewManager.instance.GetViewInSlot(MultiviewSlot.TopLeft));
                 Assert.False(m_Client.IsConnected);
@@ -328,7 +328,7 @@ namespace Game.Tests
                 Assert.True(game.WaitForMainMenu(), "the main menu did not open");
                 MenuUtils.TryExitFromGame();
                 PlayerLoop.Frame(0.02f);
-                Assert.True(Shows(Language.Get("DIALOG_EXIT_TITLE_FROM_GUEST")));
+                Assert.True(TestHost.Shows(Language.Get("DIALOG_EXIT_TITLE_FROM_GUEST")));
                 Button(Language.Get("DIALOG_EXIT_BUTTON_FROM_GUEST")).Action();
                 Assert.Equal(ulong.MaxValue, Account.instance.ID);
                 Assert.IsType<MenuLogin>(MultiviewManager.instance.GetViewInSlot(MultiviewSlot.TopLeft));
@@ -347,17 +347,15 @@ namespace Game.Tests
                 _Command.StartsWith("LOGINGUEST") && ++logins == 1 ? string.Format("<R><R X=\"{0}\" CODE=\"ERROR\" MSG=\"Server is full\"/></R>", _X) : null;
             using (BootedGame game = new BootedGame(this, answer))
             {
-                Assert.True(TestHost.RunUntil(() => Shows("Server is full"), 200, 0.05f), "no error dialog");
-                Assert.True(Shows(Language.Get("MESSAGES_EVENT_CROSSLOGIN_TITLE")));
+                Assert.True(TestHost.RunUntil(() => TestHost.Shows("Server is full"), 200, 0.05f), "no error dialog");
+                Assert.True(TestHost.Shows(Language.Get("MESSAGES_EVENT_CROSSLOGIN_TITLE")));
                 Button(Language.Get("LOGIN_GUEST")).Action();
                 Assert.True(game.WaitForMainMenu(), "the guest login did not open the main menu");
                 Assert.Equal(2, logins);
-                Assert.False(Shows("Server is full"));
+                Assert.False(TestHost.Shows("Server is full"));
                 Assert.Equal(AccountType.Guest, Account.instance.LoginType);
             }
         }
-
-        private static bool Shows(string _Text) => UnityEngine.Object.FindObjectsOfType<UIText>().Any(_Node => _Node.Text == _Text);
 
         private static UIButton Button(string _Text) => UnityEngine.Object.FindObjectsOfType<UIButton>().Last(_Button => _Button.Text == _Text);
 
@@ -396,7 +394,7 @@ namespace Game.Tests
                 Add("UIRender", typeof(UIRender), typeof(UIPool));
                 Add("DialogManager", typeof(DialogManager));
                 Add("MultiviewManager", typeof(MultiviewManager));
-                Add("EventManager", typeof(GameManager).Assembly.GetType("EventManager", true));
+                Add("EventManager", TestHost.EventManagerType);
                 SocialManager.Instance = Add("SocialManager", typeof(TangoSocialManager)).GetComponent<TangoSocialManager>();
                 GameClient.instance = _Test.m_Client;
                 Add("GameManager", typeof(GameManager));

@@ -281,9 +281,7 @@ namespace Game.Tests
             bool created;
             MultiviewManager views = TestHost.OpenMultiviewManager(out created);
             // The first scene's objects the table uses: the event manager (internal) and the finger.
-            Type eventManager = typeof(GameManager).Assembly.GetType("EventManager", true);
-            GameObject events = UnityEngine.Object.FindObjectOfType(eventManager) == null ? new GameObject("EventManager") : null;
-            events?.AddComponent(eventManager);
+            GameObject events = UnityEngine.Object.FindObjectOfType(TestHost.EventManagerType) == null ? TestHost.NewEventManager() : null;
             GameObject finger = new GameObject("Finger");
             finger.AddComponent<Finger>();
             SceneManager.sceneLoaded += Program.OnSceneLoaded;
@@ -378,8 +376,6 @@ namespace Game.Tests
             return table;
         }
 
-        private static bool Shows(string _Text) => UnityEngine.Object.FindObjectsOfType<UIText>().Any(t => t.Text == _Text);
-
         /// <summary>
         /// Runs _Test with the account 1001 (balance _Balance), a UI with the program's skin,
         /// multiview and dialog managers, the Table scene as the player builds it and the game
@@ -429,7 +425,7 @@ namespace Game.Tests
                 string x;
                 table.ShowDialogChipsBuyInGame();
                 Assert.Equal("BLACKJACK_PAYINTABLE -d55 -m100", server.Next("BLACKJACK_PAYINTABLE", out x));
-                Assert.True(Shows(Language.Get("DIALOG_CHIPS_ADDINGAME_INFO")));
+                Assert.True(TestHost.Shows(Language.Get("DIALOG_CHIPS_ADDINGAME_INFO")));
                 Assert.False(table.DidBuyInThisRound);
                 server.Reply(x, "OK");
                 Assert.True(table.DidBuyInThisRound);

@@ -56,17 +56,37 @@ namespace Game.Tests
             get { return int.Parse(AppConfig.CM4_SERVER_HOST.Substring(AppConfig.CM4_SERVER_HOST.LastIndexOf(':') + 1)); }
         }
 
+        /// <summary>The stand-in server's reply file, read once (callers copy what they change).</summary>
+        private static readonly Lazy<XElement> s_StandInReplies = new Lazy<XElement>(() =>
+            XDocument.Load(Path.Combine(RepositoryRoot(), "stubs", "GameServer", "replies", "default.xml")).Root);
+
         /// <summary>
         /// The stand-in server's first reply document to _Verb (stubs/GameServer/replies/default.xml),
         /// as one line answering request _X.
         /// </summary>
         public static string StandInReply(string _Verb, object _X)
         {
-            string file = Path.Combine(RepositoryRoot(), "stubs", "GameServer", "replies", "default.xml");
-            XElement command = XDocument.Load(file).Root.Elements("COMMAND").First(c => (string)c.Attribute("VERB") == _Verb);
+            XElement command = s_StandInReplies.Value.Elements("COMMAND").First(c => (string)c.Attribute("VERB") == _Verb);
             XElement reply = new XElement(command.Element("REPLY").Element("R"));
             reply.Element("R").SetAttributeValue("X", _X);
             return reply.ToString(SaveOptions.DisableFormatting);
+        }
+
+        /// <summary>Whether some text node shows exactly _Text.</summary>
+        public static bool Shows(string _Text)
+        {
+            return UnityEngine.Object.FindObjectsOfType<UIText>().Any(_Node => _Node.Text == _Text);
+        }
+
+        /// <summary>The first scene's event manager (internal to the game's code).</summary>
+        public static readonly Type EventManagerType = typeof(GameManager).Assembly.GetType("EventManager", true);
+
+        /// <summary>A new object with the event manager on it; the caller destroys it.</summary>
+        public static GameObject NewEventManager()
+        {
+            GameObject events = new GameObject("EventManager");
+            events.AddComponent(EventManagerType);
+            return events;
         }
 
         /// <summary>

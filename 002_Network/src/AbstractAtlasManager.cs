@@ -197,7 +197,7 @@ public class AbstractAtlasManager : UIRuntimeAtlas, IUIRepackagingAtlas
         UISuffix suffix = UISuffix.None;
         if (AppConfig.IS_HD)
             suffix |= UISuffix.Retina;
-        // The IPad suffix is always set. Retina follows the HD setting and VIP follows the
+        // The HD suffix is always set. Retina follows the HD setting and VIP follows the
         // account.
         suffix |= UISuffix.HD;
         if (Account.instance != null && Account.instance.EnableVipSkin)
@@ -622,7 +622,7 @@ public class AbstractAtlasManager : UIRuntimeAtlas, IUIRepackagingAtlas
         UIAtlasRect.Priority[] highPriorities = new UIAtlasRect.Priority[] { UIAtlasRect.Priority.OnScreen,
                                                                                   UIAtlasRect.Priority.Enabled};
 
-        // Off-screen sprites are offered for freeing first. On-screen and target sprites follow
+        // Disabled sprites are offered for freeing first. On-screen and enabled sprites follow
         // only if none of their requests is still waiting for its first sprite.
         foreach (var infoPair in m_Sprites.Where(s => s.Value.GetPriority() == UIAtlasRect.Priority.Disabled))
             yield return infoPair.Value;

@@ -52,9 +52,7 @@ public class AdvertisingManager : MonoBehaviour
         {
             if (m_Instance == null)
             {
-                GameObject go = new GameObject("AdvertisingManager");
-                DontDestroyOnLoad(go);
-                m_Instance = go.AddComponent<AdvertisingManager>();
+                m_Instance = PluginUtility.CreateSinglton<AdvertisingManager>();
             }
             return m_Instance;
         }

@@ -24,11 +24,7 @@ public class AnimationCard : MonoBehaviour
 			if (m_Info == null)
 				return;
 			m_Face.SpriteMaterial = FaceMaterial;
-			m_Face.SetSprite(Card.SpriteName(m_Info), () =>
-			{
-				FaceMaterial.SetTexture("_MainTex", m_Face.Texture);
-				FaceMaterial.SetVector("_UVFrontSide_Scale", new Vector4(m_Face.Rect.x, m_Face.Rect.y, m_Face.Rect.width, m_Face.Rect.height));
-			});
+			m_Face.SetSprite(Card.SpriteName(m_Info), () => m_Face.ApplyTo(FaceMaterial));
 		}
 	}
 }

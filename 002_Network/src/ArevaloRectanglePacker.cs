@@ -88,7 +88,8 @@ public class ArevaloRectanglePacker : RectanglePacker
             return;
         Rectangle rect = m_Placed[index];
         m_Placed.RemoveAt(index);
-        AddAnchor(SlideLeft(rect.X, rect.Y), SlideUp(SlideLeft(rect.X, rect.Y), rect.Y));
+        int left = SlideLeft(rect.X, rect.Y);
+        AddAnchor(left, SlideUp(left, rect.Y));
         AddAnchor(rect.X, rect.Y);
     }
 

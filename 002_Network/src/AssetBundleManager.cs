@@ -21,9 +21,7 @@ public class AssetBundleManager : MonoBehaviour
 		{
 			if (m_Instance == null)
 			{
-				GameObject go = new GameObject("AssetBundleManager");
-				DontDestroyOnLoad(go);
-				m_Instance = go.AddComponent<AssetBundleManager>();
+				m_Instance = PluginUtility.CreateSinglton<AssetBundleManager>();
 			}
 			return m_Instance;
 		}

@@ -62,7 +62,7 @@ public class Blackjack : SceneTable, IChipInfoProvider, IBjDj
 
 		EventBuffer.BeginListenTable(Session.Table.ID);
 		BlackjackEventArgs.Received += OnBlackjackEvent;
-		ApplyState(Info, false);
+		ApplyState(Info);
 		m_Listening = true;
 		_LoadProgressUpdate(1f);
 	}
@@ -153,7 +153,7 @@ public class Blackjack : SceneTable, IChipInfoProvider, IBjDj
 			Session.Table = _Args.Table;
 			RemoveAllPlayers();
 			DealerAnimator.HardReset();
-			ApplyState(_Args.Table, false);
+			ApplyState(_Args.Table);
 			break;
 		case BlackjackEventArgs.Kind.Join:
 			{
@@ -221,7 +221,7 @@ public class Blackjack : SceneTable, IChipInfoProvider, IBjDj
 	/// <summary>
 	/// Seats the desk's players and lays out the cards and bets already on the table at once.
 	/// </summary>
-	private void ApplyState(BlackjackTableInfo _Table, bool _Created)
+	private void ApplyState(BlackjackTableInfo _Table)
 	{
 		if (_Table.Players != null)
 		{
@@ -230,7 +230,7 @@ public class Blackjack : SceneTable, IChipInfoProvider, IBjDj
 				BlackjackPlayerInfo bjInfo = info as BlackjackPlayerInfo;
 				if (bjInfo == null)
 					continue;
-				PlayerBlackjack player = SeatPlayer(bjInfo, _Created);
+				PlayerBlackjack player = SeatPlayer(bjInfo, false);
 				foreach (BlackjackHandInfo hand in bjInfo.Hands)
 				{
 					if (hand.Amount > 0)

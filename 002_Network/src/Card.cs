@@ -32,6 +32,15 @@ public class Card : MonoBehaviour
 					_OnLoaded();
 			});
 		}
+
+		/// <summary>
+		/// Puts the loaded face on _Material: texture and UV rect.
+		/// </summary>
+		public void ApplyTo(Material _Material)
+		{
+			_Material.SetTexture("_MainTex", Texture);
+			_Material.SetVector("_UVFrontSide_Scale", Rect.ToVector4());
+		}
 	}
 
 	private CardInfo m_Info;
@@ -102,10 +111,7 @@ public class Card : MonoBehaviour
 	{
 		Material face = new Material(Material);
 		if (m_Info != null && m_Face.Texture != null)
-		{
-			face.SetTexture("_MainTex", m_Face.Texture);
-			face.SetVector("_UVFrontSide_Scale", new Vector4(m_Face.Rect.x, m_Face.Rect.y, m_Face.Rect.width, m_Face.Rect.height));
-		}
+			m_Face.ApplyTo(face);
 		_Renderer.materials = new Material[] { Material, face };
 	}
 }

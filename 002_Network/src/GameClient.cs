@@ -193,16 +193,7 @@ public class GameClient : MonoBehaviour
     /// </summary>
     public void ClearRequests(bool _All)
     {
-        List<Packet> cleared = new List<Packet>();
-        foreach (Packet packet in SortedRequests())
-        {
-            if (_All || !packet.Resend)
-            {
-                m_Requests.Remove(packet.ID);
-                cleared.Add(packet);
-            }
-        }
-        foreach (Packet packet in cleared)
+        foreach (Packet packet in TakeRequests(_Packet => _All || !_Packet.Resend))
         {
             packet.InvokeCancel();
         }
@@ -239,16 +230,12 @@ public class GameClient : MonoBehaviour
 
     private void CancelTimedOut()
     {
-        List<Packet> expired = new List<Packet>();
-        foreach (Packet packet in SortedRequests())
+        if (m_Requests.Count == 0)
         {
-            if (packet.SendTime >= 0 && Time.unscaledTime - packet.SendTime > REQUEST_TIMEOUT)
-            {
-                m_Requests.Remove(packet.ID);
-                expired.Add(packet);
-            }
+            return;
         }
-        foreach (Packet packet in expired)
+        float now = Time.unscaledTime;
+        foreach (Packet packet in TakeRequests(_Packet => _Packet.SendTime >= 0 && now - _Packet.SendTime > REQUEST_TIMEOUT))
         {
             Print.LogWarning("GameClient: request timed out: " + packet.Data);
             packet.InvokeCancel();
@@ -258,8 +245,35 @@ public class GameClient : MonoBehaviour
     private List<Packet> SortedRequests()
     {
         List<Packet> packets = new List<Packet>(m_Requests.Values);
-        packets.Sort((a, b) => a.ID.CompareTo(b.ID));
+        SortByID(packets);
         return packets;
+    }
+
+    /// <summary>
+    /// Removes the kept requests that _Match picks and returns them in ID order, so that they can be
+    /// cancelled once they are no longer kept.
+    /// </summary>
+    private List<Packet> TakeRequests(Predicate<Packet> _Match)
+    {
+        List<Packet> taken = new List<Packet>();
+        foreach (Packet packet in m_Requests.Values)
+        {
+            if (_Match(packet))
+            {
+                taken.Add(packet);
+            }
+        }
+        SortByID(taken);
+        foreach (Packet packet in taken)
+        {
+            m_Requests.Remove(packet.ID);
+        }
+        return taken;
+    }
+
+    private static void SortByID(List<Packet> _Packets)
+    {
+        _Packets.Sort((a, b) => a.ID.CompareTo(b.ID));
     }
 
     private void Write(Packet _Packet)

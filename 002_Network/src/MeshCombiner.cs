@@ -64,11 +64,13 @@ public class MeshCombiner : MonoBehaviour
 			}
 		}
 
+		/// <summary>
+		/// Tangents are not part of the uploaded mesh (see m_Tangents), so the mesh is not rebuilt.
+		/// </summary>
 		public void ModifyTangents(Vector4[] _Tangents)
 		{
 			for (int i = 0; i < m_Count && i < _Tangents.Length; i++)
 				m_Combiner.m_Tangents[m_Start + i] = _Tangents[i];
-			m_Combiner.Apply();
 		}
 
 		/// <summary>Rotates the piece's vertices by the Euler angles _Euler around its position.</summary>

@@ -22,9 +22,7 @@ public class ShopManager : MonoBehaviour
         {
             if (m_Instance == null)
             {
-                GameObject go = new GameObject("ShopManager");
-                DontDestroyOnLoad(go);
-                m_Instance = go.AddComponent<ShopManager>();
+                m_Instance = PluginUtility.CreateSinglton<ShopManager>();
             }
             return m_Instance;
         }

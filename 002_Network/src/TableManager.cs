@@ -23,9 +23,7 @@ public class TableManager : SceneTableLoader
 		{
 			if (m_Instance == null)
 			{
-				GameObject go = new GameObject("TableManager");
-				DontDestroyOnLoad(go);
-				m_Instance = go.AddComponent<TableManager>();
+				m_Instance = PluginUtility.CreateSinglton<TableManager>();
 			}
 			return m_Instance;
 		}

@@ -93,9 +93,10 @@ public class UIChat : UINode
     /// </summary>
     private void Send(string _Text)
     {
-        if (string.IsNullOrEmpty(_Text) || string.IsNullOrEmpty(_Text.Trim()))
+        string text = _Text != null ? _Text.Trim() : null;
+        if (string.IsNullOrEmpty(text))
             return;
-        GameClient.instance.Send(new ChatAdd(m_Table.Session.Table.ID, _Text.Trim(), null, Print.LogError));
+        GameClient.instance.Send(new ChatAdd(m_Table.Session.Table.ID, text, null, Print.LogError));
         m_Input.Text = string.Empty;
     }
 

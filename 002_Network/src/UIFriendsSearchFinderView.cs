@@ -7,7 +7,6 @@ using UnityEngine;
 /// </summary>
 public class UIFriendsSearchFinderView : UINode
 {
-    private const float BAR_HEIGHT = 50f;
     private const float BUTTON_WIDTH = 120f;
 
     private UIPlayersList m_List;
@@ -26,11 +25,12 @@ public class UIFriendsSearchFinderView : UINode
         m_List = _List;
 
         float fieldWidth = RectInLCS.width - BUTTON_WIDTH * 2f;
-        m_Query = UITextField.Create(this, "query", new Rect(0f, 0f, fieldWidth, BAR_HEIGHT), string.Empty, Language.Get("FRIENDS_SEARCH_PLACEHOLDER"),
+        float height = RectInLCS.height;
+        m_Query = UITextField.Create(this, "query", new Rect(0f, 0f, fieldWidth, height), string.Empty, Language.Get("FRIENDS_SEARCH_PLACEHOLDER"),
             UIRender.GetStyle("friends_search_field"), 32, false, UIKeyboardType.Text);
         m_Query.OnCommitChanges += OnQuery;
-        UIButton.Create(this, "button_invite", new Rect(fieldWidth, 0f, BUTTON_WIDTH, BAR_HEIGHT), Language.Get("FRIENDS_INVITE_PAGE"), UIRender.GetStyle("friends_search_button"), _Invite);
-        UIButton.Create(this, "button_search", new Rect(fieldWidth + BUTTON_WIDTH, 0f, BUTTON_WIDTH, BAR_HEIGHT), Language.Get("FRIENDS_SEARCH_PAGE"), UIRender.GetStyle("friends_search_button"), _Search);
+        UIButton.Create(this, "button_invite", new Rect(fieldWidth, 0f, BUTTON_WIDTH, height), Language.Get("FRIENDS_INVITE_PAGE"), UIRender.GetStyle("friends_search_button"), _Invite);
+        UIButton.Create(this, "button_search", new Rect(fieldWidth + BUTTON_WIDTH, 0f, BUTTON_WIDTH, height), Language.Get("FRIENDS_SEARCH_PAGE"), UIRender.GetStyle("friends_search_button"), _Search);
     }
 
     private void OnQuery(string _Query)

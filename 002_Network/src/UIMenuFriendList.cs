@@ -20,7 +20,6 @@ public class UIMenuFriendList : UINode
         Stranger
     }
 
-    private Vector2 m_Offset;
     private float m_CellSize;
     private int m_Columns;
     private int m_Rows;
@@ -64,7 +63,7 @@ public class UIMenuFriendList : UINode
     public void UpdateFriendList()
     {
         Rebuild();
-        if (Fill(FriendManager.instance.Friends, new PlayerInfo[0]).Count < m_Columns * m_Rows)
+        if (FriendManager.instance.Friends.Count < m_Columns * m_Rows)
         {
             GameClient.instance.Send(new GetStrangers((PlayerInfo[] _Strangers) =>
             {

@@ -193,9 +193,10 @@ public class UIMessages : UINode, UIObjectsList.ISelector
     private void ShowNewThread(PlayerInfo _Player)
     {
         m_Thread = null;
-        m_ThreadNode.RemoveAllNodes();
         if (_Player != null)
             BuildThread(new List<Message>(), _Player);
+        else
+            m_ThreadNode.RemoveAllNodes();
     }
 
     private void BuildThread(List<Message> _Messages, PlayerInfo _Partner)

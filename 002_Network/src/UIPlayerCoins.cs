@@ -1,8 +1,6 @@
 using System;
 
-
 using UnityEngine;
-
 
 /// <summary>
 /// Label that follows the player's Gold, reformatted by the supplied converter only when the value

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-
 /// <summary>
 /// Label that follows the player's level and updates only when it changes.
 /// </summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-
 /// <summary>
 /// Collapsible profile section that shows the player's converted ID and lets it be copied through a
 /// popup.

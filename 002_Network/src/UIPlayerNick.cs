@@ -1,6 +1,5 @@
 using UnityEngine;
 
-
 /// <summary>
 /// Pooled node; the Player setter lets a pooled instance be pointed at a different profile.
 /// </summary>

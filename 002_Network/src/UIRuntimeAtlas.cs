@@ -150,6 +150,11 @@ public abstract class UIRuntimeAtlas : MonoBehaviour
     /// </summary>
     protected virtual void UpdateQueue()
     {
+        ApplyDirtyPages();
+    }
+
+    private void ApplyDirtyPages()
+    {
         foreach (AtlasPage page in m_AtlasList)
         {
             if (page.Dirty)
@@ -166,7 +171,6 @@ public abstract class UIRuntimeAtlas : MonoBehaviour
     /// </summary>
     protected virtual void Defragmentation(bool _Force = true)
     {
-        RemoveAllAtlases();
         ClearImagesFromMemory();
     }
 
@@ -206,14 +210,7 @@ public abstract class UIRuntimeAtlas : MonoBehaviour
     protected void FlushImmidiate(TexturePackOrder _Order)
     {
         Pack(_Order);
-        foreach (AtlasPage page in m_AtlasList)
-        {
-            if (page.Dirty)
-            {
-                page.Texture.Apply();
-                page.Dirty = false;
-            }
-        }
+        ApplyDirtyPages();
     }
 
     /// <summary>

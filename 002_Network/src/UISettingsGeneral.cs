@@ -8,9 +8,6 @@ using UnityEngine;
 /// </summary>
 public class UISettingsGeneral : UINode
 {
-    private const float ROW_HEIGHT = 60f;
-    private const float TOGGLE_WIDTH = 144f;
-
     private float m_RowY;
 
     public static UISettingsGeneral Create(UINode _Parent, string _ID, Rect _Rect)
@@ -38,14 +35,7 @@ public class UISettingsGeneral : UINode
 
     private void AddRow(string _ID, string _LabelKey, bool _Value, Action<bool> _Changed)
     {
-        float width = RectInLCS.width;
-        UIText.Create(this, _ID + "_label", new Rect(20f, m_RowY, width - TOGGLE_WIDTH - 60f, ROW_HEIGHT), Language.Get(_LabelKey), UIRender.GetStyle("settings_param_label"));
-        UINode area = UINode.Create(this, _ID, new Rect(width - TOGGLE_WIDTH - 20f, m_RowY + 8f, TOGGLE_WIDTH, 44f));
-        UIUtils.CreateToggle(area, area.RectInLCS, _Value, _NewValue =>
-        {
-            _Changed(_NewValue);
-            return true;
-        });
-        m_RowY += ROW_HEIGHT;
+        UIUtils.CreateSettingsRow(this, _ID, m_RowY, _LabelKey, _Value, _Changed);
+        m_RowY += UIUtils.SETTINGS_ROW_HEIGHT;
     }
 }

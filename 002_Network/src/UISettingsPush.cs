@@ -8,9 +8,6 @@ using UnityEngine;
 /// </summary>
 public class UISettingsPush : UINode
 {
-    private const float ROW_HEIGHT = 60f;
-    private const float TOGGLE_WIDTH = 144f;
-
     private PushSettings m_Settings;
     private float m_RowY;
 
@@ -53,15 +50,11 @@ public class UISettingsPush : UINode
 
     private void AddRow(string _ID, string _LabelKey, bool _Value, Action<bool> _Changed)
     {
-        float width = RectInLCS.width;
-        UIText.Create(this, _ID + "_label", new Rect(20f, m_RowY, width - TOGGLE_WIDTH - 60f, ROW_HEIGHT), Language.Get(_LabelKey), UIRender.GetStyle("settings_param_label"));
-        UINode area = UINode.Create(this, _ID, new Rect(width - TOGGLE_WIDTH - 20f, m_RowY + 8f, TOGGLE_WIDTH, 44f));
-        UIUtils.CreateToggle(area, area.RectInLCS, _Value, _NewValue =>
+        UIUtils.CreateSettingsRow(this, _ID, m_RowY, _LabelKey, _Value, _NewValue =>
         {
             _Changed(_NewValue);
             GameClient.instance.Send(new UpdateSettings(m_Settings, null, _Error => Print.LogError("UpdateSettings failed: " + _Error)));
-            return true;
         });
-        m_RowY += ROW_HEIGHT;
+        m_RowY += UIUtils.SETTINGS_ROW_HEIGHT;
     }
 }

@@ -128,7 +128,7 @@ public class UISlider : UINode
 	/// </summary>
 	private void SetValueFromPoint(Vector2 _Point)
 	{
-		Rect track = ThumbTrack();
+		Rect track = ThumbTrack(ThumbSize());
 		float length = m_Layout == SliderLayout.Horizontal ? track.width : track.height;
 		float along = m_Layout == SliderLayout.Horizontal ? _Point.x - track.x : _Point.y - track.y;
 		double share = length > 0f ? Mathf.Clamp01(along / length) : 0.0;
@@ -145,7 +145,7 @@ public class UISlider : UINode
 		if (m_Thumb.IsNULL())
 			return;
 		Vector2 size = ThumbSize();
-		Rect track = ThumbTrack();
+		Rect track = ThumbTrack(size);
 		float share = m_Max > m_Min ? (float)((m_Value - m_Min) / (m_Max - m_Min)) : 0f;
 		Vector2 center = m_Layout == SliderLayout.Horizontal
 			? new Vector2(track.x + share * track.width, RectInLCS.center.y)
@@ -154,15 +154,15 @@ public class UISlider : UINode
 	}
 
 	/// <summary>
-	/// The line the thumb's centre moves along: the padded track less half a thumb at each end.
+	/// The line the thumb's centre moves along: the padded track less half a thumb (of
+	/// _ThumbSize) at each end.
 	/// </summary>
-	private Rect ThumbTrack()
+	private Rect ThumbTrack(Vector2 _ThumbSize)
 	{
 		Rect inner = m_Style.RemovePaddingFromRect(RectInLCS);
-		Vector2 size = ThumbSize();
 		return m_Layout == SliderLayout.Horizontal
-			? new Rect(inner.x + size.x * 0.5f, inner.y, Mathf.Max(inner.width - size.x, 0f), inner.height)
-			: new Rect(inner.x, inner.y + size.y * 0.5f, inner.width, Mathf.Max(inner.height - size.y, 0f));
+			? new Rect(inner.x + _ThumbSize.x * 0.5f, inner.y, Mathf.Max(inner.width - _ThumbSize.x, 0f), inner.height)
+			: new Rect(inner.x, inner.y + _ThumbSize.y * 0.5f, inner.width, Mathf.Max(inner.height - _ThumbSize.y, 0f));
 	}
 
 	/// <summary>

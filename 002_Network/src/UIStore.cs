@@ -127,7 +127,7 @@ public class UIStore : UINode
 
     private void ShowTiers(UINode _Root, Rect _Rect, List<PaymentManager.StoreTier> _Tiers)
     {
-        StoreItem selected = m_Select != null ? m_Select(new List<StoreItem>(_Tiers.ConvertAll(_Tier => (StoreItem)_Tier))) : null;
+        StoreItem selected = m_Select != null ? m_Select(_Tiers.ConvertAll(_Tier => (StoreItem)_Tier)) : null;
         PlayerInfo giftee = m_Giftee;
 
         UIStoreItemList list = UIStoreItemList.Create(_Root, "tiers", _Rect);

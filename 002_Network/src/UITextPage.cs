@@ -67,18 +67,8 @@ public class UITextPage : UINode
                 if (_Close != null)
                     _Close();
             };
-            UIButton.Create(this, "button_" + index, UIContentButton.GetButtonRect(area), button.Text, GetButtonStyle(button.Type), action);
+            UIButton.Create(this, "button_" + index, UIContentButton.GetButtonRect(area), button.Text, button.Type.ToStyle(), action);
         }
         return _Row.height;
-    }
-
-    private static UIStyle GetButtonStyle(UIContentButton.ButtonType _Type)
-    {
-        switch (_Type)
-        {
-            case UIContentButton.ButtonType.Positive: return UIRender.GetStyle("dialog_button_positive");
-            case UIContentButton.ButtonType.Negative: return UIRender.GetStyle("dialog_button_negative");
-            default: return UIRender.GetStyle("dialog_button_neutral");
-        }
     }
 }

@@ -102,6 +102,29 @@ public class UIUtils
         return container;
     }
 
+    /// <summary>
+    /// Height of one row of a settings page (CreateSettingsRow).
+    /// </summary>
+    public const float SETTINGS_ROW_HEIGHT = 60f;
+
+    private const float SETTINGS_TOGGLE_WIDTH = 144f;
+
+    /// <summary>
+    /// One row of a settings page at _Y in _Parent: the label on the left and a toggle at the
+    /// right edge that reports each new value to _Changed.
+    /// </summary>
+    public static void CreateSettingsRow(UINode _Parent, string _ID, float _Y, string _LabelKey, bool _Value, Action<bool> _Changed)
+    {
+        float width = _Parent.RectInLCS.width;
+        UIText.Create(_Parent, _ID + "_label", new Rect(20f, _Y, width - SETTINGS_TOGGLE_WIDTH - 60f, SETTINGS_ROW_HEIGHT), Language.Get(_LabelKey), UIRender.GetStyle("settings_param_label"));
+        UINode area = UINode.Create(_Parent, _ID, new Rect(width - SETTINGS_TOGGLE_WIDTH - 20f, _Y + 8f, SETTINGS_TOGGLE_WIDTH, 44f));
+        CreateToggle(area, area.RectInLCS, _Value, _NewValue =>
+        {
+            _Changed(_NewValue);
+            return true;
+        });
+    }
+
     public static void CreateVertBorderSeparator(UINode _Parent, Rect _Rect)
     {
         UIStyle style = UIRender.GetStyle("lobby_border_separator_v");

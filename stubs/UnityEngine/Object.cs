@@ -350,12 +350,11 @@ namespace UnityEngine
                     {
                         continue;
                     }
-                    object value = field.GetValue(_Source);
                     if (!engineType && !IsSerializable(field.FieldType))
                     {
                         continue;
                     }
-                    field.SetValue(_Target, Remap(value, _Map));
+                    field.SetValue(_Target, Remap(field.GetValue(_Source), _Map));
                 }
             }
         }

@@ -47,31 +47,13 @@ namespace UnityEngine
             CallOnStarted("FixedUpdate");
             CallOnStarted("Update");
 
-            foreach (MonoBehaviour behaviour in LiveBehaviours())
-            {
-                foreach (Coroutine coroutine in behaviour.m_Coroutines.ToArray())
-                {
-                    if (coroutine.IsReady())
-                    {
-                        coroutine.Step();
-                    }
-                }
-            }
+            StepCoroutines(false);
             RunInvokes();
             Animation.SampleAll();
             CallOnStarted("LateUpdate");
             RunRenderMessages();
 
-            foreach (MonoBehaviour behaviour in LiveBehaviours())
-            {
-                foreach (Coroutine coroutine in behaviour.m_Coroutines.ToArray())
-                {
-                    if (coroutine.WaitsForEndOfFrame)
-                    {
-                        coroutine.Step();
-                    }
-                }
-            }
+            StepCoroutines(true);
             RunDestroys();
         }
 
@@ -130,6 +112,24 @@ namespace UnityEngine
                 if (behaviour.m_Started && behaviour.isActiveAndEnabled && FindMethod(behaviour.GetType(), _Message, 0) != null)
                 {
                     CallMessage(behaviour, _Message);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Resumes the coroutines whose wait is over: those waiting for the end of the frame when
+        /// _EndOfFrame, the others otherwise.
+        /// </summary>
+        private static void StepCoroutines(bool _EndOfFrame)
+        {
+            foreach (MonoBehaviour behaviour in LiveBehaviours())
+            {
+                foreach (Coroutine coroutine in behaviour.m_Coroutines.ToArray())
+                {
+                    if (_EndOfFrame ? coroutine.WaitsForEndOfFrame : coroutine.IsReady())
+                    {
+                        coroutine.Step();
+                    }
                 }
             }
         }
@@ -276,12 +276,7 @@ namespace UnityEngine
             {
                 return;
             }
-            object result = Call(_Target, method, null);
-            IEnumerator routine = result as IEnumerator;
-            if (routine != null)
-            {
-                ((MonoBehaviour)_Target).StartCoroutine(routine);
-            }
+            CallAndStart(_Target, method, null);
         }
 
         /// <summary>
@@ -301,12 +296,7 @@ namespace UnityEngine
             {
                 return false;
             }
-            object result = Call(_Target, method, args);
-            IEnumerator routine = result as IEnumerator;
-            if (routine != null && _Target is MonoBehaviour)
-            {
-                ((MonoBehaviour)_Target).StartCoroutine(routine);
-            }
+            CallAndStart(_Target, method, args);
             return true;
         }
 
@@ -321,6 +311,18 @@ namespace UnityEngine
                 {
                     InvokeMessage(behaviour, _Name, _Value, _Value == null);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Calls the method; a coroutine it returns is started on a script target.
+        /// </summary>
+        private static void CallAndStart(Component _Target, MethodInfo _Method, object[] _Args)
+        {
+            IEnumerator routine = Call(_Target, _Method, _Args) as IEnumerator;
+            if (routine != null && _Target is MonoBehaviour)
+            {
+                ((MonoBehaviour)_Target).StartCoroutine(routine);
             }
         }
 

@@ -35,6 +35,7 @@ namespace UnityEngine
         /// </summary>
         public static Object Load(string path, Type systemTypeInstance)
         {
+            string fileName = Path.GetFileName(path);
             foreach (string folder in Folders())
             {
                 string directory = Path.GetDirectoryName(Path.Combine(folder, path));
@@ -42,7 +43,6 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                string fileName = Path.GetFileName(path);
                 foreach (string file in Directory.GetFiles(directory, fileName + ".*"))
                 {
                     if (Path.GetFileNameWithoutExtension(file) != fileName)

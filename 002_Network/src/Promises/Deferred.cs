@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace Promises
 {
@@ -100,8 +99,7 @@ namespace Promises
         {
             if (m_Timer == null)
             {
-                m_Timer = new GameObject("PromiseTimer").AddComponent<PromiseTimer>();
-                UnityEngine.Object.DontDestroyOnLoad(m_Timer.gameObject);
+                m_Timer = PluginUtility.CreateSinglton<PromiseTimer>();
             }
             m_Timer.CancelInTime(this, _Seconds);
         }
