@@ -10,7 +10,6 @@ using UnityEngine;
 /// </summary>
 public class AndroidPermissionManager : MonoBehaviour
 {
-    private const string UNITY_PLAYER_CLASS = "com.unity3d.player.UnityPlayer";
     /// <summary>
     /// PackageManager.PERMISSION_GRANTED.
     /// </summary>
@@ -38,18 +37,15 @@ public class AndroidPermissionManager : MonoBehaviour
     /// </summary>
     public void RequestPermissions(string[] _Permissions, Action<string[]> _Done)
     {
-        using (AndroidJavaClass player = new AndroidJavaClass(UNITY_PLAYER_CLASS))
+        AndroidJavaObject activity = HWUtils.CurrentActivity;
+        string[] missing = _Permissions.Where(_Permission => activity.Call<int>("checkSelfPermission", _Permission) != PERMISSION_GRANTED).ToArray();
+        if (missing.Length == 0)
         {
-            AndroidJavaObject activity = player.GetStatic<AndroidJavaObject>("currentActivity");
-            string[] missing = _Permissions.Where(_Permission => activity.Call<int>("checkSelfPermission", _Permission) != PERMISSION_GRANTED).ToArray();
-            if (missing.Length == 0)
-            {
-                _Done(missing);
-                return;
-            }
-            m_Pending = _Done;
-            activity.Call("requestPermissions", missing, REQUEST_CODE);
+            _Done(missing);
+            return;
         }
+        m_Pending = _Done;
+        activity.Call("requestPermissions", missing, REQUEST_CODE);
     }
 
     /// <summary>

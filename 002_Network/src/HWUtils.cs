@@ -150,10 +150,18 @@ public static class HWUtils
     /// </summary>
     public static AndroidJavaObject GetSharedPreferences(string _Name)
     {
-        using (AndroidJavaClass player = new AndroidJavaClass(UNITY_PLAYER_CLASS))
+        return CurrentActivity.Call<AndroidJavaObject>("getSharedPreferences", _Name, MODE_PRIVATE);
+    }
+
+    /// <summary>
+    /// The game's activity (com.unity3d.player.UnityPlayer.currentActivity).
+    /// </summary>
+    public static AndroidJavaObject CurrentActivity
+    {
+        get
         {
-            AndroidJavaObject activity = player.GetStatic<AndroidJavaObject>("currentActivity");
-            return activity.Call<AndroidJavaObject>("getSharedPreferences", _Name, MODE_PRIVATE);
+            using (AndroidJavaClass player = new AndroidJavaClass(UNITY_PLAYER_CLASS))
+                return player.GetStatic<AndroidJavaObject>("currentActivity");
         }
     }
 }

@@ -48,8 +48,7 @@ public static class RemoteNotificationManager
     {
         try
         {
-            using (AndroidJavaClass player = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
-            using (AndroidJavaObject activity = player.GetStatic<AndroidJavaObject>("currentActivity"))
+            using (AndroidJavaObject activity = HWUtils.CurrentActivity)
             using (AndroidJavaClass gcmClass = new AndroidJavaClass("com.google.android.gms.gcm.GoogleCloudMessaging"))
             using (AndroidJavaObject gcm = gcmClass.CallStatic<AndroidJavaObject>("getInstance", activity))
             {
