@@ -109,29 +109,11 @@ namespace Promises
         /// </summary>
         public Deferred<TSuccess> Then<TSuccess>(Func<Promise<TSuccess>> _ThenPromiseFactory)
         {
-            Deferred<TSuccess> sumPromise = new Deferred<TSuccess>();
-
-            OnFail(s => { sumPromise.Fail(s); });
-            OnCancel(s => { sumPromise.Cancel(s); });
-
-            OnSuccess(() =>
-            {
-                try
-                {
-                    Promise<TSuccess> subPromise = _ThenPromiseFactory();
-
-                    subPromise.OnFail(s => { sumPromise.Fail(s); });
-                    subPromise.OnCancel(s => { sumPromise.Cancel(s); });
-                    subPromise.OnSuccess(sumPromise.Success);
-                }
-                catch (Exception e)
-                {
-                    Print.Log(e.ToString());
-                    sumPromise.Fail(e.Message);
-                }
-            });
-
-            return sumPromise;
+            Deferred settled = new Deferred();
+            OnFail(s => { settled.Fail(s); });
+            OnCancel(s => { settled.Cancel(s); });
+            OnSuccess(() => settled.Success());
+            return settled.Then(_Value => _ThenPromiseFactory());
         }
 
         /// <summary>
