@@ -110,7 +110,7 @@ public static class BlackjackNetUtils
 				BlackjackEventArgs result = new BlackjackEventArgs(_DeskID, BlackjackEventArgs.Kind.Result);
 				result.Place = hand.GetIntAttr("PLACE");
 				result.Hand = hand.GetIntAttr("NUMBER", 1);
-				result.State = ParseResult(hand.GetStrAttr("RESULT"));
+				result.State = ParseResult(hand);
 				result.Win = hand.GetDoubleAttr("WIN", 0);
 				result.DAmount = hand.GetDoubleAttr("D_AMOUNT");
 				results.Add(result);
@@ -158,18 +158,20 @@ public static class BlackjackNetUtils
 	}
 
 	/// <summary>
-	/// WIN, LOSE or DRAW; the hand-state names (BLACKJACK, BUSTED...) are read as in
-	/// NetUtils.ParseHandState.
+	/// A result HAND's RESULT: WIN, LOSE or DRAW, else a hand-state name (BLACKJACK, BUSTED...),
+	/// which NetUtils.ParseHandState reads as the hand's STATE.
 	/// </summary>
-	public static BlackjackHandState ParseResult(string _Result)
+	public static BlackjackHandState ParseResult(XElement _Hand)
 	{
-		switch (_Result)
+		string result = _Hand.GetStrAttr("RESULT");
+		switch (result)
 		{
 		case "WIN": return BlackjackHandState.WIN;
 		case "LOSE": return BlackjackHandState.LOSE;
 		case "DRAW": return BlackjackHandState.DRAW;
-		default: return NetUtils.ParseHandState(new XElement("HAND", new XAttribute("STATE", _Result)));
 		}
+		_Hand.SetAttributeValue("STATE", result);
+		return NetUtils.ParseHandState(_Hand);
 	}
 
 	private static void ReadTimer(BlackjackEventArgs _Args, XElement _Event)
