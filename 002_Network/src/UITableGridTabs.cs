@@ -51,10 +51,7 @@ public class UITableGridTabs : UINode, IUITableCollection, IUITableDisplay
 	/// <summary>"Loading" over the grid until the next tables arrive.</summary>
 	public void CreateLoader()
 	{
-		if (m_Loader.IsNotNULL())
-			return;
-		m_Loader = UINode.Create(this, "loader", m_Grid.Rect);
-		UIText.Create(m_Loader, "text", m_Loader.RectInLCS, Language.Get("LOADING"), UIRender.GetStyle("table_grid_label"));
+		m_Loader = UITableList.CreateLoader(this, m_Loader, m_Grid.Rect);
 	}
 
 	public void UpdateTableView(TableInfo[] _Tables)

@@ -44,10 +44,17 @@ public class UITableList : UINode, IUITableCollection, IUITableDisplay
 
 	public void CreateLoader()
 	{
-		if (m_Loader.IsNotNULL())
-			return;
-		m_Loader = UINode.Create(this, "loader", RectInLCS);
-		UIText.Create(m_Loader, "text", m_Loader.RectInLCS, Language.Get("LOADING"), UIRender.GetStyle("table_grid_label"));
+		m_Loader = CreateLoader(this, m_Loader, RectInLCS);
+	}
+
+	/// <summary>"Loading" over _Rect of _Group until the next tables arrive; _Loader if it still shows.</summary>
+	public static UINode CreateLoader(UINode _Group, UINode _Loader, Rect _Rect)
+	{
+		if (_Loader.IsNotNULL())
+			return _Loader;
+		UINode loader = UINode.Create(_Group, "loader", _Rect);
+		UIText.Create(loader, "text", loader.RectInLCS, Language.Get("LOADING"), UIRender.GetStyle("table_grid_label"));
+		return loader;
 	}
 
 	public void UpdateTableView(TableInfo[] _Tables)
