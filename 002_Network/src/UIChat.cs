@@ -41,10 +41,8 @@ public class UIChat : UINode
         Rect area = new Rect(0f, 0f, _Rect.width, _Rect.height);
         UIImage.Create(this, "background", area, _Background ?? UIRender.GetStyle("chat_background"));
         Rect historyRect = new Rect(0f, 0f, area.width, area.height - INPUT_HEIGHT);
-        m_Scroll = UIDraggable.Create(this, "history", historyRect, new Vector2(0f, 1f), false);
-        m_History = UILinkedList.Create(m_Scroll, "lines", new Rect(0f, 0f, historyRect.width, 0f), UILinkedList.Direction.Vertical);
-        m_Scroll.Movable = m_History;
-        m_Scroll.EnableAttribute(new UIAttributeClipping(m_Scroll));
+        m_Scroll = UIDraggable.CreateVerticalList(this, "history", historyRect, "lines");
+        m_History = (UILinkedList)m_Scroll.Movable;
 
         float buttons = _Compact ? INPUT_HEIGHT : INPUT_HEIGHT * 2f;
         m_Input = UITextField.Create(this, "input", new Rect(0f, historyRect.height, area.width - buttons, INPUT_HEIGHT), string.Empty, Language.Get("CHAT_PLACEHOLDER"),

@@ -55,6 +55,17 @@ public class UIDraggable : UINode
 		return node;
 	}
 
+	/// <summary>
+	/// A clipped view over _Rect that scrolls vertically; its Movable is a vertical list named _ListID.
+	/// </summary>
+	public static UIDraggable CreateVerticalList(UINode _Group, string _ID, Rect _Rect, string _ListID)
+	{
+		UIDraggable scroll = Create(_Group, _ID, _Rect, new Vector2(0f, 1f), false);
+		scroll.EnableAttribute(new UIAttributeClipping(scroll));
+		scroll.Movable = UILinkedList.Create(scroll, _ListID, new Rect(0f, 0f, _Rect.width, 0f), UILinkedList.Direction.Vertical);
+		return scroll;
+	}
+
 	public void Create(Rect _Rect, Vector2 _Direction)
 	{
 		base.Create(_Rect);

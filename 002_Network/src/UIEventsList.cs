@@ -10,7 +10,6 @@ public class UIEventsList : UINode
 {
     private const float ROW_HEIGHT = 110f;
 
-    private UIDraggable m_Scroll;
     private UILinkedList m_Rows;
 
     /// <summary>
@@ -60,11 +59,9 @@ public class UIEventsList : UINode
     {
         base.Create(_Rect);
         Rect area = new Rect(0f, 0f, _Rect.width, _Rect.height);
-        m_Scroll = UIDraggable.Create(this, "scroll", area, new Vector2(0f, 1f), false);
-        m_Scroll.EnableAttribute(new UIAttributeClipping(m_Scroll));
-        m_Rows = UILinkedList.Create(m_Scroll, "rows", new Rect(0f, 0f, area.width, 0f), UILinkedList.Direction.Vertical);
-        m_Scroll.Movable = m_Rows;
-        UIScrollView.Create(this, "scroll_view", area, m_Scroll, UIScrollView.Oreintation.Vertical);
+        UIDraggable scroll = UIDraggable.CreateVerticalList(this, "scroll", area, "rows");
+        m_Rows = (UILinkedList)scroll.Movable;
+        UIScrollView.Create(this, "scroll_view", area, scroll, UIScrollView.Oreintation.Vertical);
         EventManager.OnUpdateEvents += OnUpdateEvents;
         Rebuild();
     }

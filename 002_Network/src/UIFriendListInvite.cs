@@ -30,10 +30,7 @@ public class UIFriendListInvite : UINode
         m_Limit = _Limit;
 
         Rect listRect = new Rect(0f, 0f, _Rect.width, _Rect.height - BAR_HEIGHT);
-        UIDraggable scroll = UIDraggable.Create(this, "friends", listRect, new Vector2(0f, 1f), false);
-        scroll.EnableAttribute(new UIAttributeClipping(scroll));
-        UILinkedList rows = UILinkedList.Create(scroll, "rows", new Rect(0f, 0f, listRect.width, 0f), UILinkedList.Direction.Vertical);
-        scroll.Movable = rows;
+        UILinkedList rows = (UILinkedList)UIDraggable.CreateVerticalList(this, "friends", listRect, "rows").Movable;
         foreach (SocialFriend friend in _Friends)
         {
             if (friend.InstalledApp)

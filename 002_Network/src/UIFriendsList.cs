@@ -28,7 +28,6 @@ public class UIFriendsList : UINode, UIObjectsList.ISelector
         float listWidth = Mathf.Round(RectInLCS.width * 0.4f);
         m_List = UIPlayersList.Create(this, "list", new Rect(0f, 0f, listWidth, RectInLCS.height), UIPlayersList.FindFriends, CreateView, this, "table_cell_dark_lite",
             Language.Get("FRIENDS_NO_FRIENDS"));
-        m_List.EnableAttribute(new UIAttributeClipping(m_List));
         m_ProfileNode = UINode.Create(this, "profile", new Rect(listWidth, 0f, RectInLCS.width - listWidth, RectInLCS.height), false);
 
         FriendManager.OnUpdateList += OnUpdateList;

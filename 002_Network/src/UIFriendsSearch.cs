@@ -32,7 +32,6 @@ public class UIFriendsSearch : UINode, UIObjectsList.ISelector
         float listWidth = Mathf.Round(RectInLCS.width * 0.4f);
         m_List = UIPlayersList.Create(this, "list", new Rect(0f, BAR_HEIGHT, listWidth, RectInLCS.height - BAR_HEIGHT), Find, CreateView, this, "table_cell_dark_lite",
             Language.Get("FRIENDS_SEARCH_NOTHING_FOUND"));
-        m_List.EnableAttribute(new UIAttributeClipping(m_List));
         UIFriendsSearchFinderView.Create(this, "finder", new Rect(0f, 0f, listWidth, BAR_HEIGHT), _OpenInvite, () => m_List.Search(string.Empty, true), m_List);
         m_ProfileNode = UINode.Create(this, "profile", new Rect(listWidth, 0f, RectInLCS.width - listWidth, RectInLCS.height), false);
 

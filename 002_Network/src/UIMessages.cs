@@ -62,7 +62,6 @@ public class UIMessages : UINode, UIObjectsList.ISelector
             () => UIDialogCreateThread.Instantiate(OpenWith));
         m_Threads = UIPlayersList.Create(this, "threads", new Rect(0f, BAR_HEIGHT, listWidth, RectInLCS.height - BAR_HEIGHT), FindThreads, CreateView, this, "table_cell_dark_lite",
             Language.Get("MESSAGES_NO_THREADS"));
-        m_Threads.EnableAttribute(new UIAttributeClipping(m_Threads));
         m_ThreadNode = UINode.Create(this, "thread", new Rect(listWidth, 0f, RectInLCS.width - listWidth, RectInLCS.height), false);
         EventSink.MessageReceive += OnMessageReceive;
         m_Threads.SearchAgainUsingLastQuery(true);
@@ -207,10 +206,7 @@ public class UIMessages : UINode, UIObjectsList.ISelector
         UIText.Create(m_ThreadNode, "title", new Rect(0f, 0f, width - BAR_HEIGHT, BAR_HEIGHT), _Partner != null ? _Partner.Nick : string.Empty, UIRender.GetStyle("messages_title"));
 
         Rect listRect = new Rect(0f, BAR_HEIGHT, width, height - BAR_HEIGHT * 2f);
-        UIDraggable scroll = UIDraggable.Create(m_ThreadNode, "messages", listRect, new Vector2(0f, 1f), false);
-        scroll.EnableAttribute(new UIAttributeClipping(scroll));
-        UILinkedList lines = UILinkedList.Create(scroll, "lines", new Rect(0f, 0f, width, 0f), UILinkedList.Direction.Vertical);
-        scroll.Movable = lines;
+        UILinkedList lines = (UILinkedList)UIDraggable.CreateVerticalList(m_ThreadNode, "messages", listRect, "lines").Movable;
         foreach (Message message in _Messages)
         {
             if (message.Deleted)

@@ -20,10 +20,7 @@ public class UIMoreGames : UINode
     {
         base.Create(_Rect);
         Rect area = new Rect(0f, 0f, _Rect.width, _Rect.height);
-        UIDraggable scroll = UIDraggable.Create(this, "games", area, new Vector2(0f, 1f), false);
-        scroll.EnableAttribute(new UIAttributeClipping(scroll));
-        UILinkedList rows = UILinkedList.Create(scroll, "rows", new Rect(0f, 0f, area.width, 0f), UILinkedList.Direction.Vertical);
-        scroll.Movable = rows;
+        UILinkedList rows = (UILinkedList)UIDraggable.CreateVerticalList(this, "games", area, "rows").Movable;
         foreach (GameInfo game in _Games)
         {
             GameInfo shown = game;

@@ -49,10 +49,10 @@ public class UIPlayersList : UINode
         m_ObjectStyle = _ObjectStyle;
         m_EmptyText = _EmptyText;
 
+        EnableAttribute(new UIAttributeClipping(this));
         Rect area = new Rect(0f, 0f, RectInLCS.width, RectInLCS.height);
-        m_Scroll = UIDraggable.Create(this, "scroll", area, new Vector2(0f, 1f), false);
-        m_Rows = UILinkedList.Create(m_Scroll, "rows", new Rect(0f, 0f, area.width, 0f), UILinkedList.Direction.Vertical);
-        m_Scroll.Movable = m_Rows;
+        m_Scroll = UIDraggable.CreateVerticalList(this, "scroll", area, "rows");
+        m_Rows = (UILinkedList)m_Scroll.Movable;
         UIScrollView.Create(this, "scroll_view", area, m_Scroll, UIScrollView.Oreintation.Vertical);
         m_Empty = UIText.Create(this, "empty", area, m_EmptyText ?? string.Empty, UIRender.GetStyle("players_list_empty"));
         m_Empty.gameObject.SetActive(false);
