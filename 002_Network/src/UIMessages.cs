@@ -137,12 +137,8 @@ public class UIMessages : UINode, UIObjectsList.ISelector
         ShowThread(_Item as MessageThread);
     }
 
-    /// <summary>
-    /// Every other row is drawn enabled, so the rows alternate as in the thread picker.
-    /// </summary>
     public void DisplayView(UIObjectsListItem _View, object _Item)
     {
-        _View.Enabled = _View.Index % 2 != 0;
     }
 
     /// <summary>

@@ -101,6 +101,8 @@ public class UIPlayersList : UINode
                     continue;
                 view.QueryID = _QueryID;
                 view.Index = m_Count - 1;
+                // Every other row is drawn enabled, so the rows alternate as in the thread picker.
+                view.Enabled = view.Index % 2 != 0;
                 if (m_Selector != null)
                 {
                     view.Selector = (UIObjectsListItem _View) => m_Selector.SelectItem(_View, rowItem);
