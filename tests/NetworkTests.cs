@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using Network;
 using Network.Packets;
 using Promises;
@@ -21,31 +18,26 @@ namespace Game.Tests
     /// </summary>
     public class NetworkTests : IDisposable
     {
-        private readonly TcpListener m_Listener;
         private readonly GameClient m_Client;
-        private TcpClient m_Peer;
-        private StreamReader m_In;
-        private Stream m_Out;
+        private readonly FakeGameServer m_Server;
 
         public NetworkTests()
         {
-            m_Listener = new TcpListener(IPAddress.Loopback, TestHost.GameServerPort);
-            m_Listener.Start();
             m_Client = new GameObject("GameClient").AddComponent<GameClient>();
+            m_Server = new FakeGameServer(false);
         }
 
         public void Dispose()
         {
             m_Client.Disconnect(false);
             UnityEngine.Object.DestroyImmediate(m_Client.gameObject);
-            m_Peer?.Close();
-            m_Listener.Stop();
+            m_Server.Dispose();
         }
 
         [Fact]
         public void LoginGuestRoundTripParsesTheStandInReply()
         {
-            Connect();
+            m_Server.Connect();
             Login.ResponseArgs response = null;
             string error = null;
             LoginGuest packet = new LoginGuest("Guest", _Args => response = _Args, _Error => error = _Error ?? "failed", () => error = "cancelled");
@@ -54,7 +46,7 @@ namespace Game.Tests
             string command = ReadCommand();
             Assert.StartsWith("LOGINGUEST -nGuest ", command);
             Assert.EndsWith(" -x" + packet.ID, command);
-            Write(TestHost.StandInReply("LOGINGUEST", packet.ID));
+            m_Server.Write(TestHost.StandInReply("LOGINGUEST", packet.ID));
 
             Pump(() => response != null || error != null);
             Assert.Null(error);
@@ -67,13 +59,13 @@ namespace Game.Tests
         [Fact]
         public void UserEventPushGoesThroughProcessEventToEventSink()
         {
-            Connect();
+            m_Server.Connect();
             EarnedChipsEventArgs earned = null;
             Action<EarnedChipsEventArgs> handler = _Args => earned = _Args;
             EventSink.EarnedChips += handler;
             try
             {
-                Write("<R><R/><P><EVENT ID=\"9\" TYPE=\"transaction\" DATE=\"1700000000000\"><TRANSACTION TYPE=\"earned\" AMOUNT=\"1000\" COMMENT=\"bonus\"/></EVENT></P></R>");
+                m_Server.Write("<R><R/><P><EVENT ID=\"9\" TYPE=\"transaction\" DATE=\"1700000000000\"><TRANSACTION TYPE=\"earned\" AMOUNT=\"1000\" COMMENT=\"bonus\"/></EVENT></P></R>");
                 Pump(() => earned != null);
             }
             finally
@@ -85,16 +77,16 @@ namespace Game.Tests
             Assert.False(earned.Offline);
 
             // An event type the client does not know is deleted on the server.
-            Write("<R><R/><P><EVENT ID=\"10\" TYPE=\"nosuchtype\"/></P></R>");
+            m_Server.Write("<R><R/><P><EVENT ID=\"10\" TYPE=\"nosuchtype\"/></P></R>");
             // The push is handled in a frame, which sends the delete.
-            Pump(() => m_Peer.Available > 0);
+            Pump(() => m_Server.Peer.Available > 0);
             Assert.StartsWith("DELETEUSEREVENT -n10 -x", ReadCommand());
         }
 
         [Fact]
         public void RepliesFindTheirRequestsByXInAnyOrder()
         {
-            Connect();
+            m_Server.Connect();
             int okA = 0, okB = 0;
             string failedB = null;
             Packet a = new Packet("FIRST", () => okA++, (Action<string>)(_Error => Assert.Fail("A failed")));
@@ -104,10 +96,10 @@ namespace Game.Tests
             Assert.Equal(a.Data, ReadCommand());
             Assert.Equal(b.Data, ReadCommand());
 
-            Write(string.Format("<R><R X=\"{0}\" CODE=\"ERROR\" MSG=\"no such thing\"/></R>", b.ID));
-            Write("<R><R X=\"999999\" CODE=\"OK\"/></R>");
-            Write(string.Format("<R><R X=\"{0}\" CODE=\"OK\"/></R>", a.ID));
-            Write(string.Format("<R><R X=\"{0}\" CODE=\"OK\"/></R>", a.ID));
+            m_Server.Write(string.Format("<R><R X=\"{0}\" CODE=\"ERROR\" MSG=\"no such thing\"/></R>", b.ID));
+            m_Server.Write("<R><R X=\"999999\" CODE=\"OK\"/></R>");
+            m_Server.Write(string.Format("<R><R X=\"{0}\" CODE=\"OK\"/></R>", a.ID));
+            m_Server.Write(string.Format("<R><R X=\"{0}\" CODE=\"OK\"/></R>", a.ID));
             Pump(() => okA > 0 && failedB != null);
             TestHost.RunUntil(() => false, 10, 0.01f);
 
@@ -119,7 +111,7 @@ namespace Game.Tests
         [Fact]
         public void AfterALostLinkClearDropsOnlyUnresendableAndResendRepeatsTheRest()
         {
-            Connect();
+            m_Server.Connect();
             bool lost = false;
             DisconnectedFromServerEventHandler handler = () => lost = true;
             EventSink.DisconnectedFromServer += handler;
@@ -132,7 +124,7 @@ namespace Game.Tests
                 m_Client.Send(drop);
                 ReadCommand();
                 ReadCommand();
-                m_Peer.Close();
+                m_Server.Peer.Close();
                 Pump(() => lost);
             }
             finally
@@ -145,7 +137,7 @@ namespace Game.Tests
             Assert.Equal(1, cancelledDrop);
             Assert.Equal(0, cancelledKeep);
 
-            Connect();
+            m_Server.Connect();
             m_Client.ResendRequests();
             Assert.Equal(keep.Data, ReadCommand());
 
@@ -157,7 +149,7 @@ namespace Game.Tests
         [Fact]
         public void TimedOutRequestIsCancelledAndItsLateReplyIgnored()
         {
-            Connect();
+            m_Server.Connect();
             int succeeded = 0, cancelled = 0;
             Packet packet = new Packet("SLOW", () => succeeded++, (Action<string>)null, () => cancelled++);
             m_Client.Send(packet);
@@ -168,7 +160,7 @@ namespace Game.Tests
             PlayerLoop.Frame(GameClient.REQUEST_TIMEOUT / 2 + 1f);
             Assert.Equal(1, cancelled);
 
-            Write(string.Format("<R><R X=\"{0}\" CODE=\"OK\"/></R>", packet.ID));
+            m_Server.Write(string.Format("<R><R X=\"{0}\" CODE=\"OK\"/></R>", packet.ID));
             TestHost.RunUntil(() => false, 20, 0.01f);
             Assert.Equal(0, succeeded);
         }
@@ -183,17 +175,17 @@ namespace Game.Tests
             EventSink.ConnectionFailed += onFailed;
             try
             {
-                Connect();
+                m_Server.Connect();
                 m_Client.Disconnect(false, false);
                 TestHost.RunUntil(() => false, 20, 0.01f);
                 Assert.Equal(0, disconnected);
 
-                Connect();
+                m_Server.Connect();
                 m_Client.DisconnectWithFireEvent(true);
                 Assert.Equal("QUIT", ReadCommand());
                 Assert.Equal(1, disconnected);
 
-                m_Listener.Stop();
+                m_Server.Dispose();
                 m_Client.Connect(true);
                 Pump(() => failed > 0);
                 Assert.False(m_Client.IsConnected);
@@ -263,7 +255,7 @@ namespace Game.Tests
             using (BootedGame game = new BootedGame(this))
             {
                 Assert.True(game.WaitForMainMenu(), "the main menu did not open");
-                game.Peer.Close();
+                m_Server.Peer.Close();
                 Assert.True(TestHost.RunUntil(() => Connector.instance.Blocked, 100, 0.05f));
                 Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<UIProcessing>());
                 Assert.True(TestHost.RunUntil(() => !Connector.instance.Blocked, 200, 0.05f), "no reconnect");
@@ -360,7 +352,7 @@ namespace Game.Tests
         private static UIButton Button(string _Text) => UnityEngine.Object.FindObjectsOfType<UIButton>().Last(_Button => _Button.Text == _Text);
 
         /// <summary>
-        /// The first scene's objects as the stand-in player builds them, with this class's listener
+        /// The first scene's objects as the stand-in player builds them, with this class's server
         /// playing the game server in the background (every request answered with the stand-in
         /// server's reply; _Answer may give another reply document for a command and its -x).
         /// </summary>
@@ -372,15 +364,13 @@ namespace Game.Tests
             private readonly Func<string, string, string> m_Answer;
             private readonly Dictionary<string, byte[]> m_History;
             private volatile bool m_Serving = true;
-            private readonly System.Threading.Tasks.Task m_Server;
-            public volatile TcpClient Peer;
-            private volatile StreamWriter m_Writer;
+            private readonly System.Threading.Tasks.Task m_Serve;
 
             public BootedGame(NetworkTests _Test, Func<string, string, string> _Answer = null)
             {
                 m_Test = _Test;
                 m_Answer = _Answer ?? ((_Command, _X) => null);
-                m_Server = System.Threading.Tasks.Task.Run(Serve);
+                m_Serve = System.Threading.Tasks.Task.Run(Serve);
                 m_History = EventHistoryFiles().ToDictionary(_File => _File, File.ReadAllBytes);
                 Screen.width = 1280;
                 Screen.height = 720;
@@ -412,7 +402,7 @@ namespace Game.Tests
             /// <summary>Writes a push document to the client and lets a few frames handle it.</summary>
             public void Push(string _Document)
             {
-                lock (m_Writer) m_Writer.WriteLine(_Document);
+                m_Test.m_Server.Write(_Document);
                 TestHost.RunUntil(() => false, 10);
             }
 
@@ -430,29 +420,23 @@ namespace Game.Tests
             {
                 while (m_Serving)
                 {
-                    if (!m_Test.m_Listener.Pending())
+                    if (!m_Test.m_Server.Accept())
                     {
                         System.Threading.Thread.Sleep(5);
                         continue;
                     }
-                    Peer = m_Test.m_Listener.AcceptTcpClient();
                     try
                     {
-                        StreamReader reader = new StreamReader(Peer.GetStream(), new UTF8Encoding(false));
-                        StreamWriter writer = new StreamWriter(Peer.GetStream(), new UTF8Encoding(false)) { AutoFlush = true };
-                        m_Writer = writer;
-                        string line;
-                        while (m_Serving && (line = reader.ReadLine()) != null)
+                        string x, command;
+                        while (m_Serving && (command = m_Test.m_Server.Next(out x)) != null)
                         {
-                            lock (m_Commands) m_Commands.Add(line);
-                            int at = line.LastIndexOf(" -x", StringComparison.Ordinal);
-                            if (at < 0)
+                            lock (m_Commands) m_Commands.Add(command);
+                            if (x == null)
                                 continue;
-                            string x = line.Substring(at + 3), command = line.Substring(0, at);
                             string reply = m_Answer(command, x);
                             try { reply = reply ?? TestHost.StandInReply(command.Split(' ')[0], x); }
                             catch (InvalidOperationException) { reply = string.Format("<R><R X=\"{0}\" CODE=\"OK\"/></R>", x); }
-                            lock (writer) writer.WriteLine(reply);
+                            m_Test.m_Server.Write(reply);
                         }
                     }
                     catch (IOException)
@@ -467,8 +451,8 @@ namespace Game.Tests
                 Account.instance.DoLogout();
                 Account.instance.Status = AccountStatus.Disconnect;
                 m_Serving = false;
-                Peer?.Close();
-                m_Server.Wait(5000);
+                m_Test.m_Server.Peer?.Close();
+                m_Serve.Wait(5000);
                 foreach (MonoBehaviour manager in new MonoBehaviour[] { Connector.instance, MultiviewManager.instance.GetViewInSlot(MultiviewSlot.TopLeft) as MonoBehaviour })
                     if (manager != null)
                         UnityEngine.Object.DestroyImmediate(manager.gameObject);
@@ -490,40 +474,12 @@ namespace Game.Tests
             }
         }
 
-        /// <summary>
-        /// Connects the client and takes its connection as the server.
-        /// </summary>
-        private void Connect()
-        {
-            bool connected = false;
-            Action handler = () => connected = true;
-            EventSink.ConnectionSuccess += handler;
-            try
-            {
-                m_Client.Connect(true);
-                m_Peer?.Close();
-                m_Peer = m_Listener.AcceptTcpClient();
-                m_Peer.ReceiveTimeout = 5000;
-                m_In = new StreamReader(m_Peer.GetStream(), new UTF8Encoding(false));
-                m_Out = m_Peer.GetStream();
-                Pump(() => connected);
-            }
-            finally
-            {
-                EventSink.ConnectionSuccess -= handler;
-            }
-            Assert.True(m_Client.IsConnected);
-        }
-
+        /// <summary>The next command line as the client wrote it, -x included.</summary>
         private string ReadCommand()
         {
-            return m_In.ReadLine();
-        }
-
-        private void Write(string _Document)
-        {
-            byte[] line = Encoding.UTF8.GetBytes(_Document + "\n");
-            m_Out.Write(line, 0, line.Length);
+            string x;
+            string command = m_Server.Next(out x);
+            return x == null ? command : command + " -x" + x;
         }
 
         /// <summary>

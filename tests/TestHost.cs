@@ -160,30 +160,55 @@ namespace Game.Tests
     internal sealed class FakeGameServer : IDisposable
     {
         private readonly TcpListener m_Listener = new TcpListener(IPAddress.Loopback, TestHost.GameServerPort);
-        private readonly TcpClient m_Client;
-        private readonly StreamReader m_Reader;
-        private readonly StreamWriter m_Writer;
+        private StreamReader m_Reader;
+        private StreamWriter m_Writer;
 
-        public FakeGameServer()
+        /// <summary>The client's link; closing it loses the link.</summary>
+        public TcpClient Peer { get; private set; }
+
+        /// <summary>Without _Connect it only listens, for a game that connects by itself (Accept).</summary>
+        public FakeGameServer(bool _Connect = true)
         {
             m_Listener.Start();
             if (GameClient.instance == null)
                 new GameObject("GameClient").AddComponent<GameClient>();
+            if (_Connect)
+                Connect();
+        }
+
+        /// <summary>Connects the game client (again) and takes its link.</summary>
+        public void Connect()
+        {
             GameClient.instance.Connect(true);
             Task<TcpClient> accept = m_Listener.AcceptTcpClientAsync();
             Assert.True(accept.Wait(5000), "GameClient did not connect");
-            m_Client = accept.Result;
-            m_Client.ReceiveTimeout = 5000;
-            m_Reader = new StreamReader(m_Client.GetStream(), new UTF8Encoding(false));
-            m_Writer = new StreamWriter(m_Client.GetStream(), new UTF8Encoding(false)) { AutoFlush = true };
-            TestHost.RunUntil(() => GameClient.instance.IsConnected);
+            Take(accept.Result).ReceiveTimeout = 5000;
+            Assert.True(TestHost.RunUntil(() => GameClient.instance.IsConnected));
         }
 
-        /// <summary>The next command without its -x; the request number goes to _X.</summary>
+        /// <summary>Takes the link the game opened by itself; false while there is none.</summary>
+        public bool Accept()
+        {
+            if (!m_Listener.Pending())
+                return false;
+            Take(m_Listener.AcceptTcpClient());
+            return true;
+        }
+
+        private TcpClient Take(TcpClient _Peer)
+        {
+            Peer?.Close();
+            Peer = _Peer;
+            m_Reader = new StreamReader(Peer.GetStream(), new UTF8Encoding(false));
+            m_Writer = new StreamWriter(Peer.GetStream(), new UTF8Encoding(false)) { AutoFlush = true };
+            return Peer;
+        }
+
+        /// <summary>The next command without its -x (null once the link ends); the request number goes to _X.</summary>
         public string Next(out string _X)
         {
             string line = m_Reader.ReadLine();
-            int x = line.LastIndexOf(" -x", StringComparison.Ordinal);
+            int x = line?.LastIndexOf(" -x", StringComparison.Ordinal) ?? -1;
             _X = x < 0 ? null : line.Substring(x + 3);
             return x < 0 ? line : line.Substring(0, x);
         }
@@ -241,15 +266,21 @@ namespace Game.Tests
         /// <summary>Writes a document (a reply or a push such as a desk event) to the client and runs a few frames.</summary>
         public void Send(string _Document)
         {
-            m_Writer.WriteLine(_Document);
+            Write(_Document);
             Thread.Sleep(50);
             TestHost.RunUntil(() => false, 5);
+        }
+
+        /// <summary>Writes a document to the client, from any thread.</summary>
+        public void Write(string _Document)
+        {
+            lock (m_Writer) m_Writer.WriteLine(_Document);
         }
 
         public void Dispose()
         {
             GameClient.instance.Disconnect(false);
-            m_Client.Close();
+            Peer?.Close();
             m_Listener.Stop();
         }
     }
