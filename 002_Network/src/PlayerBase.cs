@@ -13,21 +13,21 @@ public abstract class PlayerBase : UINodeObserver
 	public abstract PlayerInfo Info { get; }
 
 	/// <summary>Money the player has on the table.</summary>
-	public abstract double Money { get; set; }
+	public virtual double Money { get; set; }
 
 	/// <summary>Win of the last round.</summary>
-	public abstract double LastWin { get; set; }
+	public virtual double LastWin { get; set; }
 
 	/// <summary>Seat, 0-based.</summary>
-	public abstract int PlaceIndex { get; set; }
+	public virtual int PlaceIndex { get; set; }
 
 	/// <summary>Set once the player has left the seat.</summary>
-	public abstract bool Leave { get; set; }
+	public virtual bool Leave { get; set; }
 
-	public abstract Property Gift { get; set; }
+	public virtual Property Gift { get; set; }
 
 	/// <summary>The player's chat is hidden (Table.AddChatText).</summary>
-	public abstract bool Muted { get; set; }
+	public virtual bool Muted { get; set; }
 
 	/// <param name="_Created">False when the player was already seated before this client saw the table.</param>
 	public abstract void Initialize(Table _Table, PlayerInfo _Info, bool _Created);

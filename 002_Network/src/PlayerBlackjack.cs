@@ -19,12 +19,6 @@ public abstract class PlayerBlackjack : PlayerBase
 	private int m_CardActions;
 
 	public override PlayerInfo Info { get { return m_Info; } }
-	public override double Money { get; set; }
-	public override double LastWin { get; set; }
-	public override int PlaceIndex { get; set; }
-	public override bool Leave { get; set; }
-	public override Property Gift { get; set; }
-	public override bool Muted { get; set; }
 
 	public Blackjack Table { get { return m_Table; } }
 	public BlackjackPlayerInfo BjInfo { get { return m_Info; } }

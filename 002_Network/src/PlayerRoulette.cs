@@ -8,12 +8,6 @@ public class PlayerRoulette : PlayerBase
 
 	public override PlayerType Type { get { return PlayerType.Host; } }
 	public override PlayerInfo Info { get { return m_Info; } }
-	public override double Money { get; set; }
-	public override double LastWin { get; set; }
-	public override int PlaceIndex { get; set; }
-	public override bool Leave { get; set; }
-	public override Property Gift { get; set; }
-	public override bool Muted { get; set; }
 
 	public int ChipColor
 	{
