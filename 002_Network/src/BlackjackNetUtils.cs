@@ -65,22 +65,19 @@ public static class BlackjackNetUtils
 			break;
 		case "ACTIONS":
 			args = new BlackjackEventArgs(_DeskID, BlackjackEventArgs.Kind.Actions);
-			args.Place = _Event.GetIntAttr("PLACE");
-			args.Hand = _Event.GetIntAttr("HAND", 1);
+			ReadHand(args, _Event);
 			args.Actions = ParseActions(_Event.GetStrAttr("ACTIONS", string.Empty));
 			ReadTimer(args, _Event);
 			break;
 		case "CARD":
 			args = new BlackjackEventArgs(_DeskID, BlackjackEventArgs.Kind.Card);
-			args.Place = _Event.GetIntAttr("PLACE");
-			args.Hand = _Event.GetIntAttr("HAND", 1);
+			ReadHand(args, _Event);
 			args.Card = CardInfo.Parse(_Event.Element("CARD"));
 			args.State = NetUtils.ParseHandState(_Event);
 			break;
 		case "SPLIT":
 			args = new BlackjackEventArgs(_DeskID, BlackjackEventArgs.Kind.Split);
-			args.Place = _Event.GetIntAttr("PLACE");
-			args.Hand = _Event.GetIntAttr("HAND", 1);
+			ReadHand(args, _Event);
 			args.Hand1 = _Event.GetIntAttr("HAND1");
 			args.Hand2 = _Event.GetIntAttr("HAND2");
 			args.Amount = _Event.GetDoubleAttr("AMOUNT", 0);
@@ -90,8 +87,7 @@ public static class BlackjackNetUtils
 			break;
 		case "INSURANCE":
 			args = new BlackjackEventArgs(_DeskID, BlackjackEventArgs.Kind.Insurance);
-			args.Place = _Event.GetIntAttr("PLACE");
-			args.Hand = _Event.GetIntAttr("HAND", 1);
+			ReadHand(args, _Event);
 			args.Amount = _Event.GetDoubleAttr("AMOUNT");
 			break;
 		case "OPEN":
@@ -172,6 +168,12 @@ public static class BlackjackNetUtils
 		}
 		_Hand.SetAttributeValue("STATE", result);
 		return NetUtils.ParseHandState(_Hand);
+	}
+
+	private static void ReadHand(BlackjackEventArgs _Args, XElement _Event)
+	{
+		_Args.Place = _Event.GetIntAttr("PLACE");
+		_Args.Hand = _Event.GetIntAttr("HAND", 1);
 	}
 
 	private static void ReadTimer(BlackjackEventArgs _Args, XElement _Event)
