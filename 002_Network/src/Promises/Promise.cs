@@ -50,26 +50,12 @@ namespace Promises
 
         public Promise OnSuccess(Action _Callback)
         {
-            AddCallback(() =>
-            {
-                if (IsSuccess)
-                {
-                    _Callback();
-                }
-            });
-            return this;
+            return On(State.Succeeded, _Reason => _Callback());
         }
 
         public Promise OnFail(Action<string> _Callback)
         {
-            AddCallback(() =>
-            {
-                if (IsFailed)
-                {
-                    _Callback(m_Reason);
-                }
-            });
-            return this;
+            return On(State.Failed, _Callback);
         }
 
         public Promise OnFail(Action _Callback)
@@ -79,14 +65,7 @@ namespace Promises
 
         public Promise OnCancel(Action<string> _Callback)
         {
-            AddCallback(() =>
-            {
-                if (IsCancelled)
-                {
-                    _Callback(m_Reason);
-                }
-            });
-            return this;
+            return On(State.Cancelled, _Callback);
         }
 
         public Promise OnCancel(Action _Callback)
@@ -114,6 +93,21 @@ namespace Promises
             OnCancel(s => { settled.Cancel(s); });
             OnSuccess(() => settled.Success());
             return settled.Then(_Value => _ThenPromiseFactory());
+        }
+
+        /// <summary>
+        /// Runs _Callback with the reason once the promise ends in _State.
+        /// </summary>
+        private Promise On(State _State, Action<string> _Callback)
+        {
+            AddCallback(() =>
+            {
+                if (m_State == _State)
+                {
+                    _Callback(m_Reason);
+                }
+            });
+            return this;
         }
 
         /// <summary>
