@@ -79,12 +79,7 @@ public class UIDialogNotificationContent : UINode
         }
 
         if (!string.IsNullOrEmpty(_Text))
-        {
-            UIStyle style = UIRender.GetStyle("dialog_game_notification_center_text");
-            float height = style != null ? Mathf.Max(LINE_HEIGHT, style.CalcHeight(_Text, inner)) : LINE_HEIGHT;
-            UILabel.Create(this, "text", new Rect(PADDING, top, inner, height), _Text, style);
-            top += height + PADDING;
-        }
+            top += UITextPage.CreateText(this, new Rect(PADDING, top, inner, LINE_HEIGHT), _Text, UIRender.GetStyle("dialog_game_notification_center_text")).RectInLCS.height + PADDING;
 
         top += CreateButtons(new Rect(PADDING, top, inner, UIContentButton.DEFAULT_AREA_HEIGHT), _ActionButtonText, _Action, _ActionButtonGold, _SecondButtonText, _SecondAction);
 

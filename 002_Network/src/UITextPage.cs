@@ -33,12 +33,7 @@ public class UITextPage : UINode
         }
 
         if (!string.IsNullOrEmpty(_Text))
-        {
-            UIStyle style = UIRender.GetStyle("dialog_text");
-            float height = style != null ? Mathf.Max(MIN_TEXT_HEIGHT, style.CalcHeight(_Text, width)) : MIN_TEXT_HEIGHT;
-            UILabel.Create(this, "text", new Rect(PADDING, top, width, height), _Text, style);
-            top += height + PADDING;
-        }
+            top += CreateText(this, new Rect(PADDING, top, width, MIN_TEXT_HEIGHT), _Text, UIRender.GetStyle("dialog_text")).RectInLCS.height + PADDING;
 
         if (_Buttons != null && _Buttons.Length > 0)
         {
@@ -46,6 +41,16 @@ public class UITextPage : UINode
         }
 
         RectInLCS = new Rect(0f, 0f, _Rect.width, top);
+    }
+
+    /// <summary>
+    /// The label "text" at _Rect, made as high as _Text needs in _Style but never lower than _Rect.
+    /// </summary>
+    public static UILabel CreateText(UINode _Parent, Rect _Rect, string _Text, UIStyle _Style)
+    {
+        if (_Style != null)
+            _Rect.height = Mathf.Max(_Rect.height, _Style.CalcHeight(_Text, _Rect.width));
+        return UILabel.Create(_Parent, "text", _Rect, _Text, _Style);
     }
 
     /// <summary>

@@ -36,12 +36,7 @@ public class UITooltip : UINode
     /// </summary>
     public static ContentMethod Text(string _Text)
     {
-        return (_Parent, _Width) =>
-        {
-            UIStyle style = UIRender.GetStyle("tooltip_text");
-            float height = style != null ? Mathf.Max(TITLE_HEIGHT, style.CalcHeight(_Text, _Width)) : TITLE_HEIGHT;
-            return UILabel.Create(_Parent, "text", new Rect(0f, 0f, _Width, height), _Text, style);
-        };
+        return (_Parent, _Width) => UITextPage.CreateText(_Parent, new Rect(0f, 0f, _Width, TITLE_HEIGHT), _Text, UIRender.GetStyle("tooltip_text"));
     }
 
     public static UITooltip Create(UINode _Parent, string _ID, Vector2 _Pointer, string _Title, TooltipType _Type, ContentMethod _Content)
