@@ -57,11 +57,15 @@ public class Blackjack : SceneTable, IChipInfoProvider, IBjDj
 		ControlBar = GUIBlackjackControlBar.Instantiate(this);
 		Dealer.Init(this);
 		DealerAnimator.Init(this);
+		BetDeskInfoBlackjack betDesk = (BetDeskInfoBlackjack)FindObjectOfType(typeof(BetDeskInfoBlackjack));
+		if (betDesk != null)
+			betDesk.Init(this);
 		_LoadProgressUpdate(0.6f);
 		yield return null;
 
 		EventBuffer.BeginListenTable(Session.Table.ID);
 		BlackjackEventArgs.Received += OnBlackjackEvent;
+		EventSink.BlackjackPlayerBet += OnPlayerBet;
 		ApplyState(Info);
 		m_Listening = true;
 		_LoadProgressUpdate(1f);
@@ -122,6 +126,7 @@ public class Blackjack : SceneTable, IChipInfoProvider, IBjDj
 	protected override void DoDestroy()
 	{
 		BlackjackEventArgs.Received -= OnBlackjackEvent;
+		EventSink.BlackjackPlayerBet -= OnPlayerBet;
 		if (Screen != null)
 			CardAtlasManager.DestroyInstance();
 		base.DoDestroy();
@@ -219,6 +224,29 @@ public class Blackjack : SceneTable, IChipInfoProvider, IBjDj
 	}
 
 	/// <summary>
+	/// A seat's bet after the betting round is a double down: the hand takes the server's stake
+	/// and the seat its money, and the added chips go to the hand.
+	/// </summary>
+	private void OnPlayerBet(BlackjackPlayerBetEventArgs _Args)
+	{
+		if (!CheckEvent(_Args) || Info.Round == BlackjackTableInfo.RoundType.Bets)
+			return;
+		PlayerBlackjack player = GetPlayerByPlace<PlayerBlackjack>(_Args.PlaceID);
+		BlackjackHandInfo hand = player == null ? null : player.BjInfo.GetHand(_Args.HandID);
+		if (hand == null || _Args.Amount <= hand.Amount)
+			return;
+		hand.Amount = _Args.Amount;
+		player.BjInfo.DAmount = _Args.DAmount;
+		player.Money = _Args.DAmount;
+		Miscellaneous.ShowStackValue(player);
+		DealerAnimator.Doubledown(player, _Args.Amount, null, () =>
+		{
+			if (player.InGame())
+				player.UpdateStackValue();
+		}, false, hand.Number);
+	}
+
+	/// <summary>
 	/// Seats the desk's players and lays out the cards and bets already on the table at once.
 	/// </summary>
 	private void ApplyState(BlackjackTableInfo _Table)
@@ -269,6 +297,7 @@ public class Blackjack : SceneTable, IChipInfoProvider, IBjDj
 	private void OnRound(BlackjackEventArgs _Args)
 	{
 		BlackjackTableInfo info = Info;
+		BlackjackTableInfo.RoundType previous = info.Round;
 		info.Round = _Args.Round;
 		info.DealID = _Args.DealID;
 		info.Countdown = _Args.Countdown;
@@ -290,9 +319,17 @@ public class Blackjack : SceneTable, IChipInfoProvider, IBjDj
 			}
 			DidBuyInThisRound = false;
 		}
-		else if (_Args.Round == BlackjackTableInfo.RoundType.Decisions)
+		else if (_Args.Round != BlackjackTableInfo.RoundType.None)
 		{
-			DealerAnimator.WaitForDecision();
+			// The deal starts when the bets are in; the dealer waits for insurance, then peeks.
+			if (previous == BlackjackTableInfo.RoundType.Bets)
+				DealerAnimator.PrepareToDeal();
+			if (_Args.Round == BlackjackTableInfo.RoundType.Insurance)
+				DealerAnimator.ViewDealerCard(null, false);
+			else if (previous == BlackjackTableInfo.RoundType.Insurance)
+				DealerAnimator.ViewDealerCard(null, false, true);
+			if (_Args.Round == BlackjackTableInfo.RoundType.Decisions)
+				DealerAnimator.WaitForDecision();
 		}
 	}
 
@@ -338,7 +375,7 @@ public class Blackjack : SceneTable, IChipInfoProvider, IBjDj
 			return;
 
 		double bet = _Args.Amount > 0 ? _Args.Amount : seed.Amount;
-		BlackjackHandInfo hand1 = new BlackjackHandInfo() { Number = _Args.Hand1, Amount = bet, State = BlackjackHandState.PLAYING };
+		BlackjackHandInfo hand1 = new BlackjackHandInfo() { Number = _Args.Hand1, Amount = bet, Insurance = seed.Insurance, State = BlackjackHandState.PLAYING };
 		hand1.Cards.Add(seed.Cards[0]);
 		hand1.Cards.Add(_Args.Cards[0]);
 		BlackjackHandInfo hand2 = new BlackjackHandInfo() { Number = _Args.Hand2, Amount = bet, State = BlackjackHandState.PLAYING };
@@ -362,6 +399,10 @@ public class Blackjack : SceneTable, IChipInfoProvider, IBjDj
 	private void OnResult(BlackjackEventArgs _Args)
 	{
 		Info.Round = BlackjackTableInfo.RoundType.Result;
+		// Insurance pays 2 to 1 against the dealer's blackjack and is lost otherwise.
+		bool soft;
+		PayoutInsurances(Info.DealerCards.Length == 2 && GUIHandStatus.Score(Info.DealerCards, out soft) == 21 ? 3 : 0);
+		Dictionary<PlayerBlackjack, double> wins = new Dictionary<PlayerBlackjack, double>();
 		foreach (BlackjackEventArgs result in _Args.Results)
 		{
 			PlayerBlackjack player = GetPlayerByPlace<PlayerBlackjack>(result.Place);
@@ -371,13 +412,36 @@ public class Blackjack : SceneTable, IChipInfoProvider, IBjDj
 
 			hand.State = result.State;
 			player.BjInfo.DAmount = result.DAmount;
-			player.OnWin(result.Win);
+			double win;
+			wins.TryGetValue(player, out win);
+			wins[player] = win + result.Win;
 			DealerAnimator.SetPoints(player, hand.Number, result.State, true, result.Win);
 			DealerAnimator.Payout(player, result.Win, hand.Number, null, null, () =>
 			{
 				if (player.InGame())
 					player.UpdateStackValue();
 			}, false);
+		}
+		foreach (KeyValuePair<PlayerBlackjack, double> win in wins)
+			win.Key.OnWin(win.Value);
+	}
+
+	/// <summary>
+	/// Settles every insured hand, paying _Times its insurance.
+	/// </summary>
+	private void PayoutInsurances(double _Times)
+	{
+		foreach (PlayerBase player in Players)
+		{
+			PlayerBlackjack bjPlayer = player as PlayerBlackjack;
+			if (bjPlayer == null)
+				continue;
+			foreach (BlackjackHandInfo hand in bjPlayer.BjInfo.Hands)
+			{
+				if (hand.Insurance <= 0)
+					continue;
+				DealerAnimator.PayoutInsurance(bjPlayer, _Times * hand.Insurance, null, null, null, false, hand.Number);
+			}
 		}
 	}
 

@@ -79,7 +79,8 @@ public class UIRaiseBet : UINode
 
 	public static UIRaiseBet Create(UINode _Group, string _ID, Rect _Rect, Action<double> _Raise, Action _Hide, UIButton _RaiseButton)
 	{
-		UIRaiseBet raise = UITools.CreateObject<UIRaiseBet>(_Group, _ID);
+		// The phone layout of blackjack has its own labels, as the chat tells HD and SD apart (UIDialogChat).
+		UIRaiseBet raise = AppConfig.GAME_ID == GameID.BLACKJACK && !AppConfig.IS_HD ? UITools.CreateObject<UIRaiseBetSDBlackjack>(_Group, _ID) : UITools.CreateObject<UIRaiseBet>(_Group, _ID);
 		raise.Create(_Rect, _Raise, _Hide, _RaiseButton);
 		return raise;
 	}

@@ -16,8 +16,9 @@ public static class UIRaiseTutorial
 	public static void Create(UIRaiseBet _Raise, double _Default, double _Max, Rect _RaiseButtonRect)
 	{
 		KillTutorial();
-		Rect rect = _Raise.RectInLCS;
-		m_Tutorial = UINode.Create(_Raise, "raise_tutorial", rect);
+		// Beside the slider, which stays closed while the tutorial shows.
+		Rect rect = _Raise.Rect;
+		m_Tutorial = UINode.Create(_Raise.Parent, "raise_tutorial", rect);
 		UIImage.Create(m_Tutorial, "hand", new Rect(rect.center.x - 20f, rect.yMax - 60f, 40f, 40f), UIRender.GetStyle("raise_tutorial_hand"));
 		UIText.Create(m_Tutorial, "hint", new Rect(rect.x, rect.center.y - 20f, rect.width, 40f),
 			string.Format(Language.Get("RAISE_TUTORIAL_HINT"), _Default.ToDisplayCurrencyString(), _Max.ToDisplayCurrencyString()), UIRender.GetStyle("raise_tutorial_text"));

@@ -117,6 +117,24 @@ public static class Program
         SetField(prerenderSystem, "m_PrerenderCamera", Child(prerender, "PrerenderCamera").gameObject.AddComponent<Camera>());
         new GameObject("LightSystem").AddComponent<LightSystem>();
         new GameObject("Sounds").AddComponent<BlackjackSoundStore>();
+        CreateBetDeskInfo();
+    }
+
+    /// <summary>
+    /// The min/max bet sign: its Desk_Info board and, as its camera prefab (inactive), the
+    /// composition that is rendered onto the board: DeskInfoCamera and the three labels.
+    /// </summary>
+    private static void CreateBetDeskInfo()
+    {
+        BetDeskInfoBlackjack sign = new GameObject("BetDeskInfo").AddComponent<BetDeskInfoBlackjack>();
+        Child(sign.gameObject, "Desk_Info").gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
+        GameObject prefab = new GameObject("DeskInfoComposition");
+        prefab.SetActive(false);
+        Child(prefab, "DeskInfoCamera").gameObject.AddComponent<Camera>();
+        GameObject labels = Child(prefab, "DeskInfoObjects").gameObject;
+        foreach (string label in new[] { "MaxBetLabel", "MinBetLabel", "BetsLabel" })
+            Child(labels, label).gameObject.AddComponent<TextMesh>();
+        SetField(sign, "m_CameraPrefab", prefab);
     }
 
     /// <summary>
