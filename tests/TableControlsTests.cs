@@ -105,6 +105,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AutoInsuranceToggleInsuresOnceOffered()
+        {
+            // J25: while the seat waits, its auto toggles set the deferred actions; the insurance
+            // offered later is then taken without a tap.
+            Seated((views, table, server) =>
+            {
+                server.Send(TablesTests.Desk("<EVENT TYPE=\"ACTIONS\" PLACE=\"0\" HAND=\"1\" DEAL=\"1\" ACTIONS=\"\"/>"));
+                Tap(server, "blackjack_auto_insurance");
+                Assert.Equal(BlackjackDeferedAction.Insurance, table.ManualPlayer.DeferredAction);
+                server.Send(TablesTests.Desk("<EVENT TYPE=\"ROUND\" ROUND=\"INSURANCE\" DEAL=\"1\"/>"));
+                server.Send(TablesTests.Desk("<EVENT TYPE=\"ACTIONS\" PLACE=\"0\" HAND=\"1\" DEAL=\"1\" ACTIONS=\"Insurance\"/>"));
+                TestHost.RunUntil(() => false, 20);
+                string x;
+                Assert.Equal("BLACKJACK_INSURE -d55 -p1 -D1 -i1", server.Next("BLACKJACK_INSURE", out x));
+            });
+        }
+
+        [Fact]
         public void MenuLeaveAsksThenLeavesTheTable()
         {
             // J29: the menu's leave asks first; yes stands up and takes the table out of its view.
