@@ -25,7 +25,7 @@ namespace Game.Tests
             Assert.Equal(typeof(UISplashPoker), AppConfig.SPLASH_TYPE);
             Assert.Equal("login", AppConfig.SHARED_PREFERENCE_NAMES.LOGIN);
             Assert.Equal(Project.SendChipsMode.SendAndBuy, AppConfig.SEND_CHIPS_MODE);
-            Assert.Null(AppConfig.CONTENT_PROVIDER);
+            Assert.Equal("content://com.example.blackjack.login", AppConfig.CONTENT_PROVIDER.Uri);
             Assert.Equal(string.Empty, AppConfig.DEFAULT_URL_SCHEME);
 
             // Every host is this machine. The code builds web hosts as base.{domain} and

@@ -2,7 +2,8 @@
 // no game logic. It takes GameClient's TCP connection on 127.0.0.1 and answers each command line from
 // reply files (replies/default.xml unless others are named; a later file adds to the verbs of the
 // earlier ones and replaces those it names too; the format is described at the top of default.xml), and serves the web requests the client makes (remote config, images, HTML pages, form
-// posts) from the files under www/.
+// posts) from the files under www/, over http and, on the same port, https (a certificate for 127.0.0.1
+// made at each start; the stand-in device trusts it for 127.0.0.1 only).
 //
 //   dotnet run --project stubs/GameServer -- [--port 7777] [--http-port 8080] [--replies FILE]... [--www DIR]
 //
@@ -13,7 +14,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -65,10 +69,19 @@ namespace GameServer
             }
             m_Www = Locate(www);
 
+            // The web port takes http and https: each connection is passed on to the listener, on a
+            // port of its own, once a TLS one is unwrapped.
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int innerPort = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
             HttpListener http = new HttpListener();
-            http.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", httpPort));
+            http.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", innerPort));
             http.Start();
             Task.Run(() => ServeHttp(http));
+            TcpListener web = new TcpListener(IPAddress.Loopback, httpPort);
+            web.Start();
+            Task.Run(() => ServeWeb(web, innerPort));
 
             TcpListener listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
@@ -79,6 +92,61 @@ namespace GameServer
                 Thread thread = new Thread(() => Serve(client));
                 thread.IsBackground = true;
                 thread.Start();
+            }
+        }
+
+        private static async Task ServeWeb(TcpListener _Web, int _InnerPort)
+        {
+            X509Certificate2 certificate = LoopbackCertificate();
+            while (true)
+            {
+                TcpClient client = await _Web.AcceptTcpClientAsync();
+                _ = Task.Run(() => Relay(client, _InnerPort, certificate));
+            }
+        }
+
+        private static async Task Relay(TcpClient _Client, int _InnerPort, X509Certificate2 _Certificate)
+        {
+            try
+            {
+                using (_Client)
+                using (TcpClient inner = new TcpClient())
+                {
+                    await inner.ConnectAsync(IPAddress.Loopback, _InnerPort);
+                    Stream outer = _Client.GetStream();
+                    byte[] first = new byte[1];
+                    // 0x16 opens a TLS handshake.
+                    if (await _Client.Client.ReceiveAsync(first, SocketFlags.Peek) == 1 && first[0] == 0x16)
+                    {
+                        SslStream tls = new SslStream(outer);
+                        await tls.AuthenticateAsServerAsync(_Certificate);
+                        outer = tls;
+                    }
+                    Stream innerStream = inner.GetStream();
+                    await Task.WhenAny(outer.CopyToAsync(innerStream), innerStream.CopyToAsync(outer));
+                }
+            }
+            catch (Exception exception)
+            {
+                Console.WriteLine("web connection error: " + exception.Message);
+            }
+        }
+
+        /// <summary>
+        /// A self-signed certificate for the address 127.0.0.1, made anew at each start.
+        /// </summary>
+        private static X509Certificate2 LoopbackCertificate()
+        {
+            using (RSA key = RSA.Create(2048))
+            {
+                CertificateRequest request = new CertificateRequest("CN=127.0.0.1", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+                SubjectAlternativeNameBuilder names = new SubjectAlternativeNameBuilder();
+                names.AddIpAddress(IPAddress.Loopback);
+                request.CertificateExtensions.Add(names.Build());
+                using (X509Certificate2 certificate = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1)))
+                {
+                    return X509CertificateLoader.LoadPkcs12(certificate.Export(X509ContentType.Pfx), null);
+                }
             }
         }
 
@@ -174,6 +242,12 @@ namespace GameServer
                         {
                             sending = sending.ContinueWith(_ => { Thread.Sleep(delay); Write(stream, text); });
                         }
+                    }
+                    XElement close = reply.Element("CLOSE");
+                    if (close != null)
+                    {
+                        int delay = (int?)close.Attribute("DELAY") ?? 0;
+                        sending = sending.ContinueWith(_ => { Thread.Sleep(delay); Console.WriteLine("closing the connection as the reply file asks"); _Client.Close(); });
                     }
                 }
             }

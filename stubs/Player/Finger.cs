@@ -1,6 +1,8 @@
-// Stand-in for the player's finger: taps, one after another, the UI nodes named on the command line
-// (Player --tap ID [--tap ID]...), each once it is on screen, at the middle of its rect, through the
-// engine's input (down for two frames, then up), as a person would.
+// Stand-in for the player's finger: does, one after another, the steps named on the command line
+// (Player [--tap ID | --type TEXT | --key NAME]...), as a person would: taps a UI node (ID, or parent/ID) once it
+// is on screen, at the middle of its rect, through the engine's input (down for two frames, then up); types
+// TEXT on the soft keyboard once it shows (in place of the field's text) and presses its Done; presses
+// a key (KeyCode name; Escape is Android's back button) a moment after the step before.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -11,6 +13,9 @@ public class Finger : MonoBehaviour
     /// </summary>
     private const float SETTLE_TIME = 1f;
 
+    /// <summary>
+    /// The steps: a node name to tap, or "--type TEXT" or "--key NAME".
+    /// </summary>
     public static readonly Queue<string> Taps = new Queue<string>();
 
     private float m_SeenSince = -1f;
@@ -32,8 +37,10 @@ public class Finger : MonoBehaviour
         {
             return;
         }
-        UINode node = FindNode(Taps.Peek());
-        if (node == null)
+        string step = Taps.Peek();
+        bool typing = step.StartsWith("--type ");
+        UINode node = step.StartsWith("--") ? null : FindNode(step);
+        if (step.StartsWith("--") ? typing && !AndroidDevice.KeyboardVisible : node == null)
         {
             m_SeenSince = -1f;
             return;
@@ -46,6 +53,17 @@ public class Finger : MonoBehaviour
         {
             return;
         }
+        if (node == null)
+        {
+            Taps.Dequeue();
+            m_SeenSince = -1f;
+            Debug.Log("Finger: " + step);
+            if (typing)
+                AndroidDevice.TypeOnKeyboard(step.Substring(7));
+            else
+                Input.PressKey((KeyCode)System.Enum.Parse(typeof(KeyCode), step.Substring(6)));
+            return;
+        }
         Rect rect = node.RectInWCS;
         Vector3 point = UICamera.instance.GetComponent<Camera>().WorldToScreenPoint(new Vector3(rect.center.x, rect.center.y, 0f));
         Debug.Log(string.Format("Finger: tap {0} at {1}", Taps.Dequeue(), point));
@@ -53,11 +71,24 @@ public class Finger : MonoBehaviour
         m_DownFrames = 1;
     }
 
-    private static UINode FindNode(string _Name)
+    /// <summary>
+    /// The node named _Path's last part ("a/b/name": inside nodes named b, then a, at any depth).
+    /// </summary>
+    private static UINode FindNode(string _Path)
     {
+        string[] names = _Path.Split('/');
         foreach (UINode node in Object.FindObjectsOfType<UINode>())
         {
-            if (node.name == _Name)
+            if (node.name != names[names.Length - 1])
+            {
+                continue;
+            }
+            int i = names.Length - 2;
+            for (Transform parent = node.transform.parent; parent != null && i >= 0; parent = parent.parent)
+            {
+                i -= parent.name == names[i] ? 1 : 0;
+            }
+            if (i < 0)
             {
                 return node;
             }

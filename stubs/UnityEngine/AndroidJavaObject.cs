@@ -2,10 +2,8 @@
 // the game relies on. com.unity3d.player.UnityPlayer.currentActivity gives an activity whose
 // getSharedPreferences(name, mode) gives android.content.SharedPreferences, kept for real in
 // persistentDataPath/shared_prefs/<name>.xml (getX/contains/edit, editor putX/remove/clear/commit/apply).
-// The game's Tango plugin (com.casino.tango.Tango) is there but the Tango app is not: start answers
-// through UnitySendMessage to TangoController.InvokeInitSuccess, and getInstalled is false. The game's
-// keyboard plugin (com.casino.utils.UIKeyboard) gives its instance: a soft keyboard, hidden, so the
-// visible screen rect (getStaticScreenRect, an android.graphics.Rect) is the whole screen.
+// The keyboard's visible screen rect (UIKeyboard.getStaticScreenRect, an android.graphics.Rect) is the
+// whole screen; the game's own plugins are answered by AndroidDevice.
 // Any other Java class or method answers as a device without that service would (null/false/0), and
 // each such call is logged with Debug.Log.
 using System;
@@ -20,7 +18,6 @@ namespace UnityEngine
         private const string ACTIVITY = "com.unity3d.player.UnityPlayerActivity";
         private const string PREFERENCES = "android.app.SharedPreferencesImpl";
         private const string EDITOR = "android.app.SharedPreferencesImpl$EditorImpl";
-        private const string TANGO = "com.casino.tango.Tango";
         private const string KEYBOARD = "com.casino.utils.UIKeyboard";
         private const string RECT = "android.graphics.Rect";
 
@@ -39,13 +36,13 @@ namespace UnityEngine
         {
             m_ClassName = className;
             m_Args = args ?? new object[0];
-            if (!(this is AndroidJavaClass))
+            if (!(this is AndroidJavaClass) && !AndroidDevice.HasClass(className))
             {
                 Debug.Log(string.Format("AndroidJavaObject: new {0} with {1} argument(s); its methods are not available on this device", className, m_Args.Length));
             }
         }
 
-        private AndroidJavaObject(string _ClassName, string _PreferencesName)
+        internal AndroidJavaObject(string _ClassName, string _PreferencesName)
         {
             m_ClassName = _ClassName;
             m_Args = new object[0];
@@ -66,19 +63,23 @@ namespace UnityEngine
 
         public void CallStatic(string methodName, params object[] args)
         {
-            if (m_ClassName == TANGO && methodName == "start")
+            object result;
+            if (!AndroidDevice.Call(m_ClassName, methodName, args, true, out result))
             {
-                GameObject.Find("TangoController").SendMessage("InvokeInitSuccess", string.Empty);
-                return;
+                Unavailable("static method " + methodName);
             }
-            Unavailable("static method " + methodName);
         }
 
         public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
         {
-            if (m_ClassName == KEYBOARD && (methodName == "getInstance" || methodName == "getStaticScreenRect"))
+            if (m_ClassName == KEYBOARD && methodName == "getStaticScreenRect")
             {
-                return Cast<ReturnType>(new AndroidJavaObject(methodName == "getInstance" ? KEYBOARD : RECT, (string)null));
+                return Cast<ReturnType>(new AndroidJavaObject(RECT, (string)null));
+            }
+            object result;
+            if (AndroidDevice.Call(m_ClassName, methodName, args, true, out result))
+            {
+                return Cast<ReturnType>(result);
             }
             Unavailable("static method " + methodName);
             return default(ReturnType);
@@ -131,21 +132,13 @@ namespace UnityEngine
                 return CallPreferences(_Method, _Args, _ReturnType);
             case EDITOR:
                 return CallEditor(_Method, _Args);
-            case KEYBOARD:
-                if (_Method == "isSoftwareKeyboard" || _Method == "getVisibility")
-                {
-                    return _Method == "isSoftwareKeyboard";
-                }
-                if (_Method == "hide" || (_Method.StartsWith("set") && _Method.EndsWith("Listener")))
-                {
-                    // Already hidden; the listeners are kept by Java, and a keyboard that never
-                    // shows never calls them.
-                    return null;
-                }
-                break;
             }
-            Unavailable("method " + _Method);
-            return null;
+            object result;
+            if (!AndroidDevice.Call(m_ClassName, _Method, _Args, false, out result))
+            {
+                Unavailable("method " + _Method);
+            }
+            return result;
         }
 
         /// <summary>

@@ -50,14 +50,21 @@ namespace UnityEngine
             get { return DeviceFolder("data"); }
         }
 
+        /// <summary>
+        /// The device folder: UNITY_DEVICE_ROOT, or "device" beside the running assembly.
+        /// </summary>
+        internal static string deviceRoot
+        {
+            get
+            {
+                string root = Environment.GetEnvironmentVariable("UNITY_DEVICE_ROOT");
+                return string.IsNullOrEmpty(root) ? Path.Combine(AppContext.BaseDirectory, "device") : root;
+            }
+        }
+
         private static string DeviceFolder(string _Name)
         {
-            string root = Environment.GetEnvironmentVariable("UNITY_DEVICE_ROOT");
-            if (string.IsNullOrEmpty(root))
-            {
-                root = Path.Combine(AppContext.BaseDirectory, "device");
-            }
-            string path = Path.Combine(root, _Name);
+            string path = Path.Combine(deviceRoot, _Name);
             Directory.CreateDirectory(path);
             return path;
         }

@@ -2,11 +2,13 @@
 // when there is post data); a coroutine yielding it resumes once isDone. Also the URL escaping helpers
 // (EscapeURL/UnEscapeURL) with Unity's rules. The stand-in device's network reaches only this machine,
 // where the stand-in servers run: a request to any other address fails as on a device with no route.
+// Over https it trusts the stand-in server's self-signed certificate for 127.0.0.1, there only.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Net.Security;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -21,7 +23,17 @@ namespace UnityEngine
         /// </summary>
         private const string URL_FORBIDDEN = "@&;:<>=?\"'/\\!#%+$,{}|^[]`";
 
-        internal static readonly HttpClient s_Client = new HttpClient(new SocketsHttpHandler { ConnectCallback = ConnectToThisMachine });
+        internal static readonly HttpClient s_Client = new HttpClient(new SocketsHttpHandler
+        {
+            ConnectCallback = ConnectToThisMachine,
+            SslOptions = { RemoteCertificateValidationCallback = TrustLoopback }
+        });
+
+        private static bool TrustLoopback(object _Stream, System.Security.Cryptography.X509Certificates.X509Certificate _Certificate, System.Security.Cryptography.X509Certificates.X509Chain _Chain, SslPolicyErrors _Errors)
+        {
+            return _Errors == SslPolicyErrors.None || (_Errors == SslPolicyErrors.RemoteCertificateChainErrors
+                && ((SslStream)_Stream).TargetHostName == "127.0.0.1" && _Certificate.Subject == "CN=127.0.0.1");
+        }
 
         private static async ValueTask<Stream> ConnectToThisMachine(SocketsHttpConnectionContext _Context, CancellationToken _Cancel)
         {
