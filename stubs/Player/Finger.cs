@@ -1,8 +1,9 @@
 // Stand-in for the player's finger: does, one after another, the steps named on the command line
-// (Player [--tap ID | --type TEXT | --key NAME]...), as a person would: taps a UI node (ID, or parent/ID) once it
-// is on screen, at the middle of its rect, through the engine's input (down for two frames, then up); types
-// TEXT on the soft keyboard once it shows (in place of the field's text) and presses its Done; presses
-// a key (KeyCode name; Escape is Android's back button) a moment after the step before.
+// (Player [--tap ID | --type TEXT | --key NAME]...), as a person would: taps a UI node (ID, or
+// PARENT/ID) once it is on screen, at the middle of its rect, through the engine's input (down for two
+// frames, then up); types TEXT on the soft keyboard once it shows (in place of the field's text) and
+// presses its Done; presses a key (a KeyCode name; Escape is Android's back button) a moment after the
+// step before.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -40,7 +41,8 @@ public class Finger : MonoBehaviour
         string step = Taps.Peek();
         bool typing = step.StartsWith("--type ");
         UINode node = step.StartsWith("--") ? null : FindNode(step);
-        if (step.StartsWith("--") ? typing && !AndroidDevice.KeyboardVisible : node == null)
+        bool ready = step.StartsWith("--") ? !typing || AndroidDevice.KeyboardVisible : node != null;
+        if (!ready)
         {
             m_SeenSince = -1f;
             return;

@@ -43,7 +43,7 @@ namespace UnityEngine
         /// <summary>
         /// The device's settings file: device.xml in the device folder (read at each use).
         /// </summary>
-        internal static string SettingsPath
+        private static string SettingsPath
         {
             get { return Path.Combine(Application.deviceRoot, "device.xml"); }
         }
