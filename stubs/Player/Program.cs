@@ -52,6 +52,7 @@ public static class Program
 
         CreateObject("Finger", typeof(Finger));
         SceneManager.sceneLoaded += OnSceneLoaded;
+        Placeholders.AddResources();
 
         PlayerLoop.Run();
     }
@@ -116,7 +117,7 @@ public static class Program
         SetField(prerenderSystem, "m_MainCamera", camera.GetComponentInChildren<Camera>());
         SetField(prerenderSystem, "m_PrerenderCamera", Child(prerender, "PrerenderCamera").gameObject.AddComponent<Camera>());
         new GameObject("LightSystem").AddComponent<LightSystem>();
-        new GameObject("Sounds").AddComponent<BlackjackSoundStore>();
+        Placeholders.Sounds(new GameObject("Sounds").AddComponent<BlackjackSoundStore>(), Placeholders.BLACKJACK_SOUNDS);
     }
 
     /// <summary>
@@ -195,7 +196,7 @@ public static class Program
         label.AddComponent<TextMesh>();
         label.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
         SetField(store, "m_ChipLabel", label);
-        SetField(store, "m_ChipShadow", new GameObject("ChipShadow"));
+        SetField(store, "m_ChipShadow", Placeholders.ChipShadow());
         foreach (string mesh in new[] { "m_ChipMesh", "m_ChipSmallMesh", "m_StackPrefab", "m_TrayStackPrefab" })
             SetField(store, mesh, new Mesh());
         foreach (string material in new[] { "m_ChipMaterial", "m_FakeChipMaterial", "m_StackMaterial", "m_TrayStackMaterial" })
@@ -206,7 +207,7 @@ public static class Program
         for (int i = 0; i < 3; i++)
         {
             GameObject avatar = Child(hands, "Hands" + i).gameObject;
-            avatar.AddComponent<Animator>();
+            avatar.AddComponent<Animator>().runtimeAnimatorController = Placeholders.HandsController();
             Child(avatar, "Center");
             Child(avatar, "AvatarRoot");
             Child(avatar, "AvatarHand_L").gameObject.AddComponent<SkinnedMeshRenderer>().material = new Material(Shader.Find("Diffuse"));
@@ -239,11 +240,12 @@ public static class Program
         floating.AddComponent<IKModifier>();
 
         GameObject model = Child(go, "Model").gameObject;
-        model.AddComponent<Animator>();
+        model.AddComponent<Animator>().runtimeAnimatorController = Placeholders.DealerController();
         model.AddComponent<RootMotion.FinalIK.InteractionSystem>();
         model.AddComponent<RootMotion.FinalIK.FullBodyBipedIK>();
         model.AddComponent<IKAnimatorSetup>();
         model.AddComponent<DealerAnimationEvents>();
+        Placeholders.CardResetNodes(model);
 
         Dealer dealer = go.AddComponent<Dealer>();
         SetField(dealer, "m_Mesh1", Child(go, "CardMesh1").gameObject.AddComponent<SkinnedMeshRenderer>());

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.AnimationClip: curves bound to Transform properties; SampleAnimation poses a
-// GameObject from them.
+// Stand-in for UnityEngine.AnimationClip: curves bound to Transform properties and events; SampleAnimation
+// poses a GameObject from them.
 using System;
 using System.Collections.Generic;
 
@@ -21,6 +21,34 @@ namespace UnityEngine
         }
 
         private List<Binding> m_Bindings = new List<Binding>();
+        private List<AnimationEvent> m_Events = new List<AnimationEvent>();
+
+        public AnimationEvent[] events
+        {
+            get { return m_Events.ToArray(); }
+            set { m_Events = new List<AnimationEvent>(value); }
+        }
+
+        public void AddEvent(AnimationEvent _Event)
+        {
+            m_Events.Add(_Event);
+        }
+
+        /// <summary>
+        /// Calls on _Go's scripts the events from _From up to _To seconds (and one at the clip's end
+        /// once _To reaches it).
+        /// </summary>
+        internal void FireEvents(GameObject _Go, float _From, float _To)
+        {
+            float end = length;
+            foreach (AnimationEvent animationEvent in m_Events.ToArray())
+            {
+                if (animationEvent.time >= _From && (animationEvent.time < _To || (_To >= end && _From < end && animationEvent.time <= end)))
+                {
+                    _Go.SendMessage(animationEvent.functionName);
+                }
+            }
+        }
 
         /// <summary>Whether the clip is for the legacy Animation component.</summary>
         public bool legacy { get; set; }

@@ -43,6 +43,18 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Takes the hierarchy out of the scene: it is an asset that only Instantiate copies.</summary>
+        internal void MakeAsset()
+        {
+            lock (s_Live)
+            {
+                foreach (Transform t in m_Transform.GetComponentsInChildren<Transform>(true))
+                {
+                    s_Live.Remove(t.gameObject);
+                }
+            }
+        }
+
         public Transform transform
         {
             get { return m_Transform; }

@@ -1,7 +1,7 @@
 // Not a Unity type: the stand-in engine's frame loop, which does what the Unity player does each frame.
 // Frame(dt) runs one frame: clock, pending scene loads and main-thread posts, Start, FixedUpdate, Update,
-// coroutines, Invoke timers, LateUpdate, the render messages, end-of-frame coroutines and the deferred
-// Destroy calls. Run() runs frames in real time (about 30 a second) until Application.Quit.
+// coroutines, Invoke timers, animators and animations, LateUpdate, the render messages, end-of-frame
+// coroutines and the deferred Destroy calls. Run() runs frames in real time (about 30 a second) until Application.Quit.
 // Unity messages are found by reflection (any access level, cached per type); an exception thrown by
 // one is logged with Debug.LogException and the frame goes on.
 using System;
@@ -49,6 +49,7 @@ namespace UnityEngine
 
             StepCoroutines(false);
             RunInvokes();
+            Animator.UpdateAll();
             Animation.SampleAll();
             CallOnStarted("LateUpdate");
             RunRenderMessages();

@@ -19,6 +19,21 @@ namespace UnityEngine
         private static readonly string[] IMAGE_EXTENSIONS = { ".png", ".jpg", ".jpeg" };
 
         private static List<string> s_Folders;
+        private static readonly Dictionary<string, Object> s_Assets = new Dictionary<string, Object>();
+
+        /// <summary>
+        /// Not Unity's: the player adds an asset its build holds under a Resources path (a prefab,
+        /// a sound) that has no file here. A GameObject leaves the scene and becomes a prefab.
+        /// </summary>
+        public static void AddAsset(string _Path, Object _Asset)
+        {
+            GameObject prefab = _Asset as GameObject;
+            if (prefab != null)
+            {
+                prefab.MakeAsset();
+            }
+            s_Assets[_Path] = _Asset;
+        }
 
         public static Object Load(string path)
         {
@@ -35,6 +50,11 @@ namespace UnityEngine
         /// </summary>
         public static Object Load(string path, Type systemTypeInstance)
         {
+            Object added;
+            if (s_Assets.TryGetValue(path, out added) && systemTypeInstance.IsInstanceOfType(added))
+            {
+                return added;
+            }
             string fileName = Path.GetFileName(path);
             foreach (string folder in Folders())
             {

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.StateMachineBehaviour: a script on an Animator state. The stand-in Animator has
-// no controller asset, so nothing calls these callbacks.
+// Stand-in for UnityEngine.StateMachineBehaviour: a script on an Animator state; the Animator calls it as
+// it enters, plays and exits the state.
 namespace UnityEngine
 {
     public abstract class StateMachineBehaviour : ScriptableObject
