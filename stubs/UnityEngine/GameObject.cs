@@ -416,8 +416,9 @@ namespace UnityEngine
         // Destruction
 
         /// <summary>
-        /// Destroys the children first, then OnDisable/OnDestroy on this object's components, and
-        /// removes it from its parent and from the scene.
+        /// OnDisable/OnDestroy on this object's components first (as in Unity, a child's OnDestroy
+        /// then finds its parent's scripts destroyed), then the children; removes it from its parent
+        /// and from the scene.
         /// </summary>
         internal override void DestroyNow()
         {
@@ -428,14 +429,18 @@ namespace UnityEngine
             }
             m_Destroying = true;
             bool wasActive = activeInHierarchy;
+            foreach (Component component in m_Components.ToArray())
+            {
+                if (component != m_Transform)
+                {
+                    component.DestroyComponent(wasActive);
+                }
+            }
             foreach (Transform child in m_Transform.m_Children.ToArray())
             {
                 child.gameObject.DestroyNow();
             }
-            foreach (Component component in m_Components.ToArray())
-            {
-                component.DestroyComponent(wasActive);
-            }
+            m_Transform.DestroyComponent(wasActive);
             if (m_Transform.m_Parent != null)
             {
                 m_Transform.m_Parent.m_Children.Remove(m_Transform);
