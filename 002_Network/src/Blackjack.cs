@@ -208,7 +208,7 @@ public class Blackjack : SceneTable, IChipInfoProvider, IBjDj
 		case BlackjackEventArgs.Kind.OpenDealerCard:
 			ReplaceClosedDealerCard(_Args.Card);
 			DealerAnimator.SetClosedDealerCard(_Args.Card);
-			DealerAnimator.OpenDealerCard(null, false);
+			DealerAnimator.OpenDealerCard(() => DealerAnimator.SetPoints(null, 1, _Args.State, false), false);
 			break;
 		case BlackjackEventArgs.Kind.Result:
 			OnResult(_Args);
@@ -303,7 +303,7 @@ public class Blackjack : SceneTable, IChipInfoProvider, IBjDj
 			List<CardInfo> cards = new List<CardInfo>(Info.DealerCards);
 			cards.Add(_Args.Card);
 			Info.DealerCards = cards.ToArray();
-			DealerAnimator.Deal(BlackjackBaseDealerAnimator.DEALER_CARD_INDEX, 1, null, _Args.Card, null, false);
+			DealerAnimator.Deal(BlackjackBaseDealerAnimator.DEALER_CARD_INDEX, 1, null, _Args.Card, () => DealerAnimator.SetPoints(null, 1, _Args.State, false), false);
 			return;
 		}
 

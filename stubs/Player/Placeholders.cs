@@ -1,8 +1,9 @@
 // Stand-in for the build's art: blank placeholders under the names the game's code uses. The dealer's and
 // the hand avatars' animator controllers (the states the code plays and waits for, clips that send the
-// events it listens for, at even times), the sound stores' silent clips, the prefabs and sounds the code
-// loads from Resources.
+// events it listens for, at even times), the sound stores' silent clips, the prefabs (the table's and
+// those the code loads from Resources) and sounds.
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 public static class Placeholders
@@ -24,8 +25,9 @@ public static class Placeholders
     {
         foreach (string sound in SOUNDS)
             Resources.AddAsset("Sounds/" + sound, Blank(sound));
-        GameObject dailyBonus = new GameObject("DailyBonusSoundStore");
+        GameObject dailyBonus = NewPrefab("DailyBonusSoundStore");
         Sounds(dailyBonus.AddComponent<SoundStore>(), DAILY_BONUS_SOUNDS);
+        dailyBonus.MakePrefab();
         Resources.AddAsset("DailyBonusSoundStore", dailyBonus);
     }
 
@@ -41,11 +43,12 @@ public static class Placeholders
                     new GameObject(string.Format("Pl{0}_{1}_C0{2:00}", place, hand, card)).transform.parent = _Model.transform;
     }
 
-    /// <summary>The chips' shadow prefab: a blank quad's renderer.</summary>
+    /// <summary>The chips' shadow prefab: a blank renderer.</summary>
     public static GameObject ChipShadow()
     {
-        GameObject shadow = new GameObject("ChipShadow");
-        shadow.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
+        GameObject shadow = NewPrefab("ChipShadow");
+        shadow.AddComponent<MeshRenderer>().sharedMaterial = Blank();
+        shadow.MakePrefab();
         return shadow;
     }
 
@@ -56,10 +59,38 @@ public static class Placeholders
         foreach (string name in _Names)
         {
             SoundStore.SfxAsset asset = new SoundStore.SfxAsset { Name = name };
-            typeof(SoundStore.SfxAsset).GetField("Clips", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(asset, new[] { Blank(name) });
+            Set(asset, "Clips", new[] { Blank(name) });
             assets.Add(asset);
         }
-        typeof(SoundStore).GetField("m_SfxList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(_Store, assets.ToArray());
+        Set(_Store, "m_SfxList", assets.ToArray());
+    }
+
+    /// <summary>
+    /// The score badges' prefabs (GUICardStatus: the badge mesh with two materials, the text, its
+    /// short and long places and the grow clip), right and left, on the dealer animator.
+    /// </summary>
+    public static void CardStatuses(BlackjackBaseDealerAnimator _Animator)
+    {
+        foreach (string side in new[] { "Right", "Left" })
+        {
+            GameObject badge = NewPrefab("CardStatus" + side);
+            Child(badge, "Badge").AddComponent<SkinnedMeshRenderer>().sharedMaterials = new[] { Blank(), Blank() };
+            GameObject text = Child(badge, "Text");
+            text.AddComponent<TextMesh>();
+            text.AddComponent<MeshRenderer>().sharedMaterial = Blank();
+            badge.AddComponent<Animation>().clip = Clip();
+            GUICardStatus status = badge.AddComponent<GUICardStatus>();
+            Set(status, "m_Right", side == "Right");
+            foreach (string material in new[] { "m_DefaultMaterial", "m_RedMaterial", "m_GreenMaterial", "m_YellowMaterial", "m_DarkMaterial" })
+                Set(status, material, Blank());
+            Set(status, "m_TextPlaceShort", Child(badge, "TextPlaceShort").transform);
+            Set(status, "m_TextPlaceLong", Child(badge, "TextPlaceLong").transform);
+            Set(status, "m_DefaultColor", Color.white);
+            Set(status, "m_BjColor", Color.yellow);
+            Set(status, "m_TextShader", Shader.Find("Diffuse"));
+            badge.MakePrefab();
+            Set(_Animator, "m_CardStatusPrefab" + side, badge.transform);
+        }
     }
 
     /// <summary>
@@ -143,6 +174,41 @@ public static class Placeholders
         for (int i = 0; i < _Events.Length; i++)
             clip.AddEvent(new AnimationEvent { functionName = _Events[i], time = CLIP_LENGTH * i / _Events.Length });
         return clip;
+    }
+
+    /// <summary>A prefab being built: inactive, so that its scripts wake only in its copies.</summary>
+    private static GameObject NewPrefab(string _Name)
+    {
+        GameObject prefab = new GameObject(_Name);
+        prefab.SetActive(false);
+        return prefab;
+    }
+
+    private static GameObject Child(GameObject _Parent, string _Name)
+    {
+        GameObject child = new GameObject(_Name);
+        child.transform.parent = _Parent.transform;
+        return child;
+    }
+
+    private static Material Blank()
+    {
+        return new Material(Shader.Find("Diffuse"));
+    }
+
+    /// <summary>Sets a serialized field, as the asset would.</summary>
+    private static void Set(object _Target, string _Name, object _Value)
+    {
+        for (System.Type type = _Target.GetType(); type != null; type = type.BaseType)
+        {
+            FieldInfo field = type.GetField(_Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (field != null)
+            {
+                field.SetValue(_Target, _Value);
+                return;
+            }
+        }
+        throw new System.MissingFieldException(_Target.GetType().Name, _Name);
     }
 
     private static AudioClip Blank(string _Name)

@@ -177,7 +177,7 @@ public static class Program
     private static void CreateDealerAnimator()
     {
         GameObject go = new GameObject("DealerAnimator");
-        go.AddComponent<BlackjackRealDealerAnimator>();
+        Placeholders.CardStatuses(go.AddComponent<BlackjackRealDealerAnimator>());
 
         BlackjackCardStore cards = go.AddComponent<BlackjackCardStore>();
         GameObject animationCard = new GameObject("AnimationCard");

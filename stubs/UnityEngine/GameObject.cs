@@ -43,8 +43,11 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Takes the hierarchy out of the scene: it is an asset that only Instantiate copies.</summary>
-        internal void MakeAsset()
+        /// <summary>
+        /// Not Unity's: saves the hierarchy as a prefab, as the editor does. It leaves the scene and is
+        /// an active asset that only Instantiate copies (build it inactive, so that no script wakes).
+        /// </summary>
+        public void MakePrefab()
         {
             lock (s_Live)
             {
@@ -53,6 +56,7 @@ namespace UnityEngine
                     s_Live.Remove(t.gameObject);
                 }
             }
+            m_ActiveSelf = true;
         }
 
         public Transform transform

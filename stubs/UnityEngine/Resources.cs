@@ -23,15 +23,10 @@ namespace UnityEngine
 
         /// <summary>
         /// Not Unity's: the player adds an asset its build holds under a Resources path (a prefab,
-        /// a sound) that has no file here. A GameObject leaves the scene and becomes a prefab.
+        /// a sound) that has no file here.
         /// </summary>
         public static void AddAsset(string _Path, Object _Asset)
         {
-            GameObject prefab = _Asset as GameObject;
-            if (prefab != null)
-            {
-                prefab.MakeAsset();
-            }
             s_Assets[_Path] = _Asset;
         }
 
