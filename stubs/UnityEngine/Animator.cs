@@ -33,6 +33,7 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+
         /// <summary>Hash of a state or parameter name.</summary>
         public static int StringToHash(string _Name)
         {
