@@ -43,6 +43,22 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// Not Unity's: saves the hierarchy as a prefab, as the editor does. It leaves the scene and is
+        /// an active asset that only Instantiate copies (build it inactive, so that no script wakes).
+        /// </summary>
+        public void MakePrefab()
+        {
+            lock (s_Live)
+            {
+                foreach (Transform t in m_Transform.GetComponentsInChildren<Transform>(true))
+                {
+                    s_Live.Remove(t.gameObject);
+                }
+            }
+            m_ActiveSelf = true;
+        }
+
         public Transform transform
         {
             get { return m_Transform; }
@@ -404,8 +420,9 @@ namespace UnityEngine
         // Destruction
 
         /// <summary>
-        /// Destroys the children first, then OnDisable/OnDestroy on this object's components, and
-        /// removes it from its parent and from the scene.
+        /// OnDisable/OnDestroy on this object's components first (as in Unity, a child's OnDestroy
+        /// then finds its parent's scripts destroyed), then the children; removes it from its parent
+        /// and from the scene.
         /// </summary>
         internal override void DestroyNow()
         {
@@ -416,14 +433,18 @@ namespace UnityEngine
             }
             m_Destroying = true;
             bool wasActive = activeInHierarchy;
+            foreach (Component component in m_Components.ToArray())
+            {
+                if (component != m_Transform)
+                {
+                    component.DestroyComponent(wasActive);
+                }
+            }
             foreach (Transform child in m_Transform.m_Children.ToArray())
             {
                 child.gameObject.DestroyNow();
             }
-            foreach (Component component in m_Components.ToArray())
-            {
-                component.DestroyComponent(wasActive);
-            }
+            m_Transform.DestroyComponent(wasActive);
             if (m_Transform.m_Parent != null)
             {
                 m_Transform.m_Parent.m_Children.Remove(m_Transform);
