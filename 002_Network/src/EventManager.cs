@@ -436,6 +436,7 @@ class EventManager : MonoBehaviour {
 		};
 
 		if (_Tmp != null) {
+			Print.Log("EventManager: showing " + _Args.GetType().Name);
 			m_DialogOpened = true;
 			_Tmp.Return = () =>
 			{

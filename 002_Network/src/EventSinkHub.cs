@@ -185,6 +185,114 @@ public static class EventSink
         }
     }
 
+    public static void InvokeProfileUpdate(ProfileUpdateEventsArgs _Args)
+    {
+        var handler = ProfileUpdate;
+        if (handler != null)
+        {
+            handler(_Args);
+        }
+    }
+
+    public static void InvokeLevelEarned(LevelEarnedEventArgs _Args)
+    {
+        var handler = LevelEarned;
+        if (handler != null)
+        {
+            handler(_Args);
+        }
+    }
+
+    public static void InvokeAchievementGot(AchievementGotEventArgs _Args)
+    {
+        var handler = AchievementGot;
+        if (handler != null)
+        {
+            handler(_Args);
+        }
+    }
+
+    public static void InvokeQuestUpdated(QuestUpdatedEventArgs _Args)
+    {
+        var handler = QuestUpdated;
+        if (handler != null)
+        {
+            handler(_Args);
+        }
+    }
+
+    public static void InvokeBroadcast(BroadcastEventArgs _Args)
+    {
+        var handler = Broadcast;
+        if (handler != null)
+        {
+            handler(_Args);
+        }
+    }
+
+    public static void InvokeServerMessage(ServerMessageEventArgs _Args)
+    {
+        var handler = ServerMessage;
+        if (handler != null)
+        {
+            handler(_Args);
+        }
+    }
+
+    public static void InvokeGiftReceived(GiftReceivedEventArgs _Args)
+    {
+        var handler = GiftReceived;
+        if (handler != null)
+        {
+            handler(_Args);
+        }
+    }
+
+    public static void InvokeGiftOffer(GiftOfferEventArgs _Args)
+    {
+        var handler = GiftOffer;
+        if (handler != null)
+        {
+            handler(_Args);
+        }
+    }
+
+    public static void InvokeGameInvite(GameInviteEventArgs _Args)
+    {
+        var handler = GameInvite;
+        if (handler != null)
+        {
+            handler(_Args);
+        }
+    }
+
+    public static void InvokeFriendStatusChanged(FriendStatusChangedEventArgs _Args)
+    {
+        var handler = FriendStatusChanged;
+        if (handler != null)
+        {
+            handler(_Args);
+        }
+    }
+
+    public static void InvokeBuddyStartedPlaying(BuddyStartedPlayingEventArgs _Args)
+    {
+        var handler = BuddyStartedPlaying;
+        if (handler != null)
+        {
+            handler(_Args);
+        }
+    }
+
+    public static void InvokeBuddiesPlayingGame(BuddiesPlayingGameEventArgs _Args)
+    {
+        var handler = BuddiesPlayingGame;
+        if (handler != null)
+        {
+            handler(_Args);
+        }
+    }
+
     public static void InvokeMessageReceive(MessageReceiveEventArgs _Args)
     {
         var handler = MessageReceive;

@@ -18,7 +18,8 @@ using UnityEngine;
 /// the X attribute of its inner R node: &lt;R&gt;&lt;R X="5" CODE="OK"/&gt;&lt;P&gt;...&lt;/P&gt;&lt;/R&gt;. Any
 /// other document is a push: a desk notification when the inner R has DESKID (handed to
 /// NetUtils.ProcessDesk), otherwise each child of P is one of EVENT (a user event, handed to
-/// NetUtils.ProcessEvent), RECONNECT SERVERID, CROSSLOGIN or BALANCE AMOUNT FREEAMOUNT.</para>
+/// NetUtils.ProcessEvent), RECONNECT SERVERID, CROSSLOGIN, BALANCE AMOUNT FREEAMOUNT or another push
+/// (ParsePush).</para>
 /// <para>The socket is read on a thread of its own, which only splits and parses the lines; every
 /// reply, push and connection event is handed to the main thread and dispatched in Update.</para>
 /// </summary>
@@ -431,10 +432,93 @@ public class GameClient : MonoBehaviour
                     EventSink.InvokeBalanceUpdate(new BalanceUpdateEventsArgs(push.GetDoubleAttr("AMOUNT"), push.GetDoubleAttr("FREEAMOUNT")));
                     break;
                 default:
-                    Print.LogWarning("GameClient: unknown push " + push.Name.LocalName);
+                    Action action = ParsePush(push);
+                    if (action != null)
+                    {
+                        action();
+                    }
                     break;
             }
         }
+    }
+
+    /// <summary>
+    /// Builds the event of a live push (a child of P; its wire form is in the README) and returns
+    /// the work that raises it, so a malformed push throws before anything runs. An unknown push is
+    /// logged and gives null.
+    /// </summary>
+    public static Action ParsePush(XElement _Push)
+    {
+        switch (_Push.Name.LocalName)
+        {
+            case "BUDDYSTATUS":
+                {
+                    FriendStatusChangedEventArgs args = new FriendStatusChangedEventArgs(_Push.GetULongAttr("ID"), _Push.GetBoolAttr("ONLINE"), (GameID)_Push.GetIntAttr("GID", (int)AppConfig.GAME_ID));
+                    return () => EventSink.InvokeFriendStatusChanged(args);
+                }
+            case "BUDDYPLAYING":
+                {
+                    BuddyStartedPlayingEventArgs args = new BuddyStartedPlayingEventArgs(_Push.GetULongAttr("ID"), _Push.GetStrAttr("NICK", string.Empty), _Push.GetStrAttr("AVATAR", string.Empty), (GameID)_Push.GetIntAttr("GID", (int)AppConfig.GAME_ID));
+                    return () => EventSink.InvokeBuddyStartedPlaying(args);
+                }
+            case "BUDDIESPLAYING":
+                {
+                    List<ulong> ids = new List<ulong>();
+                    foreach (XElement buddy in _Push.Elements("BDY"))
+                    {
+                        ids.Add(buddy.GetULongAttr("ID"));
+                    }
+                    BuddiesPlayingGameEventArgs args = new BuddiesPlayingGameEventArgs(ids, _Push.GetIntAttr("TOTAL", ids.Count), (GameID)_Push.GetIntAttr("GID", (int)AppConfig.GAME_ID));
+                    return () => EventSink.InvokeBuddiesPlayingGame(args);
+                }
+            case "BROADCAST":
+                {
+                    BroadcastEventArgs args = new BroadcastEventArgs(false, WWW.UnEscapeURL(_Push.GetStrAttr("TEXT")));
+                    return () => EventSink.InvokeBroadcast(args);
+                }
+            case "SERVERMESSAGE":
+                {
+                    ServerMessageEventArgs args = new ServerMessageEventArgs(false, WWW.UnEscapeURL(_Push.GetStrAttr("TITLE", string.Empty)), WWW.UnEscapeURL(_Push.GetStrAttr("TEXT")), _Push.GetBoolAttr("WARNING", false));
+                    return () => EventSink.InvokeServerMessage(args);
+                }
+            case "LEVEL":
+                {
+                    LevelEarnedEventArgs args = new LevelEarnedEventArgs(false, _Push.GetIntAttr("VALUE"));
+                    return () => EventSink.InvokeLevelEarned(args);
+                }
+            case "ACHIEVEMENT":
+                {
+                    AchievementGotEventArgs args = new AchievementGotEventArgs(false, NetUtils.ParseAchievement(_Push));
+                    return () => EventSink.InvokeAchievementGot(args);
+                }
+            case "GIFT":
+                {
+                    GiftReceivedEventArgs args = new GiftReceivedEventArgs(false, _Push.GetStrAttr("TYPEID"), _Push.GetULongAttr("FROM", 0uL), _Push.GetStrAttr("NICK", string.Empty), _Push.GetStrAttr("AVATAR", string.Empty), _Push.GetBoolAttr("BONUS", false));
+                    return () => EventSink.InvokeGiftReceived(args);
+                }
+            case "GIFTOFFER":
+                {
+                    GiftOfferEventArgs args = new GiftOfferEventArgs(false, _Push.GetULongAttr("ID"), _Push.GetStrAttr("TYPEID"), _Push.GetULongAttr("FROM", 0uL), _Push.GetStrAttr("NICK", string.Empty), _Push.GetStrAttr("AVATAR", string.Empty));
+                    return () => EventSink.InvokeGiftOffer(args);
+                }
+            case "INVITE":
+                {
+                    GameInviteEventArgs args = new GameInviteEventArgs(false, TableInfo.Parse(_Push.Element("DESK"), AppConfig.GAME_ID), PlayerInfo.Parse(_Push.Element("PLAYER"), GameID.INVALID));
+                    return () => EventSink.InvokeGameInvite(args);
+                }
+            case "PROFILE":
+                {
+                    ProfileUpdateEventsArgs args = new ProfileUpdateEventsArgs(PlayerInfo.Parse(_Push.Element("PLAYER"), GameID.INVALID));
+                    return () => EventSink.InvokeProfileUpdate(args);
+                }
+            case "QUEST":
+                {
+                    QuestUpdatedEventArgs args = new QuestUpdatedEventArgs(false, NetUtils.ParseQuest(_Push));
+                    return () => EventSink.InvokeQuestUpdated(args);
+                }
+        }
+        Print.LogWarning("GameClient: unknown push " + _Push.Name.LocalName);
+        return null;
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Xml.Serialization;
+using UnityEngine;
 
 /// <summary>
 /// Chips the server gave a player who ran out (an "h2p" transaction). Count of MaxCount tells how
@@ -28,4 +29,9 @@ public class PlayerHelpEventArgs : ServerEventArgs
 	public double Amount { get; set; }
 
 	[XmlIgnore] public override ServerEventType Type { get { return ServerEventType.Chips; } }
+
+	public override UINode CreateView(UINode _Group, Rect _Rect, UIContentStyle _Style)
+	{
+		return LossbonusEventArgs.CreateChipsView(this, Amount, Comment, _Group, _Rect, _Style);
+	}
 }

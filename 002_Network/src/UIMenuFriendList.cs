@@ -47,13 +47,23 @@ public class UIMenuFriendList : UINode
         m_FriendSelected = _FriendSelected;
         m_StrangerSelected = _StrangerSelected;
         FriendManager.OnUpdateList += Rebuild;
+        FriendManager.OnUpdateStatus += OnUpdateStatus;
         Rebuild();
     }
 
     protected override void DoDestroy()
     {
         FriendManager.OnUpdateList -= Rebuild;
+        FriendManager.OnUpdateStatus -= OnUpdateStatus;
         base.DoDestroy();
+    }
+
+    /// <summary>
+    /// Friends who only came online or went offline move between the online and offline cells.
+    /// </summary>
+    private void OnUpdateStatus(List<PlayerInfo> _Friends)
+    {
+        Rebuild();
     }
 
     /// <summary>
