@@ -184,6 +184,8 @@ namespace Game.Tests
             UIMenuBarHD.Instantiate();
             try
             {
+                // The bar is built once, in its own rect (its buttons are tapped there).
+                Assert.Equal(UIMenuBarHD.ViewHeight, UnityEngine.Object.FindObjectsOfType<UIButton>().Single(b => b.name == "button_quests").RectInWCS.height);
                 Push("<EVENT ID=\"603\" TYPE=\"message\"><MSG ID=\"8001\" TID=\"700\" PID=\"2002\" TEXT=\"Join%20me%3F\"/></EVENT>");
                 Assert.True(Shows("Join me?"));
                 UIMessage bubble = UIMessage.instance;

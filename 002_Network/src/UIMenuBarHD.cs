@@ -29,7 +29,8 @@ public class UIMenuBarHD : UIMenuBar
         if (m_Instance.IsNotNULL())
             return;
         m_Instance = Utility.CreateObject<UIMenuBarHD>(null, ID);
-        m_Instance.Create(new Rect(0f, 0f, UICamera.width, ViewHeight));
+        // Registering the group creates the bar in its rect.
+        UIRender.RegisterGroup(m_Instance, new Rect(0f, 0f, UICamera.width, ViewHeight), UIPriority.MenuBar);
     }
 
     public static void DestroyInstance()
@@ -47,12 +48,6 @@ public class UIMenuBarHD : UIMenuBar
     protected override UIMessage.Side MessageSide
     {
         get { return UIMessage.Side.Top; }
-    }
-
-    protected override void DoAwake()
-    {
-        base.DoAwake();
-        UIRender.RegisterGroup(this, UICamera.viewPort, UIPriority.MenuBar);
     }
 
     protected override void DoDestroy()
