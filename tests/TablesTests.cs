@@ -20,7 +20,7 @@ namespace Game.Tests
     {
         private const ulong DESK = 55;
 
-        private static string Desk(string _Event, int _Gid = 2)
+        internal static string Desk(string _Event, int _Gid = 2)
         {
             return string.Format("<R><R DESKID=\"{0}\" GID=\"{1}\"/><P>{2}</P></R>", DESK, _Gid, _Event);
         }
@@ -278,6 +278,7 @@ namespace Game.Tests
             PlayerInfo account = Account.instance.Info;
             Account.instance.Info = new PlayerInfo { ID = 1001, Nick = "Guest1001", RealAmount = 5000 };
             UiScene ui = new UiScene();
+            ui.RenderObject.GetComponent<UIRender>().Init();
             bool created;
             MultiviewManager views = TestHost.OpenMultiviewManager(out created);
             // The first scene's objects the table uses: the event manager (internal) and the finger.
@@ -358,7 +359,7 @@ namespace Game.Tests
         /// (1001) at place 0 with nothing on the table, Observe watches. TableManager's request,
         /// the server's OK, then the player's Table scene; returns the table in the top left view.
         /// </summary>
-        private static Blackjack OpenTable(MultiviewManager _Views, FakeGameServer _Server, bool _Play, Action _Return = null)
+        internal static Blackjack OpenTable(MultiviewManager _Views, FakeGameServer _Server, bool _Play, Action _Return = null)
         {
             BlackjackTableInfo desk = new BlackjackTableInfo(XElement.Parse("<DESK ID=\"55\" PLACES=\"3\"/>"));
             if (_Play)
@@ -381,7 +382,7 @@ namespace Game.Tests
         /// multiview and dialog managers, the Table scene as the player builds it and the game
         /// server; closes the table and dialogs afterwards.
         /// </summary>
-        private static void AtTable(double _Balance, Action<MultiviewManager, FakeGameServer> _Test)
+        internal static void AtTable(double _Balance, Action<MultiviewManager, FakeGameServer> _Test)
         {
             PlayerInfo account = Account.instance.Info;
             Account.instance.Info = new PlayerInfo { ID = 1001, Nick = "Me", RealAmount = _Balance, Amount = _Balance };

@@ -19,8 +19,6 @@ public class Blackjack : SceneTable, IChipInfoProvider, IBjDj
 	public GUIBlackjackMiscellaneous Miscellaneous { get; private set; }
 	public GUIBlackjackControlBar ControlBar { get; private set; }
 
-	private readonly Dictionary<ulong, UINode> m_GiftViews = new Dictionary<ulong, UINode>();
-
 	/// <summary>Init has seated the desk's players and listens to its events.</summary>
 	private bool m_Listening;
 
@@ -60,6 +58,11 @@ public class Blackjack : SceneTable, IChipInfoProvider, IBjDj
 		_LoadProgressUpdate(0.6f);
 		yield return null;
 
+		// Seats' chat balloons, the quick chat panel, the chat (hidden, it keeps the history) and gifts.
+		UIRootForPlayerChat = UINode.Create(this, "player_chat", RectInLCS);
+		FastActionsPanel = UIFastActionsPanel.Create(this);
+		UIDialogChat.Instantiate(this, null, true);
+		GUIGiftAnim = GUIGiftAnimator.Create(this);
 		EventBuffer.BeginListenTable(Session.Table.ID);
 		BlackjackEventArgs.Received += OnBlackjackEvent;
 		ApplyState(Info);
@@ -91,22 +94,24 @@ public class Blackjack : SceneTable, IChipInfoProvider, IBjDj
 	}
 
 	/// <summary>
-	/// The node a player's gifts are shown in, over the seat; null when the player is not seated.
+	/// The gift view of the player's seat panel; null when the player is not seated.
 	/// </summary>
 	public override UINode GetGiftView(ulong _PlayerID)
 	{
-		PlayerBase player = GetPlayerByID(_PlayerID);
-		Rect rect = new Rect();
-		if (player == null || !GetRectForPlayer(player, ref rect))
-			return null;
-
-		UINode view;
-		if (!m_GiftViews.TryGetValue(_PlayerID, out view) || view.IsNULL())
+		foreach (GUIPlayerViewBlackjack view in GetComponentsInChildren<GUIPlayerViewBlackjack>())
 		{
-			view = UINode.Create(this, "gift_" + _PlayerID, rect);
-			m_GiftViews[_PlayerID] = view;
+			if (view.IsValid && view.Player.Info.ID == _PlayerID)
+				return view.GiftView;
 		}
-		return view;
+		return null;
+	}
+
+	/// <summary>
+	/// Opens the table's chat, _Text in its field.
+	/// </summary>
+	public override void OpenChat(string _Text)
+	{
+		UIDialogChat.Instantiate(this, _Text);
 	}
 
 	/// <summary>
@@ -252,6 +257,7 @@ public class Blackjack : SceneTable, IChipInfoProvider, IBjDj
 		PlayerBlackjack player = own ? (PlayerBlackjack)seat.AddComponent<PlayerManualBlackjack>() : seat.AddComponent<PlayerHostBlackjack>();
 		player.Initialize(this, _Info, _Created);
 		AddPlayer(player);
+		GUIPlayerViewBlackjack.Instantiate(this, player);
 		if (own && Session.Spectate)
 			Session.Spectate = false;
 		return player;

@@ -110,6 +110,14 @@ public class GUIPlayerChatView : GUIChatView
 	}
 
 	/// <summary>
+	/// The balloon shows its own player's messages only.
+	/// </summary>
+	protected override bool Accepts(ChatText _Text)
+	{
+		return m_Player != null && _Text.PlayerID == m_Player.Info.ID;
+	}
+
+	/// <summary>
 	/// Each frame the balloon is moved to follow its seat's rect. If the seat has no rect, the
 	/// balloon is parked off screen instead of hidden.
 	/// </summary>

@@ -23,7 +23,7 @@ public abstract class PlayerBlackjack : PlayerBase
 	public override double LastWin { get; set; }
 	public override int PlaceIndex { get; set; }
 	public override bool Leave { get; set; }
-	public override Property Gift { get; set; }
+	public override Property Gift { get { return m_Info.Gift; } set { m_Info.Gift = value; } }
 	public override bool Muted { get; set; }
 
 	public Blackjack Table { get { return m_Table; } }
@@ -53,7 +53,6 @@ public abstract class PlayerBlackjack : PlayerBase
 		m_Info = (BlackjackPlayerInfo)_Info;
 		Leave = false;
 		PlaceIndex = m_Info.Place;
-		Gift = _Info.Gift;
 		Money = m_Info.DAmount;
 		LastWin = 0;
 		m_HandID = m_Info.Hands.Length > 0 ? m_Info.Hands[0].Number : 1;

@@ -53,11 +53,21 @@ public class Finger : MonoBehaviour
         m_DownFrames = 1;
     }
 
+    /// <summary>
+    /// The first node named _Name; "parent/name" takes one with an ancestor of that name.
+    /// </summary>
     private static UINode FindNode(string _Name)
     {
+        string name = _Name.Substring(_Name.IndexOf('/') + 1);
+        string parent = _Name.Length > name.Length ? _Name.Substring(0, _Name.Length - name.Length - 1) : null;
         foreach (UINode node in Object.FindObjectsOfType<UINode>())
         {
-            if (node.name == _Name)
+            Transform above = node.transform.parent;
+            while (parent != null && above != null && above.name != parent)
+            {
+                above = above.parent;
+            }
+            if (node.name == name && (parent == null || above != null))
             {
                 return node;
             }
