@@ -98,6 +98,8 @@ public abstract class GUIChatView : UINode
 	{
 		Offset = Vector2.zero;
 		Rect window = WindowRect;
+		// The node covers the balloon, so touches reach its reply button.
+		RectInLCS = window;
 		UIImage.Create(this, "background", window, LeftReplyButton ? LeftStyle : RightStyle);
 
 		float textX = LeftReplyButton ? window.x + REPLY_BUTTON_WIDTH : window.x;

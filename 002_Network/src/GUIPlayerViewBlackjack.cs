@@ -32,7 +32,9 @@ public class GUIPlayerViewBlackjack : GUIPlayerViewPortrait
 		GUIPlayerViewBlackjack view = UITools.CreateObject<GUIPlayerViewBlackjack>(_Table, "seat" + _Player.PlaceIndex);
 		view.Create(new Rect(0f, 0f, DEFAULT_WIDTH, DEFAULT_HEIGHT), _Table, _Player, true,
 			_Player.PlaceIndex == 0 ? PlayerViewOrientation.Left : PlayerViewOrientation.Right);
-		view.m_ChatView = GUIPlayerChatView.Instantiate(_Table.UIRootForPlayerChat ?? _Table, _Table, _Player);
+		view.m_ChatView = GUIPlayerChatView.Instantiate(_Table.UIRootForPlayerChat, _Table, _Player);
+		// The balloons stay above the seats.
+		_Table.LinkChild(_Table.UIRootForPlayerChat);
 		_Table.PlayerRemoved += view.OnPlayerRemoved;
 		view.Place();
 		return view;

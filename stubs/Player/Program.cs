@@ -102,6 +102,8 @@ public static class Program
         camera.AddComponent<Animation>();
         camera.AddComponent<GUICamera>();
         Child(camera, "Camera").gameObject.AddComponent<Camera>();
+        // It stands behind the players' side of the table, so the three seats are in view.
+        camera.transform.position = new Vector3(0f, 1f, -3f);
 
         CreateTableSetup();
         CreateDealerAnimator();
@@ -256,7 +258,7 @@ public static class Program
     private static Transform Child(GameObject _Parent, string _Name)
     {
         Transform child = new GameObject(_Name).transform;
-        child.parent = _Parent.transform;
+        child.SetParent(_Parent.transform, false);
         return child;
     }
 
