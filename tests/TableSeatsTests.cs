@@ -8,7 +8,7 @@ namespace Game.Tests
 {
     /// <summary>
     /// The blackjack seats (GUIPlayerViewBlackjack) as the table makes them at the join: the chat
-    /// balloon of a seat and the table's chat (J30), gifts given at the desk and sent from a seat's
+    /// balloon of a seat and the table's chat, typed or spoken (J30), gifts given at the desk and sent from a seat's
     /// profile (J31), buying chips into the game from the own seat's profile (J28).
     /// </summary>
     public class TableSeatsTests
@@ -52,6 +52,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ChatsVoiceInputSendsWhatWasRecognised()
+        {
+            TablesTests.AtTable(0, (views, server) =>
+            {
+                Blackjack table = TablesTests.OpenTable(views, server, false);
+                table.OpenChat(null);
+                Button(Object.FindObjectsOfType<UIChat>().Single(), "button_speech").Action();
+                SpeechManager.instance.OnRecognitionResult("hello all");
+                // It is sent by itself once its countdown has run.
+                TestHost.RunUntil(() => false, 60, 0.1f);
+                string x;
+                Assert.Equal("CHATADD -d55 -m" + WWW.EscapeURL("hello all"), server.Next("CHATADD", out x));
+            });
+        }
+
+        [Fact]
         public void DeskGiftShowsAtTheSeatAndASeatsProfileSendsOne()
         {
             ShopClass[] shop = ShopManager.instance.Classes;
@@ -77,6 +93,8 @@ namespace Game.Tests
                     Button(Object.FindObjectsOfType<UIDialogNotificationContent>().Single(), "action_button").Action();
                     string x;
                     Assert.Equal("GIFT -grose -u2002", server.Next("GIFT", out x));
+                    server.Reply(x, "OK", "<GIFT ID=\"g2\" TYPEID=\"rose\" FROMID=\"1001\"/>");
+                    Assert.Equal("rose", Seat(table, 2002).Player.Gift.TypeID);
                 });
             }
             finally
@@ -96,6 +114,7 @@ namespace Game.Tests
                 Button(Object.FindObjectsOfType<UIPlayerProfile>().Single(), "button_action_0_1").Action();
                 string x;
                 Assert.Equal("BLACKJACK_PAYINTABLE -d55 -m100", server.Next("BLACKJACK_PAYINTABLE", out x));
+                server.Reply(x, "OK");
             });
         }
     }

@@ -5,7 +5,8 @@ using UnityEngine;
 
 /// <summary>
 /// A table's chat: the messages said at the table (newest at the bottom), a field to type a
-/// message that is sent to the table (ChatAdd), a button to mute players and a close button.
+/// message that is sent to the table (ChatAdd), voice input where the device has it, a button to
+/// mute players and a close button.
 /// </summary>
 public class UIChat : UINode
 {
@@ -46,13 +47,21 @@ public class UIChat : UINode
         m_Scroll.Movable = m_History;
         m_Scroll.EnableAttribute(new UIAttributeClipping(m_Scroll));
 
-        float buttons = _Compact ? INPUT_HEIGHT : INPUT_HEIGHT * 2f;
+        bool speech = Account.instance.EnableSpeechKit;
+        float buttons = (_Compact ? INPUT_HEIGHT : INPUT_HEIGHT * 2f) + (speech ? INPUT_HEIGHT : 0f);
         m_Input = UITextField.Create(this, "input", new Rect(0f, historyRect.height, area.width - buttons, INPUT_HEIGHT), string.Empty, Language.Get("CHAT_PLACEHOLDER"),
             UIRender.GetStyle("chat_input"), 140, false, UIKeyboardType.Message);
         m_Input.OnCommitChanges += Send;
         if (!_Compact)
-            UIButton.Create(this, "button_mute", new Rect(area.width - buttons, historyRect.height, INPUT_HEIGHT, INPUT_HEIGHT), string.Empty, UIRender.GetStyle("chat_button_mute"),
+            UIButton.Create(this, "button_mute", new Rect(area.width - INPUT_HEIGHT * 2f, historyRect.height, INPUT_HEIGHT, INPUT_HEIGHT), string.Empty, UIRender.GetStyle("chat_button_mute"),
                 () => UIDialogChatBlock.Instantiate(m_Table));
+        if (speech)
+        {
+            // Voice input: the recognised text is sent to the table.
+            Rect mic = new Rect(area.width - buttons, historyRect.height, INPUT_HEIGHT, INPUT_HEIGHT);
+            UIButton.Create(this, "button_speech", mic, string.Empty, UIRender.GetStyle("chat_button_speech"),
+                () => UISpeechRec.Instantiate(this, new Vector2(mic.center.x, mic.y), m_Table));
+        }
         UIButton.Create(this, "button_close", new Rect(area.width - INPUT_HEIGHT, historyRect.height, INPUT_HEIGHT, INPUT_HEIGHT), string.Empty, UIRender.GetStyle("dialog_button_close"), _Close);
 
         m_Table.ChatHistoryUpdated += OnChatHistoryUpdated;
