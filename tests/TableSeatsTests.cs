@@ -39,6 +39,9 @@ namespace Game.Tests
                 Assert.True(TestHost.RunUntil(() => balloons.Any(_Balloon => _Balloon.Active), 20));
                 GUIPlayerChatView balloon = balloons.Single(_Balloon => _Balloon.Active);
                 Assert.Contains(balloon.GetComponentsInChildren<UIText>(), _Text => _Text.Text == "Hello Guest");
+                // It is Bob's balloon, over his seat.
+                float middle = balloon.RectInWCS.center.x;
+                Assert.True(Mathf.Abs(middle - Seat(table, 2002).RectInWCS.center.x) < Mathf.Abs(middle - Seat(table, 1001).RectInWCS.center.x));
 
                 Button(balloon, "reply").Action();
                 UITextField field = Object.FindObjectsOfType<UIChat>().Single().GetComponentInChildren<UITextField>();
