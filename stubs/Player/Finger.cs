@@ -54,20 +54,24 @@ public class Finger : MonoBehaviour
     }
 
     /// <summary>
-    /// The first node named _Name; "parent/name" takes one with an ancestor of that name.
+    /// The first node named _Name; "PARENT/ID" takes the first node ID with an ancestor PARENT.
     /// </summary>
     private static UINode FindNode(string _Name)
     {
-        string name = _Name.Substring(_Name.IndexOf('/') + 1);
-        string parent = _Name.Length > name.Length ? _Name.Substring(0, _Name.Length - name.Length - 1) : null;
+        int slash = _Name.IndexOf('/');
+        string name = _Name.Substring(slash + 1);
         foreach (UINode node in Object.FindObjectsOfType<UINode>())
         {
-            Transform above = node.transform.parent;
-            while (parent != null && above != null && above.name != parent)
+            if (node.name != name)
+            {
+                continue;
+            }
+            Transform above = slash < 0 ? node.transform : node.transform.parent;
+            while (slash >= 0 && above != null && above.name != _Name.Substring(0, slash))
             {
                 above = above.parent;
             }
-            if (node.name == name && (parent == null || above != null))
+            if (above != null)
             {
                 return node;
             }
