@@ -278,6 +278,7 @@ namespace Game.Tests
             PlayerInfo account = Account.instance.Info;
             Account.instance.Info = new PlayerInfo { ID = 1001, Nick = "Guest1001", RealAmount = 5000 };
             UiScene ui = new UiScene();
+            ui.RenderObject.GetComponent<UIRender>().Init();
             bool created;
             MultiviewManager views = TestHost.OpenMultiviewManager(out created);
             // The first scene's objects the table uses: the event manager (internal) and the finger.

@@ -19,6 +19,7 @@ public abstract class PlayerBlackjack : PlayerBase
 	private int m_CardActions;
 
 	public override PlayerInfo Info { get { return m_Info; } }
+	public override Property Gift { get { return m_Info.Gift; } set { m_Info.Gift = value; } }
 
 	public Blackjack Table { get { return m_Table; } }
 	public BlackjackPlayerInfo BjInfo { get { return m_Info; } }
@@ -47,7 +48,6 @@ public abstract class PlayerBlackjack : PlayerBase
 		m_Info = (BlackjackPlayerInfo)_Info;
 		Leave = false;
 		PlaceIndex = m_Info.Place;
-		Gift = _Info.Gift;
 		Money = m_Info.DAmount;
 		LastWin = 0;
 		m_HandID = m_Info.Hands.Length > 0 ? m_Info.Hands[0].Number : 1;
