@@ -30,6 +30,7 @@ namespace Game.Tests
             PlayerInfo account = Account.instance.Info;
             Account.instance.Info = new PlayerInfo { ID = 1001, Nick = "Guest1001", RealAmount = 5000 };
             UiScene ui = new UiScene();
+            ui.RenderObject.GetComponent<UIRender>().Init();
             bool created;
             MultiviewManager views = TestHost.OpenMultiviewManager(out created);
             GameObject events = UnityEngine.Object.FindObjectOfType(TestHost.EventManagerType) == null ? TestHost.NewEventManager() : null;
