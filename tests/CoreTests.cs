@@ -21,7 +21,7 @@ namespace Game.Tests
             Assert.Equal(GameID.BLACKJACK, AppConfig.GAME_ID);
             Assert.True(AppConfig.IS_BLACKJACK);
             Assert.False(AppConfig.IS_HD);
-            Assert.False(AppConfig.SUPPORT_MULTIVIEW);
+            Assert.True(AppConfig.SUPPORT_MULTIVIEW);
             Assert.Equal(typeof(UISplashPoker), AppConfig.SPLASH_TYPE);
             Assert.Equal("login", AppConfig.SHARED_PREFERENCE_NAMES.LOGIN);
             Assert.Equal(Project.SendChipsMode.SendAndBuy, AppConfig.SEND_CHIPS_MODE);

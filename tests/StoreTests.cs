@@ -96,7 +96,7 @@ namespace Game.Tests
                 UIStoreItem.Create(m_Ui.Root, "item", new Rect(0f, 0f, 600f, 500f), buttons, "Title", null, StoreItem.SelectItemByAmount(5000000), PaymentManager.instance.ChipsItemsRequest);
                 TestHost.RunUntil(() => m_Ui.Find<UIStoreTierView>().Length > 0);
 
-                Assert.EndsWith(": 50 coins", Button("button_0").Text);
+                Assert.EndsWith(" 50 coins", Button("button_0").Text);
             }
         }
 

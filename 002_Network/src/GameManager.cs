@@ -29,11 +29,12 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs after every object of the first scene is awake: the SDKs that have settings, the UI
+    /// Runs after every object of the first scene is awake: the crash log, the SDKs that have settings, the UI
     /// skins and the multiview, then the login screen, which logs in by itself.
     /// </summary>
     void Start()
     {
+        ExceptionManager.Init();
         if (!string.IsNullOrEmpty(AppConfig.GOOGLE_ANALITICS))
         {
             GoogleAnalitics.Initialize(AppConfig.GOOGLE_ANALITICS, false);

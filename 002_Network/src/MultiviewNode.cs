@@ -61,11 +61,6 @@ public class MultiviewNode : UINode
         OnDisableView();
     }
 
-    public bool IsTable()
-    {
-        return this is Table;
-    }
-
     /// <summary>
     /// Seconds until this view's warning phase ends. A plain view has no warning phase, so it
     /// reports one already over (a negative value), and MultiviewManager drops its warnings.

@@ -11,14 +11,18 @@ public abstract class SceneTableLoader : TableLoader
 	protected const float LOAD_TABLE_PROGRESS_LIMIT = 0.7f;
 
 	/// <summary>
-	/// Frees the top-left view and resources before the async load starts.
+	/// Frees the table's slot and resources before the async load starts. The table opens in the
+	/// top-left view, or with multiview on in the grid cell the player is in, beside other tables.
 	/// </summary>
 	protected void LoadTable(Session _Info)
 	{
 		UpdateProgress(LOAD_TABLE_PROGRESS_MIN);
-		MultiviewManager.instance.DetachViewFromSlot(MultiviewSlot.TopLeft);
+		MultiviewSlot slot = MultiviewManager.instance.CurrentSlot;
+		if (!Account.instance.EnableMultiview || slot == MultiviewSlot.All || slot == MultiviewSlot.None || slot == MultiviewSlot.Hidden)
+			slot = MultiviewSlot.TopLeft;
+		MultiviewManager.instance.DetachViewFromSlot(slot);
 		FreeResources();
-		StartCoroutine(LoadAsync(MultiviewSlot.TopLeft, _Info));
+		StartCoroutine(LoadAsync(slot, _Info));
 	}
 
     protected IEnumerator LoadAsync(MultiviewSlot _Slot, Session _Info)
@@ -49,8 +53,8 @@ public abstract class SceneTableLoader : TableLoader
             yield return new WaitForEndOfFrame();
         }
 		SceneManager.SetActiveScene(SceneManager.GetSceneByName(SCENE_NAME));
-        // Assumes the loaded scene holds exactly one SceneTable. A missing one would throw below.
-        SceneTable scene = FindObjectOfType(typeof(SceneTable)) as SceneTable;
+        // Assumes the loaded scene holds exactly one SceneTable, the one no slot holds yet. A missing one would throw below.
+        SceneTable scene = System.Linq.Enumerable.First(FindObjectsOfType<SceneTable>(), _Table => MultiviewManager.instance.GetSlotByView(_Table) == null);
         scene.name = MenuUtils.CreateViewName(_Slot, scene.GetType());
         MultiviewManager.instance.AttachViewToSlot(_Slot, scene, false);
 		MultiviewManager.instance.SwitchToView(_Slot);

@@ -41,9 +41,12 @@ public class UILottery : UINode
         Show(_Lottery, false);
     }
 
+    /// <summary>
+    /// The lottery skin's style of that name, else the shared one (the lottery skin holds only the ticket's cells).
+    /// </summary>
     private UIStyle GetStyle(string _Name)
     {
-        UIStyle style = m_Settings != null && m_Settings.Skin != null ? m_Settings.Skin.GetStyle(_Name) : null;
+        UIStyle style = m_Settings != null && m_Settings.Skin != null ? m_Settings.Skin.Styles.Find(_Style => _Style != null && _Style.Name == _Name) : null;
         return style ?? UIRender.GetStyle(_Name);
     }
 
