@@ -526,6 +526,7 @@ public class MultiviewManager : UINode
 
 		// The view is registered before repositioning so RepositionViews includes it in this pass.
 		m_Views[_Slot] = _View;
+		Print.Log(string.Format("Multiview: {0} attached to {1}", _View.name, _Slot));
 
 		//Reposition views
 		RepositionViews(false);

@@ -52,9 +52,14 @@ public static class Program
 
         CreateObject("Finger", typeof(Finger));
         SceneManager.sceneLoaded += OnSceneLoaded;
+        // The system closing the app (a kill, the end of a timeout) keeps its PlayerPrefs, as Unity does when Android pauses it.
+        s_Closing = System.Runtime.InteropServices.PosixSignalRegistration.Create(System.Runtime.InteropServices.PosixSignal.SIGTERM, _Context => PlayerPrefs.Save());
 
         PlayerLoop.Run();
     }
+
+    /// <summary>Kept so the SIGTERM handler stays registered.</summary>
+    private static System.Runtime.InteropServices.PosixSignalRegistration s_Closing;
 
     /// <summary>
     /// A GameObject kept across scene loads, holding these components (added in order; each wakes as
