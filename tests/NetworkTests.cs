@@ -364,7 +364,7 @@ namespace Game.Tests
         /// playing the game server in the background (every request answered with the stand-in
         /// server's reply; _Answer may give another reply document for a command and its -x).
         /// </summary>
-        private sealed class BootedGame : IDisposable
+        internal sealed class BootedGame : IDisposable
         {
             private readonly NetworkTests m_Test;
             private readonly List<GameObject> m_Objects = new List<GameObject>();

@@ -39,6 +39,12 @@ public class AdvertisingManager : MonoBehaviour
         public string Link;
     }
 
+    /// <summary>
+    /// The menu names each place's rect "&lt;place&gt;_rect" (e.g. lobby_center_rect); its banners and
+    /// callbacks go by the place ("lobby_center").
+    /// </summary>
+    private const string RECT_SUFFIX = "_rect";
+
     private static AdvertisingManager m_Instance;
 
     private readonly Dictionary<AdLocation, List<Ad>> m_Ads = new Dictionary<AdLocation, List<Ad>>();
@@ -70,7 +76,7 @@ public class AdvertisingManager : MonoBehaviour
     public bool AdIsValid(AdLocation _Location, string _PlaceID)
     {
         List<Ad> ads;
-        return m_Ads.TryGetValue(_Location, out ads) && ads.Exists(_Ad => _Ad.Place.PlaceID == _PlaceID);
+        return m_Ads.TryGetValue(_Location, out ads) && ads.Exists(_Ad => PlaceOf(_Ad.Place.PlaceID) == PlaceOf(_PlaceID));
     }
 
     /// <summary>
@@ -103,7 +109,7 @@ public class AdvertisingManager : MonoBehaviour
             Dictionary<string, object> banner = entry as Dictionary<string, object>;
             if (banner == null || !banner.ContainsKey("place_id") || !banner.ContainsKey("image"))
                 continue;
-            BannerMetrics place = _Places.Find(_Place => _Place.PlaceID == Convert.ToString(banner["place_id"]));
+            BannerMetrics place = _Places.Find(_Place => PlaceOf(_Place.PlaceID) == PlaceOf(Convert.ToString(banner["place_id"])));
             if (place == null)
                 continue;
 
@@ -136,13 +142,16 @@ public class AdvertisingManager : MonoBehaviour
             // Places outside the view port are not shown.
             if (!_ViewPort.Overlaps(ad.Place.Rect))
                 continue;
-            UINode group = _GetGroup(ad.Place.Rect, ad.Place.PlaceID);
+            string placeID = PlaceOf(ad.Place.PlaceID);
+            UINode group = _GetGroup(ad.Place.Rect, placeID);
             if (group.IsNULL())
                 continue;
 
-            string placeID = ad.Place.PlaceID;
             string link = ad.Link;
-            UITextureImage banner = UITextureImage.Create(group, "banner_" + placeID, new Rect(0f, 0f, group.RectInLCS.width, group.RectInLCS.height), ad.Image, UIScaleMode.ScaleToFit);
+            // The place's rect is relative to the menu, as are the groups. The link button is the
+            // image's sibling above it, since the image takes the touches inside it.
+            UINode banner = UINode.Create(group, "banner_" + placeID, ad.Place.Rect);
+            UITextureImage.Create(banner, "image", banner.RectInLCS, ad.Image, UIScaleMode.ScaleToFit);
             if (!string.IsNullOrEmpty(link))
                 UIButton.Create(banner, "link", banner.RectInLCS, string.Empty, null, () => UrlProcessor.Open(link));
             if (_Hidden != null)
@@ -152,5 +161,10 @@ public class AdvertisingManager : MonoBehaviour
                 _Shown(placeID);
         }
         return nodes;
+    }
+
+    private static string PlaceOf(string _PlaceID)
+    {
+        return _PlaceID.EndsWith(RECT_SUFFIX) ? _PlaceID.Substring(0, _PlaceID.Length - RECT_SUFFIX.Length) : _PlaceID;
     }
 }

@@ -8,6 +8,9 @@ using UnityEngine;
 [AddComponentMenu("Scripts/Menu/Lobby")]
 public class MenuLobby : MenuBase
 {
+    private const float FILTER_WIDTH = 200f;
+    private const float TABLE_VIEW_WIDTH = 400f;
+
     private static MenuLobby m_MenuInstance = null;
 
     private BlackjackLobbyController m_LobbyController = null;
@@ -66,6 +69,11 @@ public class MenuLobby : MenuBase
         base.OnCreateMenu();
         m_LobbyController = gameObject.AddComponent<BlackjackLobbyController>();
         m_LobbyController.Init(null, () => MenuMain.Instantiate());
-        UITableGridTabs.Create(m_BeforeAdNode, "table_grid", MenuUtils.STANDART_PAGES_VIEW, m_LobbyController);
+        m_LobbyController.UpdateValuesToDefault();
+        // The friends filter on the left, the grid, and the picked table on the right.
+        Rect view = MenuUtils.STANDART_PAGES_VIEW;
+        UIFriendsFilter.Create(m_BeforeAdNode, "friends_filter", new Rect(view.x, view.y, FILTER_WIDTH, view.height), m_LobbyController);
+        UITableGridTabs.Create(m_BeforeAdNode, "table_grid", new Rect(view.x + FILTER_WIDTH, view.y, view.width - FILTER_WIDTH - TABLE_VIEW_WIDTH, view.height), m_LobbyController);
+        UIBlackjackTableView.Create(m_BeforeAdNode, "table_view", new Rect(view.xMax - TABLE_VIEW_WIDTH, view.y, TABLE_VIEW_WIDTH, view.height), m_LobbyController);
     }
 }

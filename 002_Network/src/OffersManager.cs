@@ -15,6 +15,7 @@ public class OffersManager : MonoBehaviour
     private readonly List<VideoProvider> m_Providers = new List<VideoProvider>();
     private ulong m_UserID;
     private double m_UserAmount;
+    private FreeItem m_FreeItem;
 
     /// <summary>
     /// Null until a player logs in; Uninitialize at logout drops it again.
@@ -112,25 +113,28 @@ public class OffersManager : MonoBehaviour
         if (TapjoyVideoProvider.IsSupport)
             m_Providers.Add(new TapjoyVideoProvider());
 
-        RequestVideos();
+        PaymentManager.instance.RequestFreeItem(PaymentManager.instance.ChipsItemsRequest, _Item =>
+        {
+            m_FreeItem = _Item;
+            RequestVideos();
+        });
     }
 
     /// <summary>
-    /// Asks every provider without a video ready for one.
+    /// Asks every provider without a video ready for one, with that provider's parameters of the
+    /// free-chips item; nothing while the item has videos off.
     /// </summary>
     private void RequestVideos()
     {
+        if (m_FreeItem == null || !m_FreeItem.VideoEnabled)
+            return;
         foreach (VideoProvider provider in m_Providers)
         {
-            if (provider.VideoAvailable)
+            Dictionary<string, string> parameters;
+            if (provider.VideoAvailable || !m_FreeItem.VideoProviders.TryGetValue(provider.ProviderId, out parameters))
                 continue;
 
             string providerId = provider.ProviderId;
-            Dictionary<string, string> parameters = new Dictionary<string, string>()
-            {
-                { "event_name", "video_offer" },
-                { "event_parameter", m_UserAmount.ToString(CultureInfo.InvariantCulture) }
-            };
             provider.RequestVideo(parameters, () => Print.Log("Video ready: " + providerId), () => Print.Log("No video: " + providerId));
         }
     }

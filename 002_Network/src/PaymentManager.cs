@@ -141,12 +141,7 @@ public abstract class PaymentManager : MonoBehaviour
   /// </summary>
   public void RequestStoreTiers(ItemRequestDesc _Request, Rect _Rect, Action<List<StoreTier>> _Success, Action<string> _Failed)
   {
-    string url = string.Format("{0}base.{1}/poker/automation/store_tiers.php?page={2}&platform={3}&{4}", AppConfig.DEFAULT_HTTP_SCHEME, AppConfig.AUTOMATION_DOMAIN_NAME,
-      _Request.Url, PaymentPlatform, Utility.GetRequestParams(false));
-    if (!string.IsNullOrEmpty(_Request.Type))
-      url += "&type=" + WWW.EscapeURL(_Request.Type);
-
-    HttpManager.GET("store tiers", url, (HttpManager.Request _Result) =>
+    HttpManager.GET("store tiers", StoreTiersUrl(_Request), (HttpManager.Request _Result) =>
     {
       if (!_Result.isDone || !string.IsNullOrEmpty(_Result.error))
       {
@@ -159,7 +154,59 @@ public abstract class PaymentManager : MonoBehaviour
   }
 
   /// <summary>
-  /// Reads the host's JSON list of tiers; entries without an id are skipped.
+  /// Loads the free item of _Request's page, the entry of the store data with video settings;
+  /// _Success runs only when the page has one.
+  /// </summary>
+  public void RequestFreeItem(ItemRequestDesc _Request, Action<FreeItem> _Success)
+  {
+    HttpManager.GET("free item", StoreTiersUrl(_Request), (HttpManager.Request _Result) =>
+    {
+      if (!_Result.isDone || !string.IsNullOrEmpty(_Result.error))
+        return;
+      List<object> list = MiniJSON.Deserialize(_Result.text) as List<object>;
+      foreach (object entry in list ?? new List<object>())
+      {
+        Dictionary<string, object> item = entry as Dictionary<string, object>;
+        if (item != null && item.ContainsKey("id") && item["video_providers"] is Dictionary<string, object>)
+        {
+          _Success(ParseFreeItem(item, _Request.ItemType));
+          return;
+        }
+      }
+    });
+  }
+
+  /// <summary>
+  /// video_providers maps each provider id to the parameters of its video requests.
+  /// </summary>
+  private static FreeItem ParseFreeItem(Dictionary<string, object> _Item, StoreItem.ItemType _Type)
+  {
+    Dictionary<string, Dictionary<string, string>> providers = new Dictionary<string, Dictionary<string, string>>();
+    foreach (KeyValuePair<string, object> provider in (Dictionary<string, object>)_Item["video_providers"])
+    {
+      Dictionary<string, object> settings = provider.Value as Dictionary<string, object> ?? new Dictionary<string, object>();
+      providers[provider.Key] = new Dictionary<string, string>();
+      foreach (string key in settings.Keys)
+        providers[provider.Key][key] = GetString(settings, key);
+    }
+    return new FreeItem(GetString(_Item, "icon"), GetString(_Item, "title"), GetString(_Item, "price"), GetString(_Item, "id"), _Type,
+      true.Equals(_Item.ContainsKey("video_enabled") ? _Item["video_enabled"] : null), (int)GetNumber(_Item, "video_reward_max_multiplier"),
+      (int)GetNumber(_Item, "video_reward_multiplier"), (int)GetNumber(_Item, "video_reward_amount"), providers, GetString(_Item, "video_offer_priority"),
+      true.Equals(_Item.ContainsKey("offerwall_enabled") ? _Item["offerwall_enabled"] : null), (int)GetNumber(_Item, "offerwall_max_reward"), GetString(_Item, "offerwall_priority"));
+  }
+
+  private string StoreTiersUrl(ItemRequestDesc _Request)
+  {
+    string url = string.Format("{0}base.{1}/poker/automation/store_tiers.php?page={2}&platform={3}&{4}", AppConfig.DEFAULT_HTTP_SCHEME, AppConfig.AUTOMATION_DOMAIN_NAME,
+      _Request.Url, PaymentPlatform, Utility.GetRequestParams(false));
+    if (!string.IsNullOrEmpty(_Request.Type))
+      url += "&type=" + WWW.EscapeURL(_Request.Type);
+    return url;
+  }
+
+  /// <summary>
+  /// Reads the host's JSON list of tiers; entries without an id are skipped, as is the free item
+  /// (the entry with video settings), which no store sells.
   /// </summary>
   public static List<StoreTier> ParseStoreTiers(string _Json, StoreItem.ItemType _Type)
   {
@@ -171,7 +218,7 @@ public abstract class PaymentManager : MonoBehaviour
     foreach (object entry in list)
     {
       Dictionary<string, object> tier = entry as Dictionary<string, object>;
-      if (tier == null || !tier.ContainsKey("id"))
+      if (tier == null || !tier.ContainsKey("id") || tier.ContainsKey("video_providers"))
         continue;
 
       StoreItem.BadgeType badge = StoreItem.BadgeType.None;

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// A node that stacks its children one after another, in the order they were linked, top to
-/// bottom or left to right, and grows to hold them. A child that changes size moves the ones
+/// bottom or left to right, and grows to hold them, across too. A child that changes size moves the ones
 /// after it; hidden children take no room.
 /// </summary>
 [UIPool.PoolType]
@@ -57,6 +57,7 @@ public class UILinkedList : UINode
 			return;
 
 		float position = 0f;
+		float breadth = m_Direction == Direction.Vertical ? own.width : own.height;
 		foreach (UINode child in GetChilds())
 		{
 			if (child.IsNULL() || !child.IsActiveSelf)
@@ -64,17 +65,25 @@ public class UILinkedList : UINode
 			Rect rect = child.Rect;
 			if (float.IsInfinity(rect.width))
 				continue;
+			// A child made with no length holds rows placed inside it: it takes their length.
+			if (m_Direction == Direction.Vertical && rect.height == 0f)
+			{
+				foreach (UINode row in child.GetChilds())
+					rect.height = Mathf.Max(rect.height, row.Rect.yMax - child.RectInLCS.y);
+			}
 			if (m_Direction == Direction.Vertical)
 			{
 				child.Rect = new Rect(rect.x, own.y + position, rect.width, rect.height);
 				position += rect.height;
+				breadth = Mathf.Max(breadth, rect.xMax - own.x);
 			}
 			else
 			{
 				child.Rect = new Rect(own.x + position, rect.y, rect.width, rect.height);
 				position += rect.width;
+				breadth = Mathf.Max(breadth, rect.yMax - own.y);
 			}
 		}
-		RectInLCS = m_Direction == Direction.Vertical ? new Rect(own.x, own.y, own.width, position) : new Rect(own.x, own.y, position, own.height);
+		RectInLCS = m_Direction == Direction.Vertical ? new Rect(own.x, own.y, breadth, position) : new Rect(own.x, own.y, position, breadth);
 	}
 }

@@ -38,13 +38,13 @@ public class UITableGridTabs : UINode, IUITableCollection, IUITableDisplay
 		_Controller.TableDisplays.Add(this);
 	}
 
-	/// <summary>The pressed tab follows the friends filter.</summary>
+	/// <summary>The tab of the current filter is the pressed one; the other takes taps.</summary>
 	public bool ShowFriends
 	{
 		set
 		{
-			m_AllTab.SetState(!value);
-			m_FriendsTab.SetState(value);
+			m_AllTab.SetState(value);
+			m_FriendsTab.SetState(!value);
 		}
 	}
 

@@ -210,11 +210,17 @@ public static class Utility
     }
 
     /// <summary>
-    /// The nick a new guest account gets: "Guest" and five random digits.
+    /// The nick a new guest account gets: "Guest" and five random digits, drawn once and kept on
+    /// the device.
     /// </summary>
     public static string GetGuestUserName()
     {
-        return "Guest" + UnityEngine.Random.Range(10000, 100000);
+        if (!PlayerPrefs.HasKey("GuestUserName"))
+        {
+            PlayerPrefs.SetString("GuestUserName", "Guest" + UnityEngine.Random.Range(10000, 100000));
+            PlayerPrefs.Save();
+        }
+        return PlayerPrefs.GetString("GuestUserName");
     }
 
     /// <summary>

@@ -24,7 +24,10 @@ namespace UrlTools
                     {
                         result.Append(System.Uri.EscapeDataString(key)).Append('=');
                     }
-                    result.Append(System.Uri.EscapeDataString(value));
+                    if (value != null)
+                    {
+                        result.Append(System.Uri.EscapeDataString(value));
+                    }
                 }
             }
             return result.ToString();

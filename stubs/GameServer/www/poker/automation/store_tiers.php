@@ -1,0 +1,1 @@
+[{"id":"FREE_ITEM_CHIPS","title":"Free chips","icon":"","price":"","video_enabled":true,"video_reward_max_multiplier":3,"video_reward_multiplier":1,"video_reward_amount":500,"video_offer_priority":"tapjoy","video_providers":{"tapjoy":{"event_name":"free_chips_video","event_parameter":"chips"}},"offerwall_enabled":false,"offerwall_max_reward":0,"offerwall_priority":""}]
