@@ -184,9 +184,11 @@ namespace Game.Tests
         {
             // J18: the friends tab of the table lobby looks up where the friends sit, lists those
             // tables, and the friends filter shows the friends; the all tab goes back.
-            // A friends refresh left unanswered by an earlier session is cancelled first.
-            if ((object)GameClient.instance != null)
-                GameClient.instance.ClearRequests(true);
+            // A new friend manager, as at a start: an earlier session may have left its refresh
+            // unanswered, which keeps it from asking again.
+            FriendManager old = FriendManager.instance;
+            new GameObject("FriendManager").AddComponent<FriendManager>();
+            UnityEngine.Object.DestroyImmediate(old.gameObject);
             using (NetworkTests network = new NetworkTests())
             using (NetworkTests.BootedGame game = new NetworkTests.BootedGame(network))
             {

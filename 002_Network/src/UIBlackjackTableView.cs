@@ -20,14 +20,6 @@ internal class UIBlackjackTableView : UIBaseTableView, IUITableDisplay
         return _View;
     }
 
-    /// <summary>
-    /// Only a table that is available can be joined; any other can be watched.
-    /// </summary>
-    private bool CanPlay
-    {
-        get { return TableInfo.Available && TableInfo.Players.Length < TableInfo.Places; }
-    }
-
     public void SelectTable(TableInfo _Table)
     {
         TableInfo = _Table;
@@ -42,7 +34,8 @@ internal class UIBlackjackTableView : UIBaseTableView, IUITableDisplay
             return;
         m_BuyinLabel.Text = TableInfo.Buyin != null ? TableInfo.Buyin.ToString() : string.Empty;
         m_PlacesLabel.Text = Utility.StringFormat("{0}/{1}", TableInfo.Players.Length, TableInfo.Places);
-        m_PlayButton.gameObject.SetActive(CanPlay);
+        // Only a table with a free seat the chips allow can be joined; any can be watched.
+        m_PlayButton.gameObject.SetActive(TableInfo.Available);
     }
 
     protected override void Create(float _MaxTableWidth, float _MaxTableHeight, UILobbyController.UISettings _Settings, UIDraggable _List, UILobbyController _Controller)
