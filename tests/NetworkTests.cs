@@ -430,7 +430,7 @@ namespace Game.Tests
                         string x, command;
                         while (m_Serving && (command = m_Test.m_Server.Next(out x)) != null)
                         {
-                            lock (m_Commands) m_Commands.Add(command);
+                            lock (m_Commands) m_Commands.Add(x == null ? command : command + " -x" + x);
                             if (x == null)
                                 continue;
                             string reply = m_Answer(command, x);

@@ -204,27 +204,10 @@ namespace Game.Tests
             Assert.Equal("second (2)", pages[1].Tab.Text);
         }
 
-        /// <summary>
-        /// The test's own keyboard: the stand-in device has no Java keyboard, so typing is fed
-        /// through Text here.
-        /// </summary>
-        private sealed class TestKeyboard : UIKeyboard
-        {
-            private string m_Text = string.Empty;
-
-            public override Rect Rect { get { return new Rect(0f, 400f, 1280f, 320f); } }
-            public override string Text { get { return m_Text; } set { m_Text = value; } }
-            public override bool Done { get { return false; } }
-            public override bool WasCancelled { get { return false; } }
-            public override bool IsRecognitionAvailable { get { return false; } }
-            public override bool NativeTextFieldAndCursorVisibility { set { } }
-            protected override void Instantiate() { }
-        }
-
         [Fact]
         public void TextFieldTakesTypedTextConfirmsWithReturnAndRevertsWithEscape()
         {
-            TestKeyboard keyboard = new GameObject("keyboard").AddComponent<TestKeyboard>();
+            UIKeyboard keyboard = UIKeyboard.Instance;
             List<string> committed = new List<string>();
             List<string> reverted = new List<string>();
             int next = 0;
@@ -257,7 +240,6 @@ namespace Game.Tests
             Assert.False(field.IsEditing);
             Assert.Equal("hello", field.Text);
             Assert.Equal(new[] { "hello" }, reverted);
-            GameObject.DestroyImmediate(keyboard.gameObject);
         }
 
         [Fact]
