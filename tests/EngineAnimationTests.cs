@@ -70,8 +70,8 @@ namespace Game.Tests
                     Blackjack table = null;
                     Assert.True(TestHost.RunUntil(() => (table = views.GetViewInSlot(MultiviewSlot.TopLeft) as Blackjack) != null && table.ManualPlayer != null));
                     tap("chip_50", "BLACKJACK_CREATEBET");
-                    // Clear is offered once the hands have put the chip down.
-                    Assert.True(TestHost.RunUntil(() => table.ManualPlayer.RemoveAllAvaible(), 200), "no Clear");
+                    // Clear shows on the bar once the hands have put the chip down.
+                    Assert.True(TestHost.RunUntil(() => table.ControlBar.GetComponentsInChildren<UIButton>().Any(b => b.name == "blackjack_clear"), 200), "no Clear");
                     tap("blackjack_deal", "BLACKJACK_CONFIRMBET");
                     // An achievement earned while the seat's cards are being dealt waits for them.
                     AchievementGotEventArgs achievement = new AchievementGotEventArgs(false, new Achievement { ID = 1, Name = "First win", Icon = 11 }) { ID = 7 };

@@ -24,6 +24,7 @@ public class GUIBlackjackControlBar : GUIControlBarWithRaiseBase
 	private UINode m_Deferred;
 	private UIButton m_Leave;
 	private UIToggle[] m_Toggles;
+	private bool m_Clear;
 
 	public GUIBlackjackControlBarAnimatorHD Animator { get; private set; }
 	public BlackjackPlayerAction Actions { get; private set; }
@@ -97,7 +98,8 @@ public class GUIBlackjackControlBar : GUIControlBarWithRaiseBase
 		switch (_Round)
 		{
 		case BlackjackTableInfo.RoundType.Bets:
-			if (!AddButton(0, "BLACKJACK_CLEAR", string.Empty, _Player.RemoveAllAvaible(), _Player.RemoveAll))
+			m_Clear = AddButton(0, "BLACKJACK_CLEAR", string.Empty, _Player.RemoveAllAvaible(), _Player.RemoveAll);
+			if (!m_Clear)
 				AddButton(0, "BLACKJACK_DOUBLE_BET", _Player.DoubleBetValue(), _Player.DoubleBetAvaible(), _Player.DoubleBet);
 			AddButton(1, "BLACKJACK_REPEAT", _Player.RepeatValue(), _Player.RepeatBetAvaible(), _Player.RepeatBet);
 			AddButton(3, "BLACKJACK_DEAL", string.Empty, _Player.DealAvaible(), _Player.Deal);
@@ -132,6 +134,16 @@ public class GUIBlackjackControlBar : GUIControlBarWithRaiseBase
 		m_Deferred.gameObject.SetActive(_Round == BlackjackTableInfo.RoundType.None && !_Player.Leave);
 		for (int i = 0; i < m_Toggles.Length; i++)
 			m_Toggles[i].Toggled = (_Player.DeferredAction & TOGGLED[i]) != 0;
+	}
+
+	/// <summary>
+	/// Clear is offered only once the hand's chips have landed (RemoveAllAvaible), which no round
+	/// or action change tells: the bets' buttons are rebuilt when that changes.
+	/// </summary>
+	private void Update()
+	{
+		if (Round == BlackjackTableInfo.RoundType.Bets && m_Player != null && m_Player.RemoveAllAvaible() != m_Clear)
+			UpdateActions(Actions, m_Player, Round);
 	}
 
 	#region GUIControlBarWithRaiseBase
