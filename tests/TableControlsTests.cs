@@ -86,15 +86,20 @@ namespace Game.Tests
                 Assert.Equal("BLACKJACK_INSURE -d55 -p1 -D1 -i1", Tap(server, "blackjack_insurance_yes", "BLACKJACK_INSURE"));
                 Assert.Equal("BLACKJACK_SPLIT -d55 -p1 -h1 -D1", Tap(server, "blackjack_split", "BLACKJACK_SPLIT"));
                 Assert.True(TestHost.RunUntil(() => me.BjInfo.Hands.Length == 2));
+                // The dealer parts the eights onto the new hands 2 and 3 and deals each a card.
+                Func<int, int> cards = _Hand => UnityEngine.Object.FindObjectsOfType<Card>().Count(c => c.Static && c.PlacedHand != null && c.PlacedHand.PlaceIndex == 0 && c.PlacedHand.HandId == _Hand);
+                Assert.True(TestHost.RunUntil(() => cards(2) == 2 && cards(3) == 2, 500), "split cards " + cards(2) + cards(3));
                 Assert.Equal(new[] { 25d, 0d }, me.BjInfo.Hands.Select(h => h.Insurance));
                 Assert.Equal(875, me.Money);
 
-                Assert.Equal("BLACKJACK_DOUBLEDOWN -d55 -p1 -h1 -D1", Tap(server, "blackjack_double", "BLACKJACK_DOUBLEDOWN"));
+                Assert.Equal("BLACKJACK_DOUBLEDOWN -d55 -p1 -h2 -D1", Tap(server, "blackjack_double", "BLACKJACK_DOUBLEDOWN"));
                 Assert.True(TestHost.RunUntil(() => me.BjInfo.Hands[0].Amount == 100));
                 Assert.Equal(825, me.Money);
-                Assert.Equal("BLACKJACK_STAND -d55 -p1 -h2 -D1", Tap(server, "blackjack_stand", "BLACKJACK_STAND"));
+                Assert.Equal("BLACKJACK_STAND -d55 -p1 -h3 -D1", Tap(server, "blackjack_stand", "BLACKJACK_STAND"));
                 Assert.True(TestHost.RunUntil(() => me.LastWin == 300));
                 Assert.Equal(1125, me.BjInfo.DAmount);
+                // The dealer takes the winning chips to each hand, a stack at a time: the seat is paid.
+                Assert.True(TestHost.RunUntil(() => me.Money == 1125, 1000), "money " + me.Money);
 
                 // The next deal's bet with the slider: a press opens it at the minimum, the release bets.
                 Account.instance.RaiseTutorialSeen = true;
@@ -102,6 +107,29 @@ namespace Game.Tests
                 Assert.Equal("BLACKJACK_CONFIRMBET -d55 -p1 -m10 -D2", Tap(server, "blackjack_raise", "BLACKJACK_CONFIRMBET", 1, "10"));
                 Assert.Equal(1115, me.BjInfo.DAmount);
             });
+        }
+
+        [Fact]
+        public void HdTableKeepsItsBarOnTheScreen()
+        {
+            // J25 on a tablet (HD): the table fills the screen from the top, above the multiview's
+            // slot under the top bar, so the bar's bottom row stays on the screen.
+            FieldInfo hd = typeof(AppConfig).GetField("m_IsHD", BindingFlags.Static | BindingFlags.NonPublic);
+            object before = hd.GetValue(null);
+            hd.SetValue(null, true);
+            try
+            {
+                Seated((views, table, server) =>
+                {
+                    Assert.Equal(0f, table.RectInWCS.y);
+                    Rect deal = table.ControlBar.GetComponentsInChildren<UINode>().First(_Node => _Node.name == "ControlButton4").RectInWCS;
+                    Assert.True(deal.yMax <= UICamera.viewPort.yMax, deal.ToString());
+                });
+            }
+            finally
+            {
+                hd.SetValue(null, before);
+            }
         }
 
         [Fact]
@@ -134,6 +162,31 @@ namespace Game.Tests
                 Assert.Same(table, views.GetViewInSlot(MultiviewSlot.TopLeft));
                 Assert.StartsWith("BLACKJACK_STANDUP -d55", Tap(server, "button_1", "BLACKJACK_STANDUP"));
                 Assert.IsAssignableFrom<MenuMain>(views.GetViewInSlot(MultiviewSlot.TopLeft));
+            });
+        }
+
+        [Fact]
+        public void LeavingWhileTheChipFliesPutsItBackInTheStore()
+        {
+            // J29 with J27's chip still in the hands' flight: the Table scene's teardown stops the
+            // hand's bet animation, which hands its chip back to the store before the store goes.
+            string error = null;
+            Application.LogCallback onLog = (_Text, _Stack, _Type) => { if (_Type == LogType.Exception) error = _Text + _Stack; };
+            Seated((views, table, server) =>
+            {
+                Finger.Taps.Enqueue("chip_50");
+                Assert.True(TestHost.RunUntil(() => table.DealerAnimator.HandHasAnimations(table.ManualPlayer, 1)));
+                Application.logMessageReceived += onLog;
+                try
+                {
+                    table.QuitToMenu(false, false);
+                    PlayerLoop.Frame(0.02f);
+                }
+                finally
+                {
+                    Application.logMessageReceived -= onLog;
+                }
+                Assert.Null(error);
             });
         }
 

@@ -46,8 +46,8 @@ public class Blackjack : SceneTable, IChipInfoProvider, IBjDj
 		_LoadProgressUpdate(0.2f);
 		yield return null;
 
-		// The table fills the screen, as the menus do.
-		Create(UICamera.viewPort);
+		// The table fills the screen, as the menus do, at the offset its slot gave it (HD: up by the top bar).
+		Create(new Rect(Offset, UICamera.viewPort.size));
 		SoundStore.Initialize();
 		CardAtlasManager.Instantiate();
 		Screen = GUIScreenBlackjack.Instantiate(this);

@@ -4,6 +4,7 @@
 // (SDKs, UI, multiview, login screen).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
 using UnityEngine;
@@ -275,7 +276,8 @@ public static class Program
         Dealer dealer = go.AddComponent<Dealer>();
         SetField(dealer, "m_Mesh1", Child(go, "CardMesh1").gameObject.AddComponent<SkinnedMeshRenderer>());
         SetField(dealer, "m_Mesh2", Child(go, "CardMesh2").gameObject.AddComponent<SkinnedMeshRenderer>());
-        SetField(dealer, "m_TakeChipBones", new List<Transform> { Child(go, "ChipBone") });
+        // A bone for each chip of a stack the dealer takes (ChipStackLimit, 12).
+        SetField(dealer, "m_TakeChipBones", Enumerable.Range(0, 12).Select(_Chip => Child(go, "ChipBone" + _Chip)).ToList());
         SetField(dealer, "m_ChipsNode", Child(go, "Chips"));
         SetField(dealer, "m_StoreCardsTopNode", Child(go, "StoreCardsTop"));
     }
