@@ -185,12 +185,14 @@ namespace Game.Tests
         {
             // J71, J72, J74, J75, J76, J96: the start and the guest login with the shipped keys.
             List<string> log = new List<string>();
+            string tiers = File.ReadAllText(Path.Combine(TestHost.RepositoryRoot(), "stubs", "GameServer", "www", "poker", "automation", "store_tiers.php"));
             Application.LogCallback onLog = (_Text, _Stack, _Type) => { lock (log) log.Add(_Text); };
             Application.logMessageReceived += onLog;
             bool printing = Print.Enabled;
             try
             {
                 using (WebHost metrics = new WebHost("http://127.0.0.1:8080/metrics/", _Path => string.Empty))
+                using (WebHost store = new WebHost("http://127.0.0.1:8080/poker/automation/", _Path => _Path.Contains("store_tiers.php") ? tiers : string.Empty))
                 using (NetworkTests network = new NetworkTests())
                 using (NetworkTests.BootedGame game = new NetworkTests.BootedGame(network))
                 {
