@@ -241,7 +241,7 @@ namespace Game.Tests
         [Fact]
         public void MoreGamesOpensTheStoreLinkAndFreeChipsVideosCarryTheProvidersParameters()
         {
-            // J22: a sibling game not on the device, with no store app, opens the download link. J71: after login the
+            // J22: a sibling game not on the device opens its store page (the device has Google Play). J71: after login the
             // free-chips item of the store data has Tapjoy asked with its own parameters.
             string store = File.ReadAllText(Path.Combine(TestHost.RepositoryRoot(), "stubs", "GameServer", "www", "poker", "automation", "store_tiers.php"));
             using (WebHost host = new WebHost("http://127.0.0.1:8080/poker/automation/", _Path => _Path.Contains("store_tiers.php") ? store : string.Empty))
@@ -255,7 +255,7 @@ namespace Game.Tests
                 TestHost.RunUntil(() => false, 40);
                 Tap("game_poker");
                 Assert.True(TestHost.RunUntil(() => Logged("Application.OpenURL: "), 300), "no store link");
-                lock (m_Log) Assert.Contains(m_Log, _Line => _Line.StartsWith("Application.OpenURL: " + AppConfig.DOWNLOAD_APP_LINK + "?my_campaign=&my_placement="));
+                lock (m_Log) Assert.Contains(m_Log, _Line => _Line == "Application.OpenURL: market://details/?id=game.poker&my_campaign=&my_placement=" + HWUtils.getBundleIdentifier());
             }
         }
 
