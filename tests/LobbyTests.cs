@@ -450,8 +450,8 @@ namespace Game.Tests
             // J48: the event manager asks for the user's events; a chips transaction goes to the
             // chips history and is shown as a modal notification.
             Type type = TestHost.EventManagerType;
-            GameObject events = new GameObject("EventManager");
-            Component manager = events.AddComponent(type);
+            GameObject events = TestHost.NewEventManager();
+            Component manager = events.GetComponent(type);
             GameObject dialogs = OpenDialogManager();
             try
             {

@@ -81,9 +81,14 @@ namespace Game.Tests
         /// <summary>The first scene's event manager (internal to the game's code).</summary>
         public static readonly Type EventManagerType = typeof(GameManager).Assembly.GetType("EventManager", true);
 
-        /// <summary>A new object with the event manager on it; the caller destroys it.</summary>
+        /// <summary>
+        /// A new object with the event manager on it, on an empty events history (an earlier test
+        /// may have kept events in the device's history files); the caller destroys it.
+        /// </summary>
         public static GameObject NewEventManager()
         {
+            foreach (string file in Directory.Exists(Application.persistentDataPath) ? Directory.GetFiles(Application.persistentDataPath, "event_*.xml", SearchOption.AllDirectories) : new string[0])
+                File.Delete(file);
             GameObject events = new GameObject("EventManager");
             events.AddComponent(EventManagerType);
             return events;
