@@ -150,6 +150,7 @@ namespace Game.Tests
         public void RequestWithoutTheHostsMarkerIsRetriedThroughTheRemoteConfigsProxy()
         {
             // J84: a direct reply lacking P-Magic-Token goes again through rc_proxy_url as a form.
+            TestHost.NewSingletons();
             using (WebHost host = new WebHost("http://127.0.0.1:8080/poker/", _Path =>
                 _Path.StartsWith("/poker/automation/rc_settings.php") ? "{\"rc_proxy_url\":\"http://127.0.0.1:8080/poker/proxy/\"}" : "relayed"))
             using (System.Net.Http.HttpClient probe = new System.Net.Http.HttpClient())

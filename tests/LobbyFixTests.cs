@@ -184,11 +184,6 @@ namespace Game.Tests
         {
             // J18: the friends tab of the table lobby looks up where the friends sit, lists those
             // tables, and the friends filter shows the friends; the all tab goes back.
-            // A new friend manager, as at a start: an earlier session may have left its refresh
-            // unanswered, which keeps it from asking again.
-            FriendManager old = FriendManager.instance;
-            new GameObject("FriendManager").AddComponent<FriendManager>();
-            UnityEngine.Object.DestroyImmediate(old.gameObject);
             using (NetworkTests network = new NetworkTests())
             using (NetworkTests.BootedGame game = new NetworkTests.BootedGame(network))
             {

@@ -500,6 +500,7 @@ namespace Game.Tests
         public void MainMenuOpensInTheTopLeftViewWithTheProfileAndTheFriendStrip()
         {
             // J15: the main menu (SD layout) in the top left view; a second call reuses it.
+            TestHost.NewSingletons();
             bool created;
             MultiviewManager manager = TestHost.OpenMultiviewManager(out created);
             GameObject dialogs = OpenDialogManager();

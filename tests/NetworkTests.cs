@@ -372,6 +372,7 @@ namespace Game.Tests
                 m_Answer = _Answer ?? ((_Command, _X) => null);
                 m_Serve = System.Threading.Tasks.Task.Run(Serve);
                 m_History = EventHistoryFiles().ToDictionary(_File => _File, File.ReadAllBytes);
+                TestHost.NewSingletons();
                 Screen.width = 1280;
                 Screen.height = 720;
                 Add("LogManager", typeof(LogManager));

@@ -95,6 +95,20 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// The managers a start creates, made anew: an earlier test's may hold its friends or a
+        /// refresh left unanswered (FriendManager), web requests still running (HttpManager), and
+        /// the first scene's UIPool fills a static pool only once.
+        /// </summary>
+        public static void NewSingletons()
+        {
+            UnityEngine.Object.DestroyImmediate(FriendManager.instance.gameObject);
+            PluginUtility.CreateSinglton<FriendManager>();
+            UnityEngine.Object.DestroyImmediate(HttpManager.instance.gameObject);
+            PluginUtility.CreateSinglton<HttpManager>();
+            ((System.Collections.IDictionary)typeof(UIPool).GetField("m_Pool", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
+        }
+
+        /// <summary>
         /// The multiview manager, initialised; _Created tells whether this call made it (the caller
         /// then destroys it).
         /// </summary>
