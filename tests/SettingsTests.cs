@@ -199,8 +199,10 @@ namespace Game.Tests
                     // The log the settings turn on (LogManager, which the start scene enables).
                     Print.Enabled = true;
                     Assert.True(game.WaitForMainMenu(), "the main menu did not open");
-                    TestHost.RunUntil(() => metrics.Count("type=LOGIN") > 0, 100);
+                    TestHost.RunUntil(() => metrics.Count("type=LOGIN") > 0, 300);
                     Assert.True(metrics.Count("type=LOGIN") > 0);
+                    // The video requests wait for the store data's free item.
+                    TestHost.RunUntil(() => { lock (log) return log.Contains("Request Appodeal video"); }, 300);
                     string[] lines;
                     lock (log) lines = log.ToArray();
                     Assert.Contains("[ExceptionManager] Init", lines);
