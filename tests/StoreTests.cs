@@ -28,6 +28,7 @@ namespace Game.Tests
 
         public StoreTests()
         {
+            TestHost.NewSingletons();
             m_Ui.RenderObject.GetComponent<UIRender>().Init();
             Add("multiview").AddComponent<MultiviewManager>().Init();
             m_Account = Account.instance.Info;
