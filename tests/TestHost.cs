@@ -81,12 +81,31 @@ namespace Game.Tests
         /// <summary>The first scene's event manager (internal to the game's code).</summary>
         public static readonly Type EventManagerType = typeof(GameManager).Assembly.GetType("EventManager", true);
 
-        /// <summary>A new object with the event manager on it; the caller destroys it.</summary>
+        /// <summary>
+        /// A new object with the event manager on it, on an empty events history (an earlier test
+        /// may have kept events in the device's history files); the caller destroys it.
+        /// </summary>
         public static GameObject NewEventManager()
         {
+            foreach (string file in Directory.Exists(Application.persistentDataPath) ? Directory.GetFiles(Application.persistentDataPath, "event_*.xml", SearchOption.AllDirectories) : new string[0])
+                File.Delete(file);
             GameObject events = new GameObject("EventManager");
             events.AddComponent(EventManagerType);
             return events;
+        }
+
+        /// <summary>
+        /// The managers a start creates, made anew: an earlier test's may hold its friends or a
+        /// refresh left unanswered (FriendManager), web requests still running (HttpManager), and
+        /// the first scene's UIPool fills a static pool only once.
+        /// </summary>
+        public static void NewSingletons()
+        {
+            UnityEngine.Object.DestroyImmediate(FriendManager.instance.gameObject);
+            PluginUtility.CreateSinglton<FriendManager>();
+            UnityEngine.Object.DestroyImmediate(HttpManager.instance.gameObject);
+            PluginUtility.CreateSinglton<HttpManager>();
+            ((System.Collections.IDictionary)typeof(UIPool).GetField("m_Pool", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
         }
 
         /// <summary>
