@@ -105,11 +105,15 @@ namespace Game.Tests
         [Fact]
         public void InvitePushOpensTheTableOnPlay()
         {
-            // J32: an invite to a friend's table shows its notice; Play observes that table.
+            // J32: an invite to a friend's table shows its notice and is kept in the history; Play observes that table.
+            TestHost.EventManagerType.GetMethod("Initialize").Invoke(m_Events.GetComponent(TestHost.EventManagerType), new object[] { false });
+            m_Server.Next("GETUSEREVENTS", out string x);
+            m_Server.Reply(x, "OK", "<EVENTS/>");
             Push("<INVITE><PLAYER ID=\"2002\" NICK=\"Bob\" GID=\"2\"/><DESK ID=\"56\" GID=\"2\" PLACES=\"3\"><PLAYERS><PLAYER ID=\"2002\" NICK=\"Bob\" D_PLACE=\"1\"/></PLAYERS></DESK></INVITE>");
             Assert.True(Shows(Utility.StringFormat(Language.Get("NOTIFICATION_MESSAGE_INVITE_PLAY_TO_PLAY_WITH"), "Bob")));
+            Assert.Contains("BlackjackTableInfo", File.ReadAllText(HWPath.Combine(HWPath.Combine(HWPath.PersistentDataPath, "1001"), "event_other.xml")));
             UnityEngine.Object.FindObjectsOfType<UIButton>().First(b => b.Text == Language.Get("NOTIFICATION_MESSAGE_PLAY").ToUpperInvariant()).Action();
-            Assert.Equal("BLACKJACK_OBSERVE -d56", m_Server.Next("BLACKJACK_OBSERVE", out string x));
+            Assert.Equal("BLACKJACK_OBSERVE -d56", m_Server.Next("BLACKJACK_OBSERVE", out x));
             m_Server.Reply(x, "ERROR");
         }
 

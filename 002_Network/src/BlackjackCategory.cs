@@ -9,6 +9,10 @@ public class BlackjackCategory : Category
 {
 	public double MinBet;
 
+	public BlackjackCategory()
+	{
+	}
+
 	/// <summary>
 	/// Throws like Category when chips or buy-in are missing; a missing BETS node also throws.
 	/// </summary>

@@ -2,8 +2,8 @@ using System;
 using System.Linq;
 
 /// <summary>
-/// The event types the history serializer must know: every concrete ServerEventArgs class, looked
-/// up once.
+/// The types the history serializer must know: every concrete ServerEventArgs class and the table
+/// and player kinds the events hold, looked up once.
 /// </summary>
 public static class EventManagerPrebuild
 {
@@ -16,7 +16,8 @@ public static class EventManagerPrebuild
             if (m_CachedTypes == null)
             {
                 m_CachedTypes = typeof(ServerEventArgs).Assembly.GetTypes()
-                    .Where(_Type => !_Type.IsAbstract && typeof(ServerEventArgs).IsAssignableFrom(_Type))
+                    .Where(_Type => !_Type.IsAbstract && (typeof(ServerEventArgs).IsAssignableFrom(_Type)
+                        || typeof(TableInfo).IsAssignableFrom(_Type) || typeof(PlayerInfo).IsAssignableFrom(_Type)))
                     .ToArray();
             }
             return m_CachedTypes;

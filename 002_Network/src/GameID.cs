@@ -13,4 +13,9 @@ public enum GameID
     /// Older spelling of POKER, still used by the game invite text.
     /// </summary>
     Poker = POKER,
+    /// <summary>
+    /// A player node without GID (PlayerInfo's fallback, uint.MaxValue), named so the events
+    /// history can store it.
+    /// </summary>
+    UNKNOWN = -1,
 }

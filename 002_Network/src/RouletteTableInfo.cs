@@ -8,6 +8,10 @@ public class RouletteTableInfo : TableInfo
 {
 	public RouletteType Type;
 
+	public RouletteTableInfo()
+	{
+	}
+
 	public RouletteTableInfo(XElement _Node)
 	{
 		if (_Node == null)
