@@ -1,9 +1,9 @@
 // Stand-in for the player's finger: does, one after another, the steps named on the command line
-// (Player [--tap ID | --type TEXT | --key NAME]...), as a person would: taps a UI node (ID, or
-// PARENT/ID) once it is on screen, at the middle of its rect, through the engine's input (down for two
-// frames, then up); types TEXT on the soft keyboard once it shows (in place of the field's text) and
-// presses its Done; presses a key (a KeyCode name; Escape is Android's back button) a moment after the
-// step before.
+// (Player [--tap ID | --tap2 ID | --type TEXT | --key NAME]...), as a person would: taps a UI node (ID,
+// or PARENT/ID) once it is on screen, at the middle of its rect, through the engine's input (down for two
+// frames, then up; --tap2 with two fingers side by side); types TEXT on the soft keyboard once it shows
+// (in place of the field's text) and presses its Done; presses a key (a KeyCode name; Escape is
+// Android's back button) a moment after the step before.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -15,7 +15,7 @@ public class Finger : MonoBehaviour
     private const float SETTLE_TIME = 1f;
 
     /// <summary>
-    /// The steps: a node name to tap, or "--type TEXT" or "--key NAME".
+    /// The steps: a node name to tap, or "--tap2 NAME", "--type TEXT" or "--key NAME".
     /// </summary>
     public static readonly Queue<string> Taps = new Queue<string>();
 
@@ -29,6 +29,7 @@ public class Finger : MonoBehaviour
             if (++m_DownFrames > 2)
             {
                 Input.SetMouse(Input.mousePosition, false);
+                Input.SetTouches();
                 m_DownFrames = 0;
                 m_SeenSince = -1f;
             }
@@ -40,8 +41,9 @@ public class Finger : MonoBehaviour
         }
         string step = Taps.Peek();
         bool typing = step.StartsWith("--type ");
-        UINode node = step.StartsWith("--") ? null : FindNode(step);
-        bool ready = step.StartsWith("--") ? !typing || AndroidDevice.KeyboardVisible : node != null;
+        bool twoFingers = step.StartsWith("--tap2 ");
+        UINode node = twoFingers ? FindNode(step.Substring(7)) : step.StartsWith("--") ? null : FindNode(step);
+        bool ready = step.StartsWith("--") && !twoFingers ? !typing || AndroidDevice.KeyboardVisible : node != null;
         if (!ready)
         {
             m_SeenSince = -1f;
@@ -69,7 +71,10 @@ public class Finger : MonoBehaviour
         Rect rect = node.RectInWCS;
         Vector3 point = UICamera.instance.GetComponent<Camera>().WorldToScreenPoint(new Vector3(rect.center.x, rect.center.y, 0f));
         Debug.Log(string.Format("Finger: tap {0} at {1}", Taps.Dequeue(), point));
-        Input.SetMouse(point, true);
+        if (twoFingers)
+            Input.SetTouches(new Touch { position = new Vector2(point.x - 20f, point.y) }, new Touch { position = new Vector2(point.x + 20f, point.y) });
+        else
+            Input.SetMouse(point, true);
         m_DownFrames = 1;
     }
 

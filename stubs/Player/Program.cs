@@ -1,6 +1,6 @@
 // Stand-in for Unity's player and the game's first scene: it creates the objects the first scene
 // holds, in the order they need one another, and runs the stand-in engine's frame loop until the
-// game quits (Player [--tap ID | --type TEXT | --key NAME]...: see Finger). GameManager's Start then sets the game going
+// game quits (Player [--tap ID | --tap2 ID | --type TEXT | --key NAME]...: see Finger). GameManager's Start then sets the game going
 // (SDKs, UI, multiview, login screen).
 using System;
 using System.Collections.Generic;
@@ -15,7 +15,7 @@ public static class Program
     {
         for (int i = 0; i + 1 < _Args.Length; i += 2)
         {
-            if (_Args[i] == "--tap" || _Args[i] == "--type" || _Args[i] == "--key")
+            if (_Args[i] == "--tap" || _Args[i] == "--tap2" || _Args[i] == "--type" || _Args[i] == "--key")
             {
                 Finger.Taps.Enqueue(_Args[i] == "--tap" ? _Args[i + 1] : _Args[i] + " " + _Args[i + 1]);
             }
