@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -15,8 +14,6 @@ namespace Game.Tests
     /// </summary>
     public class EngineAnimationTests
     {
-        private const ulong DESK = 55;
-
         /// <summary>
         /// J27 as the README's start plays it (replies/blackjack.xml, the finger's taps): the cards
         /// reach each place and the dealer, the hands show their scores and the bet its label, Clear
@@ -26,87 +23,30 @@ namespace Game.Tests
         [Fact]
         public void RoundIsPresentedOnTheTable()
         {
-            XElement replies = XDocument.Load(Path.Combine(TestHost.RepositoryRoot(), "stubs", "GameServer", "replies", "blackjack.xml")).Root;
-            PlayerInfo account = Account.instance.Info;
-            Account.instance.Info = new PlayerInfo { ID = 1001, Nick = "Guest1001", RealAmount = 5000 };
-            UiScene ui = new UiScene();
-            ui.RenderObject.GetComponent<UIRender>().Init();
-            bool created;
-            MultiviewManager views = TestHost.OpenMultiviewManager(out created);
-            GameObject events = UnityEngine.Object.FindObjectOfType(TestHost.EventManagerType) == null ? TestHost.NewEventManager() : null;
-            GameObject finger = new GameObject("Finger");
-            finger.AddComponent<Finger>();
-            SceneManager.sceneLoaded += Program.OnSceneLoaded;
-            try
+            TablesTests.PlayNow((table, join, tap) =>
             {
-                using (FakeGameServer server = new FakeGameServer())
-                {
-                    Action<string> answer = _Verb =>
-                    {
-                        string x;
-                        server.Next(_Verb, out x);
-                        XElement reply = replies.Elements("COMMAND").First(c => (string)c.Attribute("VERB") == _Verb).Element("REPLY");
-                        foreach (XElement doc in reply.Elements("R").Select(r => new XElement(r)).Concat(reply.Elements("PUSH").Select(p => p.Element("R"))))
-                        {
-                            if (doc.Element("R").Attribute("CODE") != null)
-                                doc.Element("R").SetAttributeValue("X", x);
-                            server.Send(doc.ToString(SaveOptions.DisableFormatting).Replace("{d}", DESK.ToString()));
-                        }
-                    };
-                    Action<string, string> tap = (_Button, _Verb) =>
-                    {
-                        Finger.Taps.Enqueue(_Button);
-                        Assert.True(TestHost.RunUntil(() => Finger.Taps.Count == 0, 500), _Button + " was not shown");
-                        TestHost.RunUntil(() => false, 4);
-                        answer(_Verb);
-                    };
-                    string login;
-                    GameClient.instance.Send(new Network.Packets.LoginGuest("Guest1001", null, null, null));
-                    server.Next("LOGINGUEST", out login);
-                    server.Answer(login, "LOGINGUEST");
-                    TableManager.instance.PlayNow(null);
-                    answer("BLACKJACK_PLAYNOW");
-                    answer("BLACKJACK_JOIN");
-                    Blackjack table = null;
-                    Assert.True(TestHost.RunUntil(() => (table = views.GetViewInSlot(MultiviewSlot.TopLeft) as Blackjack) != null && table.ManualPlayer != null));
-                    tap("chip_50", "BLACKJACK_CREATEBET");
-                    // Clear shows on the bar once the hands have put the chip down.
-                    Assert.True(TestHost.RunUntil(() => table.ControlBar.GetComponentsInChildren<UIButton>().Any(b => b.name == "blackjack_clear"), 200), "no Clear");
-                    tap("blackjack_deal", "BLACKJACK_CONFIRMBET");
-                    // An achievement earned while the seat's cards are being dealt waits for them.
-                    AchievementGotEventArgs achievement = new AchievementGotEventArgs(false, new Achievement { ID = 1, Name = "First win", Icon = 11 }) { ID = 7 };
-                    TestHost.EventManagerType.GetMethod("EnqueueEvent").Invoke(UnityEngine.Object.FindObjectOfType(TestHost.EventManagerType), new object[] { achievement });
-                    Assert.True(CardsAt(0) < 2);
-                    Assert.True(TestHost.RunUntil(() => achievement.Submit, 300), "the achievement did not show");
-                    Assert.Equal(2, CardsAt(0));
-                    tap("blackjack_hit", "BLACKJACK_HIT");
-                    // 10, 6 and 4 at the seat, K and 7 at Bob's, 9 and the closed card at the dealer.
-                    Assert.True(TestHost.RunUntil(() => CardsAt(0) == 3 && CardsAt(2) == 2 && CardsAt(3) == 2, 500), "cards " + CardsAt(0) + CardsAt(2) + CardsAt(3));
-                    Assert.Contains("20", Badges());
-                    Assert.Contains("17", Badges());
-                    Assert.Contains("9", Badges());
-                    Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<GUIStackValue>().Count(v => v.Alpha == 1f && v.GetComponentInChildren<UIText>().Text == "$50"));
-                    tap("blackjack_stand", "BLACKJACK_STAND");
-                    // The win of 100 is carried to the seat's money once the payout has been played.
-                    Assert.Equal(950, table.ManualPlayer.Money);
-                    Assert.True(TestHost.RunUntil(() => table.ManualPlayer.Money == 1050, 1000), "the payout did not reach the seat");
-                }
-            }
-            finally
-            {
-                SceneManager.sceneLoaded -= Program.OnSceneLoaded;
-                Finger.Taps.Clear();
-                views.DetachViewFromSlot(MultiviewSlot.TopLeft);
-                SceneManager.UnloadScene(SceneTableLoader.SCENE_NAME);
-                EventBuffer.FinishListenTable(DESK);
-                UnityEngine.Object.Destroy(finger);
-                if (events != null)
-                    UnityEngine.Object.Destroy(events);
-                if (created)
-                    GameObject.DestroyImmediate(views.gameObject);
-                ui.Dispose();
-                Account.instance.Info = account;
-            }
+                tap("chip_50", "BLACKJACK_CREATEBET");
+                // Clear shows on the bar once the hands have put the chip down.
+                Assert.True(TestHost.RunUntil(() => table.ControlBar.GetComponentsInChildren<UIButton>().Any(b => b.name == "blackjack_clear"), 200), "no Clear");
+                tap("blackjack_deal", "BLACKJACK_CONFIRMBET");
+                // An achievement earned while the seat's cards are being dealt waits for them.
+                AchievementGotEventArgs achievement = new AchievementGotEventArgs(false, new Achievement { ID = 1, Name = "First win", Icon = 11 }) { ID = 7 };
+                TestHost.EventManagerType.GetMethod("EnqueueEvent").Invoke(UnityEngine.Object.FindObjectOfType(TestHost.EventManagerType), new object[] { achievement });
+                Assert.True(CardsAt(0) < 2);
+                Assert.True(TestHost.RunUntil(() => achievement.Submit, 300), "the achievement did not show");
+                Assert.Equal(2, CardsAt(0));
+                tap("blackjack_hit", "BLACKJACK_HIT");
+                // 10, 6 and 4 at the seat, K and 7 at Bob's, 9 and the closed card at the dealer.
+                Assert.True(TestHost.RunUntil(() => CardsAt(0) == 3 && CardsAt(2) == 2 && CardsAt(3) == 2, 500), "cards " + CardsAt(0) + CardsAt(2) + CardsAt(3));
+                Assert.Contains("20", Badges());
+                Assert.Contains("17", Badges());
+                Assert.Contains("9", Badges());
+                Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<GUIStackValue>().Count(v => v.Alpha == 1f && v.GetComponentInChildren<UIText>().Text == "$50"));
+                tap("blackjack_stand", "BLACKJACK_STAND");
+                // The win of 100 is carried to the seat's money once the payout has been played.
+                Assert.Equal(950, table.ManualPlayer.Money);
+                Assert.True(TestHost.RunUntil(() => table.ManualPlayer.Money == 1050, 1000), "the payout did not reach the seat");
+            });
         }
 
         /// <summary>

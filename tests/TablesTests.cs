@@ -274,6 +274,32 @@ namespace Game.Tests
         [Fact]
         public void PlayNowJoinsTheTableAndPlaysARound()
         {
+            PlayNow((table, join, tap) =>
+            {
+                // The first free seat, 1-based, with the balance capped by the maximum buy-in.
+                Assert.Equal("BLACKJACK_JOIN -d55 -p1 -m1000", join);
+                PlayerManualBlackjack player = table.ManualPlayer;
+                Assert.Equal("BLACKJACK_CREATEBET -d55 -p1 -m50 -D1", tap("chip_50", "BLACKJACK_CREATEBET"));
+                Assert.Equal(950, player.BjInfo.DAmount);
+                Assert.Equal("BLACKJACK_CONFIRMBET -d55 -p1 -m50 -D1", tap("blackjack_deal", "BLACKJACK_CONFIRMBET"));
+                Assert.Equal("BLACKJACK_HIT -d55 -p1 -h1 -D1", tap("blackjack_hit", "BLACKJACK_HIT"));
+                Assert.True(TestHost.RunUntil(() => player.BjInfo.Hands[0].Cards.Count == 3));
+                Assert.Equal(new[] { CardValue.Ten, CardValue.Six, CardValue.Four }, player.BjInfo.Hands[0].Cards.Select(c => c.Value));
+                Assert.Equal("BLACKJACK_STAND -d55 -p1 -h1 -D1", tap("blackjack_stand", "BLACKJACK_STAND"));
+                // 20 against the dealer's bust: the seat won 100 on its 50 and the account was paid.
+                Assert.True(TestHost.RunUntil(() => Account.instance.Info.Amount == 5050));
+                Assert.Equal(100, player.LastWin);
+                Assert.Equal(1050, player.BjInfo.DAmount);
+            });
+        }
+
+        /// <summary>
+        /// Logs the guest 1001 in (5000 chips) and plays Play Now at desk 55 against replies/blackjack.xml,
+        /// with the Table scene the stand-in player builds and the finger; _Round gets the seated table,
+        /// the JOIN command and tap (taps a button, then answers the command it sends and returns it).
+        /// </summary>
+        internal static void PlayNow(Action<Blackjack, string, Func<string, string, string>> _Round)
+        {
             XElement replies = XDocument.Load(Path.Combine(TestHost.RepositoryRoot(), "stubs", "GameServer", "replies", "blackjack.xml")).Root;
             PlayerInfo account = Account.instance.Info;
             Account.instance.Info = new PlayerInfo { ID = 1001, Nick = "Guest1001", RealAmount = 5000 };
@@ -319,22 +345,10 @@ namespace Game.Tests
                     server.Answer(login, "LOGINGUEST");
                     TableManager.instance.PlayNow(null);
                     answer("BLACKJACK_PLAYNOW");
-                    // The first free seat, 1-based, with the balance capped by the maximum buy-in.
-                    Assert.Equal("BLACKJACK_JOIN -d55 -p1 -m1000", answer("BLACKJACK_JOIN"));
+                    string join = answer("BLACKJACK_JOIN");
                     Blackjack table = null;
                     Assert.True(TestHost.RunUntil(() => (table = views.GetViewInSlot(MultiviewSlot.TopLeft) as Blackjack) != null && table.ManualPlayer != null));
-                    PlayerManualBlackjack player = table.ManualPlayer;
-                    Assert.Equal("BLACKJACK_CREATEBET -d55 -p1 -m50 -D1", tap("chip_50", "BLACKJACK_CREATEBET"));
-                    Assert.Equal(950, player.BjInfo.DAmount);
-                    Assert.Equal("BLACKJACK_CONFIRMBET -d55 -p1 -m50 -D1", tap("blackjack_deal", "BLACKJACK_CONFIRMBET"));
-                    Assert.Equal("BLACKJACK_HIT -d55 -p1 -h1 -D1", tap("blackjack_hit", "BLACKJACK_HIT"));
-                    Assert.True(TestHost.RunUntil(() => player.BjInfo.Hands[0].Cards.Count == 3));
-                    Assert.Equal(new[] { CardValue.Ten, CardValue.Six, CardValue.Four }, player.BjInfo.Hands[0].Cards.Select(c => c.Value));
-                    Assert.Equal("BLACKJACK_STAND -d55 -p1 -h1 -D1", tap("blackjack_stand", "BLACKJACK_STAND"));
-                    // 20 against the dealer's bust: the seat won 100 on its 50 and the account was paid.
-                    Assert.True(TestHost.RunUntil(() => Account.instance.Info.Amount == 5050));
-                    Assert.Equal(100, player.LastWin);
-                    Assert.Equal(1050, player.BjInfo.DAmount);
+                    _Round(table, join, tap);
                 }
             }
             finally
