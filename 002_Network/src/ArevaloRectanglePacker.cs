@@ -70,8 +70,8 @@ public class ArevaloRectanglePacker : RectanglePacker
 
             // The right anchor slides up and the lower anchor slides left while nothing blocks
             // them, so a short rectangle beside a tall one still starts at the top.
-            AddAnchor(SlideLeft(anchor.X, anchor.Y + _RectangleHeight), anchor.Y + _RectangleHeight);
-            AddAnchor(anchor.X + _RectangleWidth, SlideUp(anchor.X + _RectangleWidth, anchor.Y));
+            AddAnchor(Slide(anchor.X, anchor.Y + _RectangleHeight, false), anchor.Y + _RectangleHeight);
+            AddAnchor(anchor.X + _RectangleWidth, Slide(anchor.X + _RectangleWidth, anchor.Y, true));
             RemoveCoveredAnchors();
 
             _Placement = new Point(anchor.X, anchor.Y);
@@ -88,8 +88,8 @@ public class ArevaloRectanglePacker : RectanglePacker
             return;
         Rectangle rect = m_Placed[index];
         m_Placed.RemoveAt(index);
-        int left = SlideLeft(rect.X, rect.Y);
-        AddAnchor(left, SlideUp(left, rect.Y));
+        int left = Slide(rect.X, rect.Y, false);
+        AddAnchor(left, Slide(left, rect.Y, true));
         AddAnchor(rect.X, rect.Y);
     }
 
@@ -120,31 +120,18 @@ public class ArevaloRectanglePacker : RectanglePacker
     }
 
     /// <summary>
-    /// Moves a point toward y = 0 until it meets the bottom edge of a rectangle in its column.
+    /// Moves a point toward y = 0 (_Up) or x = 0 until it meets the bottom edge of a rectangle in
+    /// its column, or the right edge of one in its row.
     /// </summary>
-    private int SlideUp(int _X, int _Y)
+    private int Slide(int _X, int _Y, bool _Up)
     {
-        int top = 0;
+        int edge = 0;
         foreach (Rectangle placed in m_Placed)
         {
-            if (_X >= placed.Left && _X <= placed.Right && placed.Bottom < _Y)
-                top = System.Math.Max(top, placed.Bottom + 1);
+            if (_Up ? _X >= placed.Left && _X <= placed.Right && placed.Bottom < _Y : _Y >= placed.Top && _Y <= placed.Bottom && placed.Right < _X)
+                edge = System.Math.Max(edge, (_Up ? placed.Bottom : placed.Right) + 1);
         }
-        return top;
-    }
-
-    /// <summary>
-    /// Moves a point toward x = 0 until it meets the right edge of a rectangle in its row.
-    /// </summary>
-    private int SlideLeft(int _X, int _Y)
-    {
-        int left = 0;
-        foreach (Rectangle placed in m_Placed)
-        {
-            if (_Y >= placed.Top && _Y <= placed.Bottom && placed.Right < _X)
-                left = System.Math.Max(left, placed.Right + 1);
-        }
-        return left;
+        return edge;
     }
 
     private void AddAnchor(int _X, int _Y)
