@@ -166,21 +166,17 @@ public class Blackjack : SceneTable, IChipInfoProvider, IBjDj
 			ApplyState(_Args.Table);
 			break;
 		case BlackjackEventArgs.Kind.Join:
-			{
-				List<PlayerInfo> players = new List<PlayerInfo>(Info.Players);
-				players.RemoveAll(p => p.ID == _Args.PlayerID);
-				players.Add(_Args.Player);
-				Info.Players = players.ToArray();
-				UnseatPlayer(GetPlayerByID<PlayerBlackjack>(_Args.PlayerID));
-				SeatPlayer(_Args.Player, true);
-				break;
-			}
 		case BlackjackEventArgs.Kind.Leave:
 			{
+				bool join = _Args.Type == BlackjackEventArgs.Kind.Join;
 				List<PlayerInfo> players = new List<PlayerInfo>(Info.Players);
 				players.RemoveAll(p => p.ID == _Args.PlayerID);
+				if (join)
+					players.Add(_Args.Player);
 				Info.Players = players.ToArray();
 				UnseatPlayer(GetPlayerByID<PlayerBlackjack>(_Args.PlayerID));
+				if (join)
+					SeatPlayer(_Args.Player, true);
 				break;
 			}
 		case BlackjackEventArgs.Kind.Round:
