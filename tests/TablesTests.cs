@@ -404,6 +404,8 @@ namespace Game.Tests
                 {
                     UnityEngine.SceneManagement.SceneManager.sceneLoaded -= Program.OnSceneLoaded;
                     views.DetachAllViews();
+                    // A quit to the menu built the shared main menu; a later MenuMain.Instantiate would only reattach it.
+                    MenuMain.DestroyInstance();
                     foreach (UIDialogModal dialog in UnityEngine.Object.FindObjectsOfType<UIDialogModal>())
                         dialog.Remove(true);
                     PlayerLoop.Frame(0.02f);
