@@ -16,7 +16,6 @@ namespace Game.Tests
     public class SettingsTests : IDisposable
     {
         private readonly UiScene m_Ui = new UiScene();
-        private readonly List<GameObject> m_Objects = new List<GameObject>();
         private readonly PlayerInfo m_Account;
         private readonly bool m_Multiview;
         private readonly MultiviewManager m_Views;
@@ -24,11 +23,11 @@ namespace Game.Tests
         public SettingsTests()
         {
             m_Ui.RenderObject.GetComponent<UIRender>().Init();
-            m_Views = Add("multiview").AddComponent<MultiviewManager>();
+            m_Views = m_Ui.Add("multiview").AddComponent<MultiviewManager>();
             m_Views.Init();
-            Add("dialogs").AddComponent<DialogManager>();
+            m_Ui.Add("dialogs").AddComponent<DialogManager>();
             if (UnityEngine.Object.FindObjectOfType(TestHost.EventManagerType) == null)
-                m_Objects.Add(TestHost.NewEventManager());
+                m_Ui.Add(TestHost.NewEventManager());
             m_Account = Account.instance.Info;
             m_Multiview = Account.instance.EnableMultiview;
             Account.instance.Info = new PlayerInfo { ID = 1001, Nick = "Guest1001", Amount = 5000, RealAmount = 5000, LotteryTicketsNum = 1 };
@@ -44,15 +43,7 @@ namespace Game.Tests
             m_Views.DetachAllViews();
             Account.instance.EnableMultiview = m_Multiview;
             Account.instance.Info = m_Account;
-            foreach (GameObject go in m_Objects)
-                GameObject.DestroyImmediate(go);
             m_Ui.Dispose();
-        }
-
-        private GameObject Add(string _Name)
-        {
-            m_Objects.Add(new GameObject(_Name));
-            return m_Objects.Last();
         }
 
         private static UIButton Button(string _Name) => UnityEngine.Object.FindObjectsOfType<UIButton>().First(b => b.name == _Name);

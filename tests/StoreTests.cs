@@ -22,7 +22,6 @@ namespace Game.Tests
             "{\"id\":\"chips_2\",\"title\":\"Big\",\"amount\":9000000,\"cost\":9.99,\"badge\":\"BestPrice\"}," +
             "{\"id\":\"gold_chips\",\"title\":\"For coins\",\"amount\":6000000,\"cost\":50,\"coins\":true,\"price\":\"50 coins\"}]";
 
-        private readonly List<GameObject> m_Objects = new List<GameObject>();
         private readonly UiScene m_Ui = new UiScene();
         private readonly PlayerInfo m_Account;
 
@@ -30,7 +29,7 @@ namespace Game.Tests
         {
             TestHost.NewSingletons();
             m_Ui.RenderObject.GetComponent<UIRender>().Init();
-            Add("multiview").AddComponent<MultiviewManager>().Init();
+            m_Ui.Add("multiview").AddComponent<MultiviewManager>().Init();
             m_Account = Account.instance.Info;
             Account.instance.Info = new PlayerInfo { ID = 1001, Nick = "Guest1001", Amount = 5000, LotteryTicketsNum = 3 };
             Payment.Products.Clear();
@@ -46,15 +45,7 @@ namespace Game.Tests
             MenuSettings.DestroyInstance();
             Payment.Products.Clear();
             Account.instance.Info = m_Account;
-            foreach (GameObject go in m_Objects)
-                GameObject.DestroyImmediate(go);
             m_Ui.Dispose();
-        }
-
-        private GameObject Add(string _Name)
-        {
-            m_Objects.Add(new GameObject(_Name));
-            return m_Objects.Last();
         }
 
         private UIButton Button(string _Name) => m_Ui.Find<UIButton>().First(b => b.name == _Name);
@@ -156,7 +147,7 @@ namespace Game.Tests
             // for coins keep their text.
             using (WebHost host = WebHost.Automation(TIERS))
             {
-                EditorPaymentManager editor = Add("editor_store").AddComponent<EditorPaymentManager>();
+                EditorPaymentManager editor = m_Ui.Add("editor_store").AddComponent<EditorPaymentManager>();
                 editor.Initialize();
                 List<PaymentManager.StoreTier> tiers = null;
                 editor.RequestStoreTiers(editor.ChipsItemsRequest, new Rect(), _Tiers => tiers = _Tiers, _Error => Assert.Fail(_Error));

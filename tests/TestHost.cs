@@ -133,6 +133,7 @@ namespace Game.Tests
         public readonly GameObject RenderObject = new GameObject("ui_render");
         public readonly UINode Root;
         private readonly bool m_RemoveRoot;
+        private readonly List<GameObject> m_Objects = new List<GameObject>();
 
         /// <summary>
         /// With _RemoveRoot the root is removed at the end; else the tree is switched off rather than
@@ -159,8 +160,22 @@ namespace Game.Tests
             return Root.GetComponentsInChildren<T>(true);
         }
 
+        /// <summary>A scene object the test needs beside the UI, destroyed with the scene.</summary>
+        public GameObject Add(GameObject _Object)
+        {
+            m_Objects.Add(_Object);
+            return _Object;
+        }
+
+        public GameObject Add(string _Name)
+        {
+            return Add(new GameObject(_Name));
+        }
+
         public void Dispose()
         {
+            foreach (GameObject go in m_Objects)
+                GameObject.DestroyImmediate(go);
             UIRender.UnregisterGroup(Root);
             if (m_RemoveRoot)
                 Root.Remove();
