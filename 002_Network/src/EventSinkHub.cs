@@ -124,370 +124,247 @@ public static class EventSink
 
     public static void InvokeConnectionSuccess()
     {
-        var handler = ConnectionSuccess;
-        if (handler != null)
-        {
-            handler();
-        }
+        if (ConnectionSuccess != null)
+            ConnectionSuccess();
     }
 
     public static void InvokeConnectionFailed()
     {
-        var handler = ConnectionFailed;
-        if (handler != null)
-        {
-            handler();
-        }
+        if (ConnectionFailed != null)
+            ConnectionFailed();
     }
 
     public static void InvokeDisconnectedFromServer()
     {
-        var handler = DisconnectedFromServer;
-        if (handler != null)
-        {
-            handler();
-        }
+        if (DisconnectedFromServer != null)
+            DisconnectedFromServer();
     }
 
     public static void InvokeReconnect(ReconnectEventArgs _Args)
     {
-        var handler = Reconnect;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (Reconnect != null)
+            Reconnect(_Args);
     }
 
     public static void InvokeCrosslogin()
     {
-        var handler = Crosslogin;
-        if (handler != null)
-        {
-            handler();
-        }
+        if (Crosslogin != null)
+            Crosslogin();
     }
 
     public static void InvokeConnectionState(ConnectionStateEventArgs _Args)
     {
-        var handler = ConnectionState;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (ConnectionState != null)
+            ConnectionState(_Args);
     }
 
     public static void InvokeBalanceUpdate(BalanceUpdateEventsArgs _Args)
     {
-        var handler = BalanceUpdate;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (BalanceUpdate != null)
+            BalanceUpdate(_Args);
     }
 
     public static void InvokeProfileUpdate(ProfileUpdateEventsArgs _Args)
     {
-        var handler = ProfileUpdate;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (ProfileUpdate != null)
+            ProfileUpdate(_Args);
     }
 
     public static void InvokeLevelEarned(LevelEarnedEventArgs _Args)
     {
-        var handler = LevelEarned;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (LevelEarned != null)
+            LevelEarned(_Args);
     }
 
     public static void InvokeAchievementGot(AchievementGotEventArgs _Args)
     {
-        var handler = AchievementGot;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (AchievementGot != null)
+            AchievementGot(_Args);
     }
 
     public static void InvokeQuestUpdated(QuestUpdatedEventArgs _Args)
     {
-        var handler = QuestUpdated;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (QuestUpdated != null)
+            QuestUpdated(_Args);
     }
 
     public static void InvokeBroadcast(BroadcastEventArgs _Args)
     {
-        var handler = Broadcast;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (Broadcast != null)
+            Broadcast(_Args);
     }
 
     public static void InvokeServerMessage(ServerMessageEventArgs _Args)
     {
-        var handler = ServerMessage;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (ServerMessage != null)
+            ServerMessage(_Args);
     }
 
     public static void InvokeGiftReceived(GiftReceivedEventArgs _Args)
     {
-        var handler = GiftReceived;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (GiftReceived != null)
+            GiftReceived(_Args);
     }
 
     public static void InvokeGiftOffer(GiftOfferEventArgs _Args)
     {
-        var handler = GiftOffer;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (GiftOffer != null)
+            GiftOffer(_Args);
     }
 
     public static void InvokeGameInvite(GameInviteEventArgs _Args)
     {
-        var handler = GameInvite;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (GameInvite != null)
+            GameInvite(_Args);
     }
 
     public static void InvokeFriendStatusChanged(FriendStatusChangedEventArgs _Args)
     {
-        var handler = FriendStatusChanged;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (FriendStatusChanged != null)
+            FriendStatusChanged(_Args);
     }
 
     public static void InvokeBuddyStartedPlaying(BuddyStartedPlayingEventArgs _Args)
     {
-        var handler = BuddyStartedPlaying;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (BuddyStartedPlaying != null)
+            BuddyStartedPlaying(_Args);
     }
 
     public static void InvokeBuddiesPlayingGame(BuddiesPlayingGameEventArgs _Args)
     {
-        var handler = BuddiesPlayingGame;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (BuddiesPlayingGame != null)
+            BuddiesPlayingGame(_Args);
     }
 
     public static void InvokeMessageReceive(MessageReceiveEventArgs _Args)
     {
-        var handler = MessageReceive;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (MessageReceive != null)
+            MessageReceive(_Args);
     }
 
     public static void InvokeMessageEnqueue(MessageReceiveEventArgs _Args)
     {
-        var handler = MessageEnqueue;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (MessageEnqueue != null)
+            MessageEnqueue(_Args);
     }
 
     public static void InvokeFriendshipRequest(FriendshipRequestEventArgs _Args)
     {
-        var handler = FriendshipRequest;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (FriendshipRequest != null)
+            FriendshipRequest(_Args);
     }
 
     public static void InvokeAcceptedAsBuddy(AcceptedAsBuddyEventArgs _Args)
     {
-        var handler = AcceptedAsBuddy;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (AcceptedAsBuddy != null)
+            AcceptedAsBuddy(_Args);
     }
 
     public static void InvokePlayerHelp(PlayerHelpEventArgs _Args)
     {
-        var handler = PlayerHelp;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (PlayerHelp != null)
+            PlayerHelp(_Args);
     }
 
     public static void InvokeLossbonus(LossbonusEventArgs _Args)
     {
-        var handler = Lossbonus;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (Lossbonus != null)
+            Lossbonus(_Args);
     }
 
     public static void InvokeBoughtLotteryTickets(BoughtLotteryTicketsEventArgs _Args)
     {
-        var handler = BoughtLotteryTickets;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (BoughtLotteryTickets != null)
+            BoughtLotteryTickets(_Args);
     }
 
     public static void InvokeBoughtGold(BoughtGoldEventArgs _Args)
     {
-        var handler = BoughtGold;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (BoughtGold != null)
+            BoughtGold(_Args);
     }
 
     public static void InvokeBoughtVip(BoughtVipEventArgs _Args)
     {
-        var handler = BoughtVip;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (BoughtVip != null)
+            BoughtVip(_Args);
     }
 
     public static void InvokeBoughtChips(BoughtChipsEventArgs _Args)
     {
-        var handler = BoughtChips;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (BoughtChips != null)
+            BoughtChips(_Args);
     }
 
     public static void InvokeEarnedChips(EarnedChipsEventArgs _Args)
     {
-        var handler = EarnedChips;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (EarnedChips != null)
+            EarnedChips(_Args);
     }
 
     public static void InvokeInviteBonus(InviteBonusEventArgs _Args)
     {
-        var handler = InviteBonus;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (InviteBonus != null)
+            InviteBonus(_Args);
     }
 
     public static void InvokeChipsGifted(ChipsGiftedEventArgs _Args)
     {
-        var handler = ChipsGifted;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (ChipsGifted != null)
+            ChipsGifted(_Args);
     }
 
     public static void InvokeEverydayLottery(EverydayLotteryEventArgs _Args)
     {
-        var handler = EverydayLottery;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (EverydayLottery != null)
+            EverydayLottery(_Args);
     }
 
     public static void InvokeFriendOnline(FriendOnlineEventArgs _Args)
     {
-        var handler = FriendOnline;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (FriendOnline != null)
+            FriendOnline(_Args);
     }
 
     public static void InvokeFriendStartedPlaying(FriendStartedPlayingEventArgs _Args)
     {
-        var handler = FriendStartedPlaying;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (FriendStartedPlaying != null)
+            FriendStartedPlaying(_Args);
     }
 
     public static void InvokeFriendsPlayingGame(FriendsPlayingGameEventArgs _Args)
     {
-        var handler = FriendsPlayingGame;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (FriendsPlayingGame != null)
+            FriendsPlayingGame(_Args);
     }
 
     public static void InvokeNewTableCategoryAvailabe(NewTableCategoryAvailableEventArgs _Args)
     {
-        var handler = NewTableCategoryAvaialbe;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (NewTableCategoryAvaialbe != null)
+            NewTableCategoryAvaialbe(_Args);
     }
 
     public static void InvokeChatMessage(ChatMessageEventArgs _Args)
     {
-        var handler = ChatMessage;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (ChatMessage != null)
+            ChatMessage(_Args);
     }
 
     public static void InvokeGameGiftReceived(GameGiftReceivedEventArgs _Args)
     {
-        var handler = GameGiftReceived;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (GameGiftReceived != null)
+            GameGiftReceived(_Args);
     }
 
     public static void InvokeBlackjackPlayerBet(BlackjackPlayerBetEventArgs _Args)
     {
-        var handler = BlackjackPlayerBet;
-        if (handler != null)
-        {
-            handler(_Args);
-        }
+        if (BlackjackPlayerBet != null)
+            BlackjackPlayerBet(_Args);
     }
 
     public static void InvokeMultiviewAnimated()
     {
-        var handler = MultiviewAnimated;
-        if (handler != null)
-        {
-            handler();
-        }
+        if (MultiviewAnimated != null)
+            MultiviewAnimated();
     }
 }
