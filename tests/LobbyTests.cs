@@ -162,7 +162,7 @@ namespace Game.Tests
             send.Action();
             Assert.Equal(Language.Get("RESET_PASSWORD_BAD_EMAIL"), error.Text);
 
-            using (WebHost host = new WebHost(new Uri(UIDialogResetPassword.ResetUrl).GetLeftPart(UriPartial.Authority) + "/", _Path => string.Empty, 500))
+            using (WebHost host = new WebHost("http://127.0.0.1:8080/support/", _Path => string.Empty, 500))
             {
                 email.Text = " player@example.com ";
                 send.Action();

@@ -330,6 +330,16 @@ namespace Game.Tests
         public readonly List<string> Requests = new List<string>();
         public readonly List<string> Bodies = new List<string>();
 
+        /// <summary>
+        /// The rest of port 8080 (e.g. the game's metrics) is answered 404 here: HttpListener's own
+        /// 404 for a path outside every prefix, beside a host's request, at times closes that
+        /// request's reply empty (no marker header) before the host answers it.
+        /// </summary>
+        static WebHost()
+        {
+            new WebHost("http://127.0.0.1:8080/", _Path => (byte[])null);
+        }
+
         public WebHost(string _Prefix, Func<string, string> _Answer, int _StatusCode = 200)
             : this(_Prefix, _Path => Encoding.UTF8.GetBytes(_Answer(_Path) ?? string.Empty), _StatusCode)
         {
