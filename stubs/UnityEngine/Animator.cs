@@ -97,15 +97,11 @@ namespace UnityEngine
         /// <summary>Plays every enabled Animator of the active objects on by a frame's time (the player loop calls this).</summary>
         internal static void UpdateAll()
         {
-            foreach (GameObject go in GameObject.AllLive())
+            foreach (Animator animator in FindObjectsOfType<Animator>())
             {
-                foreach (Component component in go.m_Components.ToArray())
+                if (animator.isActiveAndEnabled)
                 {
-                    Animator animator = component as Animator;
-                    if (animator != null && animator.isActiveAndEnabled)
-                    {
-                        animator.Step(Time.deltaTime * animator.speed);
-                    }
+                    animator.Step(Time.deltaTime * animator.speed);
                 }
             }
         }
