@@ -54,7 +54,7 @@ public abstract class SceneTableLoader : TableLoader
         }
 		SceneManager.SetActiveScene(SceneManager.GetSceneByName(SCENE_NAME));
         // Assumes the loaded scene holds exactly one SceneTable, the one no slot holds yet. A missing one would throw below.
-        SceneTable scene = System.Linq.Enumerable.First(FindObjectsOfType<SceneTable>(), _Table => MultiviewManager.instance.GetSlotByView(_Table) == null);
+        SceneTable scene = FindObjectsOfType<SceneTable>().First(_Table => MultiviewManager.instance.GetSlotByView(_Table) == null);
         scene.name = MenuUtils.CreateViewName(_Slot, scene.GetType());
         MultiviewManager.instance.AttachViewToSlot(_Slot, scene, false);
 		MultiviewManager.instance.SwitchToView(_Slot);
