@@ -206,6 +206,25 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void FriendPickedInTheFilterPicksTheFriendsTable()
+        {
+            // J18: a friend tapped in the friends filter picks that friend's table as a row tap
+            // does, so the table shows with its play button.
+            using (NetworkTests network = new NetworkTests())
+            using (NetworkTests.BootedGame game = new NetworkTests.BootedGame(network))
+            {
+                Assert.True(game.WaitForMainMenu(), "the main menu did not open");
+                MenuLobby.Instantiate();
+                Assert.True(TestHost.RunUntil(() => FriendManager.instance.Friends.Any(), 300), "no friends");
+                Tap("tab_friends");
+                Tap("friend_2002");
+                Tap("playButton");
+                Assert.Contains(game.Commands(), _Command => _Command.StartsWith("BLACKJACK_JOIN -d55 "));
+                MenuLobby.DestroyInstance();
+            }
+        }
+
         private static UILobbyController MenuLobbyController()
         {
             return UnityEngine.Object.FindObjectOfType<MenuLobby>().LobbyController;

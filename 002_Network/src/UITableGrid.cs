@@ -106,5 +106,15 @@ public abstract class UITableGrid : UINode
 			m_Controller.SelectTable(_Row.TableInfo);
 	}
 
+	/// <summary>
+	/// Selects the row of _Table as a tap on it does; nothing when no row shows it.
+	/// </summary>
+	public void SelectTable(TableInfo _Table)
+	{
+		UIBaseTableGridRow row = m_Rows.Find(_Row => _Row.TableInfo == _Table);
+		if (row.IsNotNULL())
+			SelectRow(row);
+	}
+
 	protected abstract UIBaseTableGridRow CreateRow(TableInfo _Table, Rect _Rect, string _Name);
 }

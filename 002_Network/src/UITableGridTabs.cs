@@ -62,11 +62,15 @@ public class UITableGridTabs : UINode, IUITableCollection, IUITableDisplay
 		m_Grid.UpdateTableView(_Tables);
 	}
 
-	/// <summary>Shows the friends tab when the selected table is not in the current list.</summary>
+	/// <summary>
+	/// Picks the row of the selected table as a tap on it does; shows the friends tab when the
+	/// table is not in the current list.
+	/// </summary>
 	public void SelectTable(TableInfo _Table)
 	{
 		if (_Table != null && System.Array.IndexOf(m_Tables, _Table) < 0 && !m_Controller.ShowFriends)
 			m_Controller.UpdateShowFriend(true, false);
+		m_Grid.SelectTable(_Table);
 	}
 
 	protected override void DoDestroy()
