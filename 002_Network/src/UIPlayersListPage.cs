@@ -46,7 +46,6 @@ public abstract class UIPlayersListPage : UINode, UIObjectsList.ISelector
 
     protected void ShowProfile(PlayerInfo _Player)
     {
-        m_Selected = _Player;
         m_ProfileNode.RemoveAllNodes();
         if (_Player != null)
             UIPlayerProfileCompact.Create(m_ProfileNode, "profile", new Rect(0f, 0f, m_ProfileNode.RectInLCS.width, m_ProfileNode.RectInLCS.height), _Player);
