@@ -1,7 +1,7 @@
 // Stand-in for the build's art: blank placeholders under the names the game's code uses. The dealer's and
 // the hand avatars' animator controllers (the states the code plays and waits for, clips that send the
-// events it listens for, at even times), the sound stores' silent clips, the prefabs (the table's and
-// those the code loads from Resources) and sounds.
+// events it listens for, at even times), the sound stores' silent clips, the prefabs (the table's, the
+// dealer's chips and those the code loads from Resources) and sounds.
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -147,6 +147,25 @@ public static class Placeholders
             controller.AddTransition(action.Key, DealerStateNames.StartPoseIdle, true);
         }
         return controller;
+    }
+
+    /// <summary>
+    /// The dealer's chip prefabs, dropped and got: an Animation with a blank clip of CLIP_LENGTH,
+    /// whose phase the chips follow, over a chain of children as deep as ChipStackLimit (12), chip i
+    /// on the i-th.
+    /// </summary>
+    public static void DealerChips(Dealer _Dealer)
+    {
+        foreach (string field in new[] { "m_DropChipsPrefab", "m_GetCHipsPrefab" })
+        {
+            GameObject prefab = NewPrefab(field.Substring(2));
+            prefab.AddComponent<Animation>().clip = Clip();
+            GameObject chip = prefab;
+            for (int i = 1; i <= 12; i++)
+                chip = Child(chip, "Chip" + i);
+            prefab.MakePrefab();
+            Set(_Dealer, field, prefab.transform);
+        }
     }
 
     /// <summary>

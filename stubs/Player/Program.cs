@@ -280,6 +280,7 @@ public static class Program
         SetField(dealer, "m_TakeChipBones", Enumerable.Range(0, 12).Select(_Chip => Child(go, "ChipBone" + _Chip)).ToList());
         SetField(dealer, "m_ChipsNode", Child(go, "Chips"));
         SetField(dealer, "m_StoreCardsTopNode", Child(go, "StoreCardsTop"));
+        Placeholders.DealerChips(dealer);
     }
 
     private static Transform Child(GameObject _Parent, string _Name)
