@@ -268,11 +268,14 @@ namespace Game.Tests
 
         /// <summary>
         /// J25 as `Player --tap button_playnow --tap chip_50 --tap blackjack_deal --tap blackjack_hit
-        /// --tap blackjack_stand` plays it against replies/blackjack.xml: the Table scene is built by
-        /// the stand-in player's handler, the desk events come through GameClient, the finger taps.
+        /// --tap blackjack_stand` plays it against replies/blackjack.xml, won, or lost with lose.xml
+        /// after it: the Table scene is built by the stand-in player's handler, the desk events come
+        /// through GameClient, the finger taps.
         /// </summary>
-        [Fact]
-        public void PlayNowJoinsTheTableAndPlaysARound()
+        [Theory]
+        [InlineData(null, 5050, 100, 1050)]
+        [InlineData("lose.xml", 4950, 0, 950)]
+        public void PlayNowJoinsTheTableAndPlaysARound(string _Replies, double _Balance, double _Win, double _Seat)
         {
             PlayNow((table, join, tap) =>
             {
@@ -286,21 +289,29 @@ namespace Game.Tests
                 Assert.True(TestHost.RunUntil(() => player.BjInfo.Hands[0].Cards.Count == 3));
                 Assert.Equal(new[] { CardValue.Ten, CardValue.Six, CardValue.Four }, player.BjInfo.Hands[0].Cards.Select(c => c.Value));
                 Assert.Equal("BLACKJACK_STAND -d55 -p1 -h1 -D1", tap("blackjack_stand", "BLACKJACK_STAND"));
-                // 20 against the dealer's bust: the seat won 100 on its 50 and the account was paid.
-                Assert.True(TestHost.RunUntil(() => Account.instance.Info.Amount == 5050));
-                Assert.Equal(100, player.LastWin);
-                Assert.Equal(1050, player.BjInfo.DAmount);
-            });
+                // 20 against the dealer's bust: the seat won 100 on its 50 and the account was paid
+                // (against his 21 it lost the 50).
+                Assert.True(TestHost.RunUntil(() => Account.instance.Info.Amount == _Balance));
+                Assert.Equal(_Win, player.LastWin);
+                Assert.Equal(_Seat, player.BjInfo.DAmount);
+                // The next round's bar, and the dealer ends paying out or taking the lost chips to his tray.
+                Assert.Equal("BLACKJACK_CREATEBET -d55 -p1 -m50 -D2", tap("chip_50", "BLACKJACK_CREATEBET"));
+                Assert.True(TestHost.RunUntil(() => table.DealerAnimator.GetComponents<BlackjackActionsPool>().All(p => p.IsEmpty), 500));
+            }, _Replies);
         }
 
         /// <summary>
-        /// Logs the guest 1001 in (5000 chips) and plays Play Now at desk 55 against replies/blackjack.xml,
-        /// with the Table scene the stand-in player builds and the finger; _Round gets the seated table,
-        /// the JOIN command and tap (taps a button, then answers the command it sends and returns it).
+        /// Logs the guest 1001 in (5000 chips) and plays Play Now at desk 55 against replies/blackjack.xml
+        /// (and _Replies after it), with the Table scene the stand-in player builds and the finger; _Round
+        /// gets the seated table, the JOIN command and tap (taps a button, then answers the command it
+        /// sends and returns it).
         /// </summary>
-        internal static void PlayNow(Action<Blackjack, string, Func<string, string, string>> _Round)
+        internal static void PlayNow(Action<Blackjack, string, Func<string, string, string>> _Round, string _Replies = null)
         {
             XElement replies = XDocument.Load(Path.Combine(TestHost.RepositoryRoot(), "stubs", "GameServer", "replies", "blackjack.xml")).Root;
+            // _Replies' verbs go first, so they replace blackjack.xml's as the server's later --replies do.
+            if (_Replies != null)
+                replies.AddFirst(XDocument.Load(Path.Combine(TestHost.RepositoryRoot(), "stubs", "GameServer", "replies", _Replies)).Root.Elements());
             PlayerInfo account = Account.instance.Info;
             Account.instance.Info = new PlayerInfo { ID = 1001, Nick = "Guest1001", RealAmount = 5000 };
             UiScene ui = new UiScene();
