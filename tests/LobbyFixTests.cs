@@ -180,6 +180,35 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void HdMainMenuTableListAsksForThePlayersCategory()
+        {
+            // J17 on a tablet: the HD main menu's table list, with no category stored, asks for the
+            // highest one the 5000 chips allow (category 1).
+            System.Reflection.FieldInfo hd = typeof(AppConfig).GetField("m_IsHD", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+            object before = hd.GetValue(null);
+            Hashtable categories = Account.instance.BlackjackCategories;
+            hd.SetValue(null, true);
+            Account.instance.BlackjackCategories = new Hashtable { { 1, new BlackjackCategory(System.Xml.Linq.XElement.Parse("<CATEGORY ID=\"1\"><CHIPS><CHIP AMOUNT=\"10\"/></CHIPS><BUYIN MIN=\"100\" MAX=\"1000\"/><BETS MIN=\"10\" TOTAL=\"500\"/></CATEGORY>")) } };
+            Account.instance.SetDeskCategoryID(GameID.BLACKJACK, Category.INVALID_ID);
+            try
+            {
+                InLobby(() =>
+                {
+                    using (FakeGameServer server = new FakeGameServer())
+                    {
+                        MenuMain.Instantiate();
+                        Assert.Equal("BLACKJACK_SHOWTABLES -c1", Next(server, "BLACKJACK_SHOWTABLES", out string x));
+                    }
+                });
+            }
+            finally
+            {
+                hd.SetValue(null, before);
+                Account.instance.BlackjackCategories = categories;
+            }
+        }
+
+        [Fact]
         public void FriendsTabTakesTheTapAndTheFilterListsTheFriendsAtTables()
         {
             // J18: the friends tab of the table lobby looks up where the friends sit, lists those

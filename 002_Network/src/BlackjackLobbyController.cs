@@ -39,6 +39,17 @@ public class BlackjackLobbyController : UILobbyController
     }
 
     /// <summary>
+    /// Takes the player's category when none is stored yet, as the HD main menu creates the
+    /// lobby without UpdateValuesToDefault.
+    /// </summary>
+    public override void PushValues()
+    {
+        if (Account.instance.GetDeskCategoryID(GameID.BLACKJACK) == Category.INVALID_ID)
+            Account.instance.SetDeskCategoryID(GameID.BLACKJACK, Account.instance.GetMaxAvailableDeskCategoryID(GameID.BLACKJACK, Account.instance.Info.Amount));
+        base.PushValues();
+    }
+
+    /// <summary>
     /// Asks for the tables of the current category; only the answer to the latest refresh is
     /// shown.
     /// </summary>
