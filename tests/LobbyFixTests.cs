@@ -209,6 +209,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void NewCategoryNoticeShowsItsTablesInTheOpenLobby()
+        {
+            // J23: with the table lobby open, the new category notice's button asks for the tables
+            // of the category it announces.
+            InLobby(() =>
+            {
+                using (FakeGameServer server = new FakeGameServer())
+                {
+                    MenuLobby.Instantiate();
+                    Next(server, "BLACKJACK_SHOWTABLES", out string x);
+                    EventSink.InvokeNewTableCategoryAvailabe(new NewTableCategoryAvailableEventArgs(3));
+                    Tap("button1");
+                    Assert.Equal("BLACKJACK_SHOWTABLES -c3", Next(server, "BLACKJACK_SHOWTABLES", out x));
+                }
+            });
+        }
+
+        [Fact]
         public void FriendsTabTakesTheTapAndTheFilterListsTheFriendsAtTables()
         {
             // J18: the friends tab of the table lobby looks up where the friends sit, lists those

@@ -20,7 +20,8 @@ public class MenuLobby : MenuBase
         GoogleAnalitics.TrackScreen("MenuLobby");
         RemovePanel();
         // The tables are refreshed (and then every 120 s) when the view is built or attached
-        // again; a detached view stopped its refreshes.
+        // again, a detached view having stopped its refreshes; an attached one refreshes once, so a
+        // category stored meanwhile (a new category's notice) shows its tables.
         if (m_MenuInstance.IsNULL())
         {
             m_MenuInstance = MenuUtils.CreateAndAttachView<MenuLobby>(LobbySlot());
@@ -35,6 +36,7 @@ public class MenuLobby : MenuBase
         else
         {
             MultiviewManager.instance.SwitchToView(m_MenuInstance.Slot);
+            m_MenuInstance.m_LobbyController.RefreshTables();
         }
     }
 
