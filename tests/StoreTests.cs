@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Network.Packets;
@@ -32,8 +33,6 @@ namespace Game.Tests
             m_Ui.Add("multiview").AddComponent<MultiviewManager>().Init();
             m_Account = Account.instance.Info;
             Account.instance.Info = new PlayerInfo { ID = 1001, Nick = "Guest1001", Amount = 5000, LotteryTicketsNum = 3 };
-            Payment.Products.Clear();
-            Payment.Products.Add(new Product { ID = "chips_1", LocalizedPrice = "1,99 €", Price = 1.99, Currency = "EUR" });
             PlayerLoop.Frame(0.02f);
         }
 
@@ -43,19 +42,24 @@ namespace Game.Tests
             MenuStore.DestroyInstance();
             MenuQuests.DestroyInstance();
             MenuSettings.DestroyInstance();
-            Payment.Products.Clear();
+            File.Delete(DeviceSettings);
             Account.instance.Info = m_Account;
             m_Ui.Dispose();
         }
 
         private UIButton Button(string _Name) => m_Ui.Find<UIButton>().First(b => b.name == _Name);
 
+        /// <summary>The settings file of the device the tests run on (its Play store's catalogue).</summary>
+        private static string DeviceSettings => Path.Combine(Environment.GetEnvironmentVariable("UNITY_DEVICE_ROOT"), "device.xml");
+
         [Fact]
         public void StoreListsOnlyTiersGooglePlayConfirmsAtItsLocalPricesAndFramesTheSelectedOne()
         {
-            // J53, J58, J71: the store opens on the chips page, which loads the tiers from the host and Google Play confirms
-            // the real-money ones with its localized price; a tier it does not sell is dropped,
+            // J53, J54, J58, J71: the store opens on the chips page, which loads the tiers from the host and Google Play confirms
+            // the real-money ones the device's catalogue sells with its localized price; a tier it does not sell is dropped,
             // tiers for coins are kept. No video provider is set up, so no free-chips banner.
+            // The Google Play tier's buy button is cancelled unpaid: the game's failure dialog, nothing posted.
+            File.WriteAllText(DeviceSettings, "<DEVICE><PRODUCT ID=\"chips_1\" PRICE=\"1.99\" LOCALIZED_PRICE=\"1,99 €\" CURRENCY=\"EUR\"/></DEVICE>");
             using (WebHost host = WebHost.Automation(TIERS))
             {
                 PaymentManager.instance.Initialize();
@@ -73,6 +77,13 @@ namespace Game.Tests
                 Assert.Empty(m_Ui.Find<UIOfferBanner>());
                 Assert.False(OffersManager.HasOffers(StoreItem.ItemType.Chips));
                 Assert.Equal(0, UIStore.UnreadCount);
+
+                if (DialogManager.instance == null)
+                    m_Ui.Add("dialogs").AddComponent<DialogManager>();
+                m_Ui.Find<UIButton>().First(b => b.name == "buy" && b.Text.Contains("1,99 €")).Action();
+                Assert.True(TestHost.RunUntil(() => TestHost.Shows(Language.Get("STORE_PURCHASE_FAILED")), 50), "no failure dialog");
+                Assert.True(UIProcessing.instance.IsNULL());
+                Assert.Equal(0, host.Count("pay_android.php"));
             }
         }
 
@@ -93,19 +104,14 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RealMoneyPurchaseStopsUnpaidAndOnlyATestPaidOneIsValidatedThenConsumed()
+        public void OnlyATestPaidRealMoneyPurchaseIsValidatedThenConsumed()
         {
-            // J54: Google Play's stand-in cancels; nothing goes to the payment host. A purchase
-            // the test pays is sent to pay_android.php and consumed once the host says OK.
+            // J54: a purchase the test pays is sent to pay_android.php and consumed once the host
+            // says OK (an unpaid one is cancelled; see the store test above).
             using (WebHost host = WebHost.Automation("{\"status\":\"OK\"}"))
             {
                 PaymentManager.instance.Initialize();
                 PaymentManager.StoreTier tier = new PaymentManager.StoreTier(string.Empty, "Small", "$1.99", "chips_1", 1000000, StoreItem.BadgeType.None, StoreItem.ItemType.Chips, 0, 1.99, false, null);
-
-                PaymentManager.instance.Purchase(tier);
-                TestHost.RunUntil(() => UIProcessing.instance.IsNULL(), 50);
-                Assert.True(UIProcessing.instance.IsNULL());
-                Assert.Equal(0, host.Count("pay_android.php"));
 
                 Payment.TestPays = true;
                 PaymentManager.instance.Purchase(tier);

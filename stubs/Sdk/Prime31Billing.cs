@@ -1,10 +1,14 @@
 // Stands in for the Prime31-style Google Play billing plugin (Prime31.Payment, Product, Purchase):
 // a store that answers unpaid. Billing is reported as supported, no earlier purchases are owned,
-// only the products listed in Payment.Products are offered (none unless a test adds some), and
-// every purchase attempt fails as cancelled. Only a test's own call makes it pay: setting
-// Payment.TestPays lets the next makePayment succeed.
+// the products offered are the device's catalogue (PRODUCT elements of its device.xml, see
+// AndroidDevice) and those a test adds to Payment.Products, and every purchase attempt fails as
+// cancelled. Only a test's own call makes it pay: setting Payment.TestPays lets the next
+// makePayment succeed.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Xml.Linq;
 using UnityEngine;
 
 namespace Prime31
@@ -51,7 +55,7 @@ namespace Prime31
         public static event Action ServiceDisconnected;
 
         /// <summary>
-        /// The products the store offers: empty in the stand-in; a test may add some.
+        /// The products a test adds to the device's catalogue.
         /// </summary>
         public static readonly List<Product> Products = new List<Product>();
         /// <summary>
@@ -112,7 +116,21 @@ namespace Prime31
                 _Failure("Billing is not initialized");
                 return;
             }
-            _Success(Products.FindAll(_Product => Array.IndexOf(_ProductIds, _Product.ID) >= 0).ToArray());
+            _Success(Products.Concat(AndroidDevice.SettingsElements("PRODUCT").Select(Catalogued)).Where(_Product => Array.IndexOf(_ProductIds, _Product.ID) >= 0).ToArray());
+        }
+
+        /// <summary>
+        /// A product of the device's catalogue: &lt;PRODUCT ID=".." PRICE="4.99" LOCALIZED_PRICE="€4.99" CURRENCY="EUR"/&gt;.
+        /// </summary>
+        private static Product Catalogued(XElement _Product)
+        {
+            return new Product()
+            {
+                ID = (string)_Product.Attribute("ID"),
+                LocalizedPrice = (string)_Product.Attribute("LOCALIZED_PRICE"),
+                Price = double.Parse((string)_Product.Attribute("PRICE"), CultureInfo.InvariantCulture),
+                Currency = (string)_Product.Attribute("CURRENCY")
+            };
         }
 
         /// <summary>

@@ -7,6 +7,7 @@
 //       <FRIEND ID=".." NAME=".." HAS_APP="1"/>*
 //     </TANGO>
 //     <APP SCHEMES="a,b" PROVIDER="content://.." LOGIN_TYPE="guest" LOGIN_TOKEN=".."/>*   sibling apps
+//     <PRODUCT ID=".." PRICE="4.99" LOCALIZED_PRICE="€4.99" CURRENCY="EUR"/>*   the Play store's catalogue
 //   </DEVICE>
 // The plugins: com.casino.utils.HWUtils (package facts from the app's settings file Project.xml, the
 // locale, diagonal, charge, installed apps' URL schemes, the login shared through content providers),
@@ -61,6 +62,14 @@ namespace UnityEngine
         internal static int ScreenSize(string _Name, int _Default)
         {
             return int.Parse(Setting(_Name, _Default.ToString()));
+        }
+
+        /// <summary>
+        /// The device settings' elements named _Name (the billing stand-in sells the PRODUCT ones).
+        /// </summary>
+        public static IEnumerable<XElement> SettingsElements(string _Name)
+        {
+            return Settings.Elements(_Name);
         }
 
         // The keyboard, as the player's finger uses it
