@@ -1,9 +1,9 @@
 // Stand-in for the player's finger: does, one after another, the steps named on the command line
 // (Player [--tap ID | --tap2 ID | --type TEXT | --key NAME]...), as a person would: taps a UI node (ID,
 // or PARENT/ID) once it is on screen, at the middle of its rect, through the engine's input (down for two
-// frames, then up; --tap2 with two fingers side by side); types TEXT on the soft keyboard once it shows
-// (in place of the field's text) and presses its Done; presses a key (a KeyCode name; Escape is
-// Android's back button) a moment after the step before.
+// frames, then up; --tap2 with two fingers side by side; the log names a tapped button's text); types
+// TEXT on the soft keyboard once it shows (in place of the field's text) and presses its Done; presses a
+// key (a KeyCode name; Escape is Android's back button) a moment after the step before.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -70,7 +70,8 @@ public class Finger : MonoBehaviour
         }
         Rect rect = node.RectInWCS;
         Vector3 point = UICamera.instance.GetComponent<Camera>().WorldToScreenPoint(new Vector3(rect.center.x, rect.center.y, 0f));
-        Debug.Log(string.Format("Finger: tap {0} at {1}", Taps.Dequeue(), point));
+        string text = node is UIButton ? ((UIButton)node).Text : null;
+        Debug.Log(string.Format("Finger: tap {0} at {1}{2}", Taps.Dequeue(), point, string.IsNullOrEmpty(text) ? string.Empty : " \"" + text + "\""));
         if (twoFingers)
             Input.SetTouches(new Touch { position = new Vector2(point.x - 20f, point.y) }, new Touch { position = new Vector2(point.x + 20f, point.y) });
         else
