@@ -303,8 +303,8 @@ namespace Game.Tests
         public void MoreGamesOpensTheStoreLinkAndFreeChipsVideosCarryTheProvidersParameters()
         {
             // J22: a sibling game not on the device opens its store page (the device has Google Play). J71: after login the
-            // free-chips item of the store data has Tapjoy asked with its own parameters.
-            string store = File.ReadAllText(Path.Combine(TestHost.RepositoryRoot(), "stubs", "GameServer", "www", "poker", "automation", "store_tiers.php"));
+            // free-chips item of the store data, found after a tier without video settings, has Tapjoy asked with its own parameters.
+            string store = "[{\"id\":\"gold_chips\",\"cost\":50,\"coins\":true}," + File.ReadAllText(Path.Combine(TestHost.RepositoryRoot(), "stubs", "GameServer", "www", "poker", "automation", "store_tiers.php")).Substring(1);
             using (WebHost host = new WebHost("http://127.0.0.1:8080/poker/automation/", _Path => _Path.Contains("store_tiers.php") ? store : string.Empty))
             using (NetworkTests network = new NetworkTests())
             using (NetworkTests.BootedGame game = new NetworkTests.BootedGame(network))

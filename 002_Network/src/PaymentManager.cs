@@ -167,7 +167,7 @@ public abstract class PaymentManager : MonoBehaviour
       foreach (object entry in list ?? new List<object>())
       {
         Dictionary<string, object> item = entry as Dictionary<string, object>;
-        if (item != null && item.ContainsKey("id") && item["video_providers"] is Dictionary<string, object>)
+        if (item != null && item.ContainsKey("id") && item.ContainsKey("video_providers") && item["video_providers"] is Dictionary<string, object>)
         {
           _Success(ParseFreeItem(item, _Request.ItemType));
           return;
