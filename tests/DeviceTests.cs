@@ -68,6 +68,8 @@ namespace Game.Tests
                 Assert.Equal("FINDUSERS -qErin -l20", server.Next(out x));
                 server.Answer(x, "FINDUSERS");
                 Assert.Contains("Erin", m_Ui.Find<UIPlayersListItem>().Select(_Item => _Item.Player.Nick));
+                // The card shows the first player found, not the stranger shown before.
+                Assert.Equal("Erin", m_Ui.Find<UIPlayerProfileCompact>().Single().Player.Nick);
             }
         }
 

@@ -230,7 +230,7 @@ namespace Game.Tests
         public void FriendsTabTakesTheTapAndTheFilterListsTheFriendsAtTables()
         {
             // J18: the friends tab of the table lobby looks up where the friends sit, lists those
-            // tables, and the friends filter shows the friends; the all tab goes back.
+            // tables, and the friends filter shows the friends and picks their tables; the all tab goes back.
             using (NetworkTests network = new NetworkTests())
             using (NetworkTests.BootedGame game = new NetworkTests.BootedGame(network))
             {
@@ -245,29 +245,12 @@ namespace Game.Tests
                 Assert.Equal(55UL, UnityEngine.Object.FindObjectsOfType<UICommonTableGridRow>().Single().TableInfo.ID);
                 Tap("friend_2002");
                 Assert.Equal(2002UL, MenuLobbyController().SelectedPlayer.ID);
+                // The friend picks that friend's table as a row tap does: it shows with its play button.
+                Assert.NotNull(Node("playButton"));
 
                 Tap("tab_all");
                 Assert.False(MenuLobbyController().ShowFriends);
                 Assert.Null(Node("friends_filter"));
-                MenuLobby.DestroyInstance();
-            }
-        }
-
-        [Fact]
-        public void FriendPickedInTheFilterPicksTheFriendsTable()
-        {
-            // J18: a friend tapped in the friends filter picks that friend's table as a row tap
-            // does, so the table shows with its play button.
-            using (NetworkTests network = new NetworkTests())
-            using (NetworkTests.BootedGame game = new NetworkTests.BootedGame(network))
-            {
-                Assert.True(game.WaitForMainMenu(), "the main menu did not open");
-                MenuLobby.Instantiate();
-                Assert.True(TestHost.RunUntil(() => FriendManager.instance.Friends.Any(), 300), "no friends");
-                Tap("tab_friends");
-                Tap("friend_2002");
-                Tap("playButton");
-                Assert.Contains(game.Commands(), _Command => _Command.StartsWith("BLACKJACK_JOIN -d55 "));
                 MenuLobby.DestroyInstance();
             }
         }

@@ -89,23 +89,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SearchPageShowsTheFirstPlayerFoundNotTheStrangerShownBefore()
-        {
-            // J44: after a search the card shows the first player found.
-            using (FakeGameServer server = new FakeGameServer())
-            {
-                UIFriends.Create(m_Ui.Root, "friends", new Rect(0f, 0f, 1200f, 600f), UIFriends.PageType.Search, null, null, false);
-                string x;
-                server.Next("GETSTRANGERS", out x);
-                server.Answer(x, "GETSTRANGERS");
-                m_Ui.Find<UIPlayersList>().Single().Search("Erin", true);
-                server.Next("FINDUSERS", out x);
-                server.Answer(x, "FINDUSERS");
-                Assert.Equal("Erin", m_Ui.Find<UIPlayerProfileCompact>().Single().Player.Nick);
-            }
-        }
-
-        [Fact]
         public void FriendsPageFollowsTheRefreshedBuddyListAndShowsTheFirstFriend()
         {
             // J38, J45: the Friends page shows FriendManager's list, refreshed from GETBUDDYLIST.
