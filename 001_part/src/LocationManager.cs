@@ -92,7 +92,7 @@ public class LocationManager : MonoBehaviour {
 		// Access granted and location value could be retrieved
 		else
 		{
-			if (maxWait > 0){
+			if (maxWait > 0 || AndroidLocationManager.Instance.HasLocation){
 				m_Latitude = Latitude;
 				m_Longitude = Longitude;
 			}
