@@ -10,8 +10,11 @@ public class SmsProviderPlugin
 
 	static SmsProviderPlugin()
 	{
-		// Created once, when the class is first used.
-		m_SmsProvider = new AndroidJavaObject("com.casino.service.SmsProvider", new object[0]);
+		// Created once on Android, when the class is first used.
+		if (Application.platform == RuntimePlatform.Android)
+		{
+			m_SmsProvider = new AndroidJavaObject("com.casino.service.SmsProvider", new object[0]);
+		}
 	}
 
 	public static bool IsSMSComposerAvailable()
