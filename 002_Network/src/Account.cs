@@ -1872,7 +1872,8 @@ public class Account
         if( ComplaintManager.instance != null )
             ComplaintManager.instance.Uninitialize();
 
-        MultiviewManager.instance.ResetLockButton();
+        if( ExtensionUINode.IsNotNULL( MultiviewManager.instance ) )
+            MultiviewManager.instance.ResetLockButton();
         
 		switch( LoginType )
 		{
