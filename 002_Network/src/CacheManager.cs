@@ -251,12 +251,9 @@ public class CacheManager
 		{
 			m_DeleteQueue = GetSortedByUsageFileArr(GetCacheDir());
 
-			// For 10 entries, offset = 4 and deletes = min(6, 5) = 5, so indices 4 to 8 leave the
-			// queue. For 501 entries, offset = 249 and deletes = 250, leaving 251 queued.
-			int offset = UnityEngine.Mathf.Max(0, (m_DeleteQueue.Count / 2) - 1);
-			int deletes = UnityEngine.Mathf.Min(UnityEngine.Mathf.Max(0, m_DeleteQueue.Count - offset), m_DeleteQueue.Count / 2);
-
-			m_DeleteQueue.RemoveRange(offset, deletes);
+			// The list is newest first, so its first half leaves the queue and the older half is
+			// deleted: for 10 entries indices 0 to 4 leave it, for 501 entries the 251 oldest stay.
+			m_DeleteQueue.RemoveRange(0, m_DeleteQueue.Count / 2);
 		}
 	}
 
