@@ -46,12 +46,15 @@ public class CardInfo : System.ICloneable
 	}
 
 	/// <summary>
-	/// This hash is based on the object, not on suit and value, so equal cards can hash differently
+	/// This hash is based on suit and value, so equal cards hash the same
 	/// in dictionaries and sets.
 	/// </summary>
 	public override int GetHashCode()
 	{
-		return base.GetHashCode();
+		unchecked
+		{
+			return (Suite.GetHashCode() * 31) + Value.GetHashCode();
+		}
 	}
 
 	public override string ToString()
