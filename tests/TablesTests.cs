@@ -284,6 +284,8 @@ namespace Game.Tests
                 PlayerManualBlackjack player = table.ManualPlayer;
                 Assert.Equal("BLACKJACK_CREATEBET -d55 -p1 -m50 -D1", tap("chip_50", "BLACKJACK_CREATEBET"));
                 Assert.Equal(950, player.BjInfo.DAmount);
+                // The bet's chip shows its value.
+                Assert.Contains(UnityEngine.Object.FindObjectsOfType<Chip>(), _Chip => !_Chip.InStore && _Chip.Label != null && _Chip.Label.GetComponent<TextMesh>().text == "<color=white>50</color>");
                 Assert.Equal("BLACKJACK_CONFIRMBET -d55 -p1 -m50 -D1", tap("blackjack_deal", "BLACKJACK_CONFIRMBET"));
                 Assert.Equal("BLACKJACK_HIT -d55 -p1 -h1 -D1", tap("blackjack_hit", "BLACKJACK_HIT"));
                 Assert.True(TestHost.RunUntil(() => player.BjInfo.Hands[0].Cards.Count == 3));

@@ -327,7 +327,7 @@ public class Chip : MonoBehaviour
     {
         // Label is not null-checked here or in SetLabelRotation, so a label must exist before
         // either is called.
-        Label.GetComponent<TextMesh>().text = string.Format("<color={0}>{1}</color>", Color.white, _Text);
+        Label.GetComponent<TextMesh>().text = string.Format("<color={0}>{1}</color>", "white", _Text);
     }
 
     public void SetLabelRotation(Quaternion _Quaternion)
