@@ -301,7 +301,12 @@ public class ChipCreatorManager : MonoBehaviour
 				foreach( GameObject lTopElement in m_TopElements )
 				{
 					if( lTopElement != null )
+					{
+						MeshFilter lFilter = lTopElement.GetComponent<MeshFilter>();
+						if( lFilter != null && lFilter.sharedMesh != null )
+							GameObject.DestroyImmediate( lFilter.sharedMesh );
 						GameObject.DestroyImmediate( lTopElement );
+					}
 				}
 
 			Release();
@@ -319,9 +324,9 @@ public class ChipCreatorManager : MonoBehaviour
 		public void RemoveChips( int _Num )
 		{
 			List<int> lColors = new List<int>( Colors );
-			// The removal starts one slot below Length - _Num. Example: five colours with _Num 2
-			// removes indices 2..3 and keeps the last colour.
-			lColors.RemoveRange( Mathf.Max( 0, Colors.Length - _Num - 1 ), Mathf.Min( Colors.Length, _Num ) );
+			// The removal starts at Length - _Num. Example: five colours with _Num 2
+			// removes indices 3..4, the top two colours.
+			lColors.RemoveRange( Mathf.Max( 0, Colors.Length - _Num ), Mathf.Min( Colors.Length, _Num ) );
 
 			SetHeight( Height - _Num, lColors.ToArray() );
 		}
@@ -514,13 +519,23 @@ public class ChipCreatorManager : MonoBehaviour
 				Color lInitialColor = m_ActiveTopElement.GetComponent<Renderer>().material.color;
 				m_ActiveTopElement.GetComponent<Renderer>().material.color =  new Color( lInitialColor.r, lInitialColor.g, lInitialColor.b, Mathf.Clamp01( _Phase ) );
 				// At full phase the shared material is put back in place of the per-renderer copy.
-				if( _Phase == 1.0f ) m_ActiveTopElement.GetComponent<Renderer>().material = m_TopMaterial;
+				if( _Phase == 1.0f )
+				{
+					Material lCopy = m_ActiveTopElement.GetComponent<Renderer>().material;
+					m_ActiveTopElement.GetComponent<Renderer>().material = m_TopMaterial;
+					UnityEngine.Object.Destroy( lCopy );
+				}
 			}
 			if( m_Label != null )
 			{
 				Color lInitialColor = m_Label.GetComponent<Renderer>().material.color;
 				m_Label.GetComponent<Renderer>().material.color =  new Color( lInitialColor.r, lInitialColor.g, lInitialColor.b, Mathf.Clamp01( _Phase ) );
-				if( _Phase == 1.0f ) m_Label.GetComponent<Renderer>().material = m_LabelMaterial;
+				if( _Phase == 1.0f )
+				{
+					Material lCopy = m_Label.GetComponent<Renderer>().material;
+					m_Label.GetComponent<Renderer>().material = m_LabelMaterial;
+					UnityEngine.Object.Destroy( lCopy );
+				}
 			}
 			foreach( StackMeshData lStackMesh in m_Meshes )
 			{
