@@ -221,6 +221,11 @@ namespace Game.Tests
             // Below the smallest chip one chip is still shown; the chip limit cuts the stack short.
             Assert.Equal(new[] { ChipType.Red }, ChipMath.ChangeChips(table, 3, true));
             Assert.Equal(new[] { ChipType.Green, ChipType.Red }, ChipMath.ChangeChips(table, 40, true, 2));
+            // A quarter of the worth of four relative chips takes one of them.
+            List<Chip> relative = Enumerable.Range(0, 4).Select(_ => new GameObject("chip").AddComponent<Chip>()).ToList();
+            relative.ForEach(_Chip => _Chip.Type = ChipType.Yellow);
+            Assert.Equal(new[] { ChipType.Yellow }, ChipMath.ChangeChipsRelative(table, relative, 100, 8));
+            relative.ForEach(_Chip => GameObject.DestroyImmediate(_Chip.gameObject));
         }
 
         [Fact]

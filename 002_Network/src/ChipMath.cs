@@ -54,7 +54,7 @@ public abstract class ChipMath
 
         chipsCount = Mathf.Min(chipsCount, _StackLimit);
 
-        int sameChips = Mathf.Min(_StackLimit, _RelativeChips.Count);
+        int sameChips = Mathf.Min(chipsCount, _RelativeChips.Count);
         for (int i = 0; i < sameChips; i++)
         {
             Chip item = _RelativeChips[i];
@@ -79,8 +79,7 @@ public abstract class ChipMath
     /// <param name="_Chips">Набор чипов который хотим заменить/расширить.</param>
     public static List<ChipType> ChangeDownChips(IChipInfoProvider _ChipInfo, List<Chip> _Chips, bool _MinimumStack, int _MaxChipsNum = int.MaxValue)
     {
-        List<ChipType> chips = ChipListToTypeList(_Chips);
-        return ChangeChips(_ChipInfo, GetChipsAmount(_ChipInfo, chips), _MinimumStack, _MaxChipsNum);
+        return ChangeChips(_ChipInfo, GetChipsAmount(_ChipInfo, _Chips), _MinimumStack, _MaxChipsNum);
     }
 
     /// <summary>
@@ -155,8 +154,8 @@ public abstract class ChipMath
 
     /// <summary>
     /// This is a memoised search for the fewest chips summing to _Amount, stored in _KnownResult
-    /// per amount. An amount equal to a nominal is one chip. An empty list means no combination was
-    /// stored.
+    /// per amount. An amount equal to a nominal is one chip. An empty list means no combination
+    /// exists.
     /// </summary>
     public static List<long> GetNominalsForAmount(List<long> _Nominals, long _Amount, Dictionary<long, List<long>> _KnownResult, int _MaxChipsCount = 64)
     {       
@@ -176,7 +175,7 @@ public abstract class ChipMath
         }
 
         //уже разменивали эту сумму - берем ее из кеша
-        if (_KnownResult.ContainsKey(_Amount) && _KnownResult[_Amount].Count > 0)
+        if (_KnownResult.ContainsKey(_Amount))
         {
             return _KnownResult[_Amount];
         }
@@ -202,7 +201,7 @@ public abstract class ChipMath
             // Recursive calls use the default limit of 64, not _MaxChipsCount.
             List<long> iterationResult = GetNominalsForAmount(_Nominals, amountWithoutCoin, _KnownResult);
 
-            if (iterationResult == null)
+            if (iterationResult == null || iterationResult.Count == 0)
             {
                 //если есть неразменяемый остаток от результата, то такой номинал пропускаем
                 continue;
