@@ -690,10 +690,8 @@ public class ChipStoreBlackjack : ChipStoreBase
 
 			_Container.Add(_NewChip);
 
-			// IndexOf finds the first match, so with repeated types the total is written on every
-			// chip whose type matches the first occurrence of the last type, not just on the top
-			// chip.
-			if (_ShowTotalCost && _ChipList.IndexOf(_ChipType) == _ChipList.Count - 1)
+			// The total is written only on the last chip created, which is the top chip.
+			if (_ShowTotalCost && _Num == _ChipList.Count)
 			{
 				_NewChip.SetText(_TotalAmount.ToString());
 			}
