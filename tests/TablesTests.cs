@@ -542,6 +542,9 @@ namespace Game.Tests
                     NetUtils.ProcessDesk(0, XDocument.Parse(Desk(ev)))();
                 Assert.True(TestHost.RunUntil(() => bob.Money == 450, 50));
                 Assert.Equal(50, bob.BjInfo.Hands.Single().Amount);
+                // The tray's 20 chips of the 500 cover the 450 too: the bet's end adds none.
+                bob.UpdateStackValue();
+                Assert.Equal(20, table.TableSetup.PlayerPlaces[bob.PlaceIndex].TrayPlace.GetComponentsInChildren<Chip>().Count(_Chip => !_Chip.InStore));
                 // The seat's hands carry the chips over (the stand-in engine plays no clip
                 // events, so the flight itself does not end here).
                 Assert.False(table.DealerAnimator.ChipAnimationsAreDone());

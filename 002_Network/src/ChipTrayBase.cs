@@ -233,19 +233,21 @@ public abstract class ChipTrayBase : MonoBehaviour, IChipTray, IChipFrom
 			totalChipsNum += chipPair;
 		if (totalChipsNum > ChipsLimit())
 		{
-			// Integer division: the scale factor is truncated before it is stored as a float, so
-			// 25 chips against a limit of 10 gives 2, not 2.5, and each colour count is then
-			// divided by 2.
-			float delta = totalChipsNum / ChipsLimit();
+			// The scale factor is computed in floating point, so 25 chips against a limit of 10
+			// gives 2.5, and each colour count is then divided by 2.5.
+			float delta = (float)totalChipsNum / ChipsLimit();
 			foreach (var chipPair in new Dictionary<ChipType, int>(chipsNum).Keys)
 			{
 				chipsNum[chipPair] = Mathf.CeilToInt(chipsNum[chipPair] / delta);
-				// Subtracts the chips of this colour already in the tray, so a refresh adds only
-				// the missing ones and never removes any. A negative result is clamped to zero on
-				// the next line.
-				chipsNum[chipPair] -= ChipNum(chipPair);
-				chipsNum[chipPair] = Mathf.Max(0, chipsNum[chipPair]);
 			}
+		}
+		foreach (var chipPair in new Dictionary<ChipType, int>(chipsNum).Keys)
+		{
+			// Subtracts the chips of this colour already in the tray, so a refresh adds only
+			// the missing ones and never removes any. A negative result is clamped to zero on
+			// the next line.
+			chipsNum[chipPair] -= ChipNum(chipPair);
+			chipsNum[chipPair] = Mathf.Max(0, chipsNum[chipPair]);
 		}
 				
 		foreach (var chipNumPair in chipsNum.Keys)
