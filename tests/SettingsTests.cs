@@ -169,6 +169,8 @@ namespace Game.Tests
             CurrencyInfo euro = new CurrencyInfo("{\"user_currency\":\"EUR\",\"usd_exchange\":0.5,\"usd_exchange_inverse\":2.0}");
             Assert.Equal("EUR", euro.UserCurrency);
             Assert.Equal("2.468,00 €", euro.UsdPriceToString(1234.0));
+            // A whole-number rate comes as a JSON integer.
+            Assert.Equal("2.468,00 €", new CurrencyInfo("{\"user_currency\":\"EUR\",\"usd_exchange\":0.5,\"usd_exchange_inverse\":2}").UsdPriceToString(1234.0));
         }
 
         [Fact]

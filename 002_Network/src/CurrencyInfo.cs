@@ -109,10 +109,9 @@ public class CurrencyInfo
 				throw new Exception("Unsupported currency code: " + UserCurrency);
 			}
 
-			// Direct casts need JSON floats; an integer value such as 1 throws and falls back to
-			// USD at rate 1.
-			UsdExchange = (double)_CurrencyInfo["usd_exchange"];
-			UsdExchangeReverse = (double)_CurrencyInfo["usd_exchange_inverse"];
+			// Rates are converted from JSON floats or integers alike.
+			UsdExchange = Convert.ToDouble(_CurrencyInfo["usd_exchange"], CultureInfo.InvariantCulture);
+			UsdExchangeReverse = Convert.ToDouble(_CurrencyInfo["usd_exchange_inverse"], CultureInfo.InvariantCulture);
 		}
 		catch(Exception e)
 		{
