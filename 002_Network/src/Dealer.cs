@@ -575,6 +575,7 @@ public class Dealer : MonoBehaviour
             PlaceCard(_OpenedCard, handDesc, 0, false);
             // Instant path: the opened card goes to slot 0 and the card being turned goes to slot
             // 1 with no animation.
+            _CardToOpen.Info = _CardInfo;
             PlaceCard(_CardToOpen, handDesc, 1, false);
 
             if (_OnFinish != null)
@@ -741,7 +742,7 @@ public class Dealer : MonoBehaviour
         m_C1 = null;
         if (_Instant)
         {
-            PlaceCard(_Card, _Desc, _CardIndex, false);
+            PlaceCard(_Card, _Desc, trueIndex, false);
             if (_OnFinish != null)
                 _OnFinish();
             return;
