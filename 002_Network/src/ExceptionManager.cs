@@ -12,7 +12,8 @@ public class ExceptionManager : MonoBehaviour
 {
 	private	const string	LOGS_FILENAME = "Exception.log";
 
-	private	string	ExceptionFilePath { get { return Path.Combine(Application.temporaryCachePath, LOGS_FILENAME); } }
+	private	string	m_ExceptionFilePath;
+	private	string	ExceptionFilePath { get { return m_ExceptionFilePath; } }
 
 	static ExceptionManager()
 	{PluginUtility.CreateSinglton<ExceptionManager>();}
@@ -20,6 +21,7 @@ public class ExceptionManager : MonoBehaviour
 
 	void Awake()
 	{
+		m_ExceptionFilePath = Path.Combine(Application.temporaryCachePath, LOGS_FILENAME);
 		// The handler can be called from any thread, so it only writes a file and does not touch
 		// Unity objects.
 		Application.logMessageReceivedThreaded += LogException;
