@@ -46,6 +46,7 @@ using System.Xml.Linq;
     {
       char[] nodeNameSeparator = { '/' };
       XElement result = null;
+      bool started = false;
 
       if (_Occurs == null)
       {
@@ -53,12 +54,14 @@ using System.Xml.Linq;
         string[] childNames = _Path.Split(nodeNameSeparator);
         foreach (string cn in childNames)
         {
-          // Once result is null, the next non-empty segment restarts from _Element instead of
-          // staying null, so a missing middle level does not reliably end the lookup as null.
+          // Once a level is missing, result stays null for the remaining segments.
           if (!string.IsNullOrEmpty(cn))
-            result = result == null
+          {
+            result = !started
                           ? _Element.Element(cn)
-                          : result.Element(cn);
+                          : result == null ? null : result.Element(cn);
+            started = true;
+          }
         }
       }
       else
