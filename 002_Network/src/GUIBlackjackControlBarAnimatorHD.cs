@@ -612,12 +612,13 @@ public class GUIBlackjackControlBarAnimatorHD: UINode
 
 				if (lRectA == null && lRectB != null)
 				{
-					// Only alpha is animated when fading; the rect is left where it was, so a
-					// fading-in node appears at its old position.
+					// Only alpha is animated when fading out; the rect is left where it was. A
+					// fading-in node is placed at its target rect.
 					lNode.Color = new Color(1, 1, 1, 1 - Phase);
 				}
 				else if (lRectB == null && lRectA != null)
 				{
+					lNode.Rect = lRectA.Value;
 					lNode.Color = new Color(1, 1, 1, Phase);
 				}
 				else
