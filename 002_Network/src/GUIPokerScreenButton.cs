@@ -109,7 +109,7 @@ public class GUIPokerScreenButton : UIButton
 		control.SetActions(_OnClick, _OnToggle);
 		control.CreateFrame( FrameStyle);
 		// Applied after the children exist so they show or hide for the start type.
-		control.SetState(_Type);
+		control.CurrentType = _Type;
 		
 		return control ;
 	}
