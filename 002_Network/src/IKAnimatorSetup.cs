@@ -130,7 +130,7 @@ public class IKAnimatorSetup : MonoBehaviour
 							break;
 						}
 					}
-					if(l_DstData != null)
+					if(l_DstData != null && HandDesc != null)
 					{
 						string l_Modifer = GetModifer(l_DstData.StateMask, HandDesc, m_CardIndex);
 						IKModifier l_DstModifier = m_TargetMap.ContainsKey(l_Modifer) ? m_TargetMap[l_Modifer] : null;
