@@ -349,6 +349,23 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void LoginStartedWhileAnotherIsPendingLogsInWithoutTheRetryDialog()
+        {
+            // The first guest login gets no reply; a second one replaces it.
+            int logins = 0;
+            Func<string, string, string> answer = (_Command, _X) =>
+                _Command.StartsWith("LOGINGUEST") && ++logins == 1 ? "<R><R X=\"99999\" CODE=\"OK\"/></R>" : null;
+            using (BootedGame game = new BootedGame(this, answer))
+            {
+                Assert.True(TestHost.RunUntil(() => logins == 1, 200, 0.05f), "no first login");
+                // The login screen's guest button.
+                typeof(MenuLogin).GetMethod("GuestLogin", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(MultiviewManager.instance.GetViewInSlot(MultiviewSlot.TopLeft), null);
+                Assert.True(game.WaitForMainMenu(), "the second login did not open the main menu");
+                Assert.Empty(UnityEngine.Object.FindObjectsOfType<UIDialogDisconnected>());
+            }
+        }
+
         private static UIButton Button(string _Text) => UnityEngine.Object.FindObjectsOfType<UIButton>().Last(_Button => _Button.Text == _Text);
 
         /// <summary>

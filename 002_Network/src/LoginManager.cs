@@ -33,6 +33,8 @@ public class LoginManager : MonoBehaviour {
     /// previous unresolved one, and the cancel spreads to its pending connect and login attempts.
     /// </summary>
     private static Deferred<Network.Packets.Login.ResponseArgs> m_GameLoginCommon = null;
+    /// <summary>The cancel reason of a login replaced by a newer one.</summary>
+    public const string LOGIN_REPLACED = "LOGIN_REPLACED";
     private Deferred<WebPlatform> m_GetWebPlatform = null;
 
     public static LoginManager Instance
@@ -174,9 +176,10 @@ public class LoginManager : MonoBehaviour {
 	/// missed.
 	/// </summary>
 	public static Promise<Network.Packets.Login.ResponseArgs> LoginConnect(Func<Deferred<Network.Packets.Login.ResponseArgs>> _SendLoginPacket) {
-		if (m_GameLoginCommon != null && !m_GameLoginCommon.IsResolved)
-			m_GameLoginCommon.Cancel();
+		var previousLogin = m_GameLoginCommon;
 		m_GameLoginCommon = new Deferred<Network.Packets.Login.ResponseArgs>();
+		if (previousLogin != null && !previousLogin.IsResolved)
+			previousLogin.Cancel(LOGIN_REPLACED);
 		WaitForConnect(_SendLoginPacket);
 		
 		GameClient.instance.Connect(true);
@@ -214,6 +217,7 @@ public class LoginManager : MonoBehaviour {
 	private static void WaitForLogin(Func<Deferred<Network.Packets.Login.ResponseArgs>> _SendLoginPacket) {
 		Print.Log ("LoginManager.WaitForLogin");
 		var gameClientLoginAttempt = _SendLoginPacket();
+		var loginCommon = m_GameLoginCommon;
 		m_GameLoginCommon.OnCancel(gameClientLoginAttempt.Cancel);
 
         // Set when the connection drops during the attempt. Failure or cancellation caused by that
@@ -263,9 +267,9 @@ public class LoginManager : MonoBehaviour {
         });
         gameClientLoginAttempt.OnCancel((s) =>
         {
-            // A cancel that is not caused by a drop is handled like one: the client disconnects
-            // and the retry dialog opens.
-            if (!isDisconnected)
+            // A cancel that is not caused by a drop or by a newer login is handled like a drop:
+            // the client disconnects and the retry dialog opens.
+            if (!isDisconnected && loginCommon == m_GameLoginCommon)
             {
                 GameClient.instance.Disconnect(false, false);
                 dcHandler();
