@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using AltLinq;
 
@@ -332,9 +333,9 @@ namespace Network.Packets
 		public override void OnSendPacket() {
 			base.OnSendPacket();
 
-			// The metric is sent after the base send and carries the full command text, including
-			// the session and A/B parameters.
-			MetricsManager.instance.Send( MetricsEventType.PRELOGIN, new Dictionary<string, string> { { "desired_uid", Account.LastUID.ToString() }, { "command", Data } } );
+			// The metric is sent after the base send and carries the command text, including the
+			// session and A/B parameters, but without the password argument.
+			MetricsManager.instance.Send( MetricsEventType.PRELOGIN, new Dictionary<string, string> { { "desired_uid", Account.LastUID.ToString() }, { "command", Regex.Replace( Data, @" -p\S*", string.Empty ) } } );
 		}
 
 		/// <summary>
