@@ -90,6 +90,8 @@ public class PrerenderSystem : MonoBehaviour
 		// main camera sees is cached except the quad's own layer.
 		m_PrerenderLayer = (ShadowSystem.instance.IsDisabled) ? 1 << LayerMask.NameToLayer ("Prerender") : m_MainCamera.cullingMask & ~(1 << m_PrerenderPlane.layer);
 		m_PrerenderCamera.cullingMask = m_PrerenderLayer;
+		// Treat the state before Init as changed, so the first static frame renders the texture.
+		m_LastWasChanged = true;
 	}
 
 	/// <summary>
