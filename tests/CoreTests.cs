@@ -141,6 +141,11 @@ namespace Game.Tests
                 Assert.Equal(5, RemoteConfig.RateMaxDays);
                 Assert.Equal(Project.SendChipsMode.SendAndBuy, RemoteConfig.SendChipsMode);
                 Assert.Equal(new List<AccountType> { AccountType.Guest, AccountType.Facebook }, RemoteConfig.AvaibleLoginTypes);
+                // A missing fractional key gives its default also where the device writes 0,2.
+                System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                try { Assert.Equal(0.2f, RemoteConfig.RateWinCoeff); }
+                finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
                 // The reply is kept for the next start.
                 Assert.Contains("rc_site_url", PlayerPrefsController.GetString("REMOTE_CONFIG_1", "{}"));
             }

@@ -550,7 +550,7 @@ public class RemoteConfig
 	{
 		float result = 0.0f;
 		// Parses with the invariant culture, so "0.5" reads the same on every device locale.
-		if (!float.TryParse(Get(_Key, _Default.ToString()), NumberStyles.Any, CultureInfo.InvariantCulture, out result)) {
+		if (!float.TryParse(Get(_Key, _Default.ToString(CultureInfo.InvariantCulture)), NumberStyles.Any, CultureInfo.InvariantCulture, out result)) {
 			return _Default;
 		}
 
@@ -650,9 +650,11 @@ public class RemoteConfig
 		
 		try
 		{
-			// Non-object JSON gives null without an exception, and that text is still saved to the
-			// cache.
+			// Non-object JSON gives null without an exception; it is treated as a parse failure and
+			// is not saved to the cache.
 			m_Dict = MiniJSON.Deserialize(_Value) as Dictionary<string, object>;
+			if (m_Dict == null)
+				throw new System.FormatException("Remote config is not a JSON object");
 			PlayerPrefsController.SetString(REMOTE_CONFIG_KEY, _Value);
 		}
 		catch(System.Exception e)
