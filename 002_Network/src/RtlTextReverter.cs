@@ -52,6 +52,10 @@ public class RtlTextReverter
 			{
 				linkedListNode.Value.Close = i;
 				linkedListNode = linkedListNode.Previous;
+				while (linkedListNode != null && linkedListNode.Value.Close.HasValue)
+				{
+					linkedListNode = linkedListNode.Previous;
+				}
 			}
 			else if (charHunk.Direction == CharHunkDirection.Paired)
 			{
@@ -79,6 +83,7 @@ public class RtlTextReverter
 				break;
 			}
 		}
+		bool isFirstRtl = m_IsFirstRtl;
 		UIString uIString = UIString.CreateWithCapacity(_Piece.Length);
 		UIString uIString2 = UIString.CreateWithCapacity(_Piece.Length);
 		UIString uIString3 = UIString.CreateWithCapacity(_Piece.Length);
@@ -115,6 +120,7 @@ public class RtlTextReverter
 				// The bracket contents are reordered recursively, with offset mapping substring
 				// indices back to the original line so the pair list still matches.
 				UIString uIString4 = ProcessPiece(_Original.Substring(value.Open + 1, value.Close.Value - value.Open - 1), _Paires, value.Open + 1, _Original);
+				linkedListNode = _Paires.First;
 				uIString4.Prepend(_Original[value.Open]);
 				uIString4.Append(_Original[value.Close.Value]);
 				// Skips past the whole bracketed run; its length is the inner text plus both
@@ -197,7 +203,7 @@ public class RtlTextReverter
 		{
 			uIString2.Prepend(uIString3.Revert());
 		}
-		else if (flag2 && m_IsFirstRtl)
+		else if (flag2 && isFirstRtl)
 		{
 			uIString.Prepend(uIString3.Revert());
 			uIString2.Prepend(uIString);
