@@ -35,25 +35,27 @@ public abstract class SocialManager : MonoBehaviour
             var Prev = m_Login;
             // The fresh deferred is swapped in before validation, so callers that arrive during
             // revalidation wait on that check rather than on the old result.
-            m_Login = new Deferred<string>();
+            var Next = new Deferred<string>();
+            m_Login = Next;
             Prev.OnResolved(() =>
             {
                 ValidateLogin((s, e) =>
                 {
+                    if (Next.IsResolved) return;
                     if (!String.IsNullOrEmpty(e))
                     {
                         // A validation error triggers a full re-login. The DoLogin fail reason is
                         // not passed on.
-                        DoLogin().OnSuccess(() => m_Login.Success())
-                                 .OnFail(r => m_Login.Fail())
-                                 .OnCancel(() => m_Login.Cancel());
+                        DoLogin().OnSuccess(() => Next.Success())
+                                 .OnFail(r => Next.Fail())
+                                 .OnCancel(() => Next.Cancel());
                     }
-                    else if (Prev.IsCancelled) m_Login.Cancel();
-                    else if (Prev.IsFailed) m_Login.Fail(e);
-                    else if (Prev.IsSuccess) m_Login.Success();
+                    else if (Prev.IsCancelled) Next.Cancel();
+                    else if (Prev.IsFailed) Next.Fail(e);
+                    else if (Prev.IsSuccess) Next.Success();
                 });
             });
-            return m_Login;
+            return Next;
         }
         if (m_Login != null)
         {
