@@ -63,10 +63,10 @@ public class TangoSocialManager : FriendListProviderSocialManager
     {
         var d = new Deferred<string>();
                 
-        // Only TangoFriend entries are sent, and others are silently dropped. _Friends must not be
-        // null despite its default, because OfType would throw on null. The redeem code goes as a
+        // Only TangoFriend entries are sent, and others are silently dropped. A null _Friends is
+        // treated as an empty list. The redeem code goes as a
         // separate argument, so the text is built with an empty code.
-        TangoController.Instance.Invite(_Friends.OfType<TangoFriend>().Select(f => f.Id).ToArray(),
+        TangoController.Instance.Invite((_Friends ?? new List<SocialFriend>()).OfType<TangoFriend>().Select(f => f.Id).ToArray(),
             string.Format(Language.Get("FRIENDS_INVITE_DIALOG_EMAIL_TITLE"), AppConfig.LOCALIZED_TITLE_NAME),
             GetInviteSocialText(string.Empty),
             Language.Get("FRIENDS_INVITE_DIALOG_LINK"),
