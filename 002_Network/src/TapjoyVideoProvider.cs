@@ -64,6 +64,8 @@ public class TapjoyVideoProvider : VideoProvider, ITapjoyEvent
 
 		// Each request replaces the previous event, so ShowVideo always shows the most recent
 		// request.
+		m_TapjoyContentAvailable = false;
+		m_TapjoyContentReady = false;
 		m_TapjoyEvent = new TapjoyEvent(eventName, eventParameter, this);
 		m_TapjoyEvent.EnablePreload(true);
 		m_TapjoyEvent.Send();
