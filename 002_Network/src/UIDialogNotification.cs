@@ -32,7 +32,7 @@ public class UIDialogNotification {
             }
         };
 		UINode pivot = null;
-        dialog = UIDialogModal.Instantiate(UIDialogGeneralTransaction.ID, Account.instance.DialogHolder, new UISize(756, 560), (_DialogRect) => {
+        dialog = UIDialogModal.Instantiate(ID, Account.instance.DialogHolder, new UISize(756, 560), (_DialogRect) => {
 			// The pivot's x sits at half the dialog width, e.g. 378 for the 756-wide dialog.
 			pivot = UINode.Create(null, "dialog_pivot", new Rect(0.5f * _DialogRect.width, 0, _DialogRect.width, _DialogRect.height), true);
             UIWindowFrame.Create(pivot, "Window_NotificationDialog", pivot.RectInLCS, (frame, frameRect) => {
