@@ -17,11 +17,10 @@ namespace UIHtml
         private bool m_OwnAtlas;
 
         /// <summary>
-        /// Height uses the style height only when a width is set, so a height with no width still
-        /// gives 400, and a width with no height gives 0.
+        /// Images default to 400 high when no height is given.
         /// </summary>
         protected override float CalcHeight(float _Width) =>
-            ((this.NodeStyle.Width != 0f) ? this.NodeStyle.Height : 400f);
+            ((this.NodeStyle.Height != 0f) ? this.NodeStyle.Height : 400f);
 
         public override void CalcRectForChilds()
         {
