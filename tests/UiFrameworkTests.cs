@@ -197,6 +197,19 @@ namespace Game.Tests
             Assert.NotEmpty(dom.GetChilds());
             Assert.True(dom.RectInLCS.height > 0f);
 
+            // A link wrapped over two lines is split there, and a blank link is no error.
+            m_Ui.RenderObject.GetComponent<UIRender>().Init();
+            UINode narrow = UINode.Create(m_Ui.Root, "narrow", new Rect(0f, 0f, 120f, 400f));
+            UIHtml.DOM links = UIHtml.DOM.Create(narrow, "<html><body><p>Read the <a href='a'>rules of</a> the game<a href='b'> </a></p></body></html>");
+            resized = false;
+            links.OnSizeChanged += () => resized = true;
+            links.StartCoroutine(links.ParseCoroutine(narrow));
+            Assert.True(TestHost.RunUntil(() => resized));
+            List<string> linkTexts = new List<string>();
+            foreach (UIButton link in links.GetComponentsInChildren<UIButton>(true))
+                linkTexts.Add(link.Text);
+            Assert.Equal(new[] { "rules", "of" }, linkTexts);
+
             UIHtml.DOM broken = UIHtml.DOM.Create(page, "<html><div><hr/></div></html>");
             broken.StartCoroutine(broken.ParseCoroutine(page));
             Assert.True(TestHost.RunUntil(() => broken.Error == UIHtml.DOM.ERROR.PARSE_ERROR, 20));

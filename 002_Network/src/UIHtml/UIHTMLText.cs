@@ -44,7 +44,7 @@ namespace UIHtml
 				{
 					string text2 = UIHTMLText.FixHtmlSymbols(current.InnerText);
 					
-					text2 = UIHTMLText.RemoveEmptyLines(text2);
+					text2 = UIHTMLText.RemoveEmptyLines(text2) ?? string.Empty;
 					if (current.Name == "a")
 					{
 						list.Add(new UIHTMLText.Link
@@ -159,9 +159,8 @@ namespace UIHtml
 				List<int> list3 = new List<int>();
 				int num3 = 0;
 				
-				// Splits each wrapped line into plain and link fragments. Links are assumed to
-				// start in the line that contains their position and not to cross a line break;
-				// otherwise Substring goes out of range.
+				// Splits each wrapped line into plain and link fragments. A link that crosses a
+				// line break is split, and its remainder continues on the next line.
 				while (num2 < this.m_Links.Count)
 				{
 					UIHTMLText.Link link = this.m_Links[num2];
@@ -172,17 +171,23 @@ namespace UIHtml
 						break;
 					}
 					
-					list2.Add(list[i].Substring(num3, link.Position - num - num3));
+					list2.Add(list[i].Substring(num3, Math.Max(link.Position - num, 0) - num3));
 					
 					num3 += list2[list2.Count - 1].Length;
 					
 					// -1 marks a plain fragment; any other value indexes m_Links.
 					list3.Add(-1);
 					
-					list2.Add(list[i].Substring(num3, link.Length));
+					int linkEnd = Math.Min(link.Position + link.Length - num, list[i].Length);
+					list2.Add(list[i].Substring(num3, linkEnd - num3));
 					list3.Add(num2);
 				
-					num3 += link.Length;
+					num3 = linkEnd;
+					
+					if (link.Position + link.Length > num + list[i].Length)
+					{
+						break;
+					}
 					
 					num2++;
 				}
@@ -191,6 +196,11 @@ namespace UIHtml
 				list3.Add(-1);
 					
 				num += list[i].Length;
+				// The splitter drops the space or line feed it breaks a line at.
+				if (num < this.m_Content.Length && (this.m_Content[num] == ' ' || this.m_Content[num] == '\n'))
+				{
+					num++;
+				}
 				
 				UINode lastButton = null;
 				
