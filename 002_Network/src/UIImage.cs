@@ -348,7 +348,11 @@ public class UIImage : UINode
 		if( !Destroying )
 		{
 			if( m_MeshFilter != null )
+			{
+				if( m_MeshFilter.sharedMesh != null )
+					DestroyImmediate( m_MeshFilter.sharedMesh );
 				DestroyImmediate( m_MeshFilter );
+			}
 			if( m_MeshRenderer != null )
 				DestroyImmediate( m_MeshRenderer );
 		}
@@ -400,7 +404,11 @@ public class UIImage : UINode
 			if( !Destroying )
 			{
 				if( m_MeshFilter != null )
+				{
+					if( m_MeshFilter.sharedMesh != null )
+						DestroyImmediate( m_MeshFilter.sharedMesh );
 					DestroyImmediate( m_MeshFilter );
+				}
 				if( m_MeshRenderer != null )
 					DestroyImmediate( m_MeshRenderer );
 			}
