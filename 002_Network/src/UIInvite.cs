@@ -63,7 +63,7 @@ public class UIInvite : UINode
             (InviteManager.IsSocialAbailable ? 165f : 0f);
         float buttonsHeight = 185f;
 
-        Rect buttonsRect = new Rect(_Rect.x + 221, _Rect.y + 398f, _Rect.width - 221f - 56f, buttonsHeight);
+        Rect buttonsRect = new Rect(RectInLCS.x + 221, RectInLCS.y + 398f, RectInLCS.width - 221f - 56f, buttonsHeight);
 
         float xOffset = buttonsRect.x + (buttonsRect.width - buttonsWidth) * .5f;
 
