@@ -80,7 +80,8 @@ public class UIPokerTable : UINode
         //--------------------------------------------------
         // Scale and move table mesh to rect
 
-        obj.transform.localPosition = obj.transform.localPosition.SetXY((RectInLCS.center - (Vector2)mouldMesh.bounds.center).ToVector3());
+        Vector2 meshScale = new Vector2(RectInLCS.width / mouldMesh.bounds.size.x, -RectInLCS.height / mouldMesh.bounds.size.y);
+        obj.transform.localPosition = obj.transform.localPosition.SetXY((RectInLCS.center - Vector2.Scale((Vector2)mouldMesh.bounds.center, meshScale)).ToVector3());
         // Y scale is negative to flip the mesh from Unity's y-up to the UI's y-down; e.g. a
         // 1000-wide rect over a 10-wide mesh gives x scale 100.
         obj.transform.localScale = obj.transform.localScale.SetXY(new Vector3(RectInLCS.width / mouldMesh.bounds.size.x, -RectInLCS.height / mouldMesh.bounds.size.y, 1));

@@ -69,6 +69,12 @@ namespace UnityEngine
             return new Vector2(Math.Max(_A.x, _B.x), Math.Max(_A.y, _B.y));
         }
 
+        /// <summary>Multiplies two vectors component by component.</summary>
+        public static Vector2 Scale(Vector2 _A, Vector2 _B)
+        {
+            return new Vector2(_A.x * _B.x, _A.y * _B.y);
+        }
+
         public static Vector2 operator +(Vector2 _A, Vector2 _B) { return new Vector2(_A.x + _B.x, _A.y + _B.y); }
         public static Vector2 operator -(Vector2 _A, Vector2 _B) { return new Vector2(_A.x - _B.x, _A.y - _B.y); }
         public static Vector2 operator -(Vector2 _A) { return new Vector2(-_A.x, -_A.y); }
