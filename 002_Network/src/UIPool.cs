@@ -68,6 +68,11 @@ public class UIPool : MonoBehaviour
         m_Pool.Clear();
     }
 
+    private void OnDestroy()
+    {
+        DoDestroy();
+    }
+
     public static T CreateObject<T>() where T : UINode
     {
         PoolData Pool;
