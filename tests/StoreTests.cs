@@ -320,6 +320,20 @@ namespace Game.Tests
             Account.instance.EnableVibration = vibration;
         }
 
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void CardsSettingsPageShowsTheFourOfDiamondsBesideTheAce(bool _Hints)
+        {
+            // The cards page, hints on or off: the sixth card ends before the last one starts.
+            bool hints = Account.instance.EnableCardHints;
+            Account.instance.EnableCardHints = _Hints;
+            UISettingsCards.Create(m_Ui.Root, "cards", new Rect(0f, 0f, 1000f, 600f));
+            Account.instance.EnableCardHints = hints;
+            Func<string, Rect> card = _Name => m_Ui.Find<UIImage>().First(i => i.name == _Name).Rect;
+            Assert.True(card("FourDiamonds").xMax <= card("AceClubs").xMin);
+        }
+
         [Fact]
         public void PushSettingsPageLoadsTheServersFlagsAndSendsEveryChange()
         {

@@ -73,9 +73,9 @@ public class UISettingsCards : UINode
 			this.CreateDarkCard("TwoClubs", new Rect(num + 180f, num2, 84f, 112f), UIRender.GetStyle("TwoClubs"));
 			this.CreateHighlightedCard("FourHearts", new Rect(num + 270f, num2, 84f, 112f), UIRender.GetStyle("FourHearts"));
 			this.CreateDarkCard("KingClubs", new Rect(num + 360f, num2, 84f, 112f), UIRender.GetStyle("KingClubs"));
-			// This card sits 45 units further right than the even 90-unit step, so the row spans
-			// 495 + 84 = 579 of the 630 units used for centring.
-			this.CreateHighlightedCard("FourDiamonds", new Rect(num + 450f + 45f, num2, 84f, 112f), UIRender.GetStyle("FourDiamonds"));
+			// This card keeps the even 90-unit step, so the row spans
+			// 540 + 84 = 624 of the 630 units used for centring.
+			this.CreateHighlightedCard("FourDiamonds", new Rect(num + 450f, num2, 84f, 112f), UIRender.GetStyle("FourDiamonds"));
 			this.CreateDarkCard("AceClubs", new Rect(num + 540f, num2, 84f, 112f), UIRender.GetStyle("AceClubs"));
 		}
 		else
@@ -85,7 +85,7 @@ public class UISettingsCards : UINode
 			this.CreateDarkCard("TwoClubs", new Rect(num + 180f, num2, 84f, 112f), UIRender.GetStyle("TwoClubs"));
 			UIImage.Create(this.m_Container, "FourHearts", new Rect(num + 270f, num2, 84f, 112f), UIRender.GetStyle("FourHearts"));
 			UIImage.Create(this.m_Container, "KingClubs", new Rect(num + 360f, num2, 84f, 112f), UIRender.GetStyle("KingClubs"));
-			UIImage.Create(this.m_Container, "FourDiamonds", new Rect(num + 450f + 45f, num2, 84f, 112f), UIRender.GetStyle("FourDiamonds"));
+			UIImage.Create(this.m_Container, "FourDiamonds", new Rect(num + 450f, num2, 84f, 112f), UIRender.GetStyle("FourDiamonds"));
 			UIImage.Create(this.m_Container, "AceClubs", new Rect(num + 540f, num2, 84f, 112f), UIRender.GetStyle("AceClubs"));
 		}
 	}
