@@ -142,7 +142,7 @@ public class UISocialFriendProfile : UILinkedList {
 			// neighbouring nodes.
 			UIButton.Create(m_InviteGroup, string.Format("invite_{0}_friend_button", friendsProvider.InviteFriendsLabel.ToLowerInvariant()),
 				new Rect(m_InviteGroup.RectInLCS.width / 3, shift, m_InviteGroup.RectInLCS.width / 3 - 2, height - 2), true, true, false,
-				Language.Get("FRIENDS_DIALOG_GAME_INVITE_STATUS"), UIRender.GetStyle(styleName), () => {
+				friendsProvider.InviteFriendsLabel, UIRender.GetStyle(styleName), () => {
 					LogButtonClick();
 					UIProcessing.Instantiate();
 					var promise = friendsProvider.InviteFriends(AppConfig.DOWNLOAD_APP_LINK, new List<SocialFriend> { m_Friend });
