@@ -84,6 +84,11 @@ namespace Game.Tests
                 Assert.True(TestHost.RunUntil(() => TestHost.Shows(Language.Get("STORE_PURCHASE_FAILED")), 50), "no failure dialog");
                 Assert.True(UIProcessing.instance.IsNULL());
                 Assert.Equal(0, host.Count("pay_android.php"));
+
+                // A list little wider than one tier keeps the default spacing after the first.
+                UIStoreItemList narrow = UIStoreItemList.Create(m_Ui.Root, "narrow", new Rect(0f, 0f, 300f, 100f));
+                narrow.Populate(3, _Index => 260f, _Index => 100f, (_Item, _Index) => { });
+                Assert.Equal(265f, narrow.Movable.GetComponentsInChildren<UINode>().Single(n => n.name == "page_1").Rect.x);
             }
         }
 

@@ -67,8 +67,9 @@ public class UIStoreItemList : UIDraggable
             else if( _NextItemMiddle > 0.75f * _CurrentItemWidth )
             {
                 // A page well past the edge is left out and spacing is set so the previous page
-                // shows about a quarter; with i of 1 this divides by zero.
-                _PageOffset = Mathf.FloorToInt( ( RectInLCS.width + _CurrentItemWidth + ( 0.25f * _GetWidth( i - 1 ) ) - _TotalWidth ) / ( i - 1 ) );
+                // shows about a quarter; with no gap before the previous page the default stays.
+                if( i > 1 )
+                    _PageOffset = Mathf.FloorToInt( ( RectInLCS.width + _CurrentItemWidth + ( 0.25f * _GetWidth( i - 1 ) ) - _TotalWidth ) / ( i - 1 ) );
 
                 break;
             }
