@@ -344,8 +344,8 @@ public class UIUtils
     {
         if (_Value == 0) return;
 
-        // The trailing 0 is always reached, so a value left between 0 and 1 recurses with value 0,
-        // adding chip_0 each time, until the list holds four of them.
+        // The trailing 0 is always reached, so a value left between 0 and 1 adds chip_0 and ends
+        // the recursion.
         int[] baseChipValues = new int[] { 1000000, 100000, 50000, 20000, 10000, 5000, 1000, 500, 250, 100, 50, 25, 20, 10, 5, 2, 1, 0 };
 
         foreach (int value in baseChipValues)
@@ -353,7 +353,7 @@ public class UIUtils
             if (_Value - value >= 0)
             {
                 if (_StyleNames.FindAll(s => s == "chip_" + value).Count <= 3) _StyleNames.Add("chip_" + value);
-                GetChipStyleFromValue(_Value - value, _StyleNames);
+                if (value > 0) GetChipStyleFromValue(_Value - value, _StyleNames);
                 break;
             }
         }
