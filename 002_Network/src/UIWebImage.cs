@@ -153,7 +153,7 @@ public class UIWebImage : UINode
 		}
 		if (ExtensionUINode.IsNotNULL(m_RealImage))
 		{
-			m_RealImage.SpriteOnScreen = UICamera.IsVisible(Utility.TransformBounds(new Bounds(m_RealImage.RectInLCS.center, new Vector2(m_RealImage.RectInLCS.x, m_RealImage.RectInLCS.y)), m_RealImage.transform));
+			m_RealImage.SpriteOnScreen = UICamera.IsVisible(Utility.TransformBounds(new Bounds(m_RealImage.RectInLCS.center, new Vector2(m_RealImage.RectInLCS.width, m_RealImage.RectInLCS.height)), m_RealImage.transform));
 			// Flags are cleared only when an image exists, so a later-created image still gets its
 			// first check.
 			m_HasChanged = false;
