@@ -192,7 +192,8 @@ public class VkSocialManager : SocialManager, IScreenshotPublisher, IFriendsInvi
             Print.Log("VkSocialManager.Init");
             m_Init = new Deferred();
 
-            m_Init.Fail();
+            m_OnInit += m_Init.Success;
+            m_Init.OnResolved(() => m_OnInit -= m_Init.Success);
             // After 5 seconds the promise is settled if still pending.
             m_Init.Timeout(5.0f);
             m_Init.OnCancel(() => Print.Log("VkSocialManager.Init cancel"));
