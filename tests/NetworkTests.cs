@@ -363,6 +363,7 @@ namespace Game.Tests
                 typeof(MenuLogin).GetMethod("GuestLogin", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(MultiviewManager.instance.GetViewInSlot(MultiviewSlot.TopLeft), null);
                 Assert.True(game.WaitForMainMenu(), "the second login did not open the main menu");
                 Assert.Empty(UnityEngine.Object.FindObjectsOfType<UIDialogDisconnected>());
+                Assert.False(TestHost.Shows(Language.Get("MESSAGES_EVENT_CROSSLOGIN_TITLE")));
             }
         }
 

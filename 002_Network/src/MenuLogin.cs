@@ -380,9 +380,9 @@ public class MenuLogin : MultiviewNode
         });
         _LoginPromise.OnCancel(s =>
         {
-            // A cancel can arrive after this screen was destroyed, so the handler does nothing in
-            // that case.
-            if (this.IsNULL()) return;
+            // A cancel can arrive after this screen was destroyed, or for a login replaced by a
+            // newer one, so the handler does nothing in those cases.
+            if (this.IsNULL() || s == LoginManager.LOGIN_REPLACED) return;
             LoginCancelled(null);
             if (LoginManager.Instance.Workflow != LoginManager.LoginWorkflow.OnlyAuto)
             {
