@@ -49,6 +49,7 @@ public class FyberVideoProvider : VideoProvider
     {
         RequestVideo(_OnSuccess, _OnFail);
 		Print.Log ("Request Fyber video");
+		m_OffersAvailable = false;
 		string curr_id = string.Empty;
 		if (_Params.ContainsKey("currency_id"))
 		{
