@@ -221,6 +221,11 @@ namespace Game.Tests
             // Below the smallest chip one chip is still shown; the chip limit cuts the stack short.
             Assert.Equal(new[] { ChipType.Red }, ChipMath.ChangeChips(table, 3, true));
             Assert.Equal(new[] { ChipType.Green, ChipType.Red }, ChipMath.ChangeChips(table, 40, true, 2));
+            // A quarter of the worth of four relative chips takes one of them.
+            List<Chip> relative = Enumerable.Range(0, 4).Select(_ => new GameObject("chip").AddComponent<Chip>()).ToList();
+            relative.ForEach(_Chip => _Chip.Type = ChipType.Yellow);
+            Assert.Equal(new[] { ChipType.Yellow }, ChipMath.ChangeChipsRelative(table, relative, 100, 8));
+            relative.ForEach(_Chip => GameObject.DestroyImmediate(_Chip.gameObject));
         }
 
         [Fact]
@@ -284,6 +289,8 @@ namespace Game.Tests
                 PlayerManualBlackjack player = table.ManualPlayer;
                 Assert.Equal("BLACKJACK_CREATEBET -d55 -p1 -m50 -D1", tap("chip_50", "BLACKJACK_CREATEBET"));
                 Assert.Equal(950, player.BjInfo.DAmount);
+                // The bet's chip shows its value.
+                Assert.Contains(UnityEngine.Object.FindObjectsOfType<Chip>(), _Chip => !_Chip.InStore && _Chip.Label != null && _Chip.Label.GetComponent<TextMesh>().text == "<color=white>50</color>");
                 Assert.Equal("BLACKJACK_CONFIRMBET -d55 -p1 -m50 -D1", tap("blackjack_deal", "BLACKJACK_CONFIRMBET"));
                 Assert.Equal("BLACKJACK_HIT -d55 -p1 -h1 -D1", tap("blackjack_hit", "BLACKJACK_HIT"));
                 Assert.True(TestHost.RunUntil(() => player.BjInfo.Hands[0].Cards.Count == 3));
@@ -535,6 +542,9 @@ namespace Game.Tests
                     NetUtils.ProcessDesk(0, XDocument.Parse(Desk(ev)))();
                 Assert.True(TestHost.RunUntil(() => bob.Money == 450, 50));
                 Assert.Equal(50, bob.BjInfo.Hands.Single().Amount);
+                // The tray's 20 chips of the 500 cover the 450 too: the bet's end adds none.
+                bob.UpdateStackValue();
+                Assert.Equal(20, table.TableSetup.PlayerPlaces[bob.PlaceIndex].TrayPlace.GetComponentsInChildren<Chip>().Count(_Chip => !_Chip.InStore));
                 // The seat's hands carry the chips over (the stand-in engine plays no clip
                 // events, so the flight itself does not end here).
                 Assert.False(table.DealerAnimator.ChipAnimationsAreDone());
