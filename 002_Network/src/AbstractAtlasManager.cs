@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using AltLinq;
+using System.Linq;
 using UrlTools;
 using UnityEngine;
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using AltLinq;
+using System.Linq;
 using System;
 
 public abstract class BlackjackBaseDealerAnimator : MonoBehaviour

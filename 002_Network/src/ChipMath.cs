@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using AltLinq;
+using System.Linq;
 
 public abstract class ChipMath 
 {

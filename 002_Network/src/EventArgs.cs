@@ -2,7 +2,7 @@ using System;
 
 using UnityEngine;
 
-using AltLinq;
+using System.Linq;
 
 public class EventArgs {
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Xml;
 using System.Xml.Linq;
 using UnityEngine;
-using AltLinq;
+using System.Linq;
 
 /// <summary>
 /// Base for table events. Events sort by creation time, and a null event sorts before any event.

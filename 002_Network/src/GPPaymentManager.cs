@@ -6,7 +6,7 @@ using UnityEngine;
 using Network;
 using System.Globalization;
 using Network.Packets;
-using AltLinq;
+using System.Linq;
 
 public class GPPaymentManager : MobilePaymentManager
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Network;
-using AltLinq;
+using System.Linq;
 using Prime31;
 using Network.Packets;
 

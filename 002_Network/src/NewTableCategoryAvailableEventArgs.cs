@@ -1,5 +1,5 @@
 using System;
-using AltLinq;
+using System.Linq;
 
 public class NewTableCategoryAvailableEventArgs : ServerEventArgs
 {

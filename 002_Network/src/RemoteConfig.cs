@@ -3,7 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
-using AltLinq;
+using System.Linq;
 
 /// <summary>
 /// Dynamic config.

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using AltLinq;
+using System.Linq;
 
 /// <summary>
 /// Spline made of Hermite segments between nodes, adaptively subdivided into points for drawing.

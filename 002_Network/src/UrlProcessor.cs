@@ -305,7 +305,7 @@ public static class UrlProcessor
 					_Items =>
 					{
 						UIProcessing.DestroyInstance();
-						PaymentManager.StoreTier _Tier = _SelectItem(new List<StoreItem>(AltLinq.Enumerable.Cast<StoreItem>(_Items))) as PaymentManager.StoreTier;
+						PaymentManager.StoreTier _Tier = _SelectItem(new List<StoreItem>(System.Linq.Enumerable.Cast<StoreItem>(_Items))) as PaymentManager.StoreTier;
 						if (_Tier != null)
 						{
 							PaymentManager.instance.Purchase(_Tier);

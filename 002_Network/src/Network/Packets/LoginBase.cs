@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
-using AltLinq;
+using System.Linq;
 
 
 namespace Network.Packets
