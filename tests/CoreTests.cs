@@ -10,8 +10,8 @@ namespace Game.Tests
     /// <summary>
     /// The core services as the game's own code uses them: the settings file through AppConfig, the
     /// texts through Language, preference storage through MutualPlayerPrefs and the device's
-    /// SharedPreferences (J70, J79), remote configuration through RemoteConfig.Load (J14) and
-    /// HttpManager's proxy fallback (J84).
+    /// SharedPreferences, remote configuration through RemoteConfig.Load and
+    /// HttpManager's proxy fallback.
     /// </summary>
     public class CoreTests
     {
@@ -154,7 +154,7 @@ namespace Game.Tests
         [Fact]
         public void RequestWithoutTheHostsMarkerIsRetriedThroughTheRemoteConfigsProxy()
         {
-            // J84: a direct reply lacking P-Magic-Token goes again through rc_proxy_url as a form.
+            // A direct reply lacking P-Magic-Token goes again through rc_proxy_url as a form.
             TestHost.NewSingletons();
             using (WebHost host = new WebHost("http://127.0.0.1:8080/poker/", _Path =>
                 _Path.StartsWith("/poker/automation/rc_settings.php") ? "{\"rc_proxy_url\":\"http://127.0.0.1:8080/poker/proxy/\"}" : "relayed"))

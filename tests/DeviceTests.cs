@@ -8,7 +8,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The stand-in device as the game meets it (issue 10): text typed on the soft keyboard reaches
+    /// The stand-in device as the game meets it: text typed on the soft keyboard reaches
     /// the field being edited, the back key, the Tango app and sibling apps the device settings
     /// install, the location fix and the SMS composer.
     /// </summary>
@@ -57,7 +57,7 @@ namespace Game.Tests
         [Fact]
         public void TypedSearchFindsAPlayer()
         {
-            // J44: the search page's query field.
+            // The search page's query field.
             using (FakeGameServer server = new FakeGameServer())
             {
                 UIFriends.Create(m_Ui.Root, "friends", new Rect(0f, 0f, 1200f, 600f), UIFriends.PageType.Search, null, null, false);
@@ -76,7 +76,7 @@ namespace Game.Tests
         [Fact]
         public void TypedMessageIsPostedToTheThread()
         {
-            // J50: the answer field under the open thread.
+            // The answer field under the open thread.
             using (FakeGameServer server = new FakeGameServer())
             {
                 UISignals.Create(m_Ui.Root, "signals", new Rect(0f, 0f, 1200f, 600f), UISignals.PageType.Messages, null, null, UITabbedWindow.ViewMode.Window, false);
@@ -92,7 +92,7 @@ namespace Game.Tests
         [Fact]
         public void TypedNickIsSetInTheNickField()
         {
-            // J69: the profile's own nick field.
+            // The profile's own nick field.
             using (FakeGameServer server = new FakeGameServer())
             {
                 UIPlayerNick nick = UIPlayerNick.Create(m_Ui.Root, "nick", new Rect(0f, 0f, 300f, 41f), Account.instance.Info, UIRender.GetStyle("profile_name"), true);
@@ -107,7 +107,7 @@ namespace Game.Tests
         [Fact]
         public void BackKeyAsksThenLeavesTheTable()
         {
-            // J29: Android's back key at a table brings the leave dialog; Yes leaves.
+            // Android's back key at a table brings the leave dialog; Yes leaves.
             TablesTests.AtTable(0, (views, server) =>
             {
                 TablesTests.OpenTable(views, server, false);
@@ -123,7 +123,7 @@ namespace Game.Tests
         [Fact]
         public void StartWithTangoInstalledLogsInThroughTangoAndAddsTheTangoFriends()
         {
-            // J6, J83: the Tango login type (as MenuUtils.TryLoginToTango leaves it) on a device
+            // The Tango login type (as MenuUtils.TryLoginToTango leaves it) on a device
             // whose Tango app is signed in: LOGINTANGO with its user, and on a new account its
             // friends.
             File.WriteAllText(DeviceSettings, "<DEVICE><TANGO ID=\"t-42\" TOKEN=\"tt-42\" NAME=\"Ann Lee\" FIRST_NAME=\"Ann\" LAST_NAME=\"Lee\">" +
@@ -151,7 +151,7 @@ namespace Game.Tests
         [Fact]
         public void SiblingAppsSharedLoginIsTakenAtStartUnlessItsTypeIsUnknown()
         {
-            // J13: the account reads the login a sibling app shares through its content provider.
+            // The account reads the login a sibling app shares through its content provider.
             AccountType type = Account.instance.LoginType;
             string token = Account.instance.AuthToken;
             try
@@ -179,7 +179,7 @@ namespace Game.Tests
         [Fact]
         public void ProfileLocationSendsTheDevicesFix()
         {
-            // J77: the profile's location button (GameManager.UpdateLocation) on a device with a fix.
+            // The profile's location button (GameManager.UpdateLocation) on a device with a fix.
             File.WriteAllText(DeviceSettings, "<DEVICE><LOCATION LATITUDE=\"48.8584\" LONGITUDE=\"2.2945\"/></DEVICE>");
             using (NetworkTests network = new NetworkTests())
             using (NetworkTests.BootedGame game = new NetworkTests.BootedGame(network))
@@ -196,7 +196,7 @@ namespace Game.Tests
         [Fact]
         public void SmsInviteComposesTheRedeemText()
         {
-            // J78: the invite dialog's SMS button, offered when the device can compose one.
+            // The invite dialog's SMS button, offered when the device can compose one.
             Assert.True(InviteManager.IsSMSAvailable);
             InviteManager.InviteBySMS("R-1001");
             string text = Language.Get("FRIENDS_INVITE_DIALOG_SMS_TEXT").StringFormat("R-1001", AppConfig.LOCALIZED_TITLE_NAME);

@@ -8,14 +8,14 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The table's 3D presentation on the placeholder animations of the stand-in player's Table scene
-    /// (J27), the daily bonus dialog on its prefab (J59), and the engine stand-in's Animator and
+    /// The table's 3D presentation on the placeholder animations of the stand-in player's Table scene,
+    /// the daily bonus dialog on its prefab, and the engine stand-in's Animator and
     /// Destroy that they run on.
     /// </summary>
     public class EngineAnimationTests
     {
         /// <summary>
-        /// J27 as the README's start plays it (replies/blackjack.xml, the finger's taps): the cards
+        /// The table's presentation as the README's start plays it (replies/blackjack.xml, the finger's taps): the cards
         /// reach each place and the dealer, the hands show their scores and the bet its label, Clear
         /// is offered once a chip is down, an achievement shows once the seat's cards are dealt, and
         /// the win reaches the seat's money.
@@ -50,7 +50,7 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// J59 against replies/dailybonus.xml: the dialog opens on its sound store prefab, shows the
+        /// The daily bonus against replies/dailybonus.xml: the dialog opens on its sound store prefab, shows the
         /// days' prizes and claims today's; the claim's reply wins the 1000 chips.
         /// </summary>
         [Fact]

@@ -9,7 +9,7 @@ namespace Game.Tests
 {
     /// <summary>
     /// What the game relies on from the stand-in engine's frame loop and log: Print's main-thread
-    /// queue (J94), LogManager's HTML log (J95) and ExceptionManager's error file (J96).
+    /// queue, LogManager's HTML log and ExceptionManager's error file.
     /// </summary>
     public class EngineLoopTests
     {
@@ -75,7 +75,7 @@ namespace Game.Tests
         [Fact]
         public void EnabledLoggingWritesEveryLineToAnHtmlFileInTheCache()
         {
-            // J95: the first scene's LogManager, switched on as the start does with ENABLE_LOGGING.
+            // The first scene's LogManager, switched on as the start does with ENABLE_LOGGING.
             string marker = "html-" + Guid.NewGuid();
             bool wasEnabled = Print.Enabled;
             GameObject log = new GameObject("LogManager");
@@ -101,7 +101,7 @@ namespace Game.Tests
         [Fact]
         public void TheLastErrorIsKeptInTheExceptionFile()
         {
-            // J96: what the next start uploads.
+            // What the next start uploads.
             ExceptionManager.Init();
             string file = System.IO.Path.Combine(Application.temporaryCachePath, "Exception.log");
             string marker = "error-" + Guid.NewGuid();

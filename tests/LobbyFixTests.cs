@@ -11,7 +11,7 @@ namespace Game.Tests
 {
     /// <summary>
     /// Lobby banners, the table lobby, friends' tables, More games, the profile's nick and location,
-    /// and the free-chips videos (issue 13): each test opens the screen as the game does, taps
+    /// and the free-chips videos: each test opens the screen as the game does, taps
     /// through the engine's input and plays the game server on the settings' port.
     /// </summary>
     public class LobbyFixTests : IDisposable
@@ -118,7 +118,7 @@ namespace Game.Tests
         [Fact]
         public void LobbyBannersFillTheirPlacesAndATapOpensTheLink()
         {
-            // J15, J73: the host answers by place ("lobby_center" for the place lobby_center_rect);
+            // The host answers by place ("lobby_center" for the place lobby_center_rect);
             // each banner covers its place only, and its link takes the tap.
             byte[] png = File.ReadAllBytes(Path.Combine(TestHost.RepositoryRoot(), "stubs", "GameServer", "www", "poker", "automation", "banner.png"));
             string banners = "[{\"place_id\":\"lobby_center\",\"image\":\"http://127.0.0.1:8080/poker/automation/b.png\",\"url\":\"pil://cmd/desks\"}," +
@@ -149,7 +149,7 @@ namespace Game.Tests
         [Fact]
         public void TableLobbyAsksForThePlayersCategoryAndJoinsOrWatchesThePickedTable()
         {
-            // J17: a device with no category asks for the highest one the chips allow (the login's
+            // A device with no category asks for the highest one the chips allow (the login's
             // category 1); a picked table is shown with play and view.
             System.Xml.Linq.XElement tables = System.Xml.Linq.XDocument.Load(Path.Combine(TestHost.RepositoryRoot(), "stubs", "GameServer", "replies", "lobby.xml")).Root.Element("COMMAND").Element("REPLY").Element("R");
             Func<string, string, string> answer = (_Command, _X) =>
@@ -182,7 +182,7 @@ namespace Game.Tests
         [Fact]
         public void HdMainMenuTableListAsksForThePlayersCategory()
         {
-            // J17 on a tablet: the HD main menu's table list, with no category stored, asks for the
+            // On a tablet: the HD main menu's table list, with no category stored, asks for the
             // highest one the 5000 chips allow (category 1).
             System.Reflection.FieldInfo hd = typeof(AppConfig).GetField("m_IsHD", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
             object before = hd.GetValue(null);
@@ -211,7 +211,7 @@ namespace Game.Tests
         [Fact]
         public void NewCategoryNoticeShowsItsTablesInTheOpenLobby()
         {
-            // J23: with the table lobby open, the new category notice's button asks for the tables
+            // With the table lobby open, the new category notice's button asks for the tables
             // of the category it announces.
             InLobby(() =>
             {
@@ -229,7 +229,7 @@ namespace Game.Tests
         [Fact]
         public void FriendsTabTakesTheTapAndTheFilterListsTheFriendsAtTables()
         {
-            // J18: the friends tab of the table lobby looks up where the friends sit, lists those
+            // The friends tab of the table lobby looks up where the friends sit, lists those
             // tables, and the friends filter shows the friends and picks their tables; the all tab goes back.
             using (NetworkTests network = new NetworkTests())
             using (NetworkTests.BootedGame game = new NetworkTests.BootedGame(network))
@@ -263,8 +263,8 @@ namespace Game.Tests
         [Fact]
         public void ProfileEditNameSetsTheTypedNickAndTheLocationButtonTakesTheTap()
         {
-            // J69: Edit name opens the nick field; the nick typed (the field's text) is sent on
-            // Done (the field's StopEditing; the stand-in keyboard cannot type). J77: the location
+            // Edit name opens the nick field; the nick typed (the field's text) is sent on
+            // Done (the field's StopEditing; the stand-in keyboard cannot type). The location
             // button of the profile's list takes the tap (its action asks the device).
             using (NetworkTests network = new NetworkTests())
             using (NetworkTests.BootedGame game = new NetworkTests.BootedGame(network))
@@ -285,7 +285,7 @@ namespace Game.Tests
         [Fact]
         public void MoreGamesOpensTheStoreLinkAndFreeChipsVideosCarryTheProvidersParameters()
         {
-            // J22: a sibling game not on the device opens its store page (the device has Google Play). J71: after login the
+            // A sibling game not on the device opens its store page (the device has Google Play). After login the
             // free-chips item of the store data, found after a tier without video settings, has Tapjoy asked with its own parameters.
             string store = "[{\"id\":\"gold_chips\",\"cost\":50,\"coins\":true}," + File.ReadAllText(Path.Combine(TestHost.RepositoryRoot(), "stubs", "GameServer", "www", "poker", "automation", "store_tiers.php")).Substring(1);
             using (WebHost host = new WebHost("http://127.0.0.1:8080/poker/automation/", _Path => _Path.Contains("store_tiers.php") ? store : string.Empty))
@@ -306,7 +306,7 @@ namespace Game.Tests
         [Fact]
         public void GuestKeepsOneNamePerDevice()
         {
-            // J8: a login resent (e.g. after a change-server reply) sends the same guest name.
+            // A login resent (e.g. after a change-server reply) sends the same guest name.
             Assert.Equal(Utility.GetGuestUserName(), Utility.GetGuestUserName());
         }
     }

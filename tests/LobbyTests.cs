@@ -9,7 +9,7 @@ using hater;
 namespace Game.Tests
 {
     /// <summary>
-    /// The lobby, friends, messages and profile screens (issue 6): each test opens a screen the way
+    /// The lobby, friends, messages and profile screens: each test opens a screen the way
     /// the first commit's code opens it, on a 1280x720 UI mapped one to one onto world units, and
     /// plays the game server on the settings' port, answering with the stand-in server's replies.
     /// </summary>
@@ -34,7 +34,7 @@ namespace Game.Tests
         [Fact]
         public void TableLobbyOpensInTheBottomViewAndAsksForTheCategorysTables()
         {
-            // J15 (the main menu's Lobby button, also the "desks" link) and J17: the table lobby,
+            // The main menu's Lobby button (also the "desks" link): the table lobby,
             // in the bottom left view with multiview on, else in the single view.
             bool created;
             MultiviewManager manager = TestHost.OpenMultiviewManager(out created);
@@ -65,7 +65,7 @@ namespace Game.Tests
         [Fact]
         public void FriendsScreenSearchPageListsStrangersAndFindsPeopleByNickOrId()
         {
-            // J45, J44: the friends screen opened on Search asks for strangers and lists them.
+            // The friends screen opened on Search asks for strangers and lists them.
             using (FakeGameServer server = new FakeGameServer())
             {
                 UIFriends.Create(m_Ui.Root, "friends", new Rect(0f, 0f, 1200f, 600f), UIFriends.PageType.Search, null, null, false);
@@ -91,7 +91,7 @@ namespace Game.Tests
         [Fact]
         public void FriendsPageFollowsTheRefreshedBuddyListAndShowsTheFirstFriend()
         {
-            // J38, J45: the Friends page shows FriendManager's list, refreshed from GETBUDDYLIST.
+            // The Friends page shows FriendManager's list, refreshed from GETBUDDYLIST.
             using (FakeGameServer server = new FakeGameServer())
             {
                 // The refresh also drops messages of removed friends from the event manager.
@@ -128,7 +128,7 @@ namespace Game.Tests
         [Fact]
         public void MessagesPageFetchesThreadsCountsUnreadAndRemovesThread()
         {
-            // J50: the Messages page of the signals screen asks for the threads; the newest one is
+            // The Messages page of the signals screen asks for the threads; the newest one is
             // shown, so its messages are read.
             using (FakeGameServer server = new FakeGameServer())
             {
@@ -150,7 +150,7 @@ namespace Game.Tests
         [Fact]
         public void ResetPasswordRefusesABadAddressAndPostsAGoodOneToTheSupportHost()
         {
-            // J12: the forgotten-password dialog's content.
+            // The forgotten-password dialog's content.
             bool closed = false;
             UIDialogResetPassword content = UITools.CreateObject<UIDialogResetPassword>(m_Ui.Root, "reset");
             content.Create(new Rect(0f, 0f, 600f, 300f), () => closed = true);
@@ -177,7 +177,7 @@ namespace Game.Tests
         [Fact]
         public void LobbyFriendStripPutsOnlineFriendsFirstThenFriendsThenNewStrangers()
         {
-            // J15: the lobby's friend strip.
+            // The lobby's friend strip.
             PlayerInfo online = new PlayerInfo { ID = 1, Online = true };
             PlayerInfo offline = new PlayerInfo { ID = 2 };
             PlayerInfo online2 = new PlayerInfo { ID = 3, Online = true };
@@ -213,7 +213,7 @@ namespace Game.Tests
         [Fact]
         public void ProfileSectionsFetchAchievementsAndGiftsOfThePlayer()
         {
-            // J41: a profile card's sections ask for what the player info lacks.
+            // A profile card's sections ask for what the player info lacks.
             using (FakeGameServer server = new FakeGameServer())
             {
                 PlayerInfo bob = new PlayerInfo { ID = 2002, Nick = "Bob" };
@@ -234,7 +234,7 @@ namespace Game.Tests
         [Fact]
         public void OwnStatusIsSavedAndFailedSaveRestoresTheOldText()
         {
-            // J69: the player's own status line is editable and saved with SETSTATUS.
+            // The player's own status line is editable and saved with SETSTATUS.
             Account.instance.Info.Status = "old";
             using (FakeGameServer server = new FakeGameServer())
             {
@@ -265,7 +265,7 @@ namespace Game.Tests
         [Fact]
         public void MultiviewGridLocksThroughItsLockButtonAndFlashesALockedCell()
         {
-            // J20: the multiview manager builds its cells and the lock; the lock tells only real
+            // The multiview manager builds its cells and the lock; the lock tells only real
             // changes.
             bool created;
             MultiviewManager manager = TestHost.OpenMultiviewManager(out created);
@@ -302,7 +302,7 @@ namespace Game.Tests
         [Fact]
         public void InvitePickerKeepsToTheLimitAndSkipsFriendsWhoPlay()
         {
-            // J43: picking social friends to invite.
+            // Picking social friends to invite.
             List<SocialFriend> friends = new List<SocialFriend> { new SocialFriend("A", "a"), new SocialFriend("B", "b", true), new SocialFriend("C", "c"), new SocialFriend("D", "d") };
             List<SocialFriend> invited = null;
             UIFriendListInvite picker = UIFriendListInvite.Create(m_Ui.Root, "invite", new Rect(0f, 0f, 600f, 500f), friends, _Picked => invited = _Picked, 2);
@@ -345,7 +345,7 @@ namespace Game.Tests
         [Fact]
         public void BuddyDialogsAddAFriendWithConfirmationAndRemoveOneThenRefreshTheList()
         {
-            // J39: the profile's add and remove friend dialogs.
+            // The profile's add and remove friend dialogs.
             PlayerInfo bob = new PlayerInfo { ID = 2002, Nick = "Bob" };
             GameObject dialogs = OpenDialogManager();
             try
@@ -380,7 +380,7 @@ namespace Game.Tests
         [Fact]
         public void SendChipsTransfersWithinTheDailyLimitAndRefusesWhenItIsSpent()
         {
-            // J40: the send-chips dialog asks for the limit, then transfers the slider's amount.
+            // The send-chips dialog asks for the limit, then transfers the slider's amount.
             Account.instance.Info.RealAmount = Account.instance.Info.Amount = 50000;
             PlayerInfo bob = new PlayerInfo { ID = 2002, Nick = "Bob" };
             GameObject dialogs = OpenDialogManager();
@@ -416,7 +416,7 @@ namespace Game.Tests
         [Fact]
         public void ComplaintPostsTheReportToTheSupportHostAndClosesTheDialog()
         {
-            // J42: reporting a player's status.
+            // Reporting a player's status.
             PlayerInfo bob = new PlayerInfo { ID = 2002, Nick = "Bob", Status = "rude" };
             GameObject dialogs = OpenDialogManager();
             try
@@ -447,7 +447,7 @@ namespace Game.Tests
         [Fact]
         public void EventInboxFetchesTheUsersEventsFilesThemByKindAndShowsOne()
         {
-            // J48: the event manager asks for the user's events; a chips transaction goes to the
+            // The event manager asks for the user's events; a chips transaction goes to the
             // chips history and is shown as a modal notification.
             Type type = TestHost.EventManagerType;
             GameObject events = TestHost.NewEventManager();
@@ -476,7 +476,7 @@ namespace Game.Tests
         [Fact]
         public void SocialLoginRewardDialogShowsTheServersBonus()
         {
-            // J60: the dialog asks for the social-login bonus and shows its amount.
+            // The dialog asks for the social-login bonus and shows its amount.
             GameObject dialogs = OpenDialogManager();
             try
             {
@@ -499,7 +499,7 @@ namespace Game.Tests
         [Fact]
         public void MainMenuOpensInTheTopLeftViewWithTheProfileAndTheFriendStrip()
         {
-            // J15: the main menu (SD layout) in the top left view; a second call reuses it.
+            // The main menu (SD layout) in the top left view; a second call reuses it.
             TestHost.NewSingletons();
             bool created;
             MultiviewManager manager = TestHost.OpenMultiviewManager(out created);
@@ -534,7 +534,7 @@ namespace Game.Tests
         [Fact]
         public void FriendsTabAsksWhereTheFriendsSitAndShowsThoseTables()
         {
-            // J18: the table lobby's Friends tab looks up the friends' tables (SEARCHUSER -f1).
+            // The table lobby's Friends tab looks up the friends' tables (SEARCHUSER -f1).
             bool created;
             MultiviewManager manager = TestHost.OpenMultiviewManager(out created);
             GameObject events = TestHost.NewEventManager();
@@ -576,7 +576,7 @@ namespace Game.Tests
         [Fact]
         public void IncomingMessagePopsUpOneBubbleWithTheSendersText()
         {
-            // J49: an unread message from another player pops up a bubble; a newer one replaces it,
+            // An unread message from another player pops up a bubble; a newer one replaces it,
             // the player's own message shows none.
             GameObject dialogs = OpenDialogManager();
             try
@@ -608,7 +608,7 @@ namespace Game.Tests
         [Fact]
         public void BalanceReachingAHigherTableCategoryAnnouncesItOnce()
         {
-            // J23: a balance update that opens a category above the highest played one raises a
+            // A balance update that opens a category above the highest played one raises a
             // notification and records the category, so the same unlock is not told twice.
             Func<int, int, BlackjackCategory> category = (_ID, _MaxBuyin) => new BlackjackCategory(System.Xml.Linq.XElement.Parse(string.Format(
                 "<CATEGORY ID=\"{0}\"><CHIPS><CHIP AMOUNT=\"10\"/></CHIPS><BUYIN MIN=\"10\" MAX=\"{1}\"/><BETS MIN=\"10\" TOTAL=\"500\"/></CATEGORY>", _ID, _MaxBuyin)));

@@ -234,7 +234,7 @@ namespace Game.Tests
         [Fact]
         public void GameStartLogsInAsGuestWithoutTangoAndOpensTheMainMenu()
         {
-            // J1, J2, J8, J83: the first scene starts the game; with no Tango app it logs in as guest.
+            // The first scene starts the game; with no Tango app it logs in as guest.
             using (BootedGame game = new BootedGame(this))
             {
                 Assert.True(game.WaitForMainMenu(), "the main menu did not open");
@@ -251,7 +251,7 @@ namespace Game.Tests
         [Fact]
         public void LostLinkShowsTheOverlayThenReconnectsWithTheAuthToken()
         {
-            // J7: the connector reconnects by itself and logs in again with the token of the reply.
+            // The connector reconnects by itself and logs in again with the token of the reply.
             using (BootedGame game = new BootedGame(this))
             {
                 Assert.True(game.WaitForMainMenu(), "the main menu did not open");
@@ -268,7 +268,7 @@ namespace Game.Tests
         [Fact]
         public void NewerClientOnTheServerBringsTheUpdateDialogWhichOpensItsAddress()
         {
-            // J9: a login reply naming an update path.
+            // A login reply naming an update path.
             string url = "http://127.0.0.1:8080/update";
             Func<string, string, string> answer = (_Command, _X) =>
                 _Command.StartsWith("LOGINGUEST") ? TestHost.StandInReply("LOGINGUEST", _X).Replace("UPDATE_URL=\"\"", "UPDATE_URL=\"" + url + "\"") : null;
@@ -295,7 +295,7 @@ namespace Game.Tests
         [Fact]
         public void CrossLoginShowsTheLoginScreenWithADialogWhoseButtonLogsInAgain()
         {
-            // J10: the server's CROSSLOGIN push.
+            // The server's CROSSLOGIN push.
             using (BootedGame game = new BootedGame(this))
             {
                 Assert.True(game.WaitForMainMenu(), "the main menu did not open");
@@ -314,7 +314,7 @@ namespace Game.Tests
         [Fact]
         public void ExitFromGameAsksThenLogsOutToTheLoginScreen()
         {
-            // J11: the menu bar's sign button.
+            // The menu bar's sign button.
             using (BootedGame game = new BootedGame(this))
             {
                 Assert.True(game.WaitForMainMenu(), "the main menu did not open");
@@ -332,7 +332,7 @@ namespace Game.Tests
         [Fact]
         public void RefusedLoginOffersTheGuestButtonWhichLogsInAsGuest()
         {
-            // J3 through its button: in the OnlyAuto workflow a failed login brings the CROSSLOGIN
+            // The guest login through its button: in the OnlyAuto workflow a failed login brings the CROSSLOGIN
             // dialog with the server's message and a guest login.
             int logins = 0;
             Func<string, string, string> answer = (_Command, _X) =>

@@ -9,7 +9,7 @@ using hater;
 namespace Game.Tests
 {
     /// <summary>
-    /// Live pushes (issue 12): the game server writes a push, GameClient parses it and raises its
+    /// Live pushes: the game server writes a push, GameClient parses it and raises its
     /// EventSink event, and the first commit's handlers (EventManager, FriendManager, Account,
     /// DailyQuestManager, the menu bar) show it on a 1280x720 UI.
     /// </summary>
@@ -71,7 +71,7 @@ namespace Game.Tests
         [Fact]
         public void FriendPushesShowTheOnlineAndStartedPlayingNotices()
         {
-            // J46: a friend coming online and one starting to play each show their notice.
+            // A friend coming online and one starting to play each show their notice.
             PropertyInfo games = typeof(Account).GetProperty("Games");
             object loggedIn = games.GetValue(Account.instance);
             games.SetValue(Account.instance, new[] { new GameInfo { ID = GameID.BLACKJACK, Enabled = true, Title = "Blackjack" } });
@@ -93,7 +93,7 @@ namespace Game.Tests
         [Fact]
         public void FriendStripPutsAFriendWhoCameOnlineFirst()
         {
-            // J38: a status change alone re-sorts the lobby's friend strip.
+            // A status change alone re-sorts the lobby's friend strip.
             LoadFriends();
             UIMenuFriendList strip = UIMenuFriendList.Create(m_Ui.Root, "friends", Vector2.zero, 100f, 2, 1, null, null, null);
             Func<string> first = () => strip.GetComponentsInChildren<UIPlayerAvatar>(true).First().Player.Nick;
@@ -105,7 +105,7 @@ namespace Game.Tests
         [Fact]
         public void InvitePushOpensTheTableOnPlay()
         {
-            // J32: an invite to a friend's table shows its notice and is kept in the history; Play observes that table.
+            // An invite to a friend's table shows its notice and is kept in the history; Play observes that table.
             TestHost.EventManagerType.GetMethod("Initialize").Invoke(m_Events.GetComponent(TestHost.EventManagerType), new object[] { false });
             m_Server.Next("GETUSEREVENTS", out string x);
             m_Server.Reply(x, "OK", "<EVENTS/>");
@@ -120,7 +120,6 @@ namespace Game.Tests
         [Fact]
         public void BroadcastAndServerNoticePushesShowTheirText()
         {
-            // J51
             Push("<SERVERMESSAGE TITLE=\"Maintenance\" TEXT=\"Restart%20at%203\" WARNING=\"1\"/><BROADCAST TEXT=\"Double%20chips\"/>");
             Assert.True(Shows("Restart at 3"));
             UnityEngine.Object.FindObjectsOfType<UIButton>().First(b => b.name == "button_0").Action();
@@ -130,7 +129,7 @@ namespace Game.Tests
         [Fact]
         public void LevelAndAchievementPushesShowTheirNotices()
         {
-            // J63: the account takes the level; each shows its notice.
+            // The account takes the level; each shows its notice.
             Push("<LEVEL VALUE=\"5\"/><ACHIEVEMENT ID=\"44\" NAME=\"First%20hand\" ICONID=\"11\" DESCRIPTION=\"Play\" LEVEL=\"1\" DESIREDLEVEL=\"1\" ACHIEVED=\"1\"/>");
             Assert.Equal(5, Account.instance.Info.Level);
             Assert.True(Shows(Utility.StringFormat(Language.Get("NOTIFICATION_MESSAGE_LEVEL_EARNED_TEXT"), 5)));
@@ -141,7 +140,7 @@ namespace Game.Tests
         [Fact]
         public void GiftPushShowsAndAcceptingTheOfferSendsItsCommand()
         {
-            // J57: a received gift shows the sender; accepting an offer sends ACCEPT_GIFT.
+            // A received gift shows the sender; accepting an offer sends ACCEPT_GIFT.
             ShopManager.instance.Init(new[] { new ShopClass { ID = "flowers", Items = new[] { new ShopItem { TypeID = "rose", Name = "Rose" } } } }, 0.5f);
             Push("<GIFT TYPEID=\"rose\" FROM=\"2002\" NICK=\"Bob\"/><GIFTOFFER ID=\"77\" TYPEID=\"rose\" FROM=\"0\"/>");
             Assert.True(Shows(Utility.StringFormat(Language.Get("NOTIFICATION_GIFT_USER"), "Bob")));
@@ -154,7 +153,7 @@ namespace Game.Tests
         [Fact]
         public void QuestPushUpdatesTheQuestRow()
         {
-            // J61: the quests page follows pushed progress.
+            // The quests page follows pushed progress.
             DailyQuestManager.Init(new[] { new QuestInfo { ID = 1, Name = "Play", CurrentProgress = 1, RequiredProgress = 3 } });
             UIDailyQuests.Create(m_Ui.Root, "quests", new Rect(0f, 0f, 800f, 600f), null);
             Push("<QUEST ID=\"1\" CURRENT=\"2\" REQUIRED=\"3\"/>");
@@ -164,7 +163,6 @@ namespace Game.Tests
         [Fact]
         public void LostbonusAndH2pEventsShowAreDeletedAndKeptInTheHistory()
         {
-            // J65
             TestHost.EventManagerType.GetMethod("Initialize").Invoke(m_Events.GetComponent(TestHost.EventManagerType), new object[] { false });
             m_Server.Next("GETUSEREVENTS", out string x);
             m_Server.Reply(x, "OK", "<EVENTS/>");
@@ -184,7 +182,7 @@ namespace Game.Tests
         [Fact]
         public void MessagePushShowsItsBubbleUnderTheHDMenuBarAndTheReplyIsPosted()
         {
-            // J49: the HD menu bar pops up the bubble; the typed reply (the bubble's response) is posted.
+            // The HD menu bar pops up the bubble; the typed reply (the bubble's response) is posted.
             UIMenuBarHD.Instantiate();
             try
             {

@@ -10,7 +10,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The jobs the shipped settings, strings, skins and data files switch on (issue 11), each run
+    /// The jobs the shipped settings, strings, skins and data files switch on, each run
     /// through the first commit's code with 002_Network/src/Resources/Project.xml as it ships.
     /// </summary>
     public class SettingsTests : IDisposable
@@ -51,7 +51,7 @@ namespace Game.Tests
         [Fact]
         public void TournamentsOpenBesideEmptySlotsWithMultiviewOn()
         {
-            // J64 via MultiviewManager's default views: slots left empty by a detached view hold null.
+            // The tournaments screen via MultiviewManager's default views: slots left empty by a detached view hold null.
             Account.instance.EnableMultiview = true;
             MenuTournaments.Instantiate(false, MultiviewSlot.TopRight);
             m_Views.DetachViewFromSlot(MultiviewSlot.TopRight);
@@ -65,7 +65,7 @@ namespace Game.Tests
         [Fact]
         public void SecondTableOpensBesideTheFirstWithMultiviewOn()
         {
-            // J20: a table opens in the view the player is in; the first one stays in its own.
+            // A table opens in the view the player is in; the first one stays in its own.
             Account.instance.EnableMultiview = true;
             SceneManager.sceneLoaded += Program.OnSceneLoaded;
             try
@@ -105,7 +105,7 @@ namespace Game.Tests
         [Fact]
         public void StrangersProfileOffersTheComplaintWhichIsSent()
         {
-            // J42: with support on, a stranger's profile has the complaint button; its dialog posts the report.
+            // With support on, a stranger's profile has the complaint button; its dialog posts the report.
             using (WebHost support = new WebHost("http://127.0.0.1:8080/support/", _Path => string.Empty))
             using (FakeGameServer server = new FakeGameServer())
             {
@@ -122,7 +122,7 @@ namespace Game.Tests
         [Fact]
         public void InvitePageListsTheOffersTheHostServes()
         {
-            // J43: the offers of the stand-in host's invite_info.php become the page's buttons.
+            // The offers of the stand-in host's invite_info.php become the page's buttons.
             string served = File.ReadAllText(Path.Combine(TestHost.RepositoryRoot(), "stubs", "GameServer", "www", "poker", "automation", "invite_info.php"));
             using (WebHost host = WebHost.Automation(served))
             {
@@ -135,7 +135,7 @@ namespace Game.Tests
         [Fact]
         public void DailyLotteryWinOffersItsTicket()
         {
-            // J62: with the lottery on, the win's button opens the lottery ticket.
+            // With the lottery on, the win's button opens the lottery ticket.
             using (FakeGameServer server = new FakeGameServer())
             {
                 EventSink.InvokeEverydayLottery(new EverydayLotteryEventArgs(false, DateTime.Now, 0ul, 2500, Language.Get("MESSAGES_EVENT_EVERY_DAY_LOTTERY_TEXT")));
@@ -152,7 +152,7 @@ namespace Game.Tests
         [Fact]
         public void SettingsOfferThePushTabWhichLoadsTheServersFlags()
         {
-            // J68: with a GCM sender the settings have the Push tab.
+            // With a GCM sender the settings have the Push tab.
             using (FakeGameServer server = new FakeGameServer())
             {
                 MenuSettings.Instantiate();
@@ -165,7 +165,7 @@ namespace Game.Tests
         [Fact]
         public void PricesInTheUsersCurrencyFollowItsFormat()
         {
-            // J58: ISO-4217 gives the currency's separators and symbol.
+            // ISO-4217 gives the currency's separators and symbol.
             CurrencyInfo euro = new CurrencyInfo("{\"user_currency\":\"EUR\",\"usd_exchange\":0.5,\"usd_exchange_inverse\":2.0}");
             Assert.Equal("EUR", euro.UserCurrency);
             Assert.Equal("2.468,00 €", euro.UsdPriceToString(1234.0));
@@ -176,7 +176,7 @@ namespace Game.Tests
         [Fact]
         public void StartRunsTheSdksMetricsAndCrashLogTheSettingsName()
         {
-            // J71, J72, J74, J75, J76, J96: the start and the guest login with the shipped keys.
+            // The start and the guest login with the shipped keys.
             List<string> log = new List<string>();
             string tiers = File.ReadAllText(Path.Combine(TestHost.RepositoryRoot(), "stubs", "GameServer", "www", "poker", "automation", "store_tiers.php"));
             Application.LogCallback onLog = (_Text, _Stack, _Type) => { lock (log) log.Add(_Text); };

@@ -12,7 +12,7 @@ using hater;
 namespace Game.Tests
 {
     /// <summary>
-    /// Store, payments, bonuses, quests, lottery, settings and ads (issue 7). Screens are built on a
+    /// Store, payments, bonuses, quests, lottery, settings and ads. Screens are built on a
     /// 1280x720 UI mapped one to one onto world units; the test plays the game server on the
     /// settings' port (answering with the stand-in server's replies) and the automation web host
     /// on 127.0.0.1:8080. The billing stand-in answers unpaid unless a test sets Payment.TestPays.
@@ -55,7 +55,7 @@ namespace Game.Tests
         [Fact]
         public void StoreListsOnlyTiersGooglePlayConfirmsAtItsLocalPricesAndFramesTheSelectedOne()
         {
-            // J53, J54, J58, J71: the store opens on the chips page, which loads the tiers from the host and Google Play confirms
+            // The store opens on the chips page, which loads the tiers from the host and Google Play confirms
             // the real-money ones the device's catalogue sells with its localized price; a tier it does not sell is dropped,
             // tiers for coins are kept. No video provider is set up, so no free-chips banner.
             // The Google Play tier's buy button is cancelled unpaid: the game's failure dialog, nothing posted.
@@ -111,7 +111,7 @@ namespace Game.Tests
         [Fact]
         public void OnlyATestPaidRealMoneyPurchaseIsValidatedThenConsumed()
         {
-            // J54: a purchase the test pays is sent to pay_android.php and consumed once the host
+            // A purchase the test pays is sent to pay_android.php and consumed once the host
             // says OK (an unpaid one is cancelled; see the store test above).
             using (WebHost host = WebHost.Automation("{\"status\":\"OK\"}"))
             {
@@ -127,7 +127,7 @@ namespace Game.Tests
                 Assert.Empty(Owned());
                 Assert.True(UIProcessing.instance.IsNULL());
 
-                // J55: a paid purchase never validated is validated once billing comes up again.
+                // A paid purchase never validated is validated once billing comes up again.
                 PaymentManager.instance.Uninitialize();
                 Payment.TestPays = true;
                 Payment.makePayment("chips_1", "pid=1001");
@@ -154,7 +154,7 @@ namespace Game.Tests
         [Fact]
         public void EditorStorePricesTiersFromItsRubleTableAndSellsAtOnce()
         {
-            // J56, J58: the editor store converts dollar costs with its own currency table; tiers
+            // The editor store converts dollar costs with its own currency table; tiers
             // for coins keep their text.
             using (WebHost host = WebHost.Automation(TIERS))
             {
@@ -177,7 +177,7 @@ namespace Game.Tests
         [Fact]
         public void GiftShopShowsVisibleGiftsLatelyBoughtFirstAndPricesThemInTheirCurrency()
         {
-            // J57 and currency formatting: chips gifts cost chips (nothing for a VIP account),
+            // Gifts and currency formatting: chips gifts cost chips (nothing for a VIP account),
             // VIP gifts cost coins; property is told apart through the shop.
             ShopItem rose = new ShopItem { TypeID = "1", Name = "Rose", Cost = 1000 };
             ShopItem car = new ShopItem { TypeID = "2", Name = "Car", Cost = 5, IsVIP = true };
@@ -214,7 +214,7 @@ namespace Game.Tests
         [Fact]
         public void DailyBonusOpensByItselfOncePerOpenBonusAndNotAfterItsClaim()
         {
-            // J59, daily-bonus timing.
+            // Daily-bonus timing.
             MarathonDailyBonus bonus = Account.instance.MarathonDailyBonus;
             Account.instance.DailyBonusInfo = Bonus(3600000, 2);
             bonus.Init();
@@ -252,7 +252,6 @@ namespace Game.Tests
         [Fact]
         public void SwitchAccountOfferSwitchesOnlyWhenAsked()
         {
-            // J60.
             int closed = 0, switched = 0;
             UILoginRewardSwitchAccount.Create(m_Ui.Root, "switch", new Rect(0f, 0f, 700f, 400f), new PlayerInfo { ID = 7, Nick = "Old" }, () => closed++, () => switched++);
             Assert.Contains(m_Ui.Find<UIText>(), t => t.Text.Contains("Old"));
@@ -265,7 +264,7 @@ namespace Game.Tests
         [Fact]
         public void QuestsPageClaimsAFinishedQuestAndOffersTheWayToAnUnfinishedOne()
         {
-            // J61, quest claim.
+            // Quest claim.
             DailyQuestManager.Init(new[]
             {
                 new QuestInfo { ID = 11, Name = "Win", RequiredProgress = 3, CurrentProgress = 3, Done = true, RewardChips = 500 },
@@ -291,7 +290,7 @@ namespace Game.Tests
         [Fact]
         public void LotteryScratchSpendsATicketAndRevealsWhatCameUp()
         {
-            // J62: the ticket from SEELOTTERYTICKET; scratching sends USELOTTERYTICKET.
+            // The ticket from SEELOTTERYTICKET; scratching sends USELOTTERYTICKET.
             using (FakeGameServer server = new FakeGameServer())
             {
                 LotteryDesc lottery = null;
@@ -315,7 +314,7 @@ namespace Game.Tests
         [Fact]
         public void GeneralSettingsSwitchStoresTheAccountOption()
         {
-            // J67: the settings screen opens on General; a switch stores its option at once.
+            // The settings screen opens on General; a switch stores its option at once.
             bool vibration = Account.instance.EnableVibration;
             MenuSettings.Instantiate();
             UnityEngine.Object.FindObjectsOfType<UISettings>().Single().transform.SetParent(m_Ui.Root.transform, false);
@@ -342,7 +341,7 @@ namespace Game.Tests
         [Fact]
         public void PushSettingsPageLoadsTheServersFlagsAndSendsEveryChange()
         {
-            // J68: GETSETTINGS fills the page; a switch sends all flags with UPDATESETTINGS.
+            // GETSETTINGS fills the page; a switch sends all flags with UPDATESETTINGS.
             using (FakeGameServer server = new FakeGameServer())
             {
                 UISettingsPush.Create(m_Ui.Root, "push", new Rect(0f, 0f, 1000f, 600f));
@@ -358,7 +357,7 @@ namespace Game.Tests
         [Fact]
         public void DeepLinksBuyTheTierTheyNameAndRedeemACode()
         {
-            // J57, J66 through UrlProcessor: a "buy" link picks its tier by id from the loaded list;
+            // Through UrlProcessor: a "buy" link picks its tier by id from the loaded list;
             // a tier for coins is bought from the game server (BUYITEM), not from Google Play.
             using (WebHost host = WebHost.Automation(TIERS))
             using (FakeGameServer server = new FakeGameServer())
@@ -379,7 +378,7 @@ namespace Game.Tests
         [Fact]
         public void LobbyBannersShowNothingWhenTheAdHostHasNone()
         {
-            // J73: ads have nothing to show; the lobby keeps its own view.
+            // Ads have nothing to show; the lobby keeps its own view.
             using (WebHost host = WebHost.Automation("[]"))
             {
                 bool loaded = false;

@@ -11,8 +11,8 @@ namespace Game.Tests
 {
     /// <summary>
     /// The blackjack table's control bar (GUIBlackjackControlBar on GUIBlackjackControlBarAnimatorHD
-    /// and the raise slider), played with the finger against stubs/GameServer/replies/blackjack-controls.xml
-    /// (J25), its menu's leave (J29), and the min/max bet sign (J91).
+    /// and the raise slider), played with the finger against stubs/GameServer/replies/blackjack-controls.xml,
+    /// its menu's leave, and the min/max bet sign.
     /// </summary>
     public class TableControlsTests
     {
@@ -75,7 +75,7 @@ namespace Game.Tests
         [Fact]
         public void ChipAndSliderBetsInsuranceSplitAndDoubleArePaidPerHand()
         {
-            // J25: the bar's buttons send each decision; the split hands keep the insurance, the
+            // The bar's buttons send each decision; the split hands keep the insurance, the
             // double's BET gives the hand its stake and the seat its money, and the seat's win is
             // that of both hands.
             Seated((views, table, server) =>
@@ -112,7 +112,7 @@ namespace Game.Tests
         [Fact]
         public void HdTableKeepsItsBarOnTheScreen()
         {
-            // J25 on a tablet (HD): the table fills the screen from the top, above the multiview's
+            // On a tablet (HD): the table fills the screen from the top, above the multiview's
             // slot under the top bar, so the bar's bottom row stays on the screen.
             FieldInfo hd = typeof(AppConfig).GetField("m_IsHD", BindingFlags.Static | BindingFlags.NonPublic);
             object before = hd.GetValue(null);
@@ -135,7 +135,7 @@ namespace Game.Tests
         [Fact]
         public void AutoInsuranceToggleInsuresOnceOffered()
         {
-            // J25: while the seat waits, its auto toggles set the deferred actions; the insurance
+            // While the seat waits, its auto toggles set the deferred actions; the insurance
             // offered later is then taken without a tap.
             Seated((views, table, server) =>
             {
@@ -153,7 +153,7 @@ namespace Game.Tests
         [Fact]
         public void MenuLeaveAsksThenLeavesTheTable()
         {
-            // J29: the menu's leave asks first; yes stands up and takes the table out of its view.
+            // The menu's leave asks first; yes stands up and takes the table out of its view.
             Seated((views, table, server) =>
             {
                 Tap(server, "blackjack_menu");
@@ -168,7 +168,7 @@ namespace Game.Tests
         [Fact]
         public void LeavingWhileTheChipFliesPutsItBackInTheStore()
         {
-            // J29 with J27's chip still in the hands' flight: the Table scene's teardown stops the
+            // Leaving with the bet's chip still in the hands' flight: the Table scene's teardown stops the
             // hand's bet animation, which hands its chip back to the store before the store goes.
             string error = null;
             Application.LogCallback onLog = (_Text, _Stack, _Type) => { if (_Type == LogType.Exception) error = _Text + _Stack; };
@@ -204,7 +204,7 @@ namespace Game.Tests
         [Fact]
         public void BetSignShowsTheTableLimits()
         {
-            // J91: the table renders the category's minimum bet and total onto the sign.
+            // The table renders the category's minimum bet and total onto the sign.
             Action<Scene, LoadSceneMode> onLoaded = (_Scene, _Mode) =>
             {
                 BetDeskInfoBlackjack sign = UnityEngine.Object.FindObjectOfType<BetDeskInfoBlackjack>();

@@ -8,8 +8,8 @@ namespace Game.Tests
 {
     /// <summary>
     /// The blackjack seats (GUIPlayerViewBlackjack) as the table makes them at the join: the chat
-    /// balloon of a seat and the table's chat, typed or spoken (J30), gifts given at the desk and sent from a seat's
-    /// profile (J31), buying chips into the game from the own seat's profile (J28).
+    /// balloon of a seat and the table's chat, typed or spoken, gifts given at the desk and sent from a seat's
+    /// profile, buying chips into the game from the own seat's profile.
     /// </summary>
     public class TableSeatsTests
     {

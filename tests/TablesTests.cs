@@ -12,9 +12,9 @@ namespace Game.Tests
 {
     /// <summary>
     /// Blackjack tables: the desk events as NetUtils.ProcessDesk hands them to BlackjackNetUtils
-    /// and EventBuffer to the table (J24-J27), the rules they rest on (hand states, scores, bet
-    /// limits, chip splitting, J92), and the join / observe / play-now / leave commands that
-    /// TableManager sends (J16, J24, J29).
+    /// and EventBuffer to the table, the rules they rest on (hand states, scores, bet
+    /// limits, chip splitting), and the join / observe / play-now / leave commands that
+    /// TableManager sends.
     /// </summary>
     public class TablesTests
     {
@@ -272,7 +272,7 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// J25 as `Player --tap button_playnow --tap chip_50 --tap blackjack_deal --tap blackjack_hit
+        /// A blackjack round as `Player --tap button_playnow --tap chip_50 --tap blackjack_deal --tap blackjack_hit
         /// --tap blackjack_stand` plays it against replies/blackjack.xml, won, or lost with lose.xml
         /// after it: the Table scene is built by the stand-in player's handler, the desk events come
         /// through GameClient, the finger taps.
@@ -453,7 +453,7 @@ namespace Game.Tests
         [Fact]
         public void BuyInAtTheTablePaysInAndShowsTheInfo()
         {
-            // J28: a seated player whose balance is just the minimum buy-in pays it in at once.
+            // A seated player whose balance is just the minimum buy-in pays it in at once.
             AtTable(100, (views, server) =>
             {
                 Blackjack table = OpenTable(views, server, true);
@@ -470,7 +470,7 @@ namespace Game.Tests
         [Fact]
         public void QuitToMenuTakesTheTableOutOfItsViewAndReturns()
         {
-            // J29: leaving without confirmation detaches the view, unloads the Table scene and
+            // Leaving without confirmation detaches the view, unloads the Table scene and
             // runs the session's return, once.
             AtTable(0, (views, server) =>
             {
@@ -489,7 +489,7 @@ namespace Game.Tests
         [Fact]
         public void DeskChatReachesTheTableUnlessObserversAreMuted()
         {
-            // J30: desk chat -> EventBuffer -> the table's queue -> the messages its balloon view takes.
+            // Desk chat -> EventBuffer -> the table's queue -> the messages its balloon view takes.
             AtTable(0, (views, server) =>
             {
                 Blackjack table = OpenTable(views, server, false);
@@ -510,7 +510,7 @@ namespace Game.Tests
         [Fact]
         public void TableInviteNotificationObservesTheTable()
         {
-            // J32: an invite to a friend's table shows a notification whose Play button observes it.
+            // An invite to a friend's table shows a notification whose Play button observes it.
             AtTable(0, (views, server) =>
             {
                 UINotification.Reset();
@@ -529,7 +529,7 @@ namespace Game.Tests
         [Fact]
         public void SeatedPlayersBetIsMirroredOnTheirSeat()
         {
-            // J26: on an observed table another player's BET event sets that seat's balance and
+            // On an observed table another player's BET event sets that seat's balance and
             // hand and starts moving its chips to the betting spot.
             AtTable(0, (views, server) =>
             {
@@ -554,7 +554,7 @@ namespace Game.Tests
         [Fact]
         public void PokerVipFilterNeedsVipAndIsKeptInThePrefs()
         {
-            // J36: the lobby's VIP filter; only a VIP account (where the build supports VIP) may
+            // The lobby's VIP filter; only a VIP account (where the build supports VIP) may
             // show VIP desks, and the choice is stored for the next start.
             PlayerInfo account = Account.instance.Info;
             try
@@ -583,7 +583,7 @@ namespace Game.Tests
         [InlineData(new[] { 5, 8 }, 0, 0)]
         public void RouletteCellPaysByHowManyNumbersItCovers(int[] _Numbers, int _Won, double _Expected)
         {
-            // J37: a betting cell's types hash when it starts; a won number pays the stake times
+            // A betting cell's types hash when it starts; a won number pays the stake times
             // (36 - n) / n, any other pays nothing.
             Cell cell = new GameObject("cell").AddComponent<Cell>();
             cell.m_Types = _Numbers.Select(Cell.IntToType).ToArray();

@@ -10,8 +10,8 @@ namespace Game.Tests
 {
     /// <summary>
     /// The UI framework's building blocks as the screens use them: remote images through the atlas
-    /// manager, the disk cache and the runtime atlas (J85, J87), the rectangle packer the atlas
-    /// rests on, the HTML DOM (J88), the top banner (J52), the battery warning (J86) and the text
+    /// manager, the disk cache and the runtime atlas, the rectangle packer the atlas
+    /// rests on, the HTML DOM, the top banner, the battery warning and the text
     /// page of dialogs. A 1280x720 screen is mapped one to one onto world units; images are
     /// served by a local HTTP server on 127.0.0.1.
     /// </summary>
@@ -283,7 +283,7 @@ namespace Game.Tests
         [Fact]
         public void MultiviewSlotsHoldOneViewAndShowOnlyTheCurrentOne()
         {
-            // J20: views live in slot cells; switching hides the old view and shows the new one.
+            // Views live in slot cells; switching hides the old view and shows the new one.
             bool created;
             MultiviewManager manager = TestHost.OpenMultiviewManager(out created);
             List<MultiviewSlot> changes = new List<MultiviewSlot>();

@@ -6,7 +6,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The UI framework core (J89, J90): a touch fed through Input goes UIRender -> UICamera ->
+    /// The UI framework core: a touch fed through Input goes UIRender -> UICamera ->
     /// group -> node tree to the control under it; and the widgets and layouts screens rest on.
     /// Each test builds a 1280x720 screen whose UI camera maps screen pixels one to one onto
     /// world units, so a node rect is also the screen rect it covers.
