@@ -27,14 +27,14 @@ public class UIWinStar : UINode
 	{
 		// The border rect is 2.5% larger than the frame; e.g. width 200 gives 205, offset -2.5 on
 		// each side.
-		float num = 1.025f * _Rect.width;
-		float num2 = 0.5f * (_Rect.width - num);
-		float num3 = 1.025f * _Rect.height;
-		float num4 = 0.5f * (_Rect.height - num3);
+		float borderWidth = 1.025f * _Rect.width;
+		float borderOffsetX = 0.5f * (_Rect.width - borderWidth);
+		float borderHeight = 1.025f * _Rect.height;
+		float borderOffsetY = 0.5f * (_Rect.height - borderHeight);
 		// Half the stars go on the left or right edge with a random y, the others on the top or
 		// bottom edge with a random x; the star is centred on that point.
-		bool flag = UnityEngine.Random.Range(0, 100) < 50;
-		return Create(_Group, _ID, new Rect(_Rect.x + UnityEngine.Random.Range(0f, (!flag) ? _Rect.width : num2) - 0.5f * _Starsize.width + (flag ? ((UnityEngine.Random.Range(0, 100) < 50) ? 0f : num) : 0f), _Rect.y + UnityEngine.Random.Range(0f, (!flag) ? num4 : _Rect.height) - 0.5f * _Starsize.height + (flag ? 0f : ((UnityEngine.Random.Range(0, 100) < 50) ? 0f : num3)), _Starsize.width, _Starsize.height));
+		bool onSideEdge = UnityEngine.Random.Range(0, 100) < 50;
+		return Create(_Group, _ID, new Rect(_Rect.x + UnityEngine.Random.Range(0f, (!onSideEdge) ? _Rect.width : borderOffsetX) - 0.5f * _Starsize.width + (onSideEdge ? ((UnityEngine.Random.Range(0, 100) < 50) ? 0f : borderWidth) : 0f), _Rect.y + UnityEngine.Random.Range(0f, (!onSideEdge) ? borderOffsetY : _Rect.height) - 0.5f * _Starsize.height + (onSideEdge ? 0f : ((UnityEngine.Random.Range(0, 100) < 50) ? 0f : borderHeight)), _Starsize.width, _Starsize.height));
 	}
 
 	public override void Create(Rect _Rect)
@@ -66,18 +66,18 @@ public class UIWinStar : UINode
 
 	private void UpdateAnimations()
 	{
-		float num = m_StartTime + 0.25f;
+		float peakTime = m_StartTime + 0.25f;
 		// Alpha ramps 0 to 1 over the first 0.25 s after start and back to 0 over the next 0.25 s;
 		// clamped below.
-		float num2 = 1f - (num - Time.time) / 0.25f;
-		if (Time.time > num)
+		float alpha = 1f - (peakTime - Time.time) / 0.25f;
+		if (Time.time > peakTime)
 		{
-			num2 = 1f - (Time.time - num) / 0.25f;
+			alpha = 1f - (Time.time - peakTime) / 0.25f;
 		}
-		m_Child.Color = new Color(1f, 1f, 1f, Mathf.Clamp01(num2));
+		m_Child.Color = new Color(1f, 1f, 1f, Mathf.Clamp01(alpha));
 		// Scale grows linearly from 0.4 to 0.4 + m_MaxScale across the 0.5 s window.
-		float num3 = m_MinScale + m_MaxScale * (Time.time - m_StartTime) / 0.5f;
-		m_Child.transform.localScale = new Vector3(num3, num3, 1f);
+		float scale = m_MinScale + m_MaxScale * (Time.time - m_StartTime) / 0.5f;
+		m_Child.transform.localScale = new Vector3(scale, scale, 1f);
 		// Shifts the child so its centre stays on this node's centre while scaling.
 		m_Child.Offset += base.RectInLCS.center - UIUtils.LCStoPCS(m_Child.transform, m_Child.RectInLCS.center);
 	}
