@@ -183,18 +183,18 @@ namespace UIHtml
 		{
 			// Starts min at this node's size and max at 0; with no children the rect is inverted
 			// and has a negative size.
-			float num = this.Width;
-			float num2 = this.Height;
-			float num3 = 0f;
-			float num4 = 0f;
+			float minX = this.Width;
+			float minY = this.Height;
+			float maxX = 0f;
+			float maxY = 0f;
 			foreach (UIHTMLNode current in this.Childs)
 			{
-				num = Mathf.Min(num, current.Rect.xMin);
-				num2 = Mathf.Min(num2, current.Rect.yMin);
-				num3 = Mathf.Max(num3, current.Rect.xMax);
-				num4 = Mathf.Max(num4, current.Rect.yMax);
+				minX = Mathf.Min(minX, current.Rect.xMin);
+				minY = Mathf.Min(minY, current.Rect.yMin);
+				maxX = Mathf.Max(maxX, current.Rect.xMax);
+				maxY = Mathf.Max(maxY, current.Rect.yMax);
 			}
-			return Rect.MinMaxRect(num, num2, num3, num4);
+			return Rect.MinMaxRect(minX, minY, maxX, maxY);
 		}
 		
 		/// <summary>
