@@ -39,12 +39,12 @@ namespace UIHtml
 			/// </summary>
 			public float GetWidth()
 			{
-				float num = 0f;
+				float maxWidth = 0f;
 				foreach (UIHTMLTd current in this.TdList)
 				{
-					num = Mathf.Max(num, current.Width);
+					maxWidth = Mathf.Max(maxWidth, current.Width);
 				}
-				return num;
+				return maxWidth;
 			}
 			
 			public void AdjustColumnWidth(float _Width)
@@ -137,12 +137,12 @@ namespace UIHtml
 			{
 				return this.NodeStyle.Width;
 			}
-			float num = 0f;
+			float totalWidth = 0f;
 			foreach (UIHTMLTable.Column current in this.m_Columns)
 			{
-				num += current.GetWidth();
+				totalWidth += current.GetWidth();
 			}
-			return Mathf.Min(_MaxAvaibleWidth, num);
+			return Mathf.Min(_MaxAvaibleWidth, totalWidth);
 		}
 		
 		protected override float CalcHeight(float _Width)
@@ -152,17 +152,17 @@ namespace UIHtml
 				return this.NodeStyle.Height;
             }
             
-			float num = 0f;
+			float totalHeight = 0f;
 			foreach (List<UIHTMLTd> current in this.m_TdGrid)
 			{
-				float num2 = 0f;
+				float rowHeight = 0f;
 				foreach (UIHTMLTd current2 in current)
 				{
-					num2 = Mathf.Max(num2, current2.Height);
+					rowHeight = Mathf.Max(rowHeight, current2.Height);
 				}
-				num += num2;
+				totalHeight += rowHeight;
 			}
-			return num;
+			return totalHeight;
         }
         
 		protected override void AdjustWidthForChilds()
@@ -229,7 +229,7 @@ namespace UIHtml
 		
 		protected override void UpdateChildNodesPlacementsInternal()
 		{
-			float num = 0f;
+			float rowY = 0f;
 			foreach (List<UIHTMLTd> current in this.m_TdGrid)
 			{
 				UIHTMLTd uIHTMLTd = null;
@@ -243,27 +243,27 @@ namespace UIHtml
 					}
 					uIHTMLTd = ((current2.Height <= uIHTMLTd.Height) ? uIHTMLTd : current2);
 				}
-				float num2 = 0f;
+				float cellX = 0f;
 				foreach (UIHTMLTd current3 in current)
 				{
-					current3.Offset = new Vector2(num2, num);
-					num2 += current3.Width;
+					current3.Offset = new Vector2(cellX, rowY);
+					cellX += current3.Width;
 				}
-				num += uIHTMLTd.IsNULL() ? 0f : uIHTMLTd.Height;
+				rowY += uIHTMLTd.IsNULL() ? 0f : uIHTMLTd.Height;
 			}
 			this.AdjustAlign();
 		}
 		
 		private float GetRowHeight(int _Index)
 		{
-			float num = 0f;
+			float rowHeight = 0f;
 			foreach (UIHTMLTd current in this.m_TdGrid[_Index])
 			{
 				// Uses DirtyHeight, not Height, so an earlier adjustment doesn't pin the row to a
 				// stale size.
-				num = Mathf.Max(num, current.DirtyHeight);
+				rowHeight = Mathf.Max(rowHeight, current.DirtyHeight);
 			}
-			return num;
+			return rowHeight;
 		}
 		
 		private void AdjustRowHeight(int _Index, float _Height)
@@ -295,13 +295,13 @@ namespace UIHtml
 		
 		private float GetOverdraft()
 		{
-			float num = 0f;
+			float totalWidth = 0f;
 			foreach (UIHTMLTable.Column current in this.m_Columns)
 			{
-				num += current.GetWidth();
+				totalWidth += current.GetWidth();
 			}
 			// Positive means columns exceed the table width, negative means spare room.
-			return num - this.Width;
+			return totalWidth - this.Width;
 		}
 	}
 }
