@@ -74,8 +74,8 @@ public class UIWinnerFrame : UINode
 		if (ExtensionUINode.IsNotNULL(_Parent))
 		{
 			// Uniform scale from the width ratio, so the frame matches the parent width.
-			float num = _Parent.RectInLCS.width / base.RectInLCS.width;
-			base.transform.localScale = new Vector3(num, num, 1f);
+			float scale = _Parent.RectInLCS.width / base.RectInLCS.width;
+			base.transform.localScale = new Vector3(scale, scale, 1f);
 			_Parent.LinkChild(this);
 		}
 		if (ExtensionUINode.IsNotNULL(this) && base.gameObject != null)
@@ -110,10 +110,10 @@ public class UIWinnerFrame : UINode
 
 	public void EndAnimationWithFade()
 	{
-		float num = Time.time - ShowWinnerStartTime;
+		float elapsed = Time.time - ShowWinnerStartTime;
 		// Shortens the show so only the fade-out remains; e.g. at 1.0 s elapsed the show ends at
 		// 1.3 s.
-		m_ShowTime = num + 0.3f;
+		m_ShowTime = elapsed + 0.3f;
 	}
 
 	private void Update()
@@ -167,8 +167,8 @@ public class UIWinnerFrame : UINode
 				PrevStarTime = Time.time;
 				// Each burst restarts 0 to 34 stars from the front of the list, each with a delay
 				// of 0 to 0.9 s in tenths.
-				int num = Mathf.Min(Random.Range(0, 35), 70 - m_StarsCount);
-				for (int i = 0; i < num; i++)
+				int burstCount = Mathf.Min(Random.Range(0, 35), 70 - m_StarsCount);
+				for (int i = 0; i < burstCount; i++)
 				{
 					float delay = (float)Random.Range(0, 10) / 10f;
 					m_Stars[i].StartAnimation(delay);
@@ -184,13 +184,12 @@ public class UIWinnerFrame : UINode
 	private UIImage CreateFrame(UIStyle _Style, float _DefaultWidth, float _DefaultHeight)
 	{
 		UISize spriteSize = _Style.SpriteSize;
-		float num = spriteSize.width - _DefaultWidth;
-		float num2 = spriteSize.height - _DefaultHeight;
-		Vector2 vector = new Vector2(0f, 2f);
+		float extraWidth = spriteSize.width - _DefaultWidth;
+		float extraHeight = spriteSize.height - _DefaultHeight;
+		Vector2 shift = new Vector2(0f, 2f);
 		// The frame sprite is larger than the default player view; it is centred on the view and
 		// shifted 2 units in y.
-		Vector2 vector2 = -0.5f * new Vector2(num, num2) + vector;
-		Vector2 vector3 = new Vector2(num, num2);
-		return UIImage.Create(this, "winframe", new Rect(vector2.x, vector2.y, base.RectInLCS.width + vector3.x, base.RectInLCS.height + vector3.y), _Style);
+		Vector2 framePosition = -0.5f * new Vector2(extraWidth, extraHeight) + shift;
+		return UIImage.Create(this, "winframe", new Rect(framePosition.x, framePosition.y, base.RectInLCS.width + extraWidth, base.RectInLCS.height + extraHeight), _Style);
 	}
 }
