@@ -52,8 +52,8 @@ namespace UIHtml
                 this.m_Space = space;
             }
             this.m_Numeric = _HtmlNode.GetAttributeValue("numeric", "false").ToLowerInvariant() == "true";
-            int num = 0;
-            int num2 = 1;
+            int itemNumber = 0;
+            int childPosition = 1;
             foreach (HtmlNode node in _HtmlNode.ChildNodes)
             {
                 if (node.Name == "li")
@@ -64,8 +64,8 @@ namespace UIHtml
                     {
                         // Only li children are counted, so numbers stay 1, 2, 3 even with
                         // whitespace text between items.
-                        num = num + 1;
-                        symbol = num.ToString();
+                        itemNumber = itemNumber + 1;
+                        symbol = itemNumber.ToString();
                     }
                     else
                     {
@@ -77,9 +77,9 @@ namespace UIHtml
                     this.AddRow(this.ParseTr(document.DocumentNode.Descendants().FirstOrDefault<HtmlNode>(delegate (HtmlNode d) {
                         return d.Name == "tr";
                     })), base.NodeStyle.Align);
-                    // num2 counts every child node, not only items, so a trailing whitespace node
-                    // after the last li still gets a spacer added after it.
-                    if (num2 != _HtmlNode.ChildNodes.Count)
+                    // childPosition counts every child node, not only items, so a trailing whitespace
+                    // node after the last li still gets a spacer added after it.
+                    if (childPosition != _HtmlNode.ChildNodes.Count)
                     {
                         object[] objArray3 = new object[] { this.m_Space };
                         string str2 = string.Format("<tr><td height=\"{0}\"></td><td height=\"{0}\"></td><td height=\"{0}\"></td></tr>", objArray3);
@@ -90,7 +90,7 @@ namespace UIHtml
                         })), base.NodeStyle.Align);
                     }
                 }
-                num2++;
+                childPosition++;
             }
         }
     }
