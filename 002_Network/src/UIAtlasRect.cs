@@ -153,18 +153,18 @@ public class UIAtlasRect
 	/// </summary>
 	public Priority GetPriority()
 	{
-		bool flag = LinkCounter > 0;
-		bool flag2 = flag && EnabledCounter > 0;
-		bool flag3 = flag2 && OnScreenCounter > 0;
-		if (flag3)
+		bool linked = LinkCounter > 0;
+		bool enabled = linked && EnabledCounter > 0;
+		bool onScreen = enabled && OnScreenCounter > 0;
+		if (onScreen)
 		{
 			return Priority.OnScreen;
 		}
-		if (flag2)
+		if (enabled)
 		{
 			return Priority.Enabled;
 		}
-		if (flag)
+		if (linked)
 		{
 			return Priority.Disabled;
 		}
