@@ -376,8 +376,8 @@ namespace Network
 					XElement current = enumerator.Current;
 					// An element named CANCELED marks a cancelled bet. Any other element name is
 					// parsed as an active bet.
-					bool flag = current.Name.LocalName.ToLowerInvariant() == "canceled";
-					list.Add(PlayerBetInfo.Parse(current, _GID, flag));
+					bool canceled = current.Name.LocalName.ToLowerInvariant() == "canceled";
+					list.Add(PlayerBetInfo.Parse(current, _GID, canceled));
 				}
 			}
 			return list.ToArray();
@@ -547,16 +547,16 @@ namespace Network
 			}
 			else
 			{
-				string[] array = activePlacesString.Split(new char[]
+				string[] parts = activePlacesString.Split(new char[]
 				{
 					','
 				});
-				int[] array2 = new int[array.Length];
-				for (int i = 0; i < array.Length; i++)
+				int[] numbers = new int[parts.Length];
+				for (int i = 0; i < parts.Length; i++)
 				{
-					array2[i] = int.Parse(array[i]);
+					numbers[i] = int.Parse(parts[i]);
 				}
-				result = array2;
+				result = numbers;
 			}
 			return result;
 		}
