@@ -104,19 +104,19 @@ public class UIAndroidKeyboard : UIKeyboard
 			m_TextField = _TextField;
 			m_Rect = m_TextField.RectInWCS;
 			Color32 color = Color.black;
-			float num = 12f;
+			float fontSize = 12f;
 			if (_TextField.IsNotNULL())
 			{
 				UITextField uITextField = (UITextField)_TextField;
 				color = uITextField.TextStyle.FontColor;
-				num = uITextField.TextStyle.FontSize;
+				fontSize = uITextField.TextStyle.FontSize;
 				if (!Mathf.Approximately(0f, _TextField.transform.lossyScale.x))
 				{
-					num *= _TextField.transform.lossyScale.x;
+					fontSize *= _TextField.transform.lossyScale.x;
 				}
 				
-				num *= UICamera.pixelSize;
-				Print.LogError("Edit Text Size is " + num + " " +_TextField.transform.lossyScale.x + " " + UICamera.pixelSize);
+				fontSize *= UICamera.pixelSize;
+				Print.LogError("Edit Text Size is " + fontSize + " " +_TextField.transform.lossyScale.x + " " + UICamera.pixelSize);
 			}
 			Text = _Text;
 			m_WasConfirmed = false;
@@ -126,13 +126,13 @@ public class UIAndroidKeyboard : UIKeyboard
 			RectOffset padding = ((UITextField)_TextField).TextStyle.Padding;
 			// Padding is scaled by the same factor as the font, for example padding 10, scale 0.5
 			// and pixelSize 2 gives 10 native pixels.
-			float num2 = _TextField.transform.lossyScale.x * UICamera.pixelSize;
+			float paddingScale = _TextField.transform.lossyScale.x * UICamera.pixelSize;
 			// The text is sent as UTF-16 bytes and the colour as "#RRGGBB" with alpha dropped; the
 			// runnable sets m_WasConfirmed when the native side confirms.
-			m_Instance.Call("show", num, (int)_KeyboardType, StringToBytes(_Text ?? string.Empty), "#" + color.r.ToString("X2") + color.g.ToString("X2") + color.b.ToString("X2"), new AndroidJavaRunnable(delegate
+			m_Instance.Call("show", fontSize, (int)_KeyboardType, StringToBytes(_Text ?? string.Empty), "#" + color.r.ToString("X2") + color.g.ToString("X2") + color.b.ToString("X2"), new AndroidJavaRunnable(delegate
 				{
 					m_WasConfirmed = true;
-				}), _MaxLen, (int)((float)padding.left * num2), (int)((float)padding.top * num2), (int)((float)padding.right * num2), (int)((float)padding.bottom * num2));
+				}), _MaxLen, (int)(padding.left * paddingScale), (int)(padding.top * paddingScale), (int)(padding.right * paddingScale), (int)(padding.bottom * paddingScale));
 			// The native field is placed over the game's text field, converting its world rect
 			// from UI units to pixels.
 			m_Instance.Call("moveTextFieldTo", (int)(m_Rect.x * UICamera.pixelSize), (int)(m_Rect.y * UICamera.pixelSize), (int)(m_Rect.width * UICamera.pixelSize), (int)(m_Rect.height * UICamera.pixelSize));
@@ -152,11 +152,11 @@ public class UIAndroidKeyboard : UIKeyboard
 	{
 		get
 		{
-			float x = UICamera.width;
+			float keyboardWidth = UICamera.width;
 			// The keyboard area is the part of the screen below the visible area: it starts at the
 			// visible height and fills the rest.
-			float num = UICamera.height - m_ScreenRect.height;
-			return new Rect(0f, m_ScreenRect.height, x, num);
+			float keyboardHeight = UICamera.height - m_ScreenRect.height;
+			return new Rect(0f, m_ScreenRect.height, keyboardWidth, keyboardHeight);
 		}
 	}
 
