@@ -84,11 +84,11 @@ public class RtlTextReverter
 			}
 		}
 		bool isFirstRtl = m_IsFirstRtl;
-		UIString uIString = UIString.CreateWithCapacity(_Piece.Length);
-		UIString uIString2 = UIString.CreateWithCapacity(_Piece.Length);
-		UIString uIString3 = UIString.CreateWithCapacity(_Piece.Length);
-		bool flag = false;
-		bool flag2 = false;
+		UIString ltrRun = UIString.CreateWithCapacity(_Piece.Length);
+		UIString result = UIString.CreateWithCapacity(_Piece.Length);
+		UIString neutrals = UIString.CreateWithCapacity(_Piece.Length);
+		bool inRtlRun = false;
+		bool hasNeutrals = false;
 		LinkedListNode<PairedTrace> linkedListNode = _Paires.First;
 		for (int i = 0; i < _Piece.Length; i++)
 		{
@@ -96,22 +96,22 @@ public class RtlTextReverter
 			switch (charHunk.Direction)
 			{
 			case CharHunkDirection.Neutral:
-				uIString3.Append(charHunk);
-				flag2 = true;
+				neutrals.Append(charHunk);
+				hasNeutrals = true;
 				break;
 			case CharHunkDirection.Paired:
 				// Only a bracket recorded by TracePaires at this absolute position opens a nested
 				// run; stray or unclosed brackets are treated as neutral text.
 				if (linkedListNode == null || linkedListNode.Value.Open != i + offset)
 				{
-					uIString3.Append(charHunk);
-					flag2 = true;
+					neutrals.Append(charHunk);
+					hasNeutrals = true;
 					break;
 				}
 				if (!linkedListNode.Value.Close.HasValue)
 				{
-					uIString3.Append(charHunk);
-					flag2 = true;
+					neutrals.Append(charHunk);
+					hasNeutrals = true;
 					break;
 				}
 				PairedTrace value = linkedListNode.Value;
@@ -119,78 +119,78 @@ public class RtlTextReverter
 				_Paires.RemoveFirst();
 				// The bracket contents are reordered recursively, with offset mapping substring
 				// indices back to the original line so the pair list still matches.
-				UIString uIString4 = ProcessPiece(_Original.Substring(value.Open + 1, value.Close.Value - value.Open - 1), _Paires, value.Open + 1, _Original);
+				UIString pairedRun = ProcessPiece(_Original.Substring(value.Open + 1, value.Close.Value - value.Open - 1), _Paires, value.Open + 1, _Original);
 				linkedListNode = _Paires.First;
-				uIString4.Prepend(_Original[value.Open]);
-				uIString4.Append(_Original[value.Close.Value]);
+				pairedRun.Prepend(_Original[value.Open]);
+				pairedRun.Append(_Original[value.Close.Value]);
 				// Skips past the whole bracketed run; its length is the inner text plus both
 				// brackets, so the loop lands on the closing bracket and its increment moves past
 				// it.
-				i += uIString4.Length - 1;
-				if (flag)
+				i += pairedRun.Length - 1;
+				if (inRtlRun)
 				{
-					if (flag2)
+					if (hasNeutrals)
 					{
-						uIString2.Prepend(uIString3.Revert());
+						result.Prepend(neutrals.Revert());
 					}
-					uIString2.Prepend(uIString4);
+					result.Prepend(pairedRun);
 				}
 				else
 				{
-					if (flag2)
+					if (hasNeutrals)
 					{
-						uIString.Append(uIString3);
+						ltrRun.Append(neutrals);
 					}
-					uIString.Append(uIString4);
+					ltrRun.Append(pairedRun);
 				}
-				if (flag2)
+				if (hasNeutrals)
 				{
-					uIString3.Clear();
-					flag2 = false;
+					neutrals.Clear();
+					hasNeutrals = false;
 				}
 				break;
 			case CharHunkDirection.LeftToRight:
-				if (flag2)
+				if (hasNeutrals)
 				{
-					if (!flag)
+					if (!inRtlRun)
 					{
-						uIString.Append(uIString3);
+						ltrRun.Append(neutrals);
 					}
 					else
 					{
-						uIString2.Prepend(uIString3.Revert());
+						result.Prepend(neutrals.Revert());
 					}
-					uIString3.Clear();
-					flag2 = false;
+					neutrals.Clear();
+					hasNeutrals = false;
 				}
-				flag = false;
-				uIString.Append(charHunk);
+				inRtlRun = false;
+				ltrRun.Append(charHunk);
 				break;
 			case CharHunkDirection.RightToLeft:
-				if (!flag)
+				if (!inRtlRun)
 				{
-					if (flag2)
+					if (hasNeutrals)
 					{
-						uIString.Prepend(uIString3.Revert());
+						ltrRun.Prepend(neutrals.Revert());
 					}
 					// Entering a right-to-left run moves the pending left-to-right text to the
 					// front of the result, so glyphs later in this run come before it.
-					uIString2.Prepend(uIString);
-					uIString.Clear();
-					if (flag2)
+					result.Prepend(ltrRun);
+					ltrRun.Clear();
+					if (hasNeutrals)
 					{
-						uIString3.Clear();
+						neutrals.Clear();
 					}
-					flag2 = false;
+					hasNeutrals = false;
 				}
-				else if (flag2)
+				else if (hasNeutrals)
 				{
-					uIString2.Prepend(uIString3.Revert());
-					uIString3.Clear();
-					flag2 = false;
+					result.Prepend(neutrals.Revert());
+					neutrals.Clear();
+					hasNeutrals = false;
 				}
-				flag = true;
-				uIString2.Prepend(charHunk);
+				inRtlRun = true;
+				result.Prepend(charHunk);
 				break;
 			default:
 				Print.LogError("Undefined text direction: " + charHunk.Hunk);
@@ -199,24 +199,24 @@ public class RtlTextReverter
 		}
 		// Trailing neutrals take the direction of the run they end, or of the line when it started
 		// right-to-left.
-		if (flag2 && flag)
+		if (hasNeutrals && inRtlRun)
 		{
-			uIString2.Prepend(uIString3.Revert());
+			result.Prepend(neutrals.Revert());
 		}
-		else if (flag2 && isFirstRtl)
+		else if (hasNeutrals && isFirstRtl)
 		{
-			uIString.Prepend(uIString3.Revert());
-			uIString2.Prepend(uIString);
+			ltrRun.Prepend(neutrals.Revert());
+			result.Prepend(ltrRun);
 		}
-		else if (flag2)
+		else if (hasNeutrals)
 		{
-			uIString.Append(uIString3);
-			uIString2.Prepend(uIString);
+			ltrRun.Append(neutrals);
+			result.Prepend(ltrRun);
 		}
 		else
 		{
-			uIString2.Prepend(uIString);
+			result.Prepend(ltrRun);
 		}
-		return uIString2;
+		return result;
 	}
 }
