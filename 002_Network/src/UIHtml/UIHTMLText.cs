@@ -37,24 +37,24 @@ namespace UIHtml
 			// Links record their position in the text built so far, so child order must be kept
 			// while concatenating.
 			string text = string.Empty;
-			List<UIHTMLText.Link> list = new List<UIHTMLText.Link>();
+			List<UIHTMLText.Link> links = new List<UIHTMLText.Link>();
 			if (_TextNode.ChildNodes != null && _TextNode.ChildNodes.Count > 0)
 			{
-				foreach (HtmlNode current in _TextNode.ChildNodes)
+				foreach (HtmlNode child in _TextNode.ChildNodes)
 				{
-					string text2 = UIHTMLText.FixHtmlSymbols(current.InnerText);
+					string childText = UIHTMLText.FixHtmlSymbols(child.InnerText);
 					
-					text2 = UIHTMLText.RemoveEmptyLines(text2) ?? string.Empty;
-					if (current.Name == "a")
+					childText = UIHTMLText.RemoveEmptyLines(childText) ?? string.Empty;
+					if (child.Name == "a")
 					{
-						list.Add(new UIHTMLText.Link
+						links.Add(new UIHTMLText.Link
                         {
-							HyperLink = current.GetAttributeValue("href", string.Empty),
-							Length = text2.Length,
+							HyperLink = child.GetAttributeValue("href", string.Empty),
+							Length = childText.Length,
 							Position = text.Length
 						});
 					}
-					text += text2;
+					text += childText;
 				}
 			}
 			else
@@ -71,7 +71,7 @@ namespace UIHtml
 			uIHTMLText.Create(new Rect(0f, 0f, 0f, 0f));
 			uIHTMLText.InitDefaultParams(_TextNode, _DOM);
 			uIHTMLText.m_Content = text;
-			uIHTMLText.m_Links = list;
+			uIHTMLText.m_Links = links;
 			uIHTMLText.Style = UIRender.GetStyle("menu_help_content_" + _TextNode.Name.ToLowerInvariant());
 			// Unknown tag names fall back to the paragraph style.
 			if (uIHTMLText.Style == null)
@@ -131,96 +131,96 @@ namespace UIHtml
 			// Fragments are measured without wrapping, because the text is already split into
 			// lines that fit.
 			var lineHeightStyle = new UIStyle(this.Style) { WrapStyle = UIStyle.WrapStyles.None };
-			List<UIString> list = new List<UIString>(this.Style.SplitText(new UIString(this.m_Content, null, true, false).CombineSymbols(), this.Width));
+			List<UIString> lines = new List<UIString>(this.Style.SplitText(new UIString(this.m_Content, null, true, false).CombineSymbols(), this.Width));
 			
-			if (list.Count == 0)
+			if (lines.Count == 0)
             {
                 return;
             }
 			
 			UINode uINode = null;
-			int num = 0;
-			int num2 = 0;
-			for (int i = 0; i < list.Count; i++)
+			int lineStart = 0;
+			int nextLink = 0;
+			for (int i = 0; i < lines.Count; i++)
 			{
-				bool flag = false;
+				bool rightToLeft = false;
 				
-				foreach (var hunk in list[i])
+				foreach (var hunk in lines[i])
 				{
 					if (hunk.Direction == CharHunkDirection.RightToLeft)
 					{
-						flag = true;
+						rightToLeft = true;
 						break;
 					}
 				}
 				
 				float fontSize = this.Style.FontSize;
-				List<UIString> list2 = new List<UIString>();
-				List<int> list3 = new List<int>();
-				int num3 = 0;
+				List<UIString> fragments = new List<UIString>();
+				List<int> fragmentLinks = new List<int>();
+				int fragmentStart = 0;
 				
 				// Splits each wrapped line into plain and link fragments. A link that crosses a
 				// line break is split, and its remainder continues on the next line.
-				while (num2 < this.m_Links.Count)
+				while (nextLink < this.m_Links.Count)
 				{
-					UIHTMLText.Link link = this.m_Links[num2];
-					// num is the content offset where the current line starts; num2 is the next
-					// unconsumed link.
-					if (link.Position >= num + list[i].Length)
+					UIHTMLText.Link link = this.m_Links[nextLink];
+					// lineStart is the content offset where the current line starts; nextLink is the
+					// next unconsumed link.
+					if (link.Position >= lineStart + lines[i].Length)
 					{
 						break;
 					}
 					
-					list2.Add(list[i].Substring(num3, Math.Max(link.Position - num, 0) - num3));
+					fragments.Add(lines[i].Substring(fragmentStart, Math.Max(link.Position - lineStart, 0) - fragmentStart));
 					
-					num3 += list2[list2.Count - 1].Length;
+					fragmentStart += fragments[fragments.Count - 1].Length;
 					
 					// -1 marks a plain fragment; any other value indexes m_Links.
-					list3.Add(-1);
+					fragmentLinks.Add(-1);
 					
-					int linkEnd = Math.Min(link.Position + link.Length - num, list[i].Length);
-					list2.Add(list[i].Substring(num3, linkEnd - num3));
-					list3.Add(num2);
+					int linkEnd = Math.Min(link.Position + link.Length - lineStart, lines[i].Length);
+					fragments.Add(lines[i].Substring(fragmentStart, linkEnd - fragmentStart));
+					fragmentLinks.Add(nextLink);
 				
-					num3 = linkEnd;
+					fragmentStart = linkEnd;
 					
-					if (link.Position + link.Length > num + list[i].Length)
+					if (link.Position + link.Length > lineStart + lines[i].Length)
 					{
 						break;
 					}
 					
-					num2++;
+					nextLink++;
 				}
 				
-				list2.Add(list[i].Substring(num3, list[i].Length - num3));
-				list3.Add(-1);
+				fragments.Add(lines[i].Substring(fragmentStart, lines[i].Length - fragmentStart));
+				fragmentLinks.Add(-1);
 					
-				num += list[i].Length;
+				lineStart += lines[i].Length;
 				// The splitter drops the space or line feed it breaks a line at.
-				if (num < this.m_Content.Length && (this.m_Content[num] == ' ' || this.m_Content[num] == '\n'))
+				if (lineStart < this.m_Content.Length && (this.m_Content[lineStart] == ' ' || this.m_Content[lineStart] == '\n'))
 				{
-					num++;
+					lineStart++;
 				}
 				
 				UINode lastButton = null;
 				
-				for (int k = 0; k < list2.Count; k++)
+				for (int k = 0; k < fragments.Count; k++)
 				{
 					ALIGN align = this.NodeStyle.Align;
 					
 					UINode btn;
 					
-					if (list3[k] < 0)
+					if (fragmentLinks[k] < 0)
 					{
-						btn = UIText.Create(this, "content_text", new Rect(0f, 0f, lineHeightStyle.CalcWidth(list2[k].ToString()), fontSize), list2[k].ToString(), lineHeightStyle, false, null);
+						btn = UIText.Create(this, "content_text", new Rect(0f, 0f, lineHeightStyle.CalcWidth(fragments[k].ToString()), fontSize), fragments[k].ToString(), lineHeightStyle, false, null);
 					}
 					else
 					{
-						string hyperLink = this.m_Links[list3[k]].HyperLink;
-                        btn = UIButton.Create(this, "content_link", UIText.ComputeBounding(new Rect(0f, 0f, lineHeightStyle.CalcWidth(list2[k].ToString()), fontSize), new UIString[]
+						string hyperLink = this.m_Links[fragmentLinks[k]].HyperLink;
+                        btn = UIButton.Create(this, "content_link", UIText.ComputeBounding(new Rect(0f, 0f, lineHeightStyle.CalcWidth(fragments[k].ToString()), fontSize), new UIString[]
 						{
-							list2[k]
-						}, lineHeightStyle), list2[k].ToString(), this.LinkStyle, delegate
+							fragments[k]
+						}, lineHeightStyle), fragments[k].ToString(), this.LinkStyle, delegate
 						{
 							// Captured per fragment so each button opens its own link.
 							UrlProcessor.Open(hyperLink, true);
@@ -232,13 +232,13 @@ namespace UIHtml
 					// Right-aligned nodes lay fragments right to left, like right-to-left lines.
 					if (this.NodeStyle.Align == ALIGN.RIGHT)
 					{
-						flag = true;
+						rightToLeft = true;
 					}
 					
 					// X: the first fragment starts at the left edge, or at the right edge for
 					// right-to-left; later fragments follow or precede the previous one. Y: the
 					// row sits below the previous line's last fragment.
-					btn.Offset = new Vector2((!lastButton.IsNULL()) ? ((!flag) ? lastButton.Rect.xMax : (lastButton.Rect.xMin - width)) : (flag ? (this.RectInLCS.xMax - width) : 0f), (!uINode.IsNULL()) ? uINode.Rect.yMax : 0f);
+					btn.Offset = new Vector2((!lastButton.IsNULL()) ? ((!rightToLeft) ? lastButton.Rect.xMax : (lastButton.Rect.xMin - width)) : (rightToLeft ? (this.RectInLCS.xMax - width) : 0f), (!uINode.IsNULL()) ? uINode.Rect.yMax : 0f);
 					lastButton = btn;
 				}
 				
@@ -252,40 +252,40 @@ namespace UIHtml
 		/// </summary>
 		private static string RemoveEmptyLines(string _Str)
 		{
-			List<string> list = new List<string>(_Str.Split(new char[]
+			List<string> lines = new List<string>(_Str.Split(new char[]
 			{
 				'\n'
 			}));
 			
-			while (list.Count > 0 && UIHTMLText.LineIsEmpty(list[0]))
+			while (lines.Count > 0 && UIHTMLText.LineIsEmpty(lines[0]))
 			{
-				list.RemoveAt(0);
+				lines.RemoveAt(0);
 			}
 			
-			while (list.Count > 0 && UIHTMLText.LineIsEmpty(list[list.Count - 1]))
+			while (lines.Count > 0 && UIHTMLText.LineIsEmpty(lines[lines.Count - 1]))
 			{
-				list.RemoveAt(list.Count - 1);
+				lines.RemoveAt(lines.Count - 1);
 			}
-			bool flag = false;
+			bool collapsed = false;
 			
-			while (!flag)
+			while (!collapsed)
 			{
-				flag = true;
-				for (int i = 0; i < list.Count - 1; i++)
+				collapsed = true;
+				for (int i = 0; i < lines.Count - 1; i++)
 				{
-					if (UIHTMLText.LineIsEmpty(list[i]) && UIHTMLText.LineIsEmpty(list[i + 1]))
+					if (UIHTMLText.LineIsEmpty(lines[i]) && UIHTMLText.LineIsEmpty(lines[i + 1]))
 					{
-						list.RemoveAt(i);
-						flag = false;
+						lines.RemoveAt(i);
+						collapsed = false;
 						break;
 					}
 				}
 			}
-			if (list.Count == 0)
+			if (lines.Count == 0)
 			{
 				return null;
 			}
-			return string.Join("\n", list.ToArray());
+			return string.Join("\n", lines.ToArray());
 		}
 		
 		private static bool LineIsEmpty(string _Line)
