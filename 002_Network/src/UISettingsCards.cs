@@ -32,11 +32,11 @@ public class UISettingsCards : UINode
 		Rect rectInLCS = this.m_Container.RectInLCS;
 		// Half the height left after a 256-unit block, so the label, toggle, cards and pair label
 		// sit vertically centred as one group.
-		float num = (rectInLCS.height - 256f) * 0.5f;
-		UIText.Create(this.m_Container, "enable_card_hints_label", new Rect(rectInLCS.xMin + (rectInLCS.width - 500f) / 2f, num - 19f, 254f, 68f), Language.Get("SETTINGS_CARDS_HINTS_ENABLE", false, null), UIRender.GetStyle("settings_param_label"), false, null);
+		float groupY = (rectInLCS.height - 256f) * 0.5f;
+		UIText.Create(this.m_Container, "enable_card_hints_label", new Rect(rectInLCS.xMin + (rectInLCS.width - 500f) / 2f, groupY - 19f, 254f, 68f), Language.Get("SETTINGS_CARDS_HINTS_ENABLE", false, null), UIRender.GetStyle("settings_param_label"), false, null);
 		// The toggle's right edge mirrors the label's left edge, placing both inside a centred
 		// 500-unit band.
-		UINode uIToggle = UIUtils.CreateToggle(this.m_Container, new Rect(rectInLCS.xMax - (rectInLCS.width - 500f) / 2f - 144f, num - 5f, 144f, 44f), _Enabled, delegate(bool _Value)
+		UINode uIToggle = UIUtils.CreateToggle(this.m_Container, new Rect(rectInLCS.xMax - (rectInLCS.width - 500f) / 2f - 144f, groupY - 5f, 144f, 44f), _Enabled, delegate(bool _Value)
 		{
 			// Rebuilding only when the stored value differs keeps a repeated callback with the
 			// same value from redrawing the page.
@@ -51,42 +51,42 @@ public class UISettingsCards : UINode
 			}
 			return true;
 		});
-		this.CreateCards(rectInLCS, num + 44f, _Enabled);
+		this.CreateCards(rectInLCS, groupY + 44f, _Enabled);
 		UIStyle style = UIRender.GetStyle((!AppConfig.IS_HD) ? "settings_cards_pair_label" : "settings_cards_pair_label_hd");
 		string text = Language.Get("SETTINGS_CARDS_PAIR", false, null);
-		float num2 = style.CalcWidth(text);
-		float width = 200f + num2;
-		UIText.Create(this.m_Container, "pair_label", new Rect((rectInLCS.xMax - rectInLCS.xMin - width) / 2f, num + 200f, width, 25f), text, style, false, null);
+		float textWidth = style.CalcWidth(text);
+		float width = 200f + textWidth;
+		UIText.Create(this.m_Container, "pair_label", new Rect((rectInLCS.xMax - rectInLCS.xMin - width) / 2f, groupY + 200f, width, 25f), text, style, false, null);
 	}
 
 	private void CreateCards(Rect _Area, float _Offset, bool _Enabled)
 	{
-		float num = (_Area.xMax - _Area.xMin - 630f) / 2f;
-		float num2 = _Area.yMin + _Offset + 20f;
+		float rowLeft = (_Area.xMax - _Area.xMin - 630f) / 2f;
+		float rowTop = _Area.yMin + _Offset + 20f;
 		// With hints on, the two fours are the highlighted pair and the rest are dimmed; with
 		// hints off, the eight and two of the first row stay dimmed and the others are drawn
 		// plain.
 		if (_Enabled)
 		{
-			this.CreateDarkCard("EightSpades", new Rect(num, num2, 84f, 112f), UIRender.GetStyle("EightSpades"));
-			this.CreateDarkCard("JackDiamonds", new Rect(num + 90f, num2, 84f, 112f), UIRender.GetStyle("JackDiamonds"));
-			this.CreateDarkCard("TwoClubs", new Rect(num + 180f, num2, 84f, 112f), UIRender.GetStyle("TwoClubs"));
-			this.CreateHighlightedCard("FourHearts", new Rect(num + 270f, num2, 84f, 112f), UIRender.GetStyle("FourHearts"));
-			this.CreateDarkCard("KingClubs", new Rect(num + 360f, num2, 84f, 112f), UIRender.GetStyle("KingClubs"));
+			this.CreateDarkCard("EightSpades", new Rect(rowLeft, rowTop, 84f, 112f), UIRender.GetStyle("EightSpades"));
+			this.CreateDarkCard("JackDiamonds", new Rect(rowLeft + 90f, rowTop, 84f, 112f), UIRender.GetStyle("JackDiamonds"));
+			this.CreateDarkCard("TwoClubs", new Rect(rowLeft + 180f, rowTop, 84f, 112f), UIRender.GetStyle("TwoClubs"));
+			this.CreateHighlightedCard("FourHearts", new Rect(rowLeft + 270f, rowTop, 84f, 112f), UIRender.GetStyle("FourHearts"));
+			this.CreateDarkCard("KingClubs", new Rect(rowLeft + 360f, rowTop, 84f, 112f), UIRender.GetStyle("KingClubs"));
 			// This card keeps the even 90-unit step, so the row spans
 			// 540 + 84 = 624 of the 630 units used for centring.
-			this.CreateHighlightedCard("FourDiamonds", new Rect(num + 450f, num2, 84f, 112f), UIRender.GetStyle("FourDiamonds"));
-			this.CreateDarkCard("AceClubs", new Rect(num + 540f, num2, 84f, 112f), UIRender.GetStyle("AceClubs"));
+			this.CreateHighlightedCard("FourDiamonds", new Rect(rowLeft + 450f, rowTop, 84f, 112f), UIRender.GetStyle("FourDiamonds"));
+			this.CreateDarkCard("AceClubs", new Rect(rowLeft + 540f, rowTop, 84f, 112f), UIRender.GetStyle("AceClubs"));
 		}
 		else
 		{
-			this.CreateDarkCard("EightSpades", new Rect(num, num2, 84f, 112f), UIRender.GetStyle("EightSpades"));
-			UIImage.Create(this.m_Container, "JackDiamonds", new Rect(num + 90f, num2, 84f, 112f), UIRender.GetStyle("JackDiamonds"));
-			this.CreateDarkCard("TwoClubs", new Rect(num + 180f, num2, 84f, 112f), UIRender.GetStyle("TwoClubs"));
-			UIImage.Create(this.m_Container, "FourHearts", new Rect(num + 270f, num2, 84f, 112f), UIRender.GetStyle("FourHearts"));
-			UIImage.Create(this.m_Container, "KingClubs", new Rect(num + 360f, num2, 84f, 112f), UIRender.GetStyle("KingClubs"));
-			UIImage.Create(this.m_Container, "FourDiamonds", new Rect(num + 450f, num2, 84f, 112f), UIRender.GetStyle("FourDiamonds"));
-			UIImage.Create(this.m_Container, "AceClubs", new Rect(num + 540f, num2, 84f, 112f), UIRender.GetStyle("AceClubs"));
+			this.CreateDarkCard("EightSpades", new Rect(rowLeft, rowTop, 84f, 112f), UIRender.GetStyle("EightSpades"));
+			UIImage.Create(this.m_Container, "JackDiamonds", new Rect(rowLeft + 90f, rowTop, 84f, 112f), UIRender.GetStyle("JackDiamonds"));
+			this.CreateDarkCard("TwoClubs", new Rect(rowLeft + 180f, rowTop, 84f, 112f), UIRender.GetStyle("TwoClubs"));
+			UIImage.Create(this.m_Container, "FourHearts", new Rect(rowLeft + 270f, rowTop, 84f, 112f), UIRender.GetStyle("FourHearts"));
+			UIImage.Create(this.m_Container, "KingClubs", new Rect(rowLeft + 360f, rowTop, 84f, 112f), UIRender.GetStyle("KingClubs"));
+			UIImage.Create(this.m_Container, "FourDiamonds", new Rect(rowLeft + 450f, rowTop, 84f, 112f), UIRender.GetStyle("FourDiamonds"));
+			UIImage.Create(this.m_Container, "AceClubs", new Rect(rowLeft + 540f, rowTop, 84f, 112f), UIRender.GetStyle("AceClubs"));
 		}
 	}
 
