@@ -232,16 +232,16 @@ namespace UIHtml
 			float rowY = 0f;
 			foreach (List<UIHTMLTd> current in this.m_TdGrid)
 			{
-				UIHTMLTd uIHTMLTd = null;
+				UIHTMLTd tallestCell = null;
 				foreach (UIHTMLTd current2 in current)
 				{
 					// The first cell seeds the tallest-cell search; an empty row leaves it null
 					// and adds no height.
-					if (uIHTMLTd.IsNULL())
+					if (tallestCell.IsNULL())
 					{
-						uIHTMLTd = current2;
+						tallestCell = current2;
 					}
-					uIHTMLTd = ((current2.Height <= uIHTMLTd.Height) ? uIHTMLTd : current2);
+					tallestCell = ((current2.Height <= tallestCell.Height) ? tallestCell : current2);
 				}
 				float cellX = 0f;
 				foreach (UIHTMLTd current3 in current)
@@ -249,7 +249,7 @@ namespace UIHtml
 					current3.Offset = new Vector2(cellX, rowY);
 					cellX += current3.Width;
 				}
-				rowY += uIHTMLTd.IsNULL() ? 0f : uIHTMLTd.Height;
+				rowY += tallestCell.IsNULL() ? 0f : tallestCell.Height;
 			}
 			this.AdjustAlign();
 		}
