@@ -87,9 +87,9 @@ public class UIWinnerFrame : UINode
 
 	public void EndAnimation()
 	{
-		foreach (UIWinStar m_Star in m_Stars)
+		foreach (UIWinStar star in m_Stars)
 		{
-			m_Star.gameObject.SetActive(false);
+			star.gameObject.SetActive(false);
 		}
 		base.gameObject.SetActive(false);
 		if (m_OnEndAnimation != null)
@@ -170,7 +170,7 @@ public class UIWinnerFrame : UINode
 				int burstCount = Mathf.Min(Random.Range(0, 35), 70 - m_StarsCount);
 				for (int i = 0; i < burstCount; i++)
 				{
-					float delay = (float)Random.Range(0, 10) / 10f;
+					float delay = Random.Range(0, 10) / 10f;
 					m_Stars[i].StartAnimation(delay);
 				}
 			}
