@@ -224,8 +224,8 @@ public class UIAndroidKeyboard : UIKeyboard
 			// turned into x, y, width and height.
 			AndroidJavaObject androidJavaObject = m_Class.CallStatic<AndroidJavaObject>("getStaticScreenRect", new object[0]);
 			Rect rect = new Rect((float)androidJavaObject.Get<int>("left"), (float)androidJavaObject.Get<int>("top"), 0f, 0f);
-			rect.width = (float)androidJavaObject.Get<int>("right") - rect.x;
-			rect.height = (float)androidJavaObject.Get<int>("bottom") - rect.y;
+			rect.width = androidJavaObject.Get<int>("right") - rect.x;
+			rect.height = androidJavaObject.Get<int>("bottom") - rect.y;
 			m_ScreenRect = new Rect(rect.x / UICamera.pixelSize, rect.y / UICamera.pixelSize, rect.width / UICamera.pixelSize, rect.height / UICamera.pixelSize);
 			// When hidden, the native field is shrunk to zero size rather than taken off the
 			// screen.
