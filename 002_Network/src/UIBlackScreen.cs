@@ -118,7 +118,8 @@ public class UIBlackScreen : UINode, IComparable<UIBlackScreen>
 
 	public int CompareTo(UIBlackScreen _Screen)
 	{
-		// Reversed order sorts the farthest overlay first.
+		// Reversed order sorts by descending z; a higher z is drawn in front, so the front overlay
+		// comes first.
 		return _Screen.Distance.CompareTo(Distance);
 	}
 
