@@ -153,12 +153,12 @@ namespace UIHtml
             }
             
 			float totalHeight = 0f;
-			foreach (List<UIHTMLTd> current in this.m_TdGrid)
+			foreach (List<UIHTMLTd> row in this.m_TdGrid)
 			{
 				float rowHeight = 0f;
-				foreach (UIHTMLTd current2 in current)
+				foreach (UIHTMLTd cell in row)
 				{
-					rowHeight = Mathf.Max(rowHeight, current2.Height);
+					rowHeight = Mathf.Max(rowHeight, cell.Height);
 				}
 				totalHeight += rowHeight;
 			}
@@ -218,11 +218,11 @@ namespace UIHtml
 		
 		public override void CalcRectForChilds()
 		{
-			foreach (List<UIHTMLTd> current in this.m_TdGrid)
+			foreach (List<UIHTMLTd> row in this.m_TdGrid)
 			{
-				foreach (UIHTMLTd current2 in current)
+				foreach (UIHTMLTd cell in row)
 				{
-					current2.Rect = new Rect(0f, 0f, current2.Width, current2.Height);
+					cell.Rect = new Rect(0f, 0f, cell.Width, cell.Height);
 				}
 			}
 		}
@@ -230,24 +230,24 @@ namespace UIHtml
 		protected override void UpdateChildNodesPlacementsInternal()
 		{
 			float rowY = 0f;
-			foreach (List<UIHTMLTd> current in this.m_TdGrid)
+			foreach (List<UIHTMLTd> row in this.m_TdGrid)
 			{
 				UIHTMLTd tallestCell = null;
-				foreach (UIHTMLTd current2 in current)
+				foreach (UIHTMLTd cell in row)
 				{
 					// The first cell seeds the tallest-cell search; an empty row leaves it null
 					// and adds no height.
 					if (tallestCell.IsNULL())
 					{
-						tallestCell = current2;
+						tallestCell = cell;
 					}
-					tallestCell = ((current2.Height <= tallestCell.Height) ? tallestCell : current2);
+					tallestCell = ((cell.Height <= tallestCell.Height) ? tallestCell : cell);
 				}
 				float cellX = 0f;
-				foreach (UIHTMLTd current3 in current)
+				foreach (UIHTMLTd cell in row)
 				{
-					current3.Offset = new Vector2(cellX, rowY);
-					cellX += current3.Width;
+					cell.Offset = new Vector2(cellX, rowY);
+					cellX += cell.Width;
 				}
 				rowY += tallestCell.IsNULL() ? 0f : tallestCell.Height;
 			}
