@@ -639,23 +639,23 @@ namespace Network
 			LotteryDesc lotteryDesc = new LotteryDesc();
 			// Both paths start with a slash. Each sequence is walked once, and the order of nodes
 			// sets the order of entries in LotteryDesc.
-			IEnumerable<XElement> enumerable = _LotteryNode.SelectElements("/MULTIPLIERS/MULTIPLIER");
-			IEnumerable<XElement> enumerable2 = _LotteryNode.SelectElements("/COEFFICIENTS/COEFFICIENT");
+			IEnumerable<XElement> multipliers = _LotteryNode.SelectElements("/MULTIPLIERS/MULTIPLIER");
+			IEnumerable<XElement> coefficients = _LotteryNode.SelectElements("/COEFFICIENTS/COEFFICIENT");
 			lotteryDesc.Seed = _LotteryNode.GetStrAttr("SEED", string.Empty);
-			using (IEnumerator<XElement> enumerator = enumerable.GetEnumerator())
+			using (IEnumerator<XElement> enumerator = multipliers.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
-					XElement current = enumerator.Current;
-					lotteryDesc.AddMultiplier(current.GetDoubleAttr("VALUE"), current.GetBoolAttr("HAPPENED"));
+					XElement multiplier = enumerator.Current;
+					lotteryDesc.AddMultiplier(multiplier.GetDoubleAttr("VALUE"), multiplier.GetBoolAttr("HAPPENED"));
 				}
 			}
-			using (IEnumerator<XElement> enumerator2 = enumerable2.GetEnumerator())
+			using (IEnumerator<XElement> enumerator2 = coefficients.GetEnumerator())
 			{
 				while (enumerator2.MoveNext())
 				{
-					XElement current2 = enumerator2.Current;
-					lotteryDesc.AddCoefficient(current2.GetDoubleAttr("VALUE"), current2.GetBoolAttr("HAPPENED"));
+					XElement coefficient = enumerator2.Current;
+					lotteryDesc.AddCoefficient(coefficient.GetDoubleAttr("VALUE"), coefficient.GetBoolAttr("HAPPENED"));
 				}
 			}
 			return lotteryDesc;
