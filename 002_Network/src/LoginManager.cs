@@ -217,7 +217,6 @@ public class LoginManager : MonoBehaviour {
 	private static void WaitForLogin(Func<Deferred<Network.Packets.Login.ResponseArgs>> _SendLoginPacket) {
 		Print.Log ("LoginManager.WaitForLogin");
 		var gameClientLoginAttempt = _SendLoginPacket();
-		var loginCommon = m_GameLoginCommon;
 		m_GameLoginCommon.OnCancel(gameClientLoginAttempt.Cancel);
 
         // Set when the connection drops during the attempt. Failure or cancellation caused by that
@@ -269,7 +268,7 @@ public class LoginManager : MonoBehaviour {
         {
             // A cancel that is not caused by a drop or by a newer login is handled like a drop:
             // the client disconnects and the retry dialog opens.
-            if (!isDisconnected && loginCommon == m_GameLoginCommon)
+            if (!isDisconnected && s != LOGIN_REPLACED)
             {
                 GameClient.instance.Disconnect(false, false);
                 dcHandler();
