@@ -243,6 +243,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MultilineTextFieldDrawsTheCommittedTextInItsRefittedStyle()
+        {
+            // The area's inner height of 24 takes "hi" at 20 px, "hello big world" only at 12.
+            UIStyle style = new UIStyle { FontSize = 20, Padding = new RectOffset(5, 5, 2, 2) };
+            UIMultilineTextField field = UIMultilineTextField.Instantiate(m_Ui.Root, "note", new Rect(0f, 0f, 100f, 28f), string.Empty,
+                "hello big world", style, 0, true, UIKeyboardType.Text);
+            Assert.Equal(12, field.TextStyle.FontSize);
+
+            field.BeginEditing();
+            UIKeyboard.Instance.Text = "hi";
+            PlayerLoop.Frame(0.02f);
+            Assert.Equal(20, field.TextStyle.FontSize);
+        }
+
+        [Fact]
         public void LinkedListStacksChildrenAndFollowsTheirSizes()
         {
             UILinkedList list = UILinkedList.Create(m_Ui.Root, "list", new Rect(0f, 0f, 300f, 0f), UILinkedList.Direction.Vertical);

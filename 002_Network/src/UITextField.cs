@@ -94,11 +94,20 @@ public class UITextField : UINode
 	}
 
 	/// <summary>
-	/// The style the text is drawn with.
+	/// The style the text is drawn with. Setting it makes the label anew in that style.
 	/// </summary>
 	public UIStyle TextStyle
 	{
 		get { return m_Label.IsNotNULL() ? m_Label.TextStyle : m_Style; }
+		set
+		{
+			m_Style = value ?? UIStyle.none;
+			if (m_Label.IsNULL())
+				return;
+			m_Label.Remove();
+			m_Label = UILabel.Create(this, "label", RectInLCS, string.Empty, m_Style);
+			UpdateLabel();
+		}
 	}
 
 	public override UIEventType SupportEvents
