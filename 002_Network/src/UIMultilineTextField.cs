@@ -9,7 +9,6 @@ public class UIMultilineTextField : UITextField
 {
     Rect m_MaxArea;
     UIStyle m_Style;
-    string m_Placeholder;
 
     public static UIMultilineTextField Instantiate(UINode _Group, string _ID, Rect _Rect, string _Text, string _Placeholder, 
         UIStyle _Style, int _MaxLength, bool _Commit, UIKeyboardType _KeyboardType, bool _CutInitialString = true)
@@ -42,7 +41,6 @@ public class UIMultilineTextField : UITextField
     public override void Create(Rect _Rect, string _Text, string _Placeholder, UIStyle _Style, int _MaxLength, bool _Commit, UIKeyboardType _KeyboardType, bool _CutInitialString)
     {
         m_Style = _Style;
-        m_Placeholder = _Placeholder;
         m_MaxArea = new Rect(0, 0, _Rect.width, _Rect.height);
         base.Create(_Rect, _Text, _Placeholder, FitRectAndBuildStyle(_Text != string.Empty ? _Text : _Placeholder, false), _MaxLength, _Commit, _KeyboardType, _CutInitialString);
         UpdateHeight();
@@ -61,7 +59,7 @@ public class UIMultilineTextField : UITextField
     {
         // The style fits the text shown: the placeholder while the text is empty.
         var style = FitRectAndBuildStyle(Text);
-        TextStyle = Text != string.Empty ? style : FitRectAndBuildStyle(m_Placeholder, false);
+        TextStyle = Text != string.Empty ? style : FitRectAndBuildStyle(Placeholder, false);
         if (HeightUdated != null)
             HeightUdated();
     }

@@ -88,6 +88,14 @@ public class UITextField : UINode
 		}
 	}
 
+	/// <summary>
+	/// The text shown, faded, while the field is empty.
+	/// </summary>
+	protected string Placeholder
+	{
+		get { return m_Placeholder; }
+	}
+
 	public bool IsEditing
 	{
 		get { return m_IsEditing; }
